@@ -1,0 +1,341 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class BuildingHouse : BuildingBase
+{
+	private static List<GameObject> unitObjectList;
+
+	private static List<PlayMonster> monsters;
+
+	[SerializeField]
+	private Transform playMonsterConstant;
+
+	private static List<int> posIdxList;
+
+	private bool initialize;
+
+	private static GameObject _gameObject;
+
+	private int unitNumMax
+	{
+		get
+		{
+			return 9;
+		}
+	}
+
+	private static Vector2[] unitPos
+	{
+		get
+		{
+			return new Vector2[] { new Vector2(0f, -100f), new Vector2(-175f, 0f), new Vector2(175f, 0f), new Vector2(-175f, -200f), new Vector2(175f, -200f), new Vector2(-350f, -100f), new Vector2(350f, -100f), new Vector2(0f, 100f), new Vector2(0f, -300f) };
+		}
+	}
+
+	public BuildingHouse()
+	{
+	}
+
+	public static void AddUnit(params int[] _tblUnitId)
+	{
+		int unitNum = CityDataManager.mstUserDtoList[CityDataManager.User.level - 1].houseUnit;
+		GameObject gameObject = Resources.Load<GameObject>("Prefabs/Monster/PlayMonster");
+		for (int i = 0; i < (int)_tblUnitId.Length; i++)
+		{
+			if (BuildingHouse.unitObjectList.Count >= unitNum)
+			{
+				return;
+			}
+			TblUnitDto tblUnitDto = CityDataManager.LoadTblUnitFromId(_tblUnitId[i]);
+			MstUnitDto mstUnitDto = CityDataManager.LoadMstUnitFromId(tblUnitDto.unitId);
+			MstUnitBaseDto mstUnitBaseDto = CityDataManager.LoadMstUnitBaseFromId(mstUnitDto.unitBaseId);
+			GameObject obj = UnityEngine.Object.Instantiate<GameObject>(gameObject);
+			PlayMonster component = obj.GetComponent<PlayMonster>();
+			if (component == null)
+			{
+				continue;
+			}
+			GameObject gameObject1 = Resources.Load<GameObject>(string.Concat("Prefabs/Monster/Monster", mstUnitBaseDto.id.ToString()));
+			if (gameObject1 == null)
+			{
+				continue;
+			}
+			gameObject1 = UnityEngine.Object.Instantiate<GameObject>(gameObject1);
+			gameObject1.name = string.Concat("Monster", mstUnitBaseDto.id.ToString());
+			gameObject1.transform.SetParent(obj.transform, false);
+			obj.transform.SetParent(BuildingHouse._gameObject.transform, false);
+			int num = 0;
+			BuildingHouse.posIdxList.Sort();
+			int num1 = 0;
+			int count = BuildingHouse.posIdxList.Count;
+			while (num1 < count)
+			{
+				if (BuildingHouse.posIdxList[num] != num)
+				{
+					break;
+				}
+				num++;
+				num1++;
+			}
+			gameObject1.transform.SetLocalPosition(Vector3.zero);
+			BuildingHouse.posIdxList.Add(num);
+			gameObject1.transform.SetLocalScale(1.25f);
+			gameObject1.SetActive(true);
+			BuildingHouse.unitObjectList.Add(obj);
+			component.animation = gameObject1.GetComponent<MonsterAnimation>();
+			gameObject1 = Resources.Load<GameObject>("Prefabs/City/CityEffectSmoke");
+			gameObject1 = ObjectPool.instance.GetGameObject(gameObject1);
+			gameObject1.transform.SetParent(BuildingHouse._gameObject.transform, false);
+			obj.transform.SetLocalPosition(BuildingHouse.unitPos[num]);
+			gameObject1.transform.SetLocalPosition(BuildingHouse.unitPos[num]);
+			gameObject1.transform.SetLocalScale(1.25f);
+			if (BuildingHouse.monsters == null)
+			{
+				BuildingHouse.monsters = new List<PlayMonster>();
+			}
+			BuildingHouse.monsters.Add(component);
+		}
+		BuildingHouse.SortByPositionY();
+	}
+
+	private Vector3 GetTargetPosi()
+	{
+		Vector3 size = UnityEngine.Random.insideUnitCircle * 300f;
+		size = new Vector3(size.x * 1.75f, size.y, 0f);
+		if (size.y > 230f)
+		{
+			size = new Vector3(size.x, 230f * UnityEngine.Random.Range(-1f, 1f), 0f);
+		}
+		return size;
+	}
+
+	protected override void OnEnable()
+	{
+		base.OnEnable();
+		if (this.initialize)
+		{
+			base.StartCoroutine(this.PlayingMonster());
+			base.StartCoroutine(this.SortByPosition());
+			return;
+		}
+		BuildingHouse.unitObjectList = new List<GameObject>();
+		BuildingHouse.posIdxList = new List<int>();
+		this.initialize = true;
+		if (this.playMonsterConstant)
+		{
+			BuildingHouse._gameObject = this.playMonsterConstant.gameObject;
+		}
+		else
+		{
+			BuildingHouse._gameObject = base.gameObject;
+		}
+		int count = CityDataManager.userUnit.list.Count;
+		if (count <= 0)
+		{
+			return;
+		}
+		int houseUnit = CityDataManager.mstUserDtoList[CityDataManager.User.level - 1].houseUnit;
+		List<TblUnitDto> list = CityDataManager.userUnit.list;
+		int num = 0;
+		int num1 = 0;
+		int count1 = list.Count;
+		while (num1 < count1)
+		{
+			if (list[num1].buildingId != 0)
+			{
+				num++;
+			}
+			num1++;
+		}
+		if (houseUnit > count - num)
+		{
+			houseUnit = count - num;
+		}
+		if (houseUnit > this.unitNumMax)
+		{
+			houseUnit = this.unitNumMax;
+		}
+		int[] numArray = new int[houseUnit];
+		int num2 = 0;
+		while (num2 < (int)numArray.Length)
+		{
+			numArray[num2] = UnityEngine.Random.Range(0, count);
+			if (CityDataManager.userUnit.list[numArray[num2]].buildingId != 0)
+			{
+				continue;
+			}
+			bool flag = true;
+			for (int i = 0; i < num2; i++)
+			{
+				if (numArray[num2] == numArray[i])
+				{
+					flag = false;
+					break;
+				}
+			}
+			if (flag)
+			{
+				num2++;
+			}
+		}
+		GameObject gameObject = Resources.Load<GameObject>("Prefabs/Monster/PlayMonster");
+		for (int j = 0; j < (int)numArray.Length; j++)
+		{
+			MstUnitDto mstUnitDto = CityDataManager.LoadMstUnitFromId(list[numArray[j]].unitId);
+			MstUnitBaseDto mstUnitBaseDto = CityDataManager.LoadMstUnitBaseFromId(mstUnitDto.unitBaseId);
+			GameObject obj = UnityEngine.Object.Instantiate<GameObject>(gameObject);
+			PlayMonster component = obj.GetComponent<PlayMonster>();
+			if (component == null)
+			{
+				continue;
+			}
+			GameObject gameObject1 = Resources.Load<GameObject>(string.Concat("Prefabs/Monster/Monster", mstUnitBaseDto.id.ToString()));
+			if (gameObject1 == null)
+			{
+				continue;
+			}
+			gameObject1 = UnityEngine.Object.Instantiate<GameObject>(gameObject1);
+			gameObject1.name = string.Concat("Monster", mstUnitBaseDto.id.ToString());
+			gameObject1.transform.SetParent(obj.transform, false);
+			obj.transform.SetParent(BuildingHouse._gameObject.transform, false);
+			obj.transform.SetLocalPosition(BuildingHouse.unitPos[j]);
+			gameObject1.transform.SetLocalPosition(Vector3.zero);
+			gameObject1.transform.SetLocalScale(1.25f);
+			gameObject1.SetActive(true);
+			BuildingHouse.unitObjectList.Add(obj);
+			BuildingHouse.posIdxList.Add(j);
+			component.animation = gameObject1.GetComponent<MonsterAnimation>();
+			if (BuildingHouse.monsters == null)
+			{
+				BuildingHouse.monsters = new List<PlayMonster>();
+			}
+			BuildingHouse.monsters.Add(component);
+		}
+		BuildingHouse.posIdxList.Sort();
+		BuildingHouse.SortByPositionY();
+		base.StartCoroutine(this.PlayingMonster());
+		base.StartCoroutine(this.SortByPosition());
+	}
+
+	public override void SelectMenu()
+	{
+		base.SelectMenu();
+	}
+
+	public override void StartAction(MstBuildingMenuDto _bm)
+	{
+		base.StartAction(_bm);
+	}
+
+	public override void FinishAction()
+	{
+		base.FinishAction();
+	}
+
+	private IEnumerator PlayingMonster()
+	{
+		while (true)
+		{
+			foreach (PlayMonster monster in BuildingHouse.monsters)
+			{
+				if (monster == null || monster.animation == null)
+				{
+					continue;
+				}
+				monster.stateTime += Time.unscaledDeltaTime;
+				if (monster.stateTime >= monster.stateTimeMax[(int)monster.playMonsterState])
+				{
+					monster.stateTime = 0f;
+					monster.playMonsterState = (PlayMonster.PlayMonsterState)UnityEngine.Random.Range(0, 3);
+					if (monster.playMonsterState == PlayMonster.PlayMonsterState.idle)
+					{
+						monster.animation.Play("Idle");
+					}
+					else if (monster.playMonsterState == PlayMonster.PlayMonsterState.walk)
+					{
+						monster.animation.Play("Walk");
+						monster.targetPosi = this.GetTargetPosi();
+						float scaleX = Mathf.Abs(monster.transform.localScale.x);
+						monster.transform.SetLocalScaleX(monster.transform.localPosition.x < monster.targetPosi.x ? scaleX : -scaleX);
+						monster.stateTimeMax[(int)monster.playMonsterState] = Vector3.Distance(monster.transform.localPosition, monster.targetPosi) * 0.01f;
+						monster.backPosi = monster.transform.localPosition;
+					}
+					else if (monster.playMonsterState == PlayMonster.PlayMonsterState.win)
+					{
+						monster.animation.Play("Win");
+					}
+				}
+				else if (monster.playMonsterState == PlayMonster.PlayMonsterState.walk)
+				{
+					monster.transform.localPosition = Vector3.Lerp(monster.backPosi, monster.targetPosi, monster.stateTime / monster.stateTimeMax[(int)monster.playMonsterState]);
+				}
+			}
+			yield return null;
+		}
+	}
+
+	public static void RemoveUnit(params int[] _tblUnitId)
+	{
+		for (int i = 0; i < (int)_tblUnitId.Length; i++)
+		{
+			int num = _tblUnitId[i];
+			TblUnitDto tblUnitDto = CityDataManager.LoadTblUnitFromId(num);
+			MstUnitDto mstUnitDto = CityDataManager.LoadMstUnitFromId(tblUnitDto.unitId);
+			MstUnitBaseDto mstUnitBaseDto = CityDataManager.LoadMstUnitBaseFromId(mstUnitDto.unitBaseId);
+			for (int j = BuildingHouse.unitObjectList.Count - 1; j >= 0; j--)
+			{
+				if (BuildingHouse.unitObjectList[j].transform.childCount == 1 && BuildingHouse.unitObjectList[j].transform.GetChild(0).name == string.Concat("Monster", mstUnitBaseDto.id.ToString()))
+				{
+					GameObject gameObject = Resources.Load<GameObject>("Prefabs/City/CityEffectSmoke");
+					gameObject = ObjectPool.instance.GetGameObject(gameObject);
+					gameObject.transform.SetParent(BuildingHouse._gameObject.transform, false);
+					gameObject.transform.SetLocalPosition(BuildingHouse.unitObjectList[j].transform.localPosition);
+					gameObject.transform.SetLocalScale(1.25f);
+					UnityEngine.Object.DestroyObject(BuildingHouse.unitObjectList[j]);
+					BuildingHouse.unitObjectList.RemoveAt(j);
+					BuildingHouse.posIdxList.RemoveAt(j);
+					if (BuildingHouse.monsters != null)
+					{
+						BuildingHouse.monsters.RemoveAt(j);
+					}
+					break;
+				}
+			}
+		}
+	}
+
+	private IEnumerator SortByPosition()
+	{
+		while (true)
+		{
+			BuildingHouse.SortByPositionY();
+			yield return new WaitForSeconds(0.25f);
+		}
+	}
+
+	private static void SortByPositionY()
+	{
+		List<RectTransform> rectTransforms = new List<RectTransform>();
+		for (int i = 0; i < BuildingHouse.unitObjectList.Count; i++)
+		{
+			rectTransforms.Add(BuildingHouse.unitObjectList[i].transform.GetComponent<RectTransform>());
+		}
+		List<RectTransform> rectTransforms1 = rectTransforms;
+		rectTransforms1.Sort((RectTransform a, RectTransform b) => {
+			Vector3 position = a.position;
+			return -position.y.CompareTo(b.position.y);
+		});
+		int num = 0;
+		foreach (RectTransform rectTransform in rectTransforms)
+		{
+			int siblingIndex = rectTransform.GetSiblingIndex();
+			if (num != siblingIndex)
+			{
+				rectTransform.SetSiblingIndex(num);
+			}
+			num++;
+		}
+	}
+}

@@ -1,0 +1,53 @@
+using System;
+using UnityEngine;
+
+public class BuildingObstacle : BuildingBase
+{
+	[SerializeField]
+	private Animator animator;
+
+	public BuildingObstacle()
+	{
+	}
+
+	public override void ResultFinishSaleBuilding(TblUserDtoMirror _tud)
+	{
+		if (this.cb != null)
+		{
+			this.cb.gameObject.SetActive(false);
+		}
+		UnityEngine.Object.DestroyObject(this.uiNotice);
+		this.uiNotice = null;
+		if (this.animator != null)
+		{
+			this.animator.SetTrigger("RemoveTrigger");
+			return;
+		}
+		GameObject gameObject = Resources.Load<GameObject>("Prefabs/City/CityEffectSmoke");
+		gameObject = UnityEngine.Object.Instantiate<GameObject>(gameObject);
+		gameObject.transform.SetParent(base.transform.parent, false);
+		gameObject.transform.SetLocalPosition(base.transform.localPosition);
+		this.buildingName.text = string.Empty;
+		this.bc.SaleBuilding(this);
+		this.bu.TouchBuilding(null);
+		if (base.gameObject != null)
+		{
+			UnityEngine.Object.DestroyObject(base.gameObject);
+		}
+	}
+
+	public void Remove()
+	{
+		GameObject gameObject = Resources.Load<GameObject>("Prefabs/City/CityEffectSmoke");
+		gameObject = UnityEngine.Object.Instantiate<GameObject>(gameObject);
+		gameObject.transform.SetParent(base.transform.parent, false);
+		gameObject.transform.SetLocalPosition(base.transform.localPosition);
+		this.buildingName.text = string.Empty;
+		this.bc.SaleBuilding(this);
+		this.bu.TouchBuilding(null);
+		if (base.gameObject != null)
+		{
+			UnityEngine.Object.DestroyObject(base.gameObject);
+		}
+	}
+}

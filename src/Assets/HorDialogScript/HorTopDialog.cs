@@ -1,0 +1,139 @@
+using UnityEngine;
+using UnityEngine.UI;
+using JALNEDOR;
+using System;
+
+public class HorTopDialog : DialogScale {
+	[SerializeField]
+	private Text possessioCoin;
+	[SerializeField]
+	private Text possessioFood;
+	[SerializeField]
+	private Image lifeMeter;
+	[SerializeField]
+	private Text lifeText;
+	[SerializeField]
+	private GameObject normal;
+	[SerializeField]
+	private GameObject warning;
+	[SerializeField]
+	private HorSearchDialog hsd;
+	[SerializeField]
+	private HorHistoryDialog hhd;
+	[SerializeField]
+	private HorLifeBuyDialog hld;
+	[SerializeField]
+	private GameObject lifeBuyButton;
+	[SerializeField]
+	private Text nextLifeTimeText;
+	[SerializeField]
+	private TutorialDialog td;
+	private int lifeOld;
+	private int lifeServer;
+	private bool isLoad = false;
+	private static Action sq;
+	public override void Initialize () {
+		base.Initialize ();
+		hsd.closeAction -= SetUserInfo;
+		hsd.closeAction += SetUserInfo;
+		hhd.closeAction -= SetUserInfo;
+		hhd.closeAction += SetUserInfo;
+		hld.closeAction -= SetUserInfo;
+		hld.closeAction += SetUserInfo;
+		hld.closeAction -= SetLife;
+		hld.closeAction += SetLife;
+	}
+
+	public override void Open () {
+		base.Open ();
+		warning.SetActive(CityDataManager.User.level < 30);
+		normal.SetActive(CityDataManager.User.level >= 30);
+
+		SetUserInfo ();
+		if (CityDataManager.User.level >= 30 && !isLoad) {
+			td.SetInfo(TutorialType.Resource);
+			
+			Service.Execute<TblHor>(ServiceAuthor.Cytevel, Cytevel.LoadTblHor, null, null, null, true,
+				(r) => {
+				CityDataManager.tblHor = r;
+				SetLife();
+				isLoad = true;
+				return;
+			}
+			, () => {
+				Debug.Log("Failure");
+                return;
+			}
+			);
+		}
+	}
+
+	private void SetUserInfo() {
+		possessioCoin.text = CityDataManager.User.coin.ToString();
+		possessioFood.text = CityDataManager.User.food.ToString();
+		if (lifeBuyButton != null) {
+			lifeBuyButton.gameObject.SetActive(CityDataManager.User.horLife < 3 && CityDataManager.User.horLifeBuyCount < 5);
+		}
+		if (lifeMeter != null) {
+			lifeMeter.fillAmount = (float)CityDataManager.User.horLife / 3;
+		}
+		if (lifeText != null) {
+			lifeText.text = CityDataManager.User.horLife + "/" + 3;
+		}
+	}
+
+	private void SetLife() {
+		lifeServer = CityDataManager.User.horLife;
+		lifeOld = CityDataManager.User.horLife;
+	}
+
+	public void ClickRobButton(int _idx) {
+		if (CityDataManager.User.horLife <= 0) {
+			hld.SetInfo();
+		} else {
+			hsd.SetInfo(_idx);
+		}
+	}
+
+	public void ClickHistoryButton() {
+		hhd.Open ();
+	}
+
+	void Update() {
+		if (CityDataManager.User == null || CityDataManager.User.horLife >= 3) {
+			if (nextLifeTimeText) {
+				nextLifeTimeText.text = string.Empty;
+			}
+			return;
+		}
+		DateTime updateDatetime = CityDataManager.User.horUpdateDatetime;
+		DateTime serverTimeTemp = Service.ServerTime;
+		TimeSpan ts = serverTimeTemp - updateDatetime;
+
+		int life = ((int)ts.TotalSeconds / (12 * 15 * 60)) + lifeServer;
+
+		if(life < 0){
+        	life = 0;
+		} else if (3 < life) {
+			life = 3;
+		}
+		CityDataManager.User.horLife = life;
+		if (lifeOld != life) {
+			lifeOld = life;
+			SetUserInfo();
+		}
+		TimeSpan next = TimeSpan.FromSeconds(0);
+		double seconds = ts.TotalSeconds;
+		if(seconds > 10800d){
+			seconds %= 10800d;
+		}
+		next = 3 > CityDataManager.User.horLife ? TimeSpan.FromSeconds(10800).Subtract(TimeSpan.FromSeconds(seconds)) : TimeSpan.FromSeconds(0);
+		if (nextLifeTimeText != null) {
+			if(CityDataManager.Language == Language.English) {
+				nextLifeTimeText.text = "Next recovery time " + new DateTime().Add(next).ToString("H:mm:ss");
+			}else{
+				nextLifeTimeText.text = "回復まで " + new DateTime().Add(next).ToString("H:mm:ss");
+			}
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using uTools;
+using Stores;
+
+public class PvpRewardDialog : DialogScale
+{
+	protected override float backAlpha { get { return 0.95f; } }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class CityCameraInvalid : MonoBehaviour
+{
+	private void OnEnable()
+	{
+		CityCamera.Invalid(this);
+	}
+}

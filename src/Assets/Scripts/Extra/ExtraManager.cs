@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class ExtraManager : MonoBehaviour {
+
+	public static MstQuestDto questDto;
+
+	public ExtraManager() {
+	}
+
+
+
+	[SerializeField]
+	private BattleManagerBase bm;
+
+	void Start() {
+		if (bm) {
+			bm.CreateMonster ();
+		}
+		LoadingServiceCanvas.Destroy ();
+	}
+
+
+}

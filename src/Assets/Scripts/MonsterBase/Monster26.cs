@@ -1,0 +1,247 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+public class Monster26 : MonsterBase
+{
+	GameObject attackObject = null;
+	float attackCount;
+	Vector3 targetPos;
+	Vector3 startPos;
+	Transform attackTransfrom;
+
+	TargetPhase _targetPhase = null;
+
+	float attackTime
+	{
+		get
+		{
+			return 0.6f;
+		}
+	}
+
+	GameObject skillObject = null;
+	float skillCount;
+
+	float skillTime
+	{
+		get
+		{
+			return 1;
+		}
+	}
+
+	float[] skillAttackTime
+	{
+		get
+		{
+			return new float[]{0.25f, 0.5f, 0.75f};
+		}
+	}
+
+	protected override void SetIndividualInfo()
+	{
+		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id.ToString())) as GameObject;
+		monsterObject.transform.SetParent(transform, false);
+		monsterObject.transform.SetLocalPosition(Vector3.zero);
+
+		ma = monsterObject.GetComponent<MonsterAnimation>();
+		ma.mb = this;
+		ma.SetTrigger("Walk");
+
+		attackObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Attack")) as GameObject;
+		attackObject.transform.SetParent(transform, false);
+		attackObject.transform.SetLocalPosition(Vector3.zero);
+		attackObject.transform.SetLocalScale(isBoss ? bossScale : monsterScale);
+		attackObject.transform.SetLocalEulerAnglesY(0);
+		attackObject.SetActive(false);
+		attackTransfrom = attackObject.transform.GetChild(0);
+
+		skillColl = Instantiate(bm.skillColliders[0]);
+		skillColl.transform.SetParent(transform, false);
+		skillColl.transform.SetLocalPosition(Vector3.zero);
+		skillColl.transform.SetLocalScaleX(skill.Range);
+
+		skillObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Skill")) as GameObject;
+		skillObject.transform.SetParent(transform, false);
+		skillObject.transform.SetLocalPosition(Vector3.zero);
+		skillObject.transform.SetLocalScale(isBoss ? bossScale : monsterScale);
+		skillObject.transform.SetLocalEulerAnglesY(0);
+		skillObject.SetActive(false);
+	}
+
+	protected override void AddSort()
+	{
+		ssibp.sortTrasforms.Add(attackObject.GetComponent<RectTransform>());
+		ssibp.sortTrasforms.Add(skillObject.GetComponent<RectTransform>());
+	}
+
+	public override bool StartSkill()
+	{
+		SetSkillTarget();
+		if(!base.StartSkill())
+		{
+			return false;
+		}
+
+		return true;
+	}
+
+	void SetSkillTarget()
+	{
+		List<MonsterBase> tmpSkillList = new List<MonsterBase>();
+		for(int i = 0, iMax = skillTargetList.Count; i < iMax; i++)
+		{
+			if(isPlayer != skillTargetList[i].isPlayer)
+			{
+				tmpSkillList.Add(skillTargetList[i]);
+			}
+		}
+		skillTargetList.Clear();
+		skillTargetList = tmpSkillList;
+	}
+
+	protected override void StartAttack()
+	{
+		base.StartAttack();
+
+		attackCount = 0;
+		this._targetPhase = targetPhase;
+	}
+
+	public override void AttackAction()
+	{
+		attackObject.transform.SetParent(transform.parent, true);
+		attackObject.transform.SetLocalPosition(transform.localPosition);
+		attackObject.transform.AddLocalPositionX(!GetDirection() ? -40 : 40);
+		startPos = transform.localPosition;
+		startPos += new Vector3(!GetDirection() ? -40 : 40, 0, 0);
+		attackObject.SetActive(true);
+
+		StartCoroutine(UpdateAttackObject());
+	}
+
+	IEnumerator UpdateAttackObject()
+	{
+		while(attackCount < attackTime)
+		{
+			if(isDamage)
+			{
+				attackObject.transform.SetParent(transform, true);
+				attackObject.transform.SetLocalPosition(Vector3.zero);
+				attackObject.SetActive(false);
+				base.FinishAttack();
+				yield break;
+			}
+
+			if(isSkill)
+			{
+				attackObject.transform.SetParent(transform, true);
+				attackObject.transform.SetLocalPosition(Vector3.zero);
+				attackObject.SetActive(false);
+				base.FinishAttack();
+				yield break;
+			}
+
+			if(isDead)
+			{
+				attackObject.transform.SetParent(transform, true);
+				attackObject.transform.SetLocalPosition(Vector3.zero);
+				attackObject.SetActive(false);
+				base.FinishAttack();
+				yield break;
+			}
+
+			attackCount += Time.deltaTime;
+			if(_targetPhase.target != null)
+			{
+				targetPos = _targetPhase.target.transform.localPosition;
+			}
+			float rate = attackCount / attackTime;
+			if(rate >= 1)
+			{
+				rate = 0.999999f;
+			}
+			attackObject.transform.SetLocalPosition(Vector3.Lerp(startPos, targetPos, rate));
+
+			Vector3 diff = (targetPos - attackObject.transform.localPosition).normalized;
+			attackTransfrom.rotation = Quaternion.FromToRotation(Vector3.right, diff);
+
+			yield return null;
+		}
+
+		targetPhase = _targetPhase;
+		base.AttackAction();
+		base.FinishAttack();
+		attackObject.transform.SetParent(transform, true);
+		attackObject.transform.SetLocalPosition(Vector3.zero);
+		attackObject.SetActive(false);
+	}
+
+	public override void FinishAttack()
+	{
+		
+	}
+
+	public override void SkillAction()
+	{
+		base.SkillAction();
+
+		skillObject.transform.SetLocalPosition(Vector3.zero);
+		skillObject.transform.SetLocalPositionX(40);
+		skillObject.SetActive(true);
+
+		skillCount = 0;
+		StartCoroutine(UpdateSkillObject());
+	}
+
+	IEnumerator UpdateSkillObject()
+	{
+		while(skillCount < skillTime)
+		{
+			if(isDamage)
+			{
+				skillObject.transform.SetLocalPosition(Vector3.zero);
+				skillObject.SetActive(false);
+				yield break;
+			}
+
+			if(isDead)
+			{
+				skillObject.transform.SetLocalPosition(Vector3.zero);
+				skillObject.SetActive(false);
+				yield break;
+			}
+
+			skillCount += Time.deltaTime;
+
+			if(skillAttackIdx <= skillAttackTime.Length - 1)
+			{
+				if(skillAttackTime[skillAttackIdx] <= skillCount)
+				{
+					SkillAttackInvoke();
+					skillAttackIdx++;
+				}
+			}
+
+			skillObject.transform.AddLocalPositionX(Time.deltaTime * skill.Range * range * (1 / skillTime));
+
+			yield return null;
+		}
+
+		base.FinishSkill();
+		skillObject.transform.SetLocalPosition(Vector3.zero);
+		skillObject.SetActive(false);
+	}
+
+	public override void FinishSkill()
+	{
+
+	}
+
+	protected override void RemoveSort()
+	{
+		ssibp.sortTrasforms.RemoveAt(ssibp.sortTrasforms.IndexOf(attackObject.GetComponent<RectTransform>()));
+		ssibp.sortTrasforms.RemoveAt(ssibp.sortTrasforms.IndexOf(skillObject.GetComponent<RectTransform>()));
+	}
+}

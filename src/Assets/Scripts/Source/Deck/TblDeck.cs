@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class TblDeck : CommonJoExtentions
+{
+    public List<TblDeckDto> list;
+}

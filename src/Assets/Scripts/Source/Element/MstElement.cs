@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class MstElement : CommonJoExtentions
+{
+    public List<MstElementDto> list;
+}

@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class MstElementData : CommonJoExtentions
+{
+    public List<MstElementDataDto> list;
+}

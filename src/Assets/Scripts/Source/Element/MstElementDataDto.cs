@@ -1,0 +1,10 @@
+public class MstElementDataDto : CommonJoExtentions
+{
+    public int id;
+
+    public int attack;
+
+    public int target;
+
+    public double rate;
+}

@@ -1,0 +1,6 @@
+public class MstElementDto : CommonJoExtentions
+{
+    public int id;
+
+    public string name;
+}

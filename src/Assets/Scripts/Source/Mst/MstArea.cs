@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class MstArea : CommonJoExtentions
+{
+    public List<MstAreaDto> list;
+}

@@ -1,0 +1,10 @@
+public class MstAreaDto : CommonJoExtentions
+{
+    public int id;
+
+    public int type;
+
+    public int difficulty;
+
+    public string name;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class MstMainDto {
+
+	public int id;
+	public string string01;
+}

@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public class PvpEnemyItemJo : CommonJoExtentions	{
+
+	public List<TblItemDto> tblItemDtoList;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class AchieveRewardContent : ContentBase<MstRewardAchieveData>
+{
+
+    /**************************************************
+    * function
+    **************************************************/
+
+}

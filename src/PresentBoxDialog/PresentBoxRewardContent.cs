@@ -1,0 +1,3 @@
+using JALNEDOR;
+
+public class PresentBoxRewardContent : ContentBase<PresentData> { }

@@ -1,0 +1,6 @@
+using JALNEDOR;
+
+public class PresentCountJo : CommonJoExtentions
+{
+    public int count;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class TutorialObject : MonoBehaviour
+{
+	private void OnEnable() {
+		if(!TutorialManagerBase.isTutorial)
+		{
+			DestroyObject (this.gameObject);
+		}
+	}
+}

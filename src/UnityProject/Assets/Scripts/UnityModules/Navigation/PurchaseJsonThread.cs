@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace JALNEDOR
+{
+    public class PurchaseJsonThread : MonoBehaviour
+    {
+    }
+}
