@@ -107,7 +107,7 @@ public class MainManager : MonoBehaviour
 			iMax = SceneManager.sceneCount;
       for(int i = iMax - 1; i >= 0; i--)
       {
-        Scene scene = SceneManager.GetSceneAt(i);
+        UnityEngine.SceneManagement.Scene scene = SceneManager.GetSceneAt(i);
 
         // MainManagerは飛ばす
         if(scene.buildIndex == 0)continue;
@@ -135,7 +135,7 @@ public class MainManager : MonoBehaviour
 
           if(scene.name == name)
           {
-            Scene s = SceneManager.GetSceneByName(name);
+            UnityEngine.SceneManagement.Scene s = SceneManager.GetSceneByName(name);
             GameObject[] g = s.GetRootGameObjects();
             for(int k = 0, kMax = g.Length; k < kMax; k++)
             {
@@ -177,7 +177,7 @@ public class MainManager : MonoBehaviour
 
           if(scene == name)
           {
-          　Scene s = SceneManager.GetSceneByName(name);
+          　UnityEngine.SceneManagement.Scene s = SceneManager.GetSceneByName(name);
             if(!s.isLoaded)continue;
 
             GameObject[] g = s.GetRootGameObjects();

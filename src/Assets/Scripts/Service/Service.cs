@@ -29,7 +29,7 @@ public static class Service
     {
         get
         {
-            return "http://app9.server.example:8080/";
+            return Environment.GetEnvironmentVariable("MONSTERLIFE_SERVER") ?? "http://app9.server.example:8080/";
         }
     }
 

@@ -1,0 +1,168 @@
+// Stand-in for the game's server (a game server is not rebuilt): a plain HTTP server on 127.0.0.1 that keeps
+// the game's tables in memory, seeded from GameServerData.json beside it, and answers each product the client
+// posts to <base>/MonsterLifeWeb/rest/server/main/<author>/<product> (form fields generateId, int01.., string01..,
+// double01..) with the JSON the client reads: status, serverDatetime, the user's tblUserDto, and the product's data.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace MonsterLife.Stubs
+{
+	public sealed partial class GameServer : IDisposable
+	{
+		private readonly HttpListener listener = new HttpListener();
+		private readonly Thread thread;
+		private readonly JObject master;
+		private readonly JObject newUser;
+		private readonly Dictionary<string, JObject> users = new Dictionary<string, JObject>();
+		private readonly Dictionary<string, Func<Request, JObject>> products = new Dictionary<string, Func<Request, JObject>>();
+
+		/// <summary>The base URL to give the client (the MONSTERLIFE_SERVER setting).</summary>
+		public string Url { get; private set; }
+
+		/// <summary>The products asked for, in order, as "Author/Product".</summary>
+		public List<string> Calls { get; } = new List<string>();
+
+		/// <summary>The clock the server answers with; now unless a test sets it.</summary>
+		public Func<DateTime> Now = () => DateTime.Now;
+
+		/// <summary>Products named here answer with an HTTP error (a test's way to make a call fail).</summary>
+		public HashSet<string> Failing { get; } = new HashSet<string>();
+
+		public GameServer(string dataFile = null)
+		{
+			JObject data = JObject.Parse(File.ReadAllText(dataFile ?? Path.Combine(AppContext.BaseDirectory, "GameServerData.json")));
+			master = (JObject)data["master"];
+			newUser = (JObject)data["newUser"];
+			RegisterProducts();
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			Url = "http://127.0.0.1:" + port + "/";
+			listener.Prefixes.Add(Url);
+			listener.Start();
+			thread = new Thread(Serve) { IsBackground = true, Name = "GameServer" };
+			thread.Start();
+		}
+
+		public void Dispose()
+		{
+			listener.Close();
+		}
+
+		private void Serve()
+		{
+			while (listener.IsListening)
+			{
+				HttpListenerContext context;
+				try { context = listener.GetContext(); }
+				catch (Exception) { return; }
+				ThreadPool.QueueUserWorkItem(_ => Answer(context));
+			}
+		}
+
+		private void Answer(HttpListenerContext context)
+		{
+			string[] path = context.Request.Url.AbsolutePath.Trim('/').Split('/');
+			string product = path[path.Length - 1];
+			string call = path.Length > 1 ? path[path.Length - 2] + "/" + product : product;
+			Request request = new Request(ReadForm(context.Request));
+			int code = 200;
+			string body;
+			lock (this)
+			{
+				Calls.Add(call);
+				if (Failing.Contains(product) || Failing.Contains(call) || !products.TryGetValue(product, out Func<Request, JObject> handler))
+				{
+					code = Failing.Contains(product) || Failing.Contains(call) ? 500 : 404;
+					body = "{}";
+				}
+				else
+				{
+					JObject result;
+					try
+					{
+						request.User = request.GenerateId != null && users.TryGetValue(request.GenerateId, out JObject user) ? user : null;
+						result = handler(request) ?? new JObject();
+						if (result["status"] == null) result["status"] = true;
+					}
+					catch (RefusedException e)
+					{
+						result = new JObject { ["status"] = false, ["errorId"] = e.ErrorId, ["errorText"] = e.Message };
+					}
+					result["eof"] = true;
+					result["serverDatetime"] = Now();
+					if (request.User != null && result["tblUserDto"] == null) result["tblUserDto"] = request.User["tblUser"].DeepClone();
+					body = result.ToString(Formatting.None);
+				}
+			}
+			byte[] bytes = Encoding.UTF8.GetBytes(body);
+			context.Response.StatusCode = code;
+			context.Response.ContentType = "application/json; charset=utf-8";
+			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+			context.Response.Close();
+		}
+
+		private static Dictionary<string, string> ReadForm(HttpListenerRequest request)
+		{
+			Dictionary<string, string> form = new Dictionary<string, string>();
+			string text;
+			using (StreamReader reader = new StreamReader(request.InputStream, Encoding.UTF8)) text = reader.ReadToEnd();
+			foreach (string pair in text.Split('&', StringSplitOptions.RemoveEmptyEntries))
+			{
+				int eq = pair.IndexOf('=');
+				string key = WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq));
+				form[key] = eq < 0 ? string.Empty : WebUtility.UrlDecode(pair.Substring(eq + 1));
+			}
+			return form;
+		}
+
+		/// <summary>A user's tables (a test may read or change them).</summary>
+		public JObject UserTables(string generateId)
+		{
+			lock (this) return users.TryGetValue(generateId, out JObject user) ? user : null;
+		}
+
+		/// <summary>A master table by name (for example "mstUser").</summary>
+		private JArray Master(string name) { return (JArray)master[name]; }
+
+		/// <summary>One product's request: the form fields the client sent and the user they belong to.</summary>
+		public sealed class Request
+		{
+			private readonly Dictionary<string, string> form;
+
+			internal Request(Dictionary<string, string> form) { this.form = form; }
+
+			public string GenerateId { get { return form.TryGetValue("generateId", out string id) && id.Length > 0 ? id : null; } }
+
+			public JObject User { get; internal set; }
+
+			public int? Int(int number) { return form.TryGetValue("int" + number.ToString("00"), out string v) ? int.Parse(v, CultureInfo.InvariantCulture) : (int?)null; }
+
+			public string String(int number) { return form.TryGetValue("string" + number.ToString("00"), out string v) ? v : null; }
+
+			public double? Double(int number) { return form.TryGetValue("double" + number.ToString("00"), out string v) ? double.Parse(v, CultureInfo.InvariantCulture) : (double?)null; }
+		}
+
+		/// <summary>Thrown by a product to answer status false (the client shows its failure).</summary>
+		public sealed class RefusedException : Exception
+		{
+			public RefusedException(string errorId, string message) : base(message) { ErrorId = errorId; }
+			public string ErrorId { get; private set; }
+		}
+
+		private static JObject UserOf(Request request)
+		{
+			if (request.User == null) throw new RefusedException("E001", "unknown user");
+			return request.User;
+		}
+	}
+}

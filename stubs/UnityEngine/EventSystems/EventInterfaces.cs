@@ -1,0 +1,29 @@
+// Stand-in for the UnityEngine.EventSystems handler interfaces that the game's components implement.
+namespace UnityEngine.EventSystems
+{
+	public interface IEventSystemHandler { }
+
+	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+
+	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+
+	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+
+	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+
+	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+
+	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+
+	public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
+
+	public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
+
+	public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
+
+	public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+
+	public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
+
+	public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Collections;
+using System.Reflection;
+using System.IO;
+using MonsterLife.Start;
+using MonsterLife.Stubs;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MonsterLife.Tests
+{
+	/// <summary>Each test starts from a clean engine, a fresh data folder and a fresh game server on 127.0.0.1.</summary>
+	public abstract class GameTest : IDisposable
+	{
+		protected readonly GameServer Server;
+		private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "monsterlife-test-" + Guid.NewGuid().ToString("N"));
+
+		protected GameTest()
+		{
+			Engine.Reset();
+			Environment.SetEnvironmentVariable("MONSTERLIFE_DATA", dataFolder);
+			Server = new GameServer();
+			Environment.SetEnvironmentVariable("MONSTERLIFE_SERVER", Server.Url);
+			Debug.logToConsole = false;
+			GameHost.Setup();
+		}
+
+		public void Dispose()
+		{
+			// The game keeps its scene queue in a static list: let the loader finish so the next test starts clean.
+			IList sceneStack = (IList)typeof(MainManager).GetField("_sceneStackList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			Engine.RunUntil(() => sceneStack.Count == 0, 600);
+			Engine.Reset();
+			Server.Dispose();
+			if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
+		}
+	}
+}
