@@ -1,4 +1,3 @@
-using CF.LibraryExtensions;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -99,6 +99,10 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Color color = Color.white;
+		private readonly System.Collections.Generic.Dictionary<string, float> floats = new System.Collections.Generic.Dictionary<string, float>();
+
+		public void SetFloat(string name, float value) { floats[name] = value; }
+		public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0f; }
 
 		public Material(Material source) { if (source != null) { name = source.name; color = source.color; } }
 	}

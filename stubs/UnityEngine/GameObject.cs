@@ -54,7 +54,7 @@ namespace UnityEngine
 			}
 		}
 
-		public Scene scene { get { return SceneManager.FromHandle(transform.root.gameObject.sceneHandle); } }
+		public UnityEngine.SceneManagement.Scene scene { get { return SceneManager.FromHandle(transform.root.gameObject.sceneHandle); } }
 
 		public void SetActive(bool value)
 		{
@@ -73,6 +73,7 @@ namespace UnityEngine
 		{
 			if (componentType == typeof(Transform) || componentType == typeof(RectTransform)) return transform;
 			Component c = (Component)Activator.CreateInstance(componentType, true);
+			Cloner.FillSerializedFields(c);
 			c.gameObject = this;
 			components.Add(c);
 			if (activeInHierarchy) Engine.ComponentAdded(c);

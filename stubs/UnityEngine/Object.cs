@@ -154,6 +154,22 @@ namespace UnityEngine
 			return copy;
 		}
 
+		/// <summary>As the engine's serializer does, a new component's serialized fields of serializable classes, lists and arrays are never null.</summary>
+		internal static void FillSerializedFields(Component c)
+		{
+			for (Type t = c.GetType(); t != null && t != typeof(Object); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsInitOnly || f.GetValue(c) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) continue;
+					Type ft = f.FieldType;
+					if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+					else if (ft.IsClass && !ft.IsAbstract && !typeof(Object).IsAssignableFrom(ft) && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null) f.SetValue(c, Activator.CreateInstance(ft));
+				}
+			}
+		}
+
 		internal static void CopyFields(Dictionary<Object, Object> map)
 		{
 			Dictionary<object, object> done = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);

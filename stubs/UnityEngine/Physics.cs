@@ -78,7 +78,10 @@ namespace UnityEngine
 		public bool isTrigger;
 	}
 
-	public class Rigidbody2D : Component { }
+	public class Rigidbody2D : Component
+	{
+		public Vector2 velocity;
+	}
 
 	public class Rigidbody : Component
 	{

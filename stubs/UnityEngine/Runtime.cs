@@ -14,7 +14,7 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float fixedDeltaTime { get { return Engine.FrameTime; } }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static int frameCount { get; private set; }
 
 		internal static void Advance(float step)

@@ -47,8 +47,18 @@ namespace UnityEngine
 			lock (inFlight) inFlight.Add(task);
 		}
 
-		/// <summary>Downloads an asset bundle (the version is kept for the cache key only).</summary>
-		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
+		/// <summary>Answers an asset bundle from the cache when this url and version was downloaded before, else downloads it.</summary>
+		public static WWW LoadFromCacheOrDownload(string url, int version)
+		{
+			string key = url + "#" + version;
+			lock (Caching.bundles)
+			{
+				if (Caching.bundles.TryGetValue(key, out WWW cached)) return cached;
+				WWW www = new WWW(url);
+				www.task.ContinueWith(t => { if (www.error == null) lock (Caching.bundles) Caching.bundles[key] = www; });
+				return www;
+			}
+		}
 
 		private async Task Send(HttpContent content)
 		{
@@ -97,9 +107,29 @@ namespace UnityEngine
 		public void Dispose() { }
 	}
 
+	/// <summary>The cache of downloaded asset bundles (kept in memory for the run).</summary>
+	public static class Caching
+	{
+		internal static readonly Dictionary<string, WWW> bundles = new Dictionary<string, WWW>();
+
+		public static bool ready { get { return true; } }
+
+		public static bool CleanCache()
+		{
+			lock (bundles) bundles.Clear();
+			return true;
+		}
+	}
+
 	public static class JsonUtility
 	{
-		public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json); }
+		/// <summary>Fills the public fields of a new T (made without a constructor when it has no parameterless one).</summary>
+		public static T FromJson<T>(string json)
+		{
+			object target = typeof(T).GetConstructor(System.Type.EmptyTypes) != null ? System.Activator.CreateInstance(typeof(T)) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(T));
+			JsonConvert.PopulateObject(json, target);
+			return (T)target;
+		}
 
 		public static string ToJson(object obj) { return JsonConvert.SerializeObject(obj); }
 	}

@@ -1,5 +1,3 @@
-using LitJson;
-using Stores;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -509,7 +509,7 @@ public class ItemDialog : DialogScale, JALNEDOR.IAssetBundleLoadEvent
 			lessonBuilding = null;
 			if (trainingCenterList != null && trainingCenterList.Count > 0)
 			{
-				TblUnitBuilding tub = CityDataManager.userUnit;
+				TblUnit tub = CityDataManager.userUnit;
 				for (int i = 0, max = trainingCenterList.Count; i < max; i++)
 				{
 					for (int j = 0, jmax = tub.list.Count; j < jmax; j++)
@@ -1008,7 +1008,7 @@ public class ItemDialog : DialogScale, JALNEDOR.IAssetBundleLoadEvent
 		updateTblItem.volumeCurrent -= lastSelectIcon.mdata.int3;
 		CityDataManager.UpdateTblItem(updateTblItem);
 
-		CityDataManager.AddTblUnit(synthesisUnit);
+		CityDataManager.AddTblUnit(new TblUnitDto[] { synthesisUnit });
 		//家に配属.
 		BuildingHouse.AddUnit(synthesisUnit.id);
 		if (updateTblItem.volumeCurrent <= 0)

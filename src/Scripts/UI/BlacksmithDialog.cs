@@ -217,7 +217,7 @@ public class BlacksmithDialog : DialogPosition {
 	/// </summary>
 	/// <param name="_armsId">Identifier.</param>
 	public void ClickIcon(int _armsId) {
-		idd.SetInfo(ItemDataManager.ItemType.BlacksmithItem, _armsId);
+		idd.SetInfo((int)ItemDataManager.ItemType.BlacksmithItem, _armsId);
 	}
 	/// <summary>
 	/// コインショップを開く。

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
 using uTools;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -105,7 +105,7 @@ public class ItemDetailDialog : DialogScale
 		SetInfo (_iad.type, _iad.id, _iad.volume);
 	}
 
-	public void SetInfo(int _mstType, int _mstId, int _volume)
+	public void SetInfo(int _mstType, int _mstId, int _volume = 0)
 	{
 		mstType = _mstType;
 		mstId = _mstId;

@@ -6,7 +6,7 @@ public class UnitRarity
   private int? _cost;
   private int? _overlap;
 
-  public UnitRarity(int? need, int? cost, int? overlap)
+  public UnitRarity(int? need, int? cost, int? overlap = null)
   {
     this._need = need;
     this._cost = cost;

@@ -131,7 +131,7 @@ public class CityTouchManager : MonoBehaviour
 					}
 					else if (hit.collider.gameObject.layer == LayerMask.NameToLayer ("ShardShop") && hit.collider.gameObject.layer == layer && !TutorialManagerBase.isTutorial)
 					{
-						sd.Open (ShopQueryType.Other);
+						sd.Open ((int)ShopQueryType.Other);
 					}
 					else if (hit.collider.gameObject.layer == LayerMask.NameToLayer ("Hor") && hit.collider.gameObject.layer == layer && !TutorialManagerBase.isTutorial)
 					{

@@ -14,7 +14,7 @@ public class MstPvpContent : ContentBase<MstPvpDto> {
 		}
 	}
 
-	public override void Set(List<MstPvpDto> data, Action<INodeData> onClick)
+	public override void Set(List<MstPvpDto> data, Action<INodeData> onClick = null)
 	{
 		List<MstPvpDto> dataList = new List<MstPvpDto>();
 		if (data != null) {

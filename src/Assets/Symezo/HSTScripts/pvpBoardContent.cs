@@ -14,7 +14,7 @@ public class PvpBoardContent : ContentBase<PvpBoardDto> {
 		}
 	}
 
-	public override void Set(List<PvpBoardDto> data, Action<INodeData> onClick)
+	public override void Set(List<PvpBoardDto> data, Action<INodeData> onClick = null)
 	{
 		List<PvpBoardDto> dataList = new List<PvpBoardDto>();
 		if (data != null) {

@@ -14,7 +14,7 @@ public class PvpEnemyContent : ContentBase<PvpDeckDto> {
 		}
 	}
 
-	public override void Set(List<PvpDeckDto> data, Action<INodeData> onClick)
+	public override void Set(List<PvpDeckDto> data, Action<INodeData> onClick = null)
 	{
 		List<PvpDeckDto> pvpDeckDtoList = new List<PvpDeckDto>();
 		for (int i = 0, len = data.Count; i < len; i++) {

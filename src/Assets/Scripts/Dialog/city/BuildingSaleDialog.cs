@@ -1,4 +1,3 @@
-using LitJson;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
-using Stores;
 
 public class BuildingCollider : MonoBehaviour {
 	public int collisionCounter = 0;

@@ -1,7 +1,5 @@
 using UnityEngine;
 using uTools;
-using Stores;
-using MiniJSON;
 using System;
 using UnityEngine.UI;
 

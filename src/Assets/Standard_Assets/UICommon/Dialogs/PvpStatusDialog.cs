@@ -1,11 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MiniJSON;
 using UnityEngine.UI;
 using System;
 using uTools;
 using System.Linq;
-using Stores;
 
 public class PvpStatusDialog : DialogScale
 {

@@ -1,6 +1,4 @@
 using JALNEDOR;
-using CF.S3;
-using CF.User;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using CF.User;
 using UnityEngine;
 
 public class TutorialManagerBase : MonoBehaviour

@@ -1,7 +1,4 @@
 using JALNEDOR;
-using CF.Book;
-using CF.Message;
-using CF.User;
 using System.Linq;
 using UnityEngine;
 using uTools;

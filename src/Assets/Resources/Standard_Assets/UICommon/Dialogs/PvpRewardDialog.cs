@@ -1,6 +1,5 @@
 using UnityEngine;
 using uTools;
-using Stores;
 
 public class PvpRewardDialog : DialogScale
 {

@@ -505,6 +505,18 @@ public class ShopDialog : DialogPosition
 		chengeTabAction += action;
     }
 
+    // タブの番号（Openの引数）
+    public enum ShopMenu
+    {
+        Jewel,
+        Coin,
+        Food,
+        Item,
+        PvP,
+        Survival,
+        Shard,
+    }
+
     public class ShopTab
     {
         private float _timer = 0f;

@@ -1066,7 +1066,7 @@ public class CityDataManager : MonoBehaviour {
 		return null;
 	}
 
-	public static string GetMstItemDescription(MstItemDto mid, TblItemDto tid, TblUnitDto tud) {
+	public static string GetMstItemDescription(MstItemDto mid, TblItemDto tid, TblUnitDto tud = null) {
 		if(mid.int1 == 3) {
 			// レアリティアップ情報
 			var text = "nnnn";
@@ -1448,7 +1448,7 @@ public class CityDataManager : MonoBehaviour {
 		var mstElementDataList = mstElementData.list;
 		for(int i = 0, iMax = mstElementDataList.Count; i < iMax; i++) {
 			if(mstElementDataList[i].attack == _attack && mstElementDataList[i].target == _defense) {
-				return mstElementDataList[i].rate;
+				return (float)mstElementDataList[i].rate;
 			}
 		}
 		return 1f;

@@ -5,7 +5,6 @@ using UnityEngine.Purchasing;
 
 using System;
 using System.Linq;
-using LitJson;
 
 namespace JALNEDOR
 {

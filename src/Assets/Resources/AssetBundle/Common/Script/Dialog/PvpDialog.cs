@@ -1,5 +1,4 @@
 using JALNEDOR;
-using LitJson;
 /// <summary>
 /// ダイアログPVP
 /// </summary>
@@ -208,7 +207,7 @@ public class PvpDialog : DialogScale, IAssetBundleManagerEvent
         if (PvpUserJo == null)
         {
 			LoadingServiceCanvas.Create ();
-            Service.Execute(
+            Service.Execute<PvpUserJo>(
                 ServiceAuthor.PVP,
                 Peltetix.LoadTblPvpUser,
                 null,
@@ -343,7 +342,7 @@ public class PvpDialog : DialogScale, IAssetBundleManagerEvent
     {
         _pvpDeckJo = null;
 		LoadingServiceCanvas.Create ();
-        Service.Execute(
+        Service.Execute<PvpDeckJo>(
                 ServiceAuthor.PVP,
                 Peltetix.GetTblPvpUserRandom,
                 new int?[] { 0 },
@@ -381,7 +380,7 @@ public class PvpDialog : DialogScale, IAssetBundleManagerEvent
     {
         if (searchWindowConecting) return;
         searchWindowConecting = true;
-        Service.Execute(
+        Service.Execute<PvpDeckJo>(
                 ServiceAuthor.PVP,
                 Peltetix.GetTblPvpUserRandom,
                 new int?[] { 1 },
@@ -435,7 +434,7 @@ public class PvpDialog : DialogScale, IAssetBundleManagerEvent
     public void OpenHistoryWindow()
     {
 		LoadingServiceCanvas.Create ();
-        Service.Execute(
+        Service.Execute<HstPvpJo>(
                 ServiceAuthor.PVP,
                 Peltetix.LoadHstPvp,
                 null,
@@ -469,7 +468,7 @@ public class PvpDialog : DialogScale, IAssetBundleManagerEvent
     {
         Weekly = weekly;
         LoadingServiceCanvas.Create();
-        Service.Execute(
+        Service.Execute<MstPvpJo>(
                 ServiceAuthor.PVP,
                 Peltetix.LoadMstPvp,
                 null,
@@ -520,7 +519,7 @@ public class PvpDialog : DialogScale, IAssetBundleManagerEvent
     public void OpenBoardWindow()
     {
         LoadingServiceCanvas.Create();
-        Service.Execute(
+        Service.Execute<PvpBoardJo>(
                 ServiceAuthor.PVP,
                 Peltetix.LoadTblPvpBoard,
                 null,
@@ -658,7 +657,7 @@ public class PvpDialog : DialogScale, IAssetBundleManagerEvent
 		{
 			// サーバーでPVP権利を減らす
 			LoadingServiceCanvas.Create();
-			Service.Execute(
+			Service.Execute<PvpEnemyItemJo>(
 					ServiceAuthor.PVP,
 					Peltetix.StartPvp,
 					new int?[] { EnemyNo },

@@ -96,7 +96,7 @@ public class SelectUnitDialog : DialogScale
 
 			cmis[i].SetCheck(false);
             //ストレスが溜まっていたら
-            if((units[i].stress >= 100 && _bb.mst.type != BuildingType.Product && _bb.mst.type != BuildingType.Downloadble) ||
+            if((units[i].stress >= 100 && _bb.mst.type != (int)BuildingType.Product && _bb.mst.type != (int)BuildingType.Downloadble) ||
                 units[i].level < _bm.unitNeedLevel || units[i].buildingId != 0)
             {
                 cmis[i].SetCover(true);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SDBM;
 using System;
 
 public class FastConstructDialog : DialogScale {

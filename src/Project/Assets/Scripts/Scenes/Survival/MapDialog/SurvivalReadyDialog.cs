@@ -105,7 +105,7 @@ public class SurvivalReadyDialog : DialogScale, IAssetBundleManagerEvent {
 
 	private void ClickMonster (CityMonsterIcon _cmi)
 	{
-		idd.SetInfo (ItemDetailType.ENEMY_UNIT, _cmi.unitId, 0);
+		idd.SetInfoEnemy (_cmi.unitId);
 	}
 
 	public void ClickFormationButton ()

@@ -45,7 +45,7 @@ public class NoticeMessage : DialogScale
 		NoticeService.OpenNotice(this.NoticeDto.tblNoticeId, null, null);
 		if(this.NoticeDto.mstType > 0 && this.NoticeDto.mstId > 0 && this.NoticeDto.volume > 0)
 		{
-			this._oid.SetInfo(ObtainItemDialog.Types.None, new ItemAddData[]{new ItemAddData(this.NoticeDto.mstType, this.NoticeDto.mstId, this.NoticeDto.volume)});
+			this._oid.SetInfo(ObtainItemDialog.Types.None, new ItemAddData[]{new ItemAddData(this.NoticeDto.mstType, this.NoticeDto.mstId, this.NoticeDto.volume, 0)});
 		}
 	}
 

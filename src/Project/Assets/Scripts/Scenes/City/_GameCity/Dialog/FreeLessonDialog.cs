@@ -50,7 +50,7 @@ public class FreeLessonDialog : DialogScale {
 				liList[i].SetClickAction(ClickLessonIcon);
 			}
 			liList[i].gameObject.SetActive (true);
-            liList[i].SetInfo(mldList[i], _tud, Lesson.Result.Success, false, 0);
+            liList[i].SetInfo(mldList[i], _tud, (int)Lesson.Result.Success, false, 0);
 		}
 		
 		for (int i = mldList.Length, max = liList.Count; i < max; i++) {

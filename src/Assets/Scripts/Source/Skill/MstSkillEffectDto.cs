@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public class MstSkillEffectDto : CommonJoExtentions
+{
+    public int id;
+
+    public string name;
+}

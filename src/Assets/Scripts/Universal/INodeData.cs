@@ -1,0 +1,10 @@
+public interface INodeData
+{
+	int Type { get; }
+
+	int GetId { get; }
+
+	int GetVolume { get; }
+
+	int GetStatus { get; }
+}
