@@ -6,7 +6,7 @@ namespace MonsterLife.Stubs
 {
 	public sealed partial class GameServer
 	{
-		private void RegisterProducts()
+		private void RegisterUserProducts()
 		{
 			products["RegisterUser"] = RegisterUser;
 			products["LoginUser"] = LoadUser;

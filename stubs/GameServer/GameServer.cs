@@ -53,6 +53,27 @@ namespace MonsterLife.Stubs
 			thread.Start();
 		}
 
+		// Each area of the game registers its products in its own GameServer.<Area>.cs.
+		partial void RegisterMasterProducts();
+		partial void RegisterCityProducts();
+		partial void RegisterHomeProducts();
+		partial void RegisterUnitProducts();
+		partial void RegisterShopProducts();
+		partial void RegisterQuestProducts();
+		partial void RegisterHorPvpProducts();
+
+		private void RegisterProducts()
+		{
+			RegisterUserProducts();
+			RegisterMasterProducts();
+			RegisterCityProducts();
+			RegisterHomeProducts();
+			RegisterUnitProducts();
+			RegisterShopProducts();
+			RegisterQuestProducts();
+			RegisterHorPvpProducts();
+		}
+
 		public void Dispose()
 		{
 			listener.Close();
