@@ -349,47 +349,47 @@ public class BuildingUI : MonoBehaviour
 			switch( (BuildingType)_bb.mst.type )
 			{
 				case BuildingType.Food:
-					buttonColors[(int)Menu.Sale].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_food", string.Empty );
+					buttonColors[(int)Menu.Action].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_food", string.Empty );
 					break;
 
 				case BuildingType.Bed:
-					buttonColors[(int)Menu.Sale].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_sleep", string.Empty );
+					buttonColors[(int)Menu.Action].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_sleep", string.Empty );
 					break;
 
 				case BuildingType.Mine:
-					buttonColors[(int)Menu.Sale].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_mining", string.Empty );
+					buttonColors[(int)Menu.Action].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_mining", string.Empty );
 					break;
 
 				case BuildingType.TrainingCenter:
-					buttonColors[(int)Menu.Sale].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_training", string.Empty );
+					buttonColors[(int)Menu.Action].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_training", string.Empty );
 					break;
 
 				case BuildingType.Dojo:
-					buttonColors[(int)Menu.Sale].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_dojo", string.Empty );
+					buttonColors[(int)Menu.Action].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_dojo", string.Empty );
 					break;
 
 				case BuildingType.Cave:
-					buttonColors[(int)Menu.Sale].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_cave", string.Empty );
+					buttonColors[(int)Menu.Action].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_cave", string.Empty );
 					break;
 
 				case BuildingType.BlackSmith:
-					buttonColors[(int)Menu.Sale].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_blacksmith", string.Empty );
+					buttonColors[(int)Menu.Action].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_blacksmith", string.Empty );
 					break;
 
 				case BuildingType.Wood:
-					buttonColors[(int)Menu.Sale].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_wood", string.Empty );
+					buttonColors[(int)Menu.Action].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_wood", string.Empty );
 					break;
 
 				case BuildingType.Fishing:
-					buttonColors[(int)Menu.Sale].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_fishing", string.Empty );
+					buttonColors[(int)Menu.Action].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_fishing", string.Empty );
 					break;
 
 				case BuildingType.Summon:
-					buttonColors[(int)Menu.Sale].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_gacha", string.Empty );
+					buttonColors[(int)Menu.Action].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_gacha", string.Empty );
 					break;
 
 				case BuildingType.House:
-					buttonColors[(int)Menu.Sale].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_plaza", string.Empty );
+					buttonColors[(int)Menu.Action].sprite = Resources.Load<Sprite>( "AssetBundle/Common/Image/UI/ActionButton/bt_c_plaza", string.Empty );
 					break;
 			}
 

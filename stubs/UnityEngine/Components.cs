@@ -122,10 +122,16 @@ namespace UnityEngine
 		public void Stop() { isPlaying = false; }
 	}
 
+	/// <summary>The state machine an Animator plays (its clips send the animation events); none exists in the stand-in.</summary>
+	public class RuntimeAnimatorController : Object
+	{
+	}
+
 	public class Animator : Behaviour
 	{
 		private readonly HashSet<string> triggers = new HashSet<string>();
 		public float speed = 1f;
+		public RuntimeAnimatorController runtimeAnimatorController;
 		public string currentState { get; private set; }
 
 		public void Play(string stateName) { currentState = stateName; }

@@ -58,7 +58,7 @@ namespace UnityEngine
 			return resources.TryGetValue(path, out Object o) && type.IsInstanceOfType(o) ? o : null;
 		}
 
-		/// <summary>Destroys every object, forgets the scenes, prefabs and resources, and resets the clock.</summary>
+		/// <summary>Destroys every object, forgets the scenes, prefabs and resources, resets the clock and reads the storage anew.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject go in roots.ToArray()) DestroyNow(go);
@@ -70,6 +70,7 @@ namespace UnityEngine
 			Time.Reset();
 			OpenedUrls.Clear();
 			QuitRequested = false;
+			Application.persistentDataPath = null;
 		}
 
 		/// <summary>Runs frames until condition holds or maxFrames have run; returns whether it holds.</summary>
@@ -195,7 +196,7 @@ namespace UnityEngine
 		internal static void Instantiated(GameObject copy)
 		{
 			if (copy.transform.parent == null) RootAdded(copy, 0);
-			else if (copy.activeInHierarchy) Activate(copy.transform);
+			if (copy.activeInHierarchy) Activate(copy.transform);
 		}
 
 		internal static void RootAdded(GameObject go, int sceneHandle)

@@ -108,6 +108,12 @@ namespace UnityEngine
 		public float radius = 0.5f;
 	}
 
+	public class PolygonCollider2D : Collider2D
+	{
+		public Vector2 offset = Vector2.zero;
+		public Vector2[] points = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
+	}
+
 	internal static class Contacts
 	{
 		private static HashSet<(Component, Component)> touching = new HashSet<(Component, Component)>();
@@ -194,7 +200,7 @@ namespace UnityEngine
 			return amin.x < bmax.x && bmin.x < amax.x && amin.y < bmax.y && bmin.y < amax.y && amin.z < bmax.z && bmin.z < amax.z;
 		}
 
-		// Circles are compared as circles; a box counts as the circle around it.
+		// Circles are compared as circles; a box (unless both are boxes) or a polygon counts as the circle around it.
 		private static bool Overlap2D(Collider2D a, Collider2D b)
 		{
 			Radius(a, out Vector2 ca, out float ra);
@@ -214,6 +220,12 @@ namespace UnityEngine
 			{
 				center = c.transform.TransformPoint(circle.offset);
 				radius = circle.radius * Mathf.Max(Mathf.Abs(scale.x), Mathf.Abs(scale.y));
+			}
+			else if (c is PolygonCollider2D polygon)
+			{
+				center = c.transform.TransformPoint(polygon.offset);
+				radius = 0f;
+				foreach (Vector2 p in polygon.points) radius = Mathf.Max(radius, Vector2.Scale(p, scale).magnitude);
 			}
 			else
 			{

@@ -32,6 +32,8 @@ namespace MonsterLife.Tests
 			// The game keeps its scene queue in a static list: let the loader finish so the next test starts clean.
 			IList sceneStack = (IList)typeof(MainManager).GetField("_sceneStackList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 			Engine.RunUntil(() => sceneStack.Count == 0, 600);
+			// Likewise the server-call queue: a request left failed would hold up the next test's.
+			((IList)typeof(Service).GetField("_stackList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			Engine.Reset();
 			Server.Dispose();
 			if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);

@@ -73,9 +73,9 @@ using System.Collections.Generic;
 				if (_mb.isPlayer != isPlayer) {
 					skillTargetList.Clear ();
 					base.SkillTriggerEnter (_mb);
-					skillActionIdx = 1;
+					skillAttackIdx = 1;
 					SkillAttackInvoke ();
-					skillActionIdx++;
+					skillAttackIdx++;
 					SkillAttackInvoke ();
 				}
 			} else {

@@ -50,12 +50,12 @@ public class QuitDialog :DialogScale {
 		
 		TouchInvalid.On();
 		
-		if(jl != null){
+		if(dialog != null){
 			dialog.enabled = false;
 			dialog.transform.SetLocalScale(1f);
 		}
 		
-		if(dialog != null){
+		if(jl != null){
 			jl.enabled = false; 
 			jl.alpha = backAlpha;
 		}

@@ -27,6 +27,8 @@ public class DojoDialog : DialogPosition {
 
 	[SerializeField]
 	private ShopDialog sd;
+	[SerializeField]
+	private BuildingUI bu;
 	private List<BuildingBase> bb;
 	private TblUnitDto tud;
 
@@ -147,6 +149,7 @@ public class DojoDialog : DialogPosition {
 
 		int?[] para = null;
 		unitId = _unitId;
+		selectBb = bu.selectBb;
 
 		if(_unitId == null)
 		{

@@ -77,6 +77,7 @@ public enum Cytevel
     LoadTblHor,
     LoadTblQuest,
     LoadTblUnit,
+    QuestEnd,
     QuestFailure,
     QuestSkip,
     ResetQuest,

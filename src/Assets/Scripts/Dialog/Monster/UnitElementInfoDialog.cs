@@ -129,7 +129,7 @@ public class UnitElementInfoDialog : DialogScale
         {
             unitElement.sprite = Resources.Load<Sprite>("AssetBundle/Common/Image/Icon/ElementIcon/element_" + mubd.element.ToString());
         }
-        else
+        if(unitElement != null && unitElement.sprite == null)
         {
             unitElement.gameObject.SetActive(false);
         }

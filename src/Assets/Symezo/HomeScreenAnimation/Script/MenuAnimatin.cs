@@ -160,7 +160,7 @@ public class MenuAnimation : MonoBehaviour {
 
 			if (animationComponentList[i].nonPreviousPosChange) {
 				if (animationComponentList[i].target != null) {
-					animationComponentList[i].target.anchoredPosition = time * animationComponentList[nonPreviousPosChangeCount].to;
+					animationComponentList[i].target.anchoredPosition = time * animationComponentList[i].to;
 					nonPreviousPosChangeCount++;
 				}
 			} else {
