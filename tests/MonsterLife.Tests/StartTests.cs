@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace MonsterLife.Tests
@@ -17,17 +18,25 @@ namespace MonsterLife.Tests
 		}
 
 		[Fact]
-		public void LoadingASceneUnloadsTheOthersButTheFirst()
+		public void SceneChangeButtonFadesOutLoadsItsSceneUnloadsTheOthersAndFadesIn()
 		{
 			Engine.Start();
 			Engine.RunUntil(() => SceneManager.GetSceneByName("Title").isLoaded, 300);
+			Engine.Run(3f);
+			Image fade = Object.FindObjectOfType<MainManager>().GetComponentInChildren<Image>(true);
+			SceneChangeButton button = new GameObject("CityButton").AddComponent<SceneChangeButton>();
+			MonsterLife.Start.GameHost.Set(button, "scene", Scene.City);
 
-			MainManager.LoadScene(null, Scene.City);
+			button.OnClick();
+			Engine.Run(0.5f);
 
+			Assert.True(fade.gameObject.activeInHierarchy);
+			Assert.True(fade.color.a > 0f && fade.color.a < 1f);
 			Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("City").isLoaded, 300));
 			Assert.False(SceneManager.GetSceneByName("Title").isLoaded);
-			Assert.True(SceneManager.GetSceneAt(0).buildIndex == 0);
+			Assert.Equal(0, SceneManager.GetSceneAt(0).buildIndex);
 			Assert.Equal(2, SceneManager.sceneCount);
+			Assert.True(Engine.RunUntil(() => !fade.gameObject.activeInHierarchy, 300));
 		}
 	}
 }
