@@ -236,6 +236,8 @@ namespace MonsterLife.Start
 			Set(bu, "sud", CityDialog<SelectUnitDialog>(canvas, d =>
 			{
 				Set(d, "bu", bu);
+				// This scene's unit choice has no sort panel.
+				UnityEngine.Object.DestroyImmediate(Get<CityMonsterSort>(d, "cityMonsterSort").gameObject);
 				Set(d, "cityMonsterSort", null);
 				Set(d, "iconPrefab", CityIconPrefab<CityMonsterIcon>(true));
 			}));

@@ -24,7 +24,7 @@ public class Define
 
 	public static string AssetBundleMainUrl 
 	{
-		get {return "https://assets.example/MonsterLife/5.4.0f3/" + 1 + "/";}
+		get {return System.Environment.GetEnvironmentVariable("MONSTERLIFE_ASSETS") ?? "https://assets.example/MonsterLife/5.4.0f3/" + 1 + "/";}
 	}
 
 	public static readonly float TIME_PER_JEWEL = 45f;

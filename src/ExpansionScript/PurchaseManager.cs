@@ -58,7 +58,7 @@ public class PurchaseManager : JALNEDOR.PurchaseManagerBase
         return 0;
     }
 
-    public override string CheckPurchaseUrl { get { return "http://pay.purchase-server.example:8080/MonsterLifePurchaseWeb/rest/PurchaseServer/purchase"; } }
+    public override string CheckPurchaseUrl { get { return Environment.GetEnvironmentVariable("MONSTERLIFE_PURCHASE_SERVER") ?? "http://pay.purchase-server.example:8080/MonsterLifePurchaseWeb/rest/PurchaseServer/purchase"; } }
 
     #region MonoBehaviour method
     void OnEnable()

@@ -266,7 +266,7 @@ namespace MonsterLife.Stubs
 					// The dojo teaches the ability item (buildingMenuValue) in the unit's first free slot.
 					foreach (JObject unit in units)
 					{
-						string slot = new[] { "abilityId1", "abilityId2", "abilityId3" }.FirstOrDefault(s => (int)unit[s] == 0);
+						string slot = new[] { "abilityId1", "abilityId2", "abilityId3" }.FirstOrDefault(s => ((int?)unit[s] ?? 0) == 0);
 						if (slot != null) unit[slot] = building["buildingMenuValue"];
 					}
 					break;
@@ -446,7 +446,7 @@ namespace MonsterLife.Stubs
 			{
 				foreach (string slot in new[] { "abilityId1", "abilityId2", "abilityId3" })
 				{
-					if (items.Cast<JObject>().Any(i => (int)i["id"] == (int)unit[slot] && (int)i["mstType"] == 6 && (int)i["mstId"] == abilityId)) count++;
+					if (items.Cast<JObject>().Any(i => (int)i["id"] == ((int?)unit[slot] ?? 0) && (int)i["mstType"] == 6 && (int)i["mstId"] == abilityId)) count++;
 				}
 			}
 			return 1.0 - count * (int)ability["value"] * 0.01;

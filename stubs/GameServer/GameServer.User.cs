@@ -21,6 +21,7 @@ namespace MonsterLife.Stubs
 			JObject user = (JObject)newUser.DeepClone();
 			JObject tblUser = (JObject)user["tblUser"];
 			tblUser["publicId"] = (100000000 + users.Count + 1).ToString();
+			if (request.String(1) != null) tblUser["language"] = request.String(1);
 			DateTime now = Now();
 			foreach (JProperty p in tblUser.Properties())
 			{

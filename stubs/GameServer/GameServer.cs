@@ -122,6 +122,7 @@ namespace MonsterLife.Stubs
 					result["eof"] = true;
 					result["serverDatetime"] = Now();
 					if (request.User != null && result["tblUserDto"] == null) result["tblUserDto"] = request.User["tblUser"].DeepClone();
+					if (result["mstFlagDto"] == null && MstFlag() != null) result["mstFlagDto"] = MstFlag();
 					body = result.ToString(Formatting.None);
 				}
 			}

@@ -42,11 +42,12 @@ namespace UnityEngine
 
 		internal static GameObject CreatePrefab(string name, Action<GameObject> build)
 		{
+			bool wasAsset = buildingAsset;
 			building++;
 			buildingAsset = true;
 			GameObject prefab = new GameObject(name);
 			try { build(prefab); }
-			finally { building--; buildingAsset = building > 0 && buildingAsset; }
+			finally { building--; buildingAsset = wasAsset; }
 			return prefab;
 		}
 

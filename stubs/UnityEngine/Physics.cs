@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's physics: colliders as boxes and circles, Physics.Raycast against boxes, and a
 // contact step run once a frame that sends OnCollisionEnter/Exit (3D boxes, one side with a non-kinematic
-// Rigidbody) and OnTriggerEnter2D/Exit2D (2D colliders, one side a trigger, one side with a Rigidbody2D).
+// Rigidbody) and OnTriggerEnter2D/Exit2D (2D colliders, one side a trigger, one side with a Rigidbody2D; colliders of
+// the same Rigidbody2D never touch).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -141,7 +142,9 @@ namespace UnityEngine
 				for (int j = i + 1; j < shapes.Count; j++)
 				{
 					Collider2D a = shapes[i], b = shapes[j];
-					if (!(a.isTrigger || b.isTrigger) || (a.GetComponentInParent<Rigidbody2D>() == null && b.GetComponentInParent<Rigidbody2D>() == null)) continue;
+					// Colliders of one Rigidbody2D never touch each other.
+					Rigidbody2D ra = a.GetComponentInParent<Rigidbody2D>(), rb = b.GetComponentInParent<Rigidbody2D>();
+					if (!(a.isTrigger || b.isTrigger) || ra == rb) continue;
 					if (Overlap2D(a, b)) now.Add((a, b));
 				}
 			}

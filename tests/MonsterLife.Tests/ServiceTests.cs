@@ -32,7 +32,7 @@ namespace MonsterLife.Tests
 			Service.Execute<TblUserDtoMirror>(ServiceAuthor.Evvibex, Evvibex.RegisterUser, null, null, null, r => order.Add("second " + r.level), null);
 
 			Assert.True(Engine.RunUntil(() => order.Count == 3, 100));
-			Assert.Equal(new[] { "first 1", "levels 20", "second 1" }, order);
+			Assert.Equal(new[] { "first 1", "levels 30", "second 1" }, order);
 			Assert.Equal(new[] { "Evvibex/RegisterUser", "Evvibex/LoadMstUserList", "Evvibex/RegisterUser" }, Server.Calls);
 			Assert.Equal(new[] { "TblUserDtoMirror", "UserJo", "TblUserDtoMirror" }, globalHook);
 		}

@@ -10,7 +10,7 @@ public class MonsterAnimation : MonoBehaviour
     public MonsterBase mb;
 
     // 状態機械が無い時のイベントの時間割 (状態に入ってからの秒)
-    public float attackActionTime = 0.3f;
+    public float[] attackActionTimes = new float[] { 0.3f };
     public float attackFinishTime = 0.6f;
     public float[] skillActionTimes = new float[] { 0.4f, 0.8f };
     public float skillFinishTime = 1.2f;
@@ -124,13 +124,13 @@ public class MonsterAnimation : MonoBehaviour
         string current = state;
         if (current == "Attack")
         {
-            if (eventIdx == 0 && stateTime >= attackActionTime)
+            while (state == current && eventIdx < attackActionTimes.Length && stateTime >= attackActionTimes[eventIdx])
             {
                 eventIdx++;
                 if (isTimeline)
                     AttackAction();
             }
-            if (state == current && eventIdx == 1 && stateTime >= attackFinishTime)
+            if (state == current && eventIdx >= attackActionTimes.Length && stateTime >= attackFinishTime)
             {
                 StartState("Idle");
                 if (isTimeline)

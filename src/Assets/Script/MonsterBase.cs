@@ -506,11 +506,17 @@ public class MonsterBase : MonoBehaviour, IPointerClickHandler
     }
 
     /// <summary>
-    /// 死んだ、戦っていないモンスターをリストから外す
+    /// 死んだ、戦っていないモンスターと重複をリストから外す
     /// </summary>
     protected void UpdateList()
     {
         skillTargetList.RemoveAll(m => m == null || m.isDead || !m.isBattle);
+        // 一体は一度だけ (スキルごとに自分を加えるモンスターがいる)
+        for (int i = skillTargetList.Count - 1; i > 0; i--)
+        {
+            if (skillTargetList.IndexOf(skillTargetList[i]) < i)
+                skillTargetList.RemoveAt(i);
+        }
         skillSearchList.RemoveAll(m => m == null || m.isDead || !m.isBattle);
         if (targetPhase.target != null && !IsTarget(targetPhase.target))
             targetPhase = new TargetPhase(null, Phase.Wait);

@@ -120,14 +120,14 @@ public class ShopDialog : DialogPosition
         LoadingServiceCanvas.Create();
         for (int i = 0, count = _tab.Length; i < count; i++)
         {
-            this.Load(_shopScroll[i], _tab[i].ShopJo, LoadFinish);
+            this.Load(_shopScroll[i], _tab[i].ShopJo, LoadFinish, _tab[i]);
         }
     }
 
     /// <summary>
     /// 指定したショップを読み込む
     /// </summary>
-    private void Load(ShopScroll shopScroll, ShopJo shopJo, Action finishAction)
+    private void Load(ShopScroll shopScroll, ShopJo shopJo, Action finishAction, ShopDialog.ShopTab Tab)
     {
         Action<ShopJo> success = delegate (ShopJo jo) {
             Tab.ShopJo = jo;

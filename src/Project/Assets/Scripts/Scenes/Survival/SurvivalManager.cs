@@ -14,6 +14,9 @@ public class SurvivalManager : MonoBehaviour
 	{
 		if (bm)
 		{
+			// 戦うのはステージのクエスト (クエストのバトルが読む)
+			if (questDto != null)
+				QuestManager.questDto = questDto;
 			bm.CreateMonster();
 		}
 		LoadingServiceCanvas.Destroy();

@@ -1,0 +1,281 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using JALNEDOR;
+using MonsterLife.Start;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace MonsterLife.Tests
+{
+	/// <summary>The city (jobs 6, 7, 8): laid out from the user's buildings; build, move, finish, level up, sell, clear, skip; facility work.</summary>
+	public class CityTests : GameTest
+	{
+		private JObject user;
+		private BuildingCreator bc;
+		private BuildingUI bu;
+
+		/// <summary>
+		/// Registers a user on the server, lets the test change its tables, then starts the game as that returning user:
+		/// the title logs in, downloads every table and loads the City scene.
+		/// </summary>
+		private void EnterCity(Action<JObject> prepare = null)
+		{
+			using (HttpClient client = new HttpClient())
+			{
+				HttpResponseMessage answer = client.PostAsync(Server.Url + "MonsterLifeWeb/rest/server/main/Evvibex/RegisterUser", new FormUrlEncodedContent(new Dictionary<string, string>())).Result;
+				UserStatus.GenerateId = (string)JObject.Parse(answer.Content.ReadAsStringAsync().Result)["generateId"];
+			}
+			user = Server.UserTables(UserStatus.GenerateId);
+			if (prepare != null) prepare(user);
+			Engine.Start();
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<TitleManager>() != null, 300));
+			Engine.Frame();
+			Object.FindObjectOfType<TitleManager>().ClickButton();
+			Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("City").isLoaded && Object.FindObjectOfType<CityDataManager>() != null, 3000));
+			Engine.Frame();
+			bc = Object.FindObjectOfType<BuildingCreator>();
+			bu = Object.FindObjectOfType<BuildingUI>();
+		}
+
+		private JArray Table(string name) { return (JArray)user[name]; }
+
+		private JObject Row(string table, int id) { return Table(table).Cast<JObject>().First(r => (int)r["id"] == id); }
+
+		private T Dialog<T>(string field) where T : Component { return GameHost.Get<T>(bu, field); }
+
+		private static MstBuildingDto Level1(BuildingType type) { return CityDataManager.BuildingLevel1((int)type); }
+
+		/// <summary>Runs frames until the server has answered the product and the game has taken the answer in.</summary>
+		private void Call(string product, Action tap)
+		{
+			int before = Server.Calls.Count(c => c.EndsWith("/" + product));
+			tap();
+			Assert.True(Engine.RunUntil(() => Server.Calls.Count(c => c.EndsWith("/" + product)) > before, 300), product + " not sent");
+			Engine.Run(0.2f);
+		}
+
+		/// <summary>Builds a building of the type through the build list and the creator's OK button; answers it once placed.</summary>
+		private BuildingBase Build(BuildingType type)
+		{
+			int count = bc.LoadBuilding().Count;
+			BuildingDialog dialog = GameObject.Find("CityCanvas").transform.Find("BuildingDialog").GetComponent<BuildingDialog>();
+			dialog.Open();
+			dialog.ClickIcon(Level1(type));
+			// Dragged to a free place on the grid, away from the other buildings.
+			GameHost.Get<GameObject>(bc, "movingPad").transform.localPosition = new Vector3(-2600f + 520f * count, -1530f, 0f);
+			Engine.Frame();
+			Call("UpdateBuildingPosition", bc.OK);
+			Assert.Equal(count + 1, bc.LoadBuilding().Count);
+			return bc.LoadBuilding().Last();
+		}
+
+		private double later;
+
+		/// <summary>Moves the server's clock on and lets the game see it (any answer carries the server's time).</summary>
+		private void Later(double seconds)
+		{
+			later += seconds;
+			Server.Now = () => DateTime.Now.AddSeconds(later);
+			Call("LoadTblUser", () => Service.Execute<TblUserDtoMirror>(ServiceAuthor.Evvibex, Evvibex.LoadTblUser, null, null, null, null, null));
+		}
+
+		[Fact]
+		public void EnteringTheCityLaysOutTheUsersBuildingsAndTheHeader()
+		{
+			EnterCity(u => u["tblUser"]["name"] = "Mika");
+
+			List<BuildingBase> buildings = bc.LoadBuilding();
+			Assert.Equal(Table("tblBuilding").Count, buildings.Count);
+			foreach (JObject row in Table("tblBuilding"))
+			{
+				BuildingBase building = buildings.Single(b => b.Tbl.id == (int)row["id"]);
+				Assert.Equal((int)row["buildingId"], building.mst.id);
+				Assert.Equal((float)(double)row["positionX"], building.transform.localPosition.x);
+				Assert.True(building.gameObject.activeInHierarchy);
+			}
+			Assert.Single(bc.LoadBuildingFromType(BuildingType.House));
+			Assert.Equal("Mika", GameObject.Find("Name").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.Equal("Lv.\n1", GameObject.Find("Level").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.StartsWith(user["tblUser"]["life"] + "/", GameObject.Find("Life").GetComponent<UnityEngine.UI.Text>().text);
+		}
+
+		[Fact]
+		public void BuildingPaysAndPlacesItThenMovingAndFinishingIt()
+		{
+			EnterCity();
+			int coin = (int)user["tblUser"]["coin"];
+			MstBuildingDto bed = Level1(BuildingType.Bed);
+
+			BuildingBase building = Build(BuildingType.Bed);
+
+			JObject row = Row("tblBuilding", building.Tbl.id);
+			Assert.Equal(bed.id, (int)row["buildingId"]);
+			Assert.Equal(0, (int)row["buildingState"]);
+			Assert.Equal(coin - bed.buyPrice, CityDataManager.User.coin);
+			Assert.Equal(coin - bed.buyPrice, (int)user["tblUser"]["coin"]);
+			Assert.Equal(building.transform.localPosition.x, (float)(double)row["positionX"]);
+
+			Later(bed.buildTime + 1);
+			building.GetComponentInChildren<BuildingCollider>().SetMove();
+			GameHost.Get<GameObject>(bc, "movingPad").transform.localPosition = new Vector3(520f, 306f, 0f);
+			Call("UpdateBuildingPosition", bc.OK);
+			Assert.Equal(520.0, (double)row["positionX"]);
+			Assert.Equal(520f, building.transform.localPosition.x);
+
+			Call("FinishBuild", building.TouchBuilding);
+			Assert.Equal(1, (int)row["buildingState"]);
+			Assert.Equal(1, CityDataManager.tblBuilding.list.Single(t => t.id == building.Tbl.id).buildingState);
+			Assert.False(building.isConstruction);
+		}
+
+		[Fact]
+		public void LevellingUpPaysTheNextLevelAndBuildsIt()
+		{
+			EnterCity(u => u["tblUser"]["level"] = 3);
+			BuildingBase building = bc.LoadBuildingFromType(BuildingType.Food).First();
+			MstBuildingDto next = CityDataManager.BuildingLevelUp(building.mst);
+			int coin = (int)user["tblUser"]["coin"];
+			JObject material = Table("tblItem").Cast<JObject>().First(i => (int)i["mstType"] == 2 && (int)i["mstId"] == next.needItemId);
+			int materials = (int)material["volumeCurrent"];
+
+			bu.TouchBuilding(building);
+			bu.TouchLevelUp();
+			Call("LevelUpBuilding", Dialog<BuildingLevelUpDialog>("bld").LevelUp);
+
+			JObject row = Row("tblBuilding", building.Tbl.id);
+			Assert.Equal(next.id, (int)row["buildingId"]);
+			Assert.Equal(0, (int)row["buildingState"]);
+			Assert.Equal(coin - next.buyPrice, CityDataManager.User.coin);
+			Assert.Equal(materials - next.needItemCount, (int)material["volumeCurrent"]);
+			Assert.Equal(materials - next.needItemCount, CityDataManager.LoadTblItemFromId((int)material["id"]).volumeCurrent);
+			Assert.True(building.isConstruction);
+		}
+
+		[Fact]
+		public void SellingWithASkipRemovesTheBuildingAndPaysItsPrice()
+		{
+			EnterCity();
+			BuildingBase building = Build(BuildingType.Bed);
+			Later(building.mst.buildTime + 1);
+			Call("FinishBuild", building.TouchBuilding);
+			int id = building.Tbl.id;
+
+			bu.TouchBuilding(building);
+			bu.TouchSale();
+			Call("StartSaleBuilding", Dialog<BuildingSaleDialog>("bsd").Sale);
+			Assert.Equal(3, (int)Row("tblBuilding", id)["buildingState"]);
+			int coin = (int)user["tblUser"]["coin"];
+			int jewel = (int)user["tblUser"]["jewel"];
+
+			bu.TouchBuilding(building);
+			bu.TouchSkipBuild();
+			Call("SkipSaleBuilding", Dialog<FastConstructDialog>("fcd").DoFast);
+			Assert.True(jewel > (int)user["tblUser"]["jewel"]);
+			Call("FinishSaleBuilding", building.TouchBuilding);
+
+			Assert.DoesNotContain(Table("tblBuilding"), r => (int)r["id"] == id);
+			Assert.DoesNotContain(CityDataManager.tblBuilding.list, t => t.id == id);
+			Assert.DoesNotContain(bc.LoadBuilding(), b => b.Tbl.id == id);
+			Assert.Equal(coin + building.mst.salePrice, CityDataManager.User.coin);
+		}
+
+		[Fact]
+		public void ClearingAnIslandExtensionGoesInOrderAndCostsItsPrice()
+		{
+			EnterCity(u =>
+			{
+				u["tblUser"]["level"] = 6;
+				((JArray)u["tblBuilding"]).Add(new JObject { ["id"] = 99, ["buildingId"] = 132, ["buildingState"] = 1, ["positionX"] = 0.0, ["positionY"] = 1440.0 });
+			});
+			BuildingBase second = bc.LoadBuildingFromType(BuildingType.ExtensionLv2).First();
+			BuildingBase first = bc.LoadBuildingFromType(BuildingType.ExtensionLv1).First();
+			user["tblUser"]["coin"] = -first.mst.salePrice;
+			Later(0);
+
+			BuildingSaleDialog sale = Dialog<BuildingSaleDialog>("bsd");
+			bu.TouchBuilding(second);
+			bu.TouchSale();
+			Assert.True(GameHost.Get<GameObject>(sale, "buttonCover").activeSelf);
+
+			bu.TouchBuilding(first);
+			bu.TouchSale();
+			Assert.False(GameHost.Get<GameObject>(sale, "buttonCover").activeSelf);
+			Call("SaleBuildingObstacle", sale.Sale);
+			Assert.DoesNotContain(Table("tblBuilding"), r => (int)r["id"] == first.Tbl.id);
+			Assert.Equal(0, CityDataManager.User.coin);
+			Assert.DoesNotContain(bc.LoadBuilding(), b => b.Tbl.id == first.Tbl.id);
+
+			bu.TouchBuilding(second);
+			bu.TouchSale();
+			Assert.False(GameHost.Get<GameObject>(sale, "buttonCover").activeSelf);
+		}
+
+		[Fact]
+		public void AMineWorksWithAUnitAndItsCoinsAreCollected()
+		{
+			EnterCity();
+			BuildingBase mine = bc.LoadBuildingFromType(BuildingType.Mine).First();
+			TblUnitDto unit = CityDataManager.userUnit.list.First(u => u.buildingId == 0);
+			MstBuildingMenuDto menu = CityDataManager.GetMenuFromType((int)BuildingType.Mine).First(m => m.buildingLevel <= 1);
+
+			bu.TouchBuilding(mine);
+			bu.TouchAction();
+			Dialog<BuildingMenuDialog>("bmd").ClickIcon(menu);
+			SelectUnitDialog select = Dialog<SelectUnitDialog>("sud");
+			CityMonsterIcon icon = GameHost.Get<CityMonsterIcon[]>(select, "cmis").First(i => i.unitId == unit.unitId);
+			typeof(CityMonsterIcon).GetMethod("ClickIcon", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(icon, null);
+			Call("StartMultiBuildingMenu", select.ClickExecute);
+
+			JObject row = Row("tblBuilding", mine.Tbl.id);
+			Assert.Equal(2, (int)row["buildingState"]);
+			Assert.Equal(menu.id, (int)row["buildingMenuId"]);
+			Assert.Equal(mine.Tbl.id, (int)Row("tblUnit", unit.id)["buildingId"]);
+			Assert.Equal(mine.Tbl.id, CityDataManager.LoadTblUnitFromId(unit.id).buildingId);
+			Assert.True(mine.isAction);
+			int coin = (int)user["tblUser"]["coin"];
+
+			Later(menu.time + 1);
+			Engine.Run(0.2f);
+			Call("FinishBuildingMenu", mine.TouchBuilding);
+
+			Assert.Equal(1, (int)row["buildingState"]);
+			Assert.Equal(coin + menu.value, CityDataManager.User.coin);
+			Assert.Equal(0, CityDataManager.LoadTblUnitFromId(unit.id).buildingId);
+			Assert.False(mine.isAction);
+		}
+
+		[Fact]
+		public void SkippingAConstructionPaysJewelsAndTooFewJewelsOpenTheShopInstead()
+		{
+			EnterCity(u => u["tblUser"]["jewel"] = 1000);
+			BuildingBase building = Build(BuildingType.Bed);
+			FastConstructDialog fast = Dialog<FastConstructDialog>("fcd");
+			int need = (int)(building.mst.buildTime / Define.TIME_PER_JEWEL) + 1;
+
+			bu.TouchBuilding(building);
+			bu.TouchSkipBuild();
+			Call("SkipBuild", fast.DoFast);
+			Assert.InRange(1000 - CityDataManager.User.jewel, need - 1, need);
+			Call("FinishBuild", building.TouchBuilding);
+			Assert.Equal(1, (int)Row("tblBuilding", building.Tbl.id)["buildingState"]);
+
+			BuildingBase poor = Build(BuildingType.TrainingCenter);
+			user["tblUser"]["jewel"] = 0;
+			Later(0);
+			bu.TouchBuilding(poor);
+			bu.TouchSkipBuild();
+			int skips = Server.Calls.Count(c => c.EndsWith("/SkipBuild"));
+			fast.DoFast();
+			Engine.Run(0.5f);
+			Assert.Equal(skips, Server.Calls.Count(c => c.EndsWith("/SkipBuild")));
+			Assert.Equal(0, (int)Row("tblBuilding", poor.Tbl.id)["buildingState"]);
+			Assert.True(GameHost.Get<ShopDialog>(fast, "sd").gameObject.activeSelf);
+		}
+	}
+}

@@ -1,0 +1,394 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using JALNEDOR;
+using MonsterLife.Start;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace MonsterLife.Tests
+{
+	/// <summary>Lessons, orders, the home dialogs and the tutorials (jobs 9 to 12).</summary>
+	public class HomeTests : GameTest
+	{
+		private JObject user;
+		private BuildingUI bu;
+		private Transform canvas;
+
+		/// <summary>Registers a user, lets the test change its tables, then enters the city as that returning user.</summary>
+		private void EnterCity(Action<JObject> prepare = null)
+		{
+			using (HttpClient client = new HttpClient())
+			{
+				HttpResponseMessage answer = client.PostAsync(Server.Url + "MonsterLifeWeb/rest/server/main/Evvibex/RegisterUser", new FormUrlEncodedContent(new Dictionary<string, string>())).Result;
+				UserStatus.GenerateId = (string)JObject.Parse(answer.Content.ReadAsStringAsync().Result)["generateId"];
+			}
+			user = Server.UserTables(UserStatus.GenerateId);
+			if (prepare != null) prepare(user);
+			Engine.Start();
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<TitleManager>() != null, 300));
+			Engine.Frame();
+			Object.FindObjectOfType<TitleManager>().ClickButton();
+			Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("City").isLoaded && Object.FindObjectOfType<CityDataManager>() != null, 3000), string.Join(" ", Server.Calls));
+			Engine.Frame();
+			bu = Object.FindObjectOfType<BuildingUI>();
+			canvas = GameObject.Find("CityCanvas").transform;
+		}
+
+		private JObject TblUser { get { return (JObject)user["tblUser"]; } }
+
+		private IEnumerable<JObject> Table(string name) { return ((JArray)user[name]).Cast<JObject>(); }
+
+		private JObject Item(int mstId) { return Table("tblItem").FirstOrDefault(i => (int)i["mstType"] == 2 && (int)i["mstId"] == mstId); }
+
+		private static JObject ItemRow(int id, int mstId, int volume)
+		{
+			return new JObject { ["id"] = id, ["userId"] = 0, ["mstType"] = 2, ["mstId"] = mstId, ["volumeCurrent"] = volume, ["volumeMax"] = volume, ["updateDatetime"] = DateTime.Now };
+		}
+
+		/// <summary>Runs frames until the server has answered the product and the game has taken the answer in.</summary>
+		private void Call(string product, Action tap)
+		{
+			int before = Server.Calls.Count(c => c.EndsWith("/" + product));
+			tap();
+			Assert.True(Engine.RunUntil(() => Server.Calls.Count(c => c.EndsWith("/" + product)) > before, 300), product + " not sent");
+			Engine.Run(0.2f);
+		}
+
+		/// <summary>A closed dialog under the city canvas as the scene would hold it; setup fills what Create leaves empty.</summary>
+		private T Dialog<T>(Action<T> setup = null) where T : Component
+		{
+			return GameHost.Create<T>(canvas, setup, 2, false);
+		}
+
+		/// <summary>The item dialog that shows what was obtained, with its icon prefab.</summary>
+		private ObtainItemDialog ObtainItemDialog()
+		{
+			ObtainItemIcon icon = GameHost.Create<ObtainItemIcon>(canvas, i => GameHost.Set(i, "raritys", new GameObject[0]), 0, false);
+			return Dialog<ObtainItemDialog>(d =>
+			{
+				GameHost.Set(d, "iconPrefab", icon.gameObject);
+				GameHost.Set(d, "acquisitionObject", new GameObject[0]);
+			});
+		}
+
+		/// <summary>A node of a list as its content's prefab holds it.</summary>
+		private static T Node<T>(Component content, Action<T> setup = null) where T : NodeBase
+		{
+			T node = GameHost.Create<T>(content.transform, setup, 0, false);
+			GameHost.Set(content, "_nodeBase", node);
+			return node;
+		}
+
+		/// <summary>A training center (mstBuilding 6) standing idle as tblBuilding 10, and two of each lesson book.</summary>
+		private static void TrainingCenter(JObject u)
+		{
+			((JArray)u["tblBuilding"]).Add(new JObject { ["id"] = 10, ["buildingId"] = 6, ["buildingState"] = 1, ["positionX"] = 480.0, ["positionY"] = 360.0, ["startDatetime"] = DateTime.Now, ["insertDatetime"] = DateTime.Now });
+			for (int i = 0; i < 3; i++) ((JArray)u["tblItem"]).Add(ItemRow(20 + i, 6 + i, 2));
+		}
+
+		/// <summary>The unit detail showing unit 1 (what SetUnit leaves in it), its creator set as the scene's.</summary>
+		private UnitDetailDialog UnitDetail()
+		{
+			UnitDetailDialog udd = GameHost.Get<UnitDetailDialog>(bu, "udd");
+			GameHost.Set(udd, "bc", Object.FindObjectOfType<BuildingCreator>());
+			TblUnitDto tud = CityDataManager.LoadTblUnitFromId(1);
+			GameHost.Set(udd, "tud", tud);
+			GameHost.Set(udd, "mubd", CityDataManager.LoadMstUnitBaseFromId(CityDataManager.LoadMstUnitFromId(tud.unitId).unitBaseId));
+			return udd;
+		}
+
+		[Fact]
+		public void ALessonStartedAtTheCenterThenShortenedWithLessonBooks()
+		{
+			EnterCity(TrainingCenter);
+			UnitDetailDialog udd = UnitDetail();
+			LessonCheckDialog lcd = GameHost.Get<LessonCheckDialog>(udd, "lcd");
+			GameHost.Set(lcd, "udd", udd);
+			MstLessonDto running = CityDataManager.LoadMstLessonFromId(3);
+			MstBuildingMenuDto menu = CityDataManager.GetLessonMenuFromStep(1);
+			int coin = (int)TblUser["coin"];
+
+			udd.ClickLessonIcon(running, false, null, 0);
+			Call("StartLesson", lcd.ClickYes);
+
+			JObject unit = Table("tblUnit").First(u => (int)u["id"] == 1);
+			Assert.Equal(10, (int)unit["buildingId"]);
+			Assert.Equal(2, (int)unit["agi"]);
+			Assert.Equal(coin - menu.price, (int)TblUser["coin"]);
+			Assert.Equal(2, (int)Table("tblBuilding").First(b => (int)b["id"] == 10)["buildingState"]);
+			Assert.Contains(Table("hstLesson"), h => (int)h["unitId"] == 1 && (int)h["lessonId"] == 3 && (int)h["finish"] == 1);
+			Assert.Equal(1, CityDataManager.GetHstLessonCountFromUnitIdAndLessonIdAndStep(1, 3, 1));
+			Assert.Equal(10, CityDataManager.LoadTblUnitFromId(1).buildingId);
+			Assert.Equal(coin - menu.price, CityDataManager.User.coin);
+
+			BuildingBase center = Object.FindObjectOfType<BuildingCreator>().LoadLessonBuilding()[0];
+			SkipLessonDialog slp = GameHost.Get<SkipLessonDialog>(bu, "slp");
+			GameHost.Set(slp, "itemVolumes", new[] { new GameObject().AddComponent<Text>(), new GameObject().AddComponent<Text>(), new GameObject().AddComponent<Text>() });
+			GameHost.Set(slp, "itemSliders", new[] { new GameObject().AddComponent<Slider>(), new GameObject().AddComponent<Slider>(), new GameObject().AddComponent<Slider>() });
+			DateTime end = center.buildTime;
+			slp.SetBuilding(center);
+			slp.ClickArrow(1);
+			Call("SkipLesson", slp.DoSkipLesson);
+
+			Assert.Equal(1, (int)Item(6)["volumeCurrent"]);
+			Assert.Equal(1, CityDataManager.LoadTblItemFromMstTypeAndMstId(2, 6).volumeCurrent);
+			Assert.InRange((end - center.buildTime).TotalSeconds, 59, 61);
+		}
+		[Fact]
+		public void ABulkLessonTakesEveryLessonOfTheClassStillNeededAtOnce()
+		{
+			EnterCity(TrainingCenter);
+			UnitDetailDialog udd = UnitDetail();
+			LessonProductionDialog lpd = GameHost.Get<LessonProductionDialog>(udd, "lpd");
+			GameHost.Set(lpd, "udd", udd);
+			GameHost.Set(lpd, "iconPrefab", GameHost.Create<Image>(canvas, null, 0, false).gameObject);
+			int coin = (int)TblUser["coin"];
+			int price = 2 * CityDataManager.GetLessonMenuFromStep(1).price;
+
+			udd.ClickBulkLesson();
+			Assert.Equal(price.ToString(), GameHost.Get<Text>(lpd, "needCoin").text);
+			Call("StartLesson", lpd.ClickButton);
+
+			Assert.Equal(new[] { 2, 3 }, Table("hstLesson").Select(h => (int)h["lessonId"]).OrderBy(l => l));
+			Assert.Equal(coin - price, CityDataManager.User.coin);
+			Assert.Equal(2, CityDataManager.LoadTblUnitFromId(1).inte);
+			Assert.Equal(2, CityDataManager.LoadTblUnitFromId(1).agi);
+			Assert.Equal(2, CityDataManager.LoadHstLessonFromUnitIdAndLessonStep(1, 1).Count);
+		}
+
+		[Fact]
+		public void OrdersListedOneShortcutWithJewelsThenTheGroupsRewardTaken()
+		{
+			EnterCity(u =>
+			{
+				u["tblUser"]["level"] = 5;
+				((JArray)u["tblBuilding"]).Add(new JObject { ["id"] = 11, ["buildingId"] = 1, ["buildingState"] = 1, ["positionX"] = 480.0, ["positionY"] = 360.0 });
+			});
+			ObtainItemDialog oid = ObtainItemDialog();
+			OrderListDialog old = Dialog<OrderListDialog>(d => GameHost.Set(d, "oid", oid));
+			OrderDisplayDialog odd = GameHost.Get<OrderDisplayDialog>(old, "odd");
+			GameHost.Set(odd, "old", old);
+			Node<OrderListNode>(GameHost.Get<OrderContent>(old, "olc"), n => GameHost.Set(n, "old", old));
+			Node<OrderCategoryNode>(GameHost.Get<OrderContent>(odd, "oc"));
+			Node<PresentNode>(GameHost.Get<PresentContent>(odd, "pc"));
+			int jewel = (int)TblUser["jewel"];
+			int tickets = (int)Item(3)["volumeCurrent"];
+
+			Call("LoadOrderDto", old.Open);
+			List<NodeBase> groups = GameHost.Get<List<NodeBase>>(GameHost.Get<OrderContent>(old, "olc"), "nodeList");
+			Assert.Equal(new[] { 1, 2 }, groups.Select(n => ((OrderDto)n.Data).groupId).OrderBy(g => g));
+			groups.First(n => ((OrderDto)n.Data).groupId == 1).OnClick();
+			List<NodeBase> orders = GameHost.Get<List<NodeBase>>(GameHost.Get<OrderContent>(odd, "oc"), "nodeList");
+			Assert.False(GameHost.Get<Button>(odd, "getButton").interactable);
+
+			NodeBase monsters = orders.First(n => ((OrderDto)n.Data).finish == 0);
+			Call("ShortcutOrder", monsters.OnClick);
+			Assert.Equal(jewel - 20, (int)TblUser["jewel"]);
+			Assert.Equal(jewel - 20, CityDataManager.User.jewel);
+			Assert.True(GameHost.Get<Button>(odd, "getButton").interactable);
+
+			Call("GetOrderReward", odd.ClickGetButton);
+			Assert.Equal(3, (int)Item(6)["volumeCurrent"]);
+			Assert.Equal(tickets + 1, (int)Item(3)["volumeCurrent"]);
+			Assert.All(Table("tblOrder").Where(o => (int)o["orderId"] <= 2), o => Assert.Equal(1, (int)o["get"]));
+			Assert.True(oid.gameObject.activeSelf);
+			Assert.Equal(2, ((OrderDto)groups.Single(n => n.Active).Data).groupId);
+		}
+		[Fact]
+		public void ANoticeOpenedIsMarkedReadAndGivesWhatItCarries()
+		{
+			EnterCity();
+			NoticeMessage message = Dialog<NoticeMessage>(d => GameHost.Set(d, "_oid", ObtainItemDialog()));
+			NoticeDialog dialog = Dialog<NoticeDialog>(d => GameHost.Set(GameHost.Get<NoticeNode>(d, "_node"), "_noticeMessage", message));
+			UINotice badge = GameHost.Create<UINotice>(canvas, b => GameHost.Set(b, "_uiNoticeType", UINoticeType.Notice));
+			int tickets = (int)Item(3)["volumeCurrent"];
+
+			Call("LoadNotice", dialog.Open);
+			Assert.Equal(2, badge.NoticeStatus);
+			List<NoticeNode> nodes = GameHost.Get<List<NoticeNode>>(dialog, "_nodeList");
+			nodes.First(n => n.NoticeDto.mstType > 0).OnClick();
+			Assert.Equal("A gift for you", GameHost.Get<Text>(message, "_title").text);
+			Call("OpenNotice", message.Close);
+
+			Assert.Equal(tickets + 1, (int)Item(3)["volumeCurrent"]);
+			Assert.True(GameHost.Get<ObtainItemDialog>(message, "_oid").gameObject.activeSelf);
+			Call("LoadNotice", dialog.Refresh);
+			Assert.Equal(1, badge.NoticeStatus);
+			Call("OpenNotice", message.Close);
+			Assert.Equal(tickets + 1, (int)Item(3)["volumeCurrent"]);
+		}
+
+		[Fact]
+		public void ANameIsSavedAndAnEmptyNameCannotBeSent()
+		{
+			EnterCity();
+			NameInputDialog nid = Dialog<NameInputDialog>();
+			InputField field = GameHost.Get<InputField>(nid, "field");
+			Button ok = GameHost.Get<Button>(nid, "button");
+
+			nid.Open();
+			field.text = "[]{}";
+			nid.UpdateText();
+			Assert.False(ok.interactable);
+			field.text = "Mi[k]a";
+			nid.UpdateText();
+			Assert.True(ok.interactable);
+			Call("UpdateUserName", nid.ClickOK);
+
+			Assert.Equal("Mika", (string)TblUser["name"]);
+			Assert.Equal("Mika", CityDataManager.User.name);
+			Assert.False(nid.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void ChangingTheLanguageSavesItAndRestartsFromTheTitle()
+		{
+			EnterCity();
+			LanguageCheckDialog dialog = Dialog<LanguageCheckDialog>();
+
+			dialog.SetInfo(Language.English);
+			Call("UpdateUserLanguage", dialog.ClickYes);
+
+			Assert.Equal("en", (string)TblUser["language"]);
+			Assert.Equal(Language.English, CityDataManager.Language);
+			Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("Title").isLoaded, 300));
+		}
+
+		[Fact]
+		public void LifeBoughtWithJewelsThenTheNextCostsMoreThanIsLeft()
+		{
+			EnterCity(u => u["tblUser"]["jewel"] = 120);
+			ShopDialog sd = GameHost.Get<ShopDialog>(GameHost.Get<BuildingLevelUpDialog>(bu, "bld"), "sd");
+			LifeBuyDialog dialog = Dialog<LifeBuyDialog>(d => GameHost.Set(d, "sd", sd));
+			int life = (int)TblUser["life"];
+
+			dialog.SetInfo();
+			Assert.Equal("50", GameHost.Get<Text>(dialog, "needJewel").text);
+			Call("BuyLife", dialog.ClickOKButton);
+			Assert.Equal(70, (int)TblUser["jewel"]);
+			Assert.Equal(life + CityDataManager.mstUserDtoList[0].life, (int)TblUser["life"]);
+			Assert.Equal(life + CityDataManager.mstUserDtoList[0].life, CityDataManager.User.life);
+			Assert.Equal(1, CityDataManager.User.lifeBuyCount);
+
+			dialog.SetInfo();
+			Assert.Equal("100", GameHost.Get<Text>(dialog, "needJewel").text);
+			int calls = Server.Calls.Count;
+			dialog.ClickOKButton();
+			Engine.Run(0.2f);
+			Assert.DoesNotContain(Server.Calls.Skip(calls), c => c.EndsWith("/BuyLife"));
+			Assert.True(sd.gameObject.activeSelf);
+			Assert.Equal(70, (int)TblUser["jewel"]);
+		}
+
+		[Fact]
+		public void TheLevelUpDialogShowsTheNewCapsThenTheReviewRequestSendsAPresent()
+		{
+			EnterCity(u => u["tblUser"]["level"] = 5);
+			// The review request stands active in the scene (its canvas hidden) so that it loads its master rows at once.
+			MstRatingDialog rating = GameHost.Create<MstRatingDialog>(canvas);
+			Canvas shown = GameHost.Get<Canvas>(rating, "_canvas");
+			LevelUpIcon icon = GameHost.Create<LevelUpIcon>(canvas, null, 0, false);
+			Text[] before = Enumerable.Range(0, 3).Select(i => new GameObject().AddComponent<Text>()).ToArray();
+			Text[] after = Enumerable.Range(0, 3).Select(i => new GameObject().AddComponent<Text>()).ToArray();
+			LevelUpDialog dialog = Dialog<LevelUpDialog>(d =>
+			{
+				GameHost.Set(d, "iconPrefab", icon.gameObject);
+				GameHost.Set(d, "beforeValues", before);
+				GameHost.Set(d, "afterValues", after);
+			});
+			Engine.RunUntil(() => Server.Calls.Any(c => c.EndsWith("/LoadMstRating")), 100);
+			Engine.Run(0.2f);
+
+			dialog.SetInfo(5, 20);
+			List<LevelUpIcon> icons = GameHost.Get<List<LevelUpIcon>>(dialog, "iconList");
+			MstUserDto b = CityDataManager.mstUserDtoList[3], a = CityDataManager.mstUserDtoList[4];
+			int[][] caps = { new[] { b.food, a.food }, new[] { b.bed, a.bed }, new[] { b.dig, a.dig }, new[] { b.lesson, a.lesson }, new[] { b.dojo, a.dojo }, new[] { b.dungeon, a.dungeon }, new[] { b.blacksmith, a.blacksmith }, new[] { b.wood, a.wood } };
+			string[] texts = caps.Where(c => c[1] > c[0]).Select(c => c[1].ToString())
+				.Concat(CityDataManager.mstBuilding.list.Where(m => m.category == 0 && m.unlockUserLevel == 5 && m.level > 1).Select(m => "Lv." + m.level)).ToArray();
+			Assert.NotEmpty(texts);
+			Assert.Equal(texts, icons.Where(i => i.gameObject.activeSelf).Select(i => GameHost.Get<Text>(i, "des").text.Split('>')[1].Split('<')[0]));
+			Assert.Equal("20/" + b.life, before[1].text);
+			Assert.Equal(a.life + "/" + a.life, after[1].text);
+
+			Assert.False(shown.gameObject.activeSelf);
+			dialog.Close();
+			Assert.True(shown.gameObject.activeSelf);
+			Call("GetRatingItem", rating.ClickPositive);
+			Assert.Contains(Engine.OpenedUrls, u => u.Contains("monsterlife"));
+			Assert.Equal("2_3_1", (string)Table("tblPresentBox").Single()["item"]);
+			Assert.Contains(Table("tblRating"), r => (int)r["ratingId"] == 1 && (int)r["answer"] == 0);
+		}
+		/// <summary>The tutorial's parts as its prefab holds them: each part speaks one phase.</summary>
+		private GameObject TutorialObject(int parts)
+		{
+			GameObject holder = new GameObject("TutorialObject");
+			holder.SetActive(false);
+			Type phaseType = typeof(TutorialParts).GetNestedType("TutorialFase", BindingFlags.NonPublic);
+			for (int i = 0; i < parts; i++)
+			{
+				Array phases = Array.CreateInstance(phaseType, 1);
+				object phase = Activator.CreateInstance(phaseType);
+				phaseType.GetField("texts").SetValue(phase, "説明" + i);
+				phaseType.GetField("textsEn").SetValue(phase, "Part " + i);
+				phases.SetValue(phase, 0);
+				GameHost.Create<TutorialParts>(holder.transform, p => GameHost.Set(p, "fase", phases), 1, false);
+			}
+			return holder;
+		}
+
+		private TutorialManagerCity1 StartCityTutorial(GameObject parts)
+		{
+			return GameHost.Create<TutorialManagerCity1>(canvas, t =>
+			{
+				GameHost.Set(t, "cc", Object.FindObjectOfType<CityCamera>());
+				GameHost.Set(t, "bc", Object.FindObjectOfType<BuildingCreator>());
+				GameHost.Set(t, "tutorialObject", parts);
+				GameHost.Set(t, "backPos", new Vector2[5]);
+			}, 1);
+		}
+
+		[Fact]
+		public void TheCityTutorialAdvancesItsStepsAndResumesAfterTheSavedName()
+		{
+			EnterCity();
+			GameObject parts = TutorialObject(2);
+			try
+			{
+				TutorialManagerCity1 tutorial = StartCityTutorial(parts);
+				Engine.Frame();
+				Assert.Equal(0, TutorialManagerBase.tutorialIdx);
+				Object.FindObjectOfType<CityCamera>().SetStartZoom();
+				Assert.True(Engine.RunUntil(() => TutorialManagerBase.tutorialIdx == 1, 300));
+				TutorialParts first = GameHost.Get<TutorialParts[]>(tutorial, "tps")[0];
+				Assert.True(first.gameObject.activeSelf);
+
+				first.OnClick();
+				first.OnClick();
+				Assert.Equal(2, TutorialManagerBase.tutorialIdx);
+				NameInputDialog nid = GameHost.Get<NameInputDialog>(tutorial, "nid");
+				Assert.True(nid.gameObject.activeSelf);
+				GameHost.Get<InputField>(nid, "field").text = "Mika";
+				Call("UpdateUserName", nid.ClickOK);
+				Assert.Equal(3, TutorialManagerBase.tutorialIdx);
+				Assert.Equal("Mika", (string)TblUser["name"]);
+
+				Object.Destroy(tutorial.gameObject);
+				StartCityTutorial(parts);
+				Engine.Frame();
+				Assert.Equal(4, TutorialManagerBase.tutorialIdx);
+				Assert.True(TutorialManagerBase.isTutorial);
+			}
+			finally
+			{
+				Object.FindObjectOfType<TutorialManagerCity1>()?.FinishTutorial();
+			}
+		}
+	}
+}

@@ -1,0 +1,539 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using JALNEDOR;
+using MonsterLife.Start;
+using MonsterLife.Stubs;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace MonsterLife.Tests
+{
+	/// <summary>Jobs 13, 14, 15 and 27: unit detail, unit catalog and profile, item box, the all-unit test catalog.</summary>
+	public class UnitTests : GameTest
+	{
+		private JObject tables;
+		private BuildingCreator city;
+
+		// ---- job 13: unit detail ----
+
+		[Fact]
+		public void LevelUpFeedsFoodToTheUnit()
+		{
+			Login(t => t["tblUser"]["level"] = 5);
+			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
+			int food = CityDataManager.User.food;
+			int exp = (int)Master("mstUser")[1]["expUnit"] - unit.exp;
+
+			udd.LevelUp(1);
+
+			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblUnitFromId(unit.id).level == 2, 300));
+			Assert.Equal(2, (int)Row("tblUnit", unit.id)["level"]);
+			Assert.Equal(food - exp, (int)tables["tblUser"]["food"]);
+			Assert.Equal(food - exp, CityDataManager.User.food);
+		}
+
+		[Fact]
+		public void LevelUpIsRefusedForTooLittleFood()
+		{
+			Login(t => { t["tblUser"]["level"] = 5; t["tblUser"]["food"] = 0; });
+			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
+
+			udd.LevelUp(3);
+
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>() != null, 300));
+			Assert.Equal(1, (int)Row("tblUnit", unit.id)["level"]);
+			Assert.Equal(1, CityDataManager.LoadTblUnitFromId(unit.id).level);
+		}
+
+		[Fact]
+		public void EvolutionSpendsShardsAndCoins()
+		{
+			JObject shard = null;
+			Login(t =>
+			{
+				shard = AddItem(t, 2, ShardOf((int)t["tblUnit"][0]["unitId"]), 60);
+				t["tblUser"]["coin"] = 100000;
+			});
+			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
+			int coin = CityDataManager.User.coin;
+
+			udd.ClickEvolution();
+			GameHost.Get<EvolutionDialog>(udd, "ed").ClickButton();
+
+			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblUnitFromId(unit.id).rarity == unit.rarity + 1, 300));
+			Assert.Equal(unit.rarity + 1, (int)Row("tblUnit", unit.id)["rarity"]);
+			Assert.Equal(60 - Define.UNIT_RARITY[unit.rarity].getNeed(), (int)shard["volumeCurrent"]);
+			Assert.Equal(coin - Define.UNIT_RARITY[unit.rarity].getCost(), CityDataManager.User.coin);
+		}
+
+		[Fact]
+		public void ClassUpNeedsTheClassLessonsDoneAndCoins()
+		{
+			Login(t =>
+			{
+				JObject unit = (JObject)t["tblUnit"][0];
+				int pattern = (int)UnitBase((int)unit["unitId"])["classPatternId"];
+				JArray hst = new JArray();
+				foreach (JToken lc in Master("mstLessonClass").Where(r => (int)r["pattern"] == pattern && (int)r["step"] == (int)unit["lessonClass"]))
+				{
+					int lessonId = (int)lc["lessonId"] > 1 ? (int)lc["lessonId"] : 2;
+					int need = (int)Master("mstLesson").First(r => (int)r["id"] == lessonId)["needCount"];
+					for (int i = 0; i < need; i++)
+					{
+						hst.Add(new JObject { ["id"] = hst.Count + 1, ["unitId"] = unit["id"], ["lessonId"] = lessonId, ["lessonStep"] = unit["lessonClass"], ["freeFlag"] = (int)lc["lessonId"] > 1 ? 0 : 1, ["idx"] = 0, ["finish"] = 1 });
+					}
+				}
+				t["hstLesson"] = hst;
+			});
+			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
+
+			udd.ClickClassUp();
+
+			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblUnitFromId(unit.id).lessonClass == unit.lessonClass + 1, 300));
+			Assert.Equal(unit.lessonClass + 1, (int)Row("tblUnit", unit.id)["lessonClass"]);
+		}
+
+		[Fact]
+		public void ClassUpIsRefusedWhileALessonIsNotDone()
+		{
+			Login(t => t["hstLesson"] = new JArray());
+			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
+
+			udd.ClickClassUp();
+
+			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>() != null, 300));
+			Assert.Equal(unit.lessonClass, (int)Row("tblUnit", unit.id)["lessonClass"]);
+		}
+
+		[Fact]
+		public void SkillUpCostsSkillLevelThousandCoins()
+		{
+			Login(t => t["tblUnit"][0]["level"] = 3);
+			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
+			int coin = CityDataManager.User.coin;
+
+			udd.ClickSkillButton();
+
+			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblUnitFromId(unit.id).skillLevel == unit.skillLevel + 1, 300));
+			Assert.Equal(unit.skillLevel + 1, (int)Row("tblUnit", unit.id)["skillLevel"]);
+			Assert.Equal(coin - unit.skillLevel * 1000, (int)tables["tblUser"]["coin"]);
+		}
+
+		[Fact]
+		public void AWeaponHeldByAnotherUnitIsTakenFromIt()
+		{
+			JObject arms = null;
+			Login(t =>
+			{
+				arms = AddItem(t, 8, (int)Master("mstArms").First(a => (int)a["unlockUnitLevel"] <= 1)["id"], 1);
+				arms["volumeCurrent"] = 0;
+				t["tblUnit"][0]["armsId"] = 0;
+				t["tblUnit"][1]["armsId"] = arms["id"];
+			});
+			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
+			int holder = (int)tables["tblUnit"][1]["id"];
+
+			GameHost.Get<List<CityItemIcon>>(udd, "ciiList")[0].OnPointerClick(null);
+			EquipUnitDialog eud = GameHost.Get<EquipUnitDialog>(udd, "eud");
+			GameHost.Get<List<CityMonsterIcon>>(eud, "cmiList")[0].OnPointerClick(null);
+			GameHost.Get<DetailArmsDialog>(udd, "dad").ClickButton();
+
+			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblUnitFromId(unit.id).armsId == (int)arms["id"], 300));
+			Assert.Equal((int)arms["id"], (int)Row("tblUnit", unit.id)["armsId"]);
+			Assert.Equal(0, (int)Row("tblUnit", holder)["armsId"]);
+			Assert.Equal(0, CityDataManager.LoadTblUnitFromId(holder).armsId);
+		}
+
+		[Fact]
+		public void AnAbilityIsSetAtTheDojo()
+		{
+			JObject ability = null;
+			int abilityId = (int)Master("mstItem").First(m => (int)m["int1"] == 6 && (int)m["int2"] > 0)["int2"];
+			Login(t =>
+			{
+				((JArray)t["tblBuilding"]).Add(new JObject { ["id"] = 100, ["buildingId"] = Master("mstBuilding").First(b => (int)b["type"] == 5)["id"], ["buildingState"] = 1, ["positionX"] = 520.0, ["positionY"] = 0.0 });
+				ability = AddItem(t, 6, abilityId, 1);
+				t["tblUser"]["level"] = 5;
+				t["tblUnit"][0]["level"] = 5;
+				t["tblUnit"][0]["lessonClass"] = Define.RELEASE_ABILITY_SLOT_LEVEL[0];
+			});
+			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
+			int coin = CityDataManager.User.coin;
+			udd.SetUnitInDojo(unit);
+
+			udd.ClickSetAbility();
+			DojoDialog dd = GameHost.Get<DojoDialog>(udd, "dd");
+			GameHost.Get<DojoIcon[]>(dd, "dis").First(i => GameHost.Get<MstAbilityDto>(i, "ability").id == abilityId).Click();
+			GameHost.Get<DojoCheckDialog>(udd, "dcd").OnClick();
+
+			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblUnitFromId(unit.id).buildingId == 100, 300));
+			JObject dojo = Row("tblBuilding", 100);
+			Assert.Equal(2, (int)dojo["buildingState"]);
+			Assert.Equal((int)ability["id"], (int)dojo["buildingMenuValue"]);
+			Assert.Equal(100, (int)Row("tblUnit", unit.id)["buildingId"]);
+			Assert.True(CityDataManager.User.coin < coin);
+		}
+
+		// ---- job 14: unit catalog and profile ----
+
+		[Theory]
+		[InlineData(MonsterSortType.level)]
+		[InlineData(MonsterSortType.rare)]
+		[InlineData(MonsterSortType.total_power)]
+		[InlineData(MonsterSortType.stress)]
+		public void TheCatalogSortsByTheChosenType(MonsterSortType type)
+		{
+			Login(t =>
+			{
+				JArray units = (JArray)t["tblUnit"];
+				for (int i = 0; i < units.Count; i++)
+				{
+					units[i]["level"] = i + 1;
+					units[i]["rarity"] = i + 1;
+					units[i]["stress"] = 30 - i * 10;
+				}
+			});
+			UnitCatalogDialog ucd = Catalog();
+			CityMonsterSort sort = GameHost.Get<CityMonsterSort>(ucd, "cityMonsterSort");
+			ucd.OpenFromUI();
+
+			GameHost.Get<Dropdown>(sort, "dropdown").value = (int)type;
+			sort.ChengeSortType();
+
+			List<TblUnitDto> list = CityDataManager.userUnit.list;
+			Func<TblUnitDto, double> key = type == MonsterSortType.level ? u => -u.level
+				: type == MonsterSortType.rare ? u => -u.rarity
+				: type == MonsterSortType.total_power ? u => -CityDataManager.GetMonsterPowerFromUnitId(u.unitId)
+				: (Func<TblUnitDto, double>)(u => u.stress);
+			Assert.Equal(list.OrderBy(key).ThenByDescending(u => u.id).Select(u => u.id), list.Select(u => u.id));
+			CityMonsterIcon[] icons = GameHost.Get<CityMonsterIcon[]>(ucd, "cmis");
+			Assert.Equal(list.Select(u => u.unitId), icons.Take(list.Count).Select(i => i.unitId));
+			Assert.Equal((int)type, PlayerPrefs.GetInt("CityMonsterSort:SortType"));
+		}
+
+		[Fact]
+		public void AnElementFilterHidesTheOtherUnits()
+		{
+			Login();
+			UnitCatalogDialog ucd = Catalog();
+			CityMonsterSort sort = GameHost.Get<CityMonsterSort>(ucd, "cityMonsterSort");
+			ucd.OpenFromUI();
+			int element = (int)UnitBase(CityDataManager.userUnit.list[0].unitId)["element"];
+
+			sort.ChengeRefineElemnt(element - 1);
+
+			foreach (CityMonsterIcon icon in GameHost.Get<CityMonsterIcon[]>(ucd, "cmis").Take(CityDataManager.userUnit.list.Count))
+			{
+				Assert.Equal((int)UnitBase(icon.unitId)["element"] != element, icon.transform.parent.gameObject.activeSelf);
+			}
+		}
+
+		[Fact]
+		public void TheProfileIconBecomesTheChosenUnit()
+		{
+			Login();
+			PersonalDialog pd = Dialog<PersonalDialog>(active: false);
+			Dialog<PersonalManager>(d => d.personalDialog = pd);
+			PersonalUnitIconSelectDialog select = Dialog<PersonalUnitIconSelectDialog>(d =>
+			{
+				GameHost.Set(d, "iconPrefab", Prefab<PersonalUnitIcon>());
+				GameHost.Set(d, "personalDialog", pd);
+			}, false);
+			TblUnitDto chosen = CityDataManager.userUnit.list.Last(u => u.unitId != CityDataManager.User.iconNum);
+
+			select.Open();
+			PersonalUnitIcon icon = GameHost.Get<List<PersonalUnitIcon>>(select, "createIcons").First(i => i.data == chosen);
+			icon.Click();
+			select.Close();
+
+			Assert.True(Engine.RunUntil(() => CityDataManager.User.iconNum == chosen.unitId && !select.gameObject.activeSelf, 300));
+			Assert.Equal(chosen.unitId, (int)tables["tblUser"]["iconNum"]);
+		}
+
+		[Fact]
+		public void TheProfileSettingsAreKept()
+		{
+			Login();
+			PersonalDialog pd = Dialog<PersonalDialog>(active: false);
+			Dialog<PersonalManager>(d => d.personalDialog = pd);
+			pd.Open();
+
+			GameHost.Get<Toggle>(pd, "se").isOn = false;
+			GameHost.Get<Toggle>(pd, "bgm").isOn = false;
+			GameHost.Get<Toggle>(pd, "notification").isOn = false;
+
+			Assert.True(AssetBundleAudioControllerBase.MuteSe);
+			Assert.True(AssetBundleAudioControllerBase.MuteBgm);
+			Assert.False(CityDataManager.Notification);
+			Assert.False(JALNEDOR.Notification.NotificationFlag);
+		}
+
+		// ---- job 15: item box ----
+
+		[Fact]
+		public void ARecoveryItemIsUsedFromTheItemBox()
+		{
+			JObject item = null;
+			Login(t => item = AddItem(t, 2, 4, 2));
+			ItemDialog id = ItemBox();
+			int life = CityDataManager.User.life;
+			id.Open();
+			id.SelectItem(4);
+
+			GameHost.Get<Button>(id, "useButton").onClick.Invoke();
+
+			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblItemFromId((int)item["id"]).volumeCurrent == 1, 300));
+			Assert.Equal(1, (int)item["volumeCurrent"]);
+			Assert.Equal(life + (int)MstItem(4)["int3"], CityDataManager.User.life);
+			Assert.True(GameHost.Get<UseItemResultDialog>(id, "useItemResultDialog").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void ShardsAreCombinedIntoANewUnit()
+		{
+			JToken shardMst = null;
+			JObject shard = null;
+			Login(t =>
+			{
+				shardMst = Master("mstItem").First(m => (int)m["int1"] == 3 && !t["tblUnit"].Any(u => (int)u["unitId"] == (int)m["int2"]));
+				shard = AddItem(t, 2, (int)shardMst["id"], (int)shardMst["int3"]);
+				t["tblUser"]["coin"] = 100000;
+			});
+			ItemDialog id = ItemBox();
+			id.Open();
+			id.SelectItem((int)shardMst["id"]);
+			using AssetServer assets = new AssetServer();
+			Environment.SetEnvironmentVariable("MONSTERLIFE_ASSETS", assets.Url);
+
+			Assert.True(GameHost.Get<Button>(id, "synthesisButton").interactable);
+			id.SynthesisStart();
+
+			Assert.True(Engine.RunUntil(() => CityDataManager.IsPossesionTblUnitFromUnitId((int)shardMst["int2"]), 600));
+			Assert.Contains(tables["tblUnit"], u => (int)u["unitId"] == (int)shardMst["int2"]);
+			Assert.Equal(0, (int)shard["volumeCurrent"]);
+			Assert.Equal(0, CityDataManager.LoadTblItemFromId((int)shard["id"]).volumeCurrent);
+		}
+
+		[Fact]
+		public void ShardsAreSoldForShardCoins()
+		{
+			JObject shard = null;
+			int unitId = 0;
+			Login(t =>
+			{
+				unitId = (int)t["tblUnit"][0]["unitId"];
+				shard = AddItem(t, 2, ShardOf(unitId), 5);
+			});
+			ItemDialog id = ItemBox();
+			id.Open();
+			id.SelectItem(ShardOf(unitId));
+			id.ClickSale();
+			ShardSaleDialog ssd = GameHost.Get<ShardSaleDialog>(id, "ssd");
+			ssd.ClickArrow(1);
+
+			ssd.ClickButton();
+
+			int coins = 2 * (int)UnitBase(unitId)["rare"] * Define.SHARD_PRICE_PER_RARITY;
+			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblItemFromId((int)shard["id"]).volumeCurrent == 3, 300));
+			Assert.Equal(3, (int)shard["volumeCurrent"]);
+			Assert.Equal(coins, (int)tables["tblUser"]["shardCoin"]);
+			Assert.Equal(coins, CityDataManager.User.shardCoin);
+		}
+
+		[Fact]
+		public void AStressItemTakesStressOffTheUnit()
+		{
+			JObject item = null;
+			Login(t =>
+			{
+				item = AddItem(t, 2, 9, 1);
+				t["tblUnit"][0]["stress"] = 80;
+			});
+			ItemDialog id = ItemBox();
+			UnitStressRecoverDialog usr = id.unitStressRecoverDialog;
+			id.Open();
+			id.SelectItem(9);
+			id.GoUnitStressRecoverDialog();
+			TblUnitDto unit = CityDataManager.userUnit.list.First(u => u.stress > 0);
+			CityMonsterIcon icon = GameHost.Get<CityMonsterIcon[]>(usr, "cmis").First(i => i.unitId == unit.unitId);
+
+			icon.OnPointerClick(null);
+
+			double stress = Math.Max(0, 80 - (int)MstItem(9)["int3"]);
+			Assert.True(Engine.RunUntil(() => (int)item["volumeCurrent"] == 0 && CityDataManager.LoadTblItemFromId((int)item["id"]).volumeCurrent == 0, 300));
+			Assert.Equal(stress, (double)Row("tblUnit", unit.id)["stress"]);
+			Assert.Equal(stress, unit.stress, 0);
+		}
+
+		// ---- job 27: the all-unit test catalog ----
+
+		[Fact]
+		public void TheTestCatalogShowsTheTappedMonster()
+		{
+			Engine.AddPrefab("Prefabs/Monster/Monster2", go => go.AddComponent<Animator>());
+			TestAllUnitCatalogTialog catalog = Dialog<TestAllUnitCatalogTialog>(d =>
+			{
+				GameHost.Set(d, "sprite", new[] { Sprite.Create(null, default, default), Sprite.Create(null, default, default) });
+				GameHost.Set(d, "icon", Prefab<TestIcon>().GetComponent<TestIcon>());
+			}, false);
+			catalog.Open();
+			TestIcon second = GameHost.Get<TestIcon[]>(catalog, "icons")[1];
+
+			second.OnPointerClick(null);
+
+			Animator shown = GameHost.Get<Animator>(GameHost.Get<TestUnitDisplay>(catalog, "display"), "_animator");
+			Assert.Equal("Monster2(Clone)", shown.name);
+			Assert.False(catalog.gameObject.activeSelf);
+		}
+
+		// ---- the part the title and the City scene play ----
+
+		/// <summary>Registers a user, lets the test change the user's server rows, then downloads the data as the title does.</summary>
+		private void Login(Action<JObject> arrange = null)
+		{
+			string id = null;
+			UserService.RegisterUser(u => id = u.generateId, null);
+			Assert.True(Engine.RunUntil(() => id != null, 300));
+			UserStatus.GenerateId = id;
+			tables = Server.UserTables(id);
+			arrange?.Invoke(tables);
+			Initialize init = GameHost.Create<Initialize>();
+			GameHost.Set(init, "_currentIndex", 1);
+			typeof(InitializeBase).GetMethod("StartTask", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(init, null);
+			Assert.True(Engine.RunUntil(() => init.CurrentIndex > init.MaxIndex, 3000));
+			// The City scene's part: the island laid out from the user's buildings, the camera, and CityDataManager.
+			city = GameHost.Create<BuildingCreator>(null, null, 0);
+			CityCamera cc = GameHost.Create<CityCamera>(null, c => GameHost.Set(c, "_bc", city), 0);
+			GameHost.Create<CityDataManager>(null, d =>
+			{
+				GameHost.Set(d, "bc", city);
+				GameHost.Set(d, "cc", cc);
+				GameHost.Set(d, "ur", Dialog<UnitStressRecoverDialog>(u => GameHost.Set(u, "buildingCreator", city), false));
+			}, 0);
+		}
+
+		private UnitDetailDialog UnitDetail(out TblUnitDto unit)
+		{
+			UnitDetailDialog udd = Dialog<UnitDetailDialog>(d =>
+			{
+				GameHost.Set(d, "unitIconPrefab", Prefab<CityMonsterIcon>(true));
+				GameHost.Set(d, "armsIconPrefab", Prefab<CityItemIcon>());
+				GameHost.Set(d, "lessonIconPrefab", Prefab<LessonIcon>());
+				GameHost.Set(d, "bc", city);
+				GameHost.Set(GameHost.Get<DojoDialog>(d, "dd"), "iconPrefab", Prefab<DojoIcon>());
+			}, false);
+			GameHost.Set(GameHost.Get<EquipUnitDialog>(udd, "eud"), "monsterIconPrefab", Prefab<CityMonsterIcon>(true));
+			foreach (string dialog in new[] { "ed", "eud", "dad", "dd", "dcd" }) GameHost.Set(GameHost.Get<Component>(udd, dialog), "udd", udd);
+			unit = CityDataManager.userUnit.list[0];
+			udd.SetUnit(unit);
+			udd.Open();
+			return udd;
+		}
+
+		private static UnitCatalogDialog Catalog()
+		{
+			return Dialog<UnitCatalogDialog>(d =>
+			{
+				GameHost.Set(d, "iconPrefab", Prefab<CityMonsterIcon>(true));
+				Dropdown sortType = GameHost.Get<Dropdown>(GameHost.Get<CityMonsterSort>(d, "cityMonsterSort"), "dropdown");
+				sortType.options = Enum.GetNames(typeof(MonsterSortType)).Select(n => new Dropdown.OptionData { text = n }).ToList();
+			});
+		}
+
+		private ItemDialog ItemBox()
+		{
+			ItemDialog id = Dialog<ItemDialog>(d =>
+			{
+				GameHost.Set(d, "_itemIcon", Prefab<ItemIcon>().GetComponent<ItemIcon>());
+				GameHost.Set(d, "buildingCreator", city);
+			}, false);
+			GameHost.Set(id.unitStressRecoverDialog, "iconPrefab", Prefab<CityMonsterIcon>(true));
+			CityDataManager.unitStressRecoverDialog = id.unitStressRecoverDialog;
+			return id;
+		}
+
+		/// <summary>A dialog as its prefab holds it: every serialized reference and array of objects filled (the scene's part).</summary>
+		private static T Dialog<T>(Action<T> setup = null, bool active = true) where T : Component
+		{
+			return GameHost.Create<T>(null, d => { Fill(d); setup?.Invoke(d); }, 2, active);
+		}
+
+		/// <summary>A prefab to copy: kept under an inactive holder so that it never wakes itself (the icon lists put T on a child).</summary>
+		private static GameObject Prefab<T>(bool onChild = false) where T : Component
+		{
+			GameObject holder = new GameObject("Prefab");
+			holder.SetActive(false);
+			if (!onChild) return GameHost.Create<T>(holder.transform, Fill, 2).gameObject;
+			GameObject root = new GameObject(typeof(T).Name);
+			root.transform.SetParent(holder.transform, false);
+			GameHost.Create<T>(root.transform, Fill, 2);
+			return root;
+		}
+
+		private static void Fill(Component component)
+		{
+			foreach (Component c in component.GetComponentsInChildren<Component>(true))
+			{
+				for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				{
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						Type e = f.FieldType.GetElementType();
+						Array a = f.GetValue(c) as Array;
+						if (e == null || (a != null && a.Length > 0 && a.GetValue(0) != null) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+						if (e != typeof(GameObject) && !typeof(Component).IsAssignableFrom(e)) continue;
+						Array filled = Array.CreateInstance(e, a != null && a.Length > 0 ? a.Length : 12);
+						for (int i = 0; i < filled.Length; i++)
+						{
+							GameObject go = new GameObject(f.Name + i);
+							go.transform.SetParent(c.transform, false);
+							bool engineType = e.Namespace != null && e.Namespace.StartsWith("UnityEngine");
+							filled.SetValue(e == typeof(GameObject) ? go : engineType ? go.AddComponent(e) : typeof(GameHost).GetMethod("Create").MakeGenericMethod(e).Invoke(null, new object[] { go.transform, null, 1, true }), i);
+						}
+						f.SetValue(c, filled);
+					}
+				}
+			}
+			foreach (Selectable button in component.GetComponentsInChildren<Selectable>(true))
+			{
+				if (button.image == null) button.image = button.gameObject.AddComponent<Image>();
+			}
+		}
+
+		// ---- rows ----
+
+		private static readonly JObject data = JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "GameServerData.json")));
+
+		private static JArray Master(string name) { return (JArray)data["master"][name]; }
+
+		private static JToken MstItem(int id) { return Master("mstItem").First(m => (int)m["id"] == id); }
+
+		private static int ShardOf(int unitId) { return (int)Master("mstItem").First(m => (int)m["int1"] == 3 && (int)m["int2"] == unitId)["id"]; }
+
+		private static JToken UnitBase(int unitId)
+		{
+			int baseId = (int)Master("mstUnit").First(u => (int)u["id"] == unitId)["unitBaseId"];
+			return Master("mstUnitBase").First(b => (int)b["id"] == baseId);
+		}
+
+		private JObject Row(string table, int id) { return (JObject)tables[table].First(r => (int)r["id"] == id); }
+
+		private static JObject AddItem(JObject t, int mstType, int mstId, int volume)
+		{
+			JArray items = (JArray)t["tblItem"];
+			JObject item = (JObject)items.FirstOrDefault(i => (int)i["mstType"] == mstType && (int)i["mstId"] == mstId);
+			if (item == null)
+			{
+				item = new JObject { ["id"] = items.Count == 0 ? 1 : items.Max(i => (int)i["id"]) + 1, ["userId"] = 0, ["mstType"] = mstType, ["mstId"] = mstId };
+				items.Add(item);
+			}
+			item["volumeCurrent"] = volume;
+			item["volumeMax"] = volume;
+			return item;
+		}
+	}
+}
