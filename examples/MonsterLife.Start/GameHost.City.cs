@@ -153,6 +153,7 @@ namespace MonsterLife.Start
 		private static void BuildCity()
 		{
 			new GameObject("EventSystem").AddComponent<EventSystem>();
+			new GameObject("PurchaseManager").AddComponent<PurchaseManager>();
 
 			GameObject cameraObject = new GameObject("Main Camera") { tag = "MainCamera" };
 			cameraObject.transform.position = new Vector3(0f, 0f, -100f);

@@ -17,9 +17,11 @@ namespace MonsterLife.Start
 			float seconds = args.Length > 0 ? float.Parse(args[0]) : 20f;
 			using (GameServer server = new GameServer())
 			using (AssetServer assets = new AssetServer())
+			using (PurchaseServer purchases = new PurchaseServer(server))
 			{
 				if (Environment.GetEnvironmentVariable("MONSTERLIFE_SERVER") == null) Environment.SetEnvironmentVariable("MONSTERLIFE_SERVER", server.Url);
 				if (Environment.GetEnvironmentVariable("MONSTERLIFE_ASSETS") == null) Environment.SetEnvironmentVariable("MONSTERLIFE_ASSETS", assets.Url);
+				if (Environment.GetEnvironmentVariable("MONSTERLIFE_PURCHASE_SERVER") == null) Environment.SetEnvironmentVariable("MONSTERLIFE_PURCHASE_SERVER", purchases.Url);
 				// The server stand-in keeps its users in memory only: unless told otherwise, each start is a new device.
 				if (Environment.GetEnvironmentVariable("MONSTERLIFE_DATA") == null) Environment.SetEnvironmentVariable("MONSTERLIFE_DATA", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "monsterlife-" + Guid.NewGuid().ToString("N")));
 				GameHost.Setup();

@@ -469,7 +469,7 @@ namespace MonsterLife.Stubs
 			rows.Add(row);
 		}
 
-		/// <summary>A history table, newest first (the PvP rows carry the server's time the list counts from).</summary>
+		/// <summary>A history table, newest first; each row carries the server time its age is counted from (HstPvpDto.now).</summary>
 		private JArray HorPvpHistory(JObject user, string table)
 		{
 			JArray rows = new JArray(CityTable(user, table).OrderByDescending(r => r.Value<int>("id")).Select(r => r.DeepClone()));

@@ -64,7 +64,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public Material material;
-		public int sortingOrder;
 	}
 
 	public class SpriteRenderer : Renderer
@@ -102,7 +101,6 @@ namespace UnityEngine
 		private readonly System.Collections.Generic.Dictionary<string, float> floats = new System.Collections.Generic.Dictionary<string, float>();
 
 		public void SetFloat(string name, float value) { floats[name] = value; }
-		public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0f; }
 
 		public Material(Material source) { if (source != null) { name = source.name; color = source.color; } }
 	}
@@ -137,7 +135,6 @@ namespace UnityEngine
 		public void Play(string stateName) { currentState = stateName; }
 		public void Play(string stateName, int layer, float normalizedTime) { currentState = stateName; }
 		public void SetTrigger(string name) { triggers.Add(name); }
-		public bool IsTriggerSet(string name) { return triggers.Contains(name); }
 	}
 
 	/// <summary>A downloaded bundle: the names of the assets it holds; each asset is a blank placeholder.</summary>

@@ -135,8 +135,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public void SendMessage(string methodName) { foreach (Component c in components.ToArray()) if (c is MonoBehaviour m) Messages.Send(m, methodName); }
-
 		public static GameObject Find(string name)
 		{
 			if (name.Contains("/"))
@@ -158,16 +156,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.AllGameObjects())
-			{
-				if (go.tag == tag && go.activeInHierarchy) return go;
-			}
-			return null;
-		}
 	}
 
 	public class Component : Object
@@ -208,7 +196,6 @@ namespace UnityEngine
 
 		public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
 
-		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
 	}
 
 	public class Behaviour : Component

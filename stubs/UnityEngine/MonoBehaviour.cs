@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: MonoBehaviour with coroutines and Invoke, and the yield instructions
-// (WaitForSeconds, WaitForEndOfFrame, WaitUntil, WaitWhile, AsyncOperation). The frame loop in Engine runs them.
+// (WaitForSeconds, WaitForEndOfFrame, AsyncOperation, WWW). The frame loop in Engine runs them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -80,20 +80,6 @@ namespace UnityEngine
 		public void Reset() { }
 	}
 
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		private readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		private readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
@@ -134,7 +120,6 @@ namespace UnityEngine
 			if (phase == CoroutinePhase.Start) return false;
 			if (w == null) return Time.frameCount <= yieldFrame;
 			if (w is WaitForSeconds) return Time.time < resumeTime;
-			if (w is WaitForSecondsRealtime) return Time.realtimeSinceStartup < resumeTime;
 			if (w is WaitForEndOfFrame) return phase != CoroutinePhase.EndOfFrame;
 			if (phase == CoroutinePhase.EndOfFrame) return true;
 			if (w is Coroutine c) return !c.Finished;
@@ -174,19 +159,11 @@ namespace UnityEngine
 				}
 				waitingFor = current;
 				if (current is WaitForSeconds s) resumeTime = Time.time + s.seconds;
-				if (current is WaitForSecondsRealtime r) resumeTime = Time.realtimeSinceStartup + r.seconds;
 				yieldFrame = Time.frameCount;
 				return;
 			}
 			Stop();
 		}
-	}
-
-	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		internal readonly float seconds;
-		public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
-		public override bool keepWaiting { get { return false; } }
 	}
 
 	// Finds and sends the engine's messages (Awake, Start, Update, ...) by name, as the engine does.

@@ -39,7 +39,6 @@ namespace UnityEngine
 		public static bool logToConsole = Environment.GetEnvironmentVariable("MONSTERLIFE_LOG") != "0";
 
 		public static void Log(object message) { if (logToConsole) Console.WriteLine(message); }
-		public static void LogWarning(object message) { if (logToConsole) Console.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { if (logToConsole) Console.Error.WriteLine("Error: " + message); }
 		public static void LogException(Exception exception) { if (logToConsole) Console.Error.WriteLine("Exception: " + exception); }
 	}
@@ -70,8 +69,6 @@ namespace UnityEngine
 		public static string GetString(string key) { return GetString(key, string.Empty); }
 		public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
 		public static void SetString(string key, string value) { Values[key] = value; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
 
 		public static void Save()
 		{

@@ -34,7 +34,6 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 		public string error { get; private set; }
-		public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
 
 		public WWW(string url) : this(url, (HttpContent)null) { }
 
@@ -66,8 +65,6 @@ namespace UnityEngine
 			{
 				HttpResponseMessage response = content == null ? await client.GetAsync(url) : await client.PostAsync(url, content);
 				body = await response.Content.ReadAsByteArrayAsync();
-				foreach (var h in response.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
-				responseHeaders["STATUS"] = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
 				if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
 			}
 			catch (Exception e)
@@ -130,8 +127,6 @@ namespace UnityEngine
 			JsonConvert.PopulateObject(json, target);
 			return (T)target;
 		}
-
-		public static string ToJson(object obj) { return JsonConvert.SerializeObject(obj); }
 	}
 
 	public static class Resources

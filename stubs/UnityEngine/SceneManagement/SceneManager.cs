@@ -14,7 +14,6 @@ namespace UnityEngine.SceneManagement
 		public string name { get { return SceneManager.Data(handle)?.name; } }
 		public int buildIndex { get { return SceneManager.Data(handle)?.buildIndex ?? -1; } }
 		public bool isLoaded { get { return SceneManager.Data(handle)?.loaded ?? false; } }
-		public bool IsValid() { return SceneManager.Data(handle) != null; }
 		public GameObject[] GetRootGameObjects() { return Engine.Roots(handle).ToArray(); }
 	}
 
@@ -68,8 +67,6 @@ namespace UnityEngine.SceneManagement
 		public static int sceneCount { get { return scenes.Count; } }
 
 		public static Scene GetSceneAt(int index) { return FromHandle(scenes[index].handle); }
-
-		public static Scene GetActiveScene() { return FromHandle(CreationSceneHandle); }
 
 		public static Scene GetSceneByName(string name)
 		{
