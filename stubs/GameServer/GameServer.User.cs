@@ -25,7 +25,8 @@ namespace MonsterLife.Stubs
 			DateTime now = Now();
 			foreach (JProperty p in tblUser.Properties())
 			{
-				if (p.Name.EndsWith("Datetime")) p.Value = now;
+				// Recovery clocks start now; a "last bought / continued" time is long past, so nothing is used up yet.
+				if (p.Name.EndsWith("Datetime")) p.Value = p.Name.Contains("Buy") || p.Name.Contains("Continue") ? new DateTime(2000, 1, 1) : now;
 			}
 			users[generateId] = user;
 			request.User = user;

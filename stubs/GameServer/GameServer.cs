@@ -86,7 +86,11 @@ namespace MonsterLife.Stubs
 				HttpListenerContext context;
 				try { context = listener.GetContext(); }
 				catch (Exception) { return; }
-				ThreadPool.QueueUserWorkItem(_ => Answer(context));
+				ThreadPool.QueueUserWorkItem(_ =>
+				{
+					try { Answer(context); }
+					catch (Exception) when (!listener.IsListening) { }
+				});
 			}
 		}
 
@@ -119,6 +123,12 @@ namespace MonsterLife.Stubs
 					{
 						result = new JObject { ["status"] = false, ["errorId"] = e.ErrorId, ["errorText"] = e.Message };
 					}
+					catch (Exception e)
+					{
+						// A fault of the stand-in answers as a server error does, so the client shows its failure at once.
+						Console.Error.WriteLine("GameServer " + call + ": " + e);
+						result = new JObject { ["status"] = false, ["errorId"] = "E500", ["errorText"] = e.Message };
+					}
 					result["eof"] = true;
 					result["serverDatetime"] = Now();
 					if (request.User != null && result["tblUserDto"] == null) result["tblUserDto"] = request.User["tblUser"].DeepClone();
@@ -127,10 +137,17 @@ namespace MonsterLife.Stubs
 				}
 			}
 			byte[] bytes = Encoding.UTF8.GetBytes(body);
-			context.Response.StatusCode = code;
-			context.Response.ContentType = "application/json; charset=utf-8";
-			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-			context.Response.Close();
+			try
+			{
+				context.Response.StatusCode = code;
+				context.Response.ContentType = "application/json; charset=utf-8";
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				context.Response.Close();
+			}
+			catch (Exception) when (!listener.IsListening)
+			{
+				// The server was stopped while this answer was on its way: nobody is left to read it.
+			}
 		}
 
 		private static Dictionary<string, string> ReadForm(HttpListenerRequest request)

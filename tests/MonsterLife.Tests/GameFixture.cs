@@ -21,6 +21,9 @@ namespace MonsterLife.Tests
 		protected GameTest()
 		{
 			Engine.Reset();
+			// A new start of the app: the game's statics that outlive scenes begin as a fresh process has them.
+			CityDataManager.open = CityDataManager.Open.None;
+			TutorialManagerBase.isTutorial = false;
 			Environment.SetEnvironmentVariable("MONSTERLIFE_DATA", dataFolder);
 			Server = new GameServer();
 			Environment.SetEnvironmentVariable("MONSTERLIFE_SERVER", Server.Url);
