@@ -57,8 +57,9 @@ namespace MonsterLife.Start
 				Button(b.transform, "ControllButton", b.TouchControllButton);
 				Banners(b, b.OpenResult, b.OpenResult, b.OpenResult);
 				ExtraResultDialog erd = Get<ExtraResultDialog>(b, "erd");
-				Set(erd, "monsterPrefab", IconPrefab<QuestResultMonsterIcon>());
+				Replace(erd, "monsterPrefab", Prefab<QuestResultMonsterIcon>(null, true));
 				Set(erd, "getItemIcons", Children<Image>(erd.transform, "GetItemIcon", 3, null));
+				StatusDialog(Get<QuestStatusDialog>(erd, "qsd"), "monsterPrefab");
 			}));
 			SceneContent(Scene.Hor, () => BattleScene<HorManager, BattleManagerHor>(b =>
 			{
@@ -67,8 +68,9 @@ namespace MonsterLife.Start
 				Banners(b, b.Clear, b.GameOver, b.GameOver);
 				Set(b, "smis", Children<SupportMonsterIcon>(b.transform, "SupportMonsterIcon", 4, null));
 				HorResultDialog hrd = Get<HorResultDialog>(b, "hrd");
-				Set(hrd, "startDeck", Children<CityMonsterIcon>(hrd.transform, "StartDeck", 4, null));
-				Set(hrd, "supportDeck", Children<CityMonsterIcon>(hrd.transform, "SupportDeck", 4, null));
+				Set(hrd, "startDeck", HeldChildren<CityMonsterIcon>(hrd.transform, "StartDeck", 4));
+				Set(hrd, "supportDeck", HeldChildren<CityMonsterIcon>(hrd.transform, "SupportDeck", 4));
+				StatusDialog(Get<HorStatusDialog>(hrd, "hsd"), "userPrefab", "enemyPrefab");
 			}));
 			SceneContent(Scene.Pvp, () => BattleScene<PvpManager, BattleManagerPvp>(b =>
 			{
@@ -76,7 +78,7 @@ namespace MonsterLife.Start
 				Button(b.transform, "ControllButton", b.TouchControllButton);
 				Banners(b, b.Clear, b.GameOver, b.GameOver);
 				PvpResultDialog srd = Get<PvpResultDialog>(b, "srd");
-				Set(srd, "_resultDeckIcons", Children<CityMonsterIcon>(srd.transform, "ResultDeckIcon", 4, null));
+				Set(srd, "_resultDeckIcons", HeldChildren<CityMonsterIcon>(srd.transform, "ResultDeckIcon", 4));
 				Set(srd, "_itemPrefab", IconPrefab<ObtainItemIcon>(typeof(uTweenScale)));
 			}));
 		}
@@ -259,7 +261,8 @@ namespace MonsterLife.Start
 			Banners(b, b.Clear, b.GameOver, b.GameOver);
 			QuestResultDialog qrd = Get<QuestResultDialog>(b, "qrd");
 			Set(qrd, "stars", Objects(qrd.transform, "Star", 3));
-			Set(qrd, "monsterPrefab", IconPrefab<QuestResultMonsterIcon>());
+			Replace(qrd, "monsterPrefab", Prefab<QuestResultMonsterIcon>(null, true));
+			StatusDialog(Get<QuestStatusDialog>(qrd, "qsd"), "monsterPrefab");
 			Set(qrd, "iconPrefab", IconPrefab<ObtainItemIcon>(typeof(uTweenScale)));
 			Set(b, "tutorialUIPrefab", Engine.AddPrefab("Host/Battle/TutorialUI", go =>
 			{
@@ -272,10 +275,35 @@ namespace MonsterLife.Start
 				go.AddComponent<Image>();
 				go.AddComponent<Button>();
 			}));
+			// The quest tutorial (it switches itself off past its progress): its one part explains the auto battle when the
+			// first skill gauge fills; a tap shows the whole text, the next goes on.
 			TutorialManagerQuest tmq = Get<TutorialManagerQuest>(b, "tmq");
-			Set(tmq, "tps", Children<TutorialParts>(tmq.transform, "TutorialParts", 1, null));
+			Set(tmq, "tps", Children<TutorialParts>(tmq.transform, "TutorialParts", 1, p =>
+			{
+				Wire(p, 1);
+				Set(p, "fase", TutorialPhases("オートバトルではモンスターが自動で戦うよ！\\nゲージがたまるとスキルを使うよ。", "In auto battle your monsters fight on their own!\\nA full gauge fires their skill."));
+				p.gameObject.AddComponent<Image>();
+				p.gameObject.AddComponent<Button>().onClick.AddListener(p.OnClick);
+				p.gameObject.SetActive(false);
+			}));
 			// The boss's gauge shows when a hidden boss is released.
 			Get<BossInfo>(b, "bi").gameObject.SetActive(false);
+		}
+
+		/// <summary>A tutorial part's phases (TutorialParts.TutorialFase, private to it), each a text in Japanese and English.</summary>
+		private static Array TutorialPhases(params string[] texts)
+		{
+			Type phaseType = typeof(TutorialParts).GetNestedType("TutorialFase", System.Reflection.BindingFlags.NonPublic);
+			Array phases = Array.CreateInstance(phaseType, texts.Length / 2);
+			for (int i = 0; i < phases.Length; i++)
+			{
+				object phase = Activator.CreateInstance(phaseType);
+				phaseType.GetField("animationIdx").SetValue(phase, 1);
+				phaseType.GetField("texts").SetValue(phase, texts[2 * i]);
+				phaseType.GetField("textsEn").SetValue(phase, texts[2 * i + 1]);
+				phases.SetValue(phase, i);
+			}
+			return phases;
 		}
 
 		/// <summary>The clear, game over and time up banners (hidden until the battle ends) and the calls their animations end with.</summary>
@@ -291,12 +319,22 @@ namespace MonsterLife.Start
 			}
 		}
 
-		/// <summary>Sets a field to a scene object, removing the child object that Create made for it.</summary>
+		/// <summary>Sets a field to a scene object or prefab, removing the child object that Create made for it.</summary>
 		private static void Replace(Component owner, string field, object value)
 		{
-			Component made = Get<object>(owner, field) as Component;
-			if (made != null && made.transform.parent == owner.transform) UnityEngine.Object.DestroyImmediate(made.gameObject);
+			object made = Get<object>(owner, field);
+			GameObject madeObject = made is Component c ? c.gameObject : made as GameObject;
+			if (madeObject != null && madeObject.transform.parent == owner.transform) UnityEngine.Object.DestroyImmediate(madeObject);
 			Set(owner, field, value);
+		}
+
+		/// <summary>A result's status dialog: its rows (each a QuestStatusMonster with its monster icon, damage and meter) made from prefabs.</summary>
+		private static void StatusDialog(Component dialog, params string[] prefabFields)
+		{
+			foreach (string field in prefabFields)
+			{
+				Replace(dialog, field, Engine.AddPrefab("Host/Battle/QuestStatusMonster/" + Guid.NewGuid().ToString("N"), go => Wire(go.AddComponent<QuestStatusMonster>(), 1)));
+			}
 		}
 
 		private static T[] Children<T>(Transform parent, string name, int count, Action<T> setup) where T : Component
@@ -307,6 +345,18 @@ namespace MonsterLife.Start
 				children[i] = BattleChild(parent, name + i).AddComponent<T>();
 				if (children[i] is MonoBehaviour) Wire(children[i], 0);
 				if (setup != null) setup(children[i]);
+			}
+			return children;
+		}
+
+		/// <summary>Monster icons each in a holder of its own (CityMonsterIcon.SetActive shows or hides its parent).</summary>
+		private static T[] HeldChildren<T>(Transform parent, string name, int count) where T : Component
+		{
+			T[] children = new T[count];
+			for (int i = 0; i < count; i++)
+			{
+				children[i] = BattleChild(BattleChild(parent, name + i).transform, "Icon").AddComponent<T>();
+				Wire(children[i], 0);
 			}
 			return children;
 		}
@@ -332,7 +382,7 @@ namespace MonsterLife.Start
 			go.AddComponent<Button>().onClick.AddListener(call);
 		}
 
-		/// <summary>A prefab holding component T on a child (found by GetComponentsInChildren or GetComponent on the root).</summary>
+		/// <summary>A prefab holding component T on its root (found by GetComponentsInChildren or GetComponent on the root).</summary>
 		private static GameObject IconPrefab<T>(params Type[] more) where T : Component
 		{
 			return Engine.AddPrefab("Host/Battle/" + typeof(T).Name + "/" + Guid.NewGuid().ToString("N"), go =>

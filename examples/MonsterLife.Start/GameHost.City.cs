@@ -1,7 +1,11 @@
 // The City scene (the island: buildings laid out by BuildingCreator from the user's tblBuilding, the camera, touch,
-// the header, the building menu and the dialogs the city opens) and the prefabs the city loads by Resources.Load
-// (buildings by type, their timers and notices, grass, smoke, the objects that fly to the header).
+// the header, the building menu, the dialogs the city opens with the layouts their prefabs hold, the home menu, the
+// login rewards and the tutorials) and the prefabs the city loads by Resources.Load (buildings by type, their timers
+// and notices, grass, smoke, the objects that fly to the header). Fill, Prefab and Node lay out what a prefab holds
+// beyond single references; the tests use them for the dialogs they make themselves.
 using System;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -133,25 +137,132 @@ namespace MonsterLife.Start
 		}
 
 		/// <summary>
-		/// A prefab holding component T (its empty references filled as Create does), for fields that instantiate icons;
-		/// onChild puts it on a child of the prefab's root, as the unit icons are held.
+		/// A prefab holding component T as its icon or node prefab would (references wired, arrays filled), made once and
+		/// copied by the dialog that instantiates it; onChild puts T on a child of the prefab's root, as the unit icons are held.
 		/// </summary>
-		private static GameObject CityIconPrefab<T>(bool onChild = false) where T : Component
+		public static GameObject Prefab<T>(Action<T> setup = null, bool onChild = false) where T : Component
 		{
-			return Engine.AddPrefab("Host/City/" + typeof(T).Name + "/" + Guid.NewGuid().ToString("N"), go =>
+			return Engine.AddPrefab("Host/Prefab/" + typeof(T).Name + "/" + Guid.NewGuid().ToString("N"), go =>
 			{
-				Wire((onChild ? CityChild(go.transform, typeof(T).Name) : go).AddComponent<T>(), 0);
+				T component = (onChild ? CityChild(go.transform, typeof(T).Name) : go).AddComponent<T>();
+				Wire(component, 1);
+				Fill(component);
+				if (setup != null) setup(component);
 			});
 		}
 
-		/// <summary>A dialog as the scene holds it: closed (inactive) under the canvas until something opens it.</summary>
+		/// <summary>Gives a list (a ContentBase) its node template N, the row it copies; then may lay out the node's own lists.</summary>
+		public static Component Node<N>(Component list, Action<N> then = null) where N : NodeBase
+		{
+			N node = Create<N>(list.transform, null, 1);
+			if (then != null) then(node);
+			Fill(node);
+			Set(list, "_nodeBase", node);
+			return list;
+		}
+
+		private static int filling;
+
+		/// <summary>
+		/// Fills what a prefab holds beyond single references: each empty serialized array of objects or components gets a
+		/// dozen (or its set length of) elements, the game's own components made as their prefabs would be (each in a holder
+		/// object of its own, since icons show and hide their parent); controls get the image they show; an item dialog
+		/// without an icon to copy gets one.
+		/// </summary>
+		public static void Fill(Component root)
+		{
+			foreach (Component c in root.GetComponentsInChildren<Component>(true))
+			{
+				if (IsEngineType(c.GetType())) continue;
+				for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				{
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						Type e = f.FieldType.GetElementType();
+						Array a = f.GetValue(c) as Array;
+						if (e == null || (a != null && a.Length > 0 && a.GetValue(0) != null) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+						if (e != typeof(GameObject) && !typeof(Component).IsAssignableFrom(e)) continue;
+						if (e.IsAbstract) e = e.Assembly.GetTypes().FirstOrDefault(x => e.IsAssignableFrom(x) && !x.IsAbstract);
+						if (e == null) continue;
+						Array filled = Array.CreateInstance(f.FieldType.GetElementType(), a != null && a.Length > 0 ? a.Length : 12);
+						for (int i = 0; i < filled.Length; i++)
+						{
+							GameObject go = new GameObject(f.Name + i);
+							go.transform.SetParent(c.transform, false);
+							if (e == typeof(GameObject)) filled.SetValue(go, i);
+							else if (IsEngineType(e) || filling >= 2) filled.SetValue(go.AddComponent(e), i);
+							else
+							{
+								filling++;
+								try
+								{
+									filled.SetValue(create.MakeGenericMethod(e).Invoke(null, new object[] { go.transform, null, 1, true }), i);
+									Fill((Component)filled.GetValue(i));
+								}
+								finally { filling--; }
+							}
+						}
+						f.SetValue(c, filled);
+					}
+				}
+				if (c is ObtainItemDialog obtain && (Get<GameObject>(obtain, "iconPrefab") == null || Get<GameObject>(obtain, "iconPrefab").GetComponent<ObtainItemIcon>() == null))
+				{
+					Set(obtain, "iconPrefab", Prefab<ObtainItemIcon>());
+				}
+			}
+			foreach (Selectable control in root.GetComponentsInChildren<Selectable>(true))
+			{
+				if (control.image == null) control.image = control.gameObject.AddComponent<Image>();
+			}
+		}
+
+		private static readonly MethodInfo create = typeof(GameHost).GetMethod("Create");
+
+		private static bool IsEngineType(Type t)
+		{
+			return t.Namespace != null && (t.Namespace.StartsWith("UnityEngine") || t.Namespace == "uTools");
+		}
+
+		/// <summary>
+		/// Links each empty serialized reference of c to the given scene object of its type (as the scene file links its
+		/// dialogs to each other), then wires the rest as Create does, down to depth.
+		/// </summary>
+		private static void Join(Component c, int depth, params Component[] scene)
+		{
+			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(c) != null) continue;
+					Component linked = scene.FirstOrDefault(o => o != c && o.GetType() == f.FieldType);
+					if (linked != null) f.SetValue(c, linked);
+				}
+			}
+			Wire(c, depth);
+		}
+
+		/// <summary>The City scene's objects that its dialogs link to, as they are made.</summary>
+		private static readonly System.Collections.Generic.List<Component> cityObjects = new System.Collections.Generic.List<Component>();
+
+		/// <summary>
+		/// A dialog as the scene holds it: closed (inactive) under the canvas until something opens it, its references
+		/// linked to the scene's objects made so far (see Join); setup adds the rest (the layouts the tests and the game
+		/// reach fill their arrays with Fill).
+		/// </summary>
 		private static T CityDialog<T>(Transform canvas, Action<T> setup = null) where T : Component
 		{
-			return Create<T>(canvas, setup, 1, false);
+			T dialog = Create<T>(canvas, d =>
+			{
+				Join(d, 1, cityObjects.ToArray());
+				if (setup != null) setup(d);
+			}, 0, false);
+			cityObjects.Add(dialog);
+			return dialog;
 		}
 
 		private static void BuildCity()
 		{
+			cityObjects.Clear();
 			new GameObject("EventSystem").AddComponent<EventSystem>();
 			new GameObject("PurchaseManager").AddComponent<PurchaseManager>();
 
@@ -199,15 +310,50 @@ namespace MonsterLife.Start
 			Set(bc, "smokePrefab", smoke);
 
 			// The shared dialogs.
-			ShopDialog sd = CityDialog<ShopDialog>(canvas);
+			BuildingUI bu = CityAdd<BuildingUI>(canvas, "BuildingUI");
+			cityObjects.AddRange(new Component[] { bc, cc, bu });
+			ShopDialog sd = CityDialog<ShopDialog>(canvas, ShopLayout);
+			ObtainItemDialog oid = CityDialog<ObtainItemDialog>(canvas, Fill);
 			ItemDetailDialog idd = CityDialog<ItemDetailDialog>(canvas);
-			UnitDetailDialog udd = CityDialog<UnitDetailDialog>(canvas);
-			UnitCatalogDialog ucd = CityDialog<UnitCatalogDialog>(canvas, d => Set(d, "udd", udd));
+			UnitDetailDialog udd = Create<UnitDetailDialog>(canvas, d =>
+			{
+				// The unit's page and the dialogs it opens (evolution, lessons, dojo, equipment, weapon) linked to it and the city.
+				Join(d, 1, bc, bu, sd, idd);
+				foreach (string dialog in new[] { "ed", "lcd", "sud", "dd", "dcd", "lcad", "fld", "eud", "dad", "lpd" }) Join(Get<Component>(d, dialog), 1, d, bc, bu, sd, idd);
+				Fill(d);
+				Set(d, "unitIconPrefab", Prefab<CityMonsterIcon>(null, true));
+				Set(d, "armsIconPrefab", Prefab<CityItemIcon>());
+				Set(d, "lessonIconPrefab", Prefab<LessonIcon>());
+				Set(Get<DojoDialog>(d, "dd"), "iconPrefab", Prefab<DojoIcon>());
+				Set(Get<EquipUnitDialog>(d, "eud"), "monsterIconPrefab", Prefab<CityMonsterIcon>(null, true));
+				Set(Get<LessonProductionDialog>(d, "lpd"), "iconPrefab", Prefab<Image>());
+			}, 0, false);
+			cityObjects.Add(udd);
+			UnitCatalogDialog ucd = CityDialog<UnitCatalogDialog>(canvas, d =>
+			{
+				Fill(d);
+				Set(d, "iconPrefab", Prefab<CityMonsterIcon>(null, true));
+				Get<Dropdown>(Get<CityMonsterSort>(d, "cityMonsterSort"), "dropdown").options = Enum.GetNames(typeof(MonsterSortType)).Select(n => new Dropdown.OptionData { text = n }).ToList();
+			});
 			TutorialDialog td = CityDialog<TutorialDialog>(canvas);
-			UnitStressRecoverDialog ur = CityDialog<UnitStressRecoverDialog>(canvas, d => Set(d, "buildingCreator", bc));
+			UnitStressRecoverDialog ur = CityDialog<UnitStressRecoverDialog>(canvas, d =>
+			{
+				Fill(d);
+				Set(d, "iconPrefab", Prefab<CityMonsterIcon>(null, true));
+			});
+			// The item box (the home menu opens it) shares the stress recovery with the city.
+			ItemDialog itemDialog = Create<ItemDialog>(canvas, d =>
+			{
+				Join(d, 1, cityObjects.ToArray());
+				Fill(d);
+				Set(d, "_itemIcon", Prefab<ItemIcon>().GetComponent<ItemIcon>());
+				Set(ur, "itemDialog", d);
+			}, 0, false);
+			cityObjects.Add(itemDialog);
+			Set(udd, "ucd", ucd);
+			Set(udd, "itemDialog", itemDialog);
 
 			// The building menu under a selected building, and the dialogs its buttons open.
-			BuildingUI bu = CityAdd<BuildingUI>(canvas, "BuildingUI");
 			Set(bc, "bm", bu);
 			GameObject[] buttons = new GameObject[6];
 			Image[] buttonColors = new Image[6];
@@ -230,45 +376,34 @@ namespace MonsterLife.Start
 			Set(bu, "td", td);
 			Set(bu, "ucd", ucd);
 			Set(bu, "udd", udd);
-			Set(bu, "bld", CityDialog<BuildingLevelUpDialog>(canvas, d => Set(d, "sd", sd)));
-			Set(bu, "bsd", CityDialog<BuildingSaleDialog>(canvas, d => Set(d, "sd", sd)));
-			Set(bu, "sap", CityDialog<SkipActionDialog>(canvas, d => Set(d, "sd", sd)));
-			Set(bu, "fcd", CityDialog<FastConstructDialog>(canvas, d => Set(d, "sd", sd)));
+			// (CityDialog links each one's shop, building menu, creator and item detail to the scene's.)
+			Set(bu, "bld", CityDialog<BuildingLevelUpDialog>(canvas));
+			Set(bu, "bsd", CityDialog<BuildingSaleDialog>(canvas));
+			Set(bu, "sap", CityDialog<SkipActionDialog>(canvas));
+			Set(bu, "fcd", CityDialog<FastConstructDialog>(canvas));
 			Set(bu, "sud", CityDialog<SelectUnitDialog>(canvas, d =>
 			{
-				Set(d, "bu", bu);
 				// This scene's unit choice has no sort panel.
 				UnityEngine.Object.DestroyImmediate(Get<CityMonsterSort>(d, "cityMonsterSort").gameObject);
 				Set(d, "cityMonsterSort", null);
-				Set(d, "iconPrefab", CityIconPrefab<CityMonsterIcon>(true));
+				Set(d, "iconPrefab", Prefab<CityMonsterIcon>(null, true));
 			}));
-			Set(bu, "bmd", CityDialog<BuildingMenuDialog>(canvas, d =>
-			{
-				Set(d, "bu", bu);
-				Set(d, "bc", bc);
-				Set(d, "sd", sd);
-				Set(d, "iconPrefab", CityIconPrefab<BuildingMenuIcon>());
-			}));
-			Set(bu, "bd", CityDialog<BlacksmithDialog>(canvas, d =>
-			{
-				Set(d, "bu", bu);
-				Set(d, "bc", bc);
-				Set(d, "sd", sd);
-				Set(d, "idd", idd);
-				Set(d, "iconPrefab", CityIconPrefab<BlacksmithIcon>());
-			}));
+			Set(bu, "bmd", CityDialog<BuildingMenuDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BuildingMenuIcon>())));
+			Set(bu, "bd", CityDialog<BlacksmithDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BlacksmithIcon>())));
 			Set(bu, "dd", CityDialog<DojoDialog>(canvas));
-			Set(bu, "std", CityDialog<SummonDialog>(canvas));
-			Set(bu, "oid", CityDialog<ObtainItemDialog>(canvas));
-			Set(bu, "slp", CityDialog<SkipLessonDialog>(canvas));
+			Set(bu, "std", CityDialog<SummonDialog>(canvas, d =>
+			{
+				SummonAnimation sa = Get<SummonAnimation>(d, "sa");
+				Set(sa, "oii", Create<ObtainItemIcon>(sa.transform));
+				Set(sa, "sd", d);
+				Fill(d);
+				Set(Get<CheckSummonBonus>(d, "csb"), "sd", d);
+			}));
+			Set(bu, "oid", oid);
+			Set(bu, "slp", CityDialog<SkipLessonDialog>(canvas, Fill));
 
 			// The build list (the header's build button opens it).
-			CityDialog<BuildingDialog>(canvas, d =>
-			{
-				d.bc = bc;
-				Set(d, "sd", sd);
-				Set(d, "iconPrefab", CityIconPrefab<BuildingIcon>());
-			});
+			CityDialog<BuildingDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BuildingIcon>()));
 
 			// Touch on the island.
 			CityTouchManager touch = CityAdd<CityTouchManager>(canvas, "CityTouchManager");
@@ -307,8 +442,119 @@ namespace MonsterLife.Start
 			Set(cdm, "erd", CityDialog<ExtraReadyDialog>(canvas));
 			Set(cdm, "smd", CityDialog<SurvivalMapDialog>(canvas));
 			Set(cdm, "pd", CityDialog<PvpDialog>(canvas));
-			Set(cdm, "rld", CityDialog<RewardLoginDialog>(canvas));
+			RewardLoginDialog rld = CityDialog<RewardLoginDialog>(canvas, d =>
+			{
+				Fill(d);
+				Node<RewardLoginNode>(Get<RewardLoginContent>(d, "_rewardLoginContent"));
+				Node<RewardLoginNode>(Get<RewardLoginContent>(d, "_rewardLoginContentStartDash"));
+			});
+			Set(cdm, "rld", rld);
 			Set(cdm, "htd", CityDialog<HorTopDialog>(canvas));
+
+			// The home menu and what it opens: achievements, the present box (with its badge).
+			MenuAnimation ma = CityAdd<MenuAnimation>(canvas, "Menu");
+			Wire(ma, 0);
+			CityDialog<AchieveDialog>(canvas, d =>
+			{
+				Set(d, "_content", Enum.GetValues(typeof(AchieveType)).Cast<AchieveType>().Select(type =>
+					(AchieveContent)Node<AchieveNode>(Create<AchieveContent>(d.transform, c => Set(c, "_type", type), 0),
+						n => Node<AchieveRewardNode>(Get<AchieveRewardContent>(n, "_achieveRewardContent")))).ToArray());
+				Fill(d);
+			});
+			CityDialog<PresentBoxDialog>(canvas, d =>
+			{
+				Set(d, "_content", new[]
+				{
+					(PresentBoxContent)Node<PresentBoxNode>(Create<PresentBoxContent>(d.transform, null, 0),
+						n => Node<PresentBoxRewardNode>(Get<PresentBoxRewardContent>(n, "_presentBoxRewardContent"))),
+				});
+				Fill(d);
+			});
+			Create<PresentUINotice>(ma.transform, null, 0);
+
+			// The tutorials: each switches itself off unless the user's tutorialProgress is its part.
+			cameraObject.AddComponent<uTools.uTweenPosition>().enabled = false;
+			NameInputDialog nid = CityDialog<NameInputDialog>(canvas);
+			Create<TutorialManagerCity1>(canvas, t =>
+			{
+				Tutorial(t, cc, bc, 5, CityTutorialTexts);
+				Set(t, "nid", nid);
+				Set(t, "ma", ma);
+			}, 0);
+			Create<TutorialManagerCity2>(canvas, t =>
+			{
+				Tutorial(t, cc, bc, 1, CityTutorial2Texts);
+				Set(t, "rld", rld);
+			}, 0);
 		}
+
+		/// <summary>The shop as its prefab holds it: one scroll per tab (ShopType = tab + 1), the currency nodes and icons.</summary>
+		private static void ShopLayout(ShopDialog sd)
+		{
+			Set(sd, "_shopScroll", Enumerable.Range(1, 7).Select(type => Create<ShopScroll>(sd.transform, s =>
+			{
+				Set(s, "_shopType", (ShopType)type);
+				// The level lock text sits on the cover that hides a locked item.
+				ShopIcon icon = Get<ShopIcon>(s, "_shopIcon");
+				icon.unlock.transform.SetParent(CityChild(icon.transform, "Lock").transform, false);
+			})).ToArray());
+			Set(sd, "shopBuyTypeIconList", new Sprite[6]);
+			Fill(sd);
+		}
+
+		/// <summary>
+		/// A city tutorial's serialized fields: the camera (which tweens to what it shows), the island, the dim back with its
+		/// places, and the prefab of its speaking parts (one TutorialParts per text, in the order its steps show them).
+		/// </summary>
+		private static void Tutorial(TutorialManagerBase t, CityCamera cc, BuildingCreator bc, int backPlaces, string[][] texts)
+		{
+			Set(t, "cc", cc);
+			Set(t, "bc", bc);
+			Set(t, "backPos", new Vector2[backPlaces]);
+			Set(t, "wtso", CityAdd<WorldToScreenObject>(t.transform, "Arrow"));
+			Get<GameObject>(t, "back").SetActive(false);
+			Get<GameObject>(t, "uiCover").SetActive(false);
+			Type faseType = typeof(TutorialParts).GetNestedType("TutorialFase", BindingFlags.NonPublic);
+			Set(t, "tutorialObject", Engine.AddPrefab("Host/City/" + t.GetType().Name + "/Parts", go =>
+			{
+				foreach (string[] text in texts)
+				{
+					TutorialParts parts = CityAdd<TutorialParts>(go.transform, "TutorialParts");
+					Wire(parts, 1);
+					Array fase = Array.CreateInstance(faseType, 1);
+					object phase = Activator.CreateInstance(faseType);
+					faseType.GetField("texts").SetValue(phase, text[0]);
+					faseType.GetField("textsEn").SetValue(phase, text[1]);
+					fase.SetValue(phase, 0);
+					Set(parts, "fase", fase);
+					parts.gameObject.SetActive(false);
+				}
+			}));
+		}
+
+		// What the tutorials' parts say (the steps' own descriptions, in Japanese and English).
+		private static readonly string[][] CityTutorialTexts =
+		{
+			new[] { "特設ユニット説明", "About your first monsters." },
+			new[] { "隅田川ファームの説明を行います。", "Let me show you the farm." },
+			new[] { "画面をタップしてください", "Tap the screen." },
+			new[] { "解説", "Look at your island." },
+			new[] { "隅田川ファームにタップ", "Tap the farm." },
+			new[] { "隅田川ファームにタップしてください", "Please tap the farm." },
+			new[] { "横スワイプしてください", "Swipe sideways." },
+			new[] { "隅田川ファームの作業が終わりました", "The farm's work is done." },
+			new[] { "隅田川ファームの横にあるバーの色が緑から赤に変わったら、アイテムが再び成長可能。", "When the bar beside the farm turns from green to red, it can grow items again." },
+			new[] { "達成報酬", "Achievements give rewards." },
+			new[] { "かけらを集めて合成", "Collect shards to combine them into a monster." },
+			new[] { "遺跡説明", "The ruins: summon monsters here." },
+			new[] { "クエストへ", "Off to a quest." },
+		};
+
+		private static readonly string[][] CityTutorial2Texts =
+		{
+			new[] { "遺跡説明", "The ruins give a bonus summon." },
+			new[] { "UR被り説明", "A monster you already have comes as its shards." },
+			new[] { "HP説明", "Life is used by quests and comes back with time." },
+		};
 	}
 }

@@ -63,6 +63,7 @@ namespace MonsterLife.Stubs
 			byte[] bytes = Encoding.UTF8.GetBytes(listing ?? string.Empty);
 			context.Response.StatusCode = listing == null ? 404 : 200;
 			context.Response.ContentType = "text/plain; charset=utf-8";
+			context.Response.ContentLength64 = bytes.Length;
 			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 			context.Response.Close();
 		}

@@ -222,6 +222,13 @@ namespace MonsterLife.Stubs
 			{
 				CityPay(user, BuyCoin, (int)menu["price"], 0, 0);
 			}
+			if ((int)menu["buildingType"] == 5 && value2 != 2)
+			{
+				// The ability item (a tblItem row) to be learnt leaves the free stock now; taking one off (2) gives it back at the end.
+				JObject ability = CityTable(user, "tblItem").Cast<JObject>().FirstOrDefault(i => (int)i["id"] == value && (int)i["mstType"] == 6);
+				if (ability == null || (int)ability["volumeCurrent"] < 1) throw new RefusedException("E402", "no free ability item");
+				ability["volumeCurrent"] = (int)ability["volumeCurrent"] - 1;
+			}
 			CityStartMenu(building, menu, value, value2);
 			JArray unitList = new JArray();
 			foreach (JObject unit in units)
@@ -263,11 +270,19 @@ namespace MonsterLife.Stubs
 					tblUser["coin"] = (int)tblUser["coin"] + value;
 					break;
 				case 5:
-					// The dojo teaches the ability item (buildingMenuValue) in the unit's first free slot.
+					// The dojo teaches the ability item (buildingMenuValue) in the unit's first free slot, or with
+					// buildingMenuValue2 2 takes it off the unit and back into the free stock.
+					bool remove = (int?)building["buildingMenuValue2"] == 2;
 					foreach (JObject unit in units)
 					{
-						string slot = new[] { "abilityId1", "abilityId2", "abilityId3" }.FirstOrDefault(s => ((int?)unit[s] ?? 0) == 0);
-						if (slot != null) unit[slot] = building["buildingMenuValue"];
+						string slot = new[] { "abilityId1", "abilityId2", "abilityId3" }.FirstOrDefault(s => ((int?)unit[s] ?? 0) == (remove ? (int)building["buildingMenuValue"] : 0));
+						if (slot != null) unit[slot] = remove ? 0 : (int)building["buildingMenuValue"];
+					}
+					JObject learnt = CityTable(user, "tblItem").Cast<JObject>().FirstOrDefault(i => (int)i["id"] == (int)building["buildingMenuValue"]);
+					if (remove && learnt != null)
+					{
+						learnt["volumeCurrent"] = (int)learnt["volumeCurrent"] + 1;
+						itemList.Add(learnt.DeepClone());
 					}
 					break;
 				case 6:

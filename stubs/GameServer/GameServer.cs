@@ -118,6 +118,7 @@ namespace MonsterLife.Stubs
 						request.User = request.GenerateId != null && users.TryGetValue(request.GenerateId, out JObject user) ? user : null;
 						result = handler(request) ?? new JObject();
 						if (result["status"] == null) result["status"] = true;
+						TutorialStep(request.User, product, result);
 					}
 					catch (RefusedException e)
 					{
@@ -141,6 +142,7 @@ namespace MonsterLife.Stubs
 			{
 				context.Response.StatusCode = code;
 				context.Response.ContentType = "application/json; charset=utf-8";
+				context.Response.ContentLength64 = bytes.Length;
 				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 				context.Response.Close();
 			}

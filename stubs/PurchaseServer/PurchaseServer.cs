@@ -69,6 +69,7 @@ namespace MonsterLife.Stubs
 			bool credited = gameServer.CreditPurchase(generateId, productId, orderId);
 			byte[] bytes = Encoding.UTF8.GetBytes("{\"status\":" + (credited ? "true" : "false") + "}");
 			context.Response.ContentType = "application/json; charset=utf-8";
+			context.Response.ContentLength64 = bytes.Length;
 			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 			context.Response.Close();
 		}

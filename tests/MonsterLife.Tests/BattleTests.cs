@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using MonsterLife.Start;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace MonsterLife.Tests
@@ -96,6 +97,29 @@ namespace MonsterLife.Tests
 			Assert.True(Banner(bm, "timeUp").activeSelf);
 			Assert.False(Banner(bm, "clear").activeSelf);
 			Assert.True(Engine.RunUntil(() => Server.Calls.Contains("Cytevel/QuestFailure"), 200));
+		}
+
+		[Fact]
+		public void TheTutorialQuestPausesTheBattleToExplainTheAutoBattleWhenTheFirstGaugeFills()
+		{
+			CityDataManager.User.tutorialProgress = 9;
+			BattleManagerQuest bm = StartBattle();
+			TutorialParts part = GameHost.Get<TutorialParts[]>(GameHost.Get<TutorialManagerQuest>(bm, "tmq"), "tps")[0];
+			// The battle waits under the tutorial's boss info until it is tapped away.
+			Assert.Equal(0f, Time.timeScale);
+			GameObject.Find(GameHost.Get<GameObject>(bm, "tutorialUIPrefab").name + "(Clone)").GetComponent<Button>().onClick.Invoke();
+			Assert.Equal(1f, Time.timeScale);
+
+			GameHost.Set(bm.PlayerMonster[0], "skillCur", 99.9f);
+			Assert.True(Engine.RunUntil(() => part.gameObject.activeSelf, 600));
+			Assert.Equal(1, TutorialManagerBase.tutorialIdx);
+			Assert.Equal(0f, Time.timeScale);
+			// A tap shows the whole text, the next ends the part and the battle goes on.
+			part.GetComponent<Button>().onClick.Invoke();
+			part.GetComponent<Button>().onClick.Invoke();
+			Assert.Equal(2, TutorialManagerBase.tutorialIdx);
+			Assert.False(part.gameObject.activeSelf);
+			Assert.Equal(1f, Time.timeScale);
 		}
 
 		/// <summary>A normal attack landing on target (its animation's AttackAction event); returns the damage taken.</summary>

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
-using JALNEDOR;
 using MonsterLife.Start;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -16,49 +13,17 @@ namespace MonsterLife.Tests
 	/// <summary>The city (jobs 6, 7, 8): laid out from the user's buildings; build, move, finish, level up, sell, clear, skip; facility work.</summary>
 	public class CityTests : GameTest
 	{
-		private JObject user;
-		private BuildingCreator bc;
-		private BuildingUI bu;
+		private static BuildingCreator bc => Object.FindObjectOfType<BuildingCreator>();
 
-		/// <summary>
-		/// Registers a user on the server, lets the test change its tables, then starts the game as that returning user:
-		/// the title logs in, downloads every table and loads the City scene.
-		/// </summary>
-		private void EnterCity(Action<JObject> prepare = null)
-		{
-			using (HttpClient client = new HttpClient())
-			{
-				HttpResponseMessage answer = client.PostAsync(Server.Url + "MonsterLifeWeb/rest/server/main/Evvibex/RegisterUser", new FormUrlEncodedContent(new Dictionary<string, string>())).Result;
-				UserStatus.GenerateId = (string)JObject.Parse(answer.Content.ReadAsStringAsync().Result)["generateId"];
-			}
-			user = Server.UserTables(UserStatus.GenerateId);
-			if (prepare != null) prepare(user);
-			Engine.Start();
-			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<TitleManager>() != null, 300));
-			Engine.Frame();
-			Object.FindObjectOfType<TitleManager>().ClickButton();
-			Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("City").isLoaded && Object.FindObjectOfType<CityDataManager>() != null, 3000));
-			Engine.Frame();
-			bc = Object.FindObjectOfType<BuildingCreator>();
-			bu = Object.FindObjectOfType<BuildingUI>();
-		}
+		private static BuildingUI bu => Object.FindObjectOfType<BuildingUI>();
 
-		private JArray Table(string name) { return (JArray)user[name]; }
+		private JArray Table(string name) { return (JArray)User[name]; }
 
 		private JObject Row(string table, int id) { return Table(table).Cast<JObject>().First(r => (int)r["id"] == id); }
 
-		private T Dialog<T>(string field) where T : Component { return GameHost.Get<T>(bu, field); }
+		private static T MenuDialog<T>(string field) where T : Component { return GameHost.Get<T>(bu, field); }
 
 		private static MstBuildingDto Level1(BuildingType type) { return CityDataManager.BuildingLevel1((int)type); }
-
-		/// <summary>Runs frames until the server has answered the product and the game has taken the answer in.</summary>
-		private void Call(string product, Action tap)
-		{
-			int before = Server.Calls.Count(c => c.EndsWith("/" + product));
-			tap();
-			Assert.True(Engine.RunUntil(() => Server.Calls.Count(c => c.EndsWith("/" + product)) > before, 300), product + " not sent");
-			Engine.Run(0.2f);
-		}
 
 		/// <summary>Builds a building of the type through the build list and the creator's OK button; answers it once placed.</summary>
 		private BuildingBase Build(BuildingType type)
@@ -102,14 +67,14 @@ namespace MonsterLife.Tests
 			Assert.Single(bc.LoadBuildingFromType(BuildingType.House));
 			Assert.Equal("Mika", GameObject.Find("Name").GetComponent<UnityEngine.UI.Text>().text);
 			Assert.Equal("Lv.\n1", GameObject.Find("Level").GetComponent<UnityEngine.UI.Text>().text);
-			Assert.StartsWith(user["tblUser"]["life"] + "/", GameObject.Find("Life").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.StartsWith(User["tblUser"]["life"] + "/", GameObject.Find("Life").GetComponent<UnityEngine.UI.Text>().text);
 		}
 
 		[Fact]
 		public void BuildingPaysAndPlacesItThenMovingAndFinishingIt()
 		{
 			EnterCity();
-			int coin = (int)user["tblUser"]["coin"];
+			int coin = (int)User["tblUser"]["coin"];
 			MstBuildingDto bed = Level1(BuildingType.Bed);
 
 			BuildingBase building = Build(BuildingType.Bed);
@@ -118,7 +83,7 @@ namespace MonsterLife.Tests
 			Assert.Equal(bed.id, (int)row["buildingId"]);
 			Assert.Equal(0, (int)row["buildingState"]);
 			Assert.Equal(coin - bed.buyPrice, CityDataManager.User.coin);
-			Assert.Equal(coin - bed.buyPrice, (int)user["tblUser"]["coin"]);
+			Assert.Equal(coin - bed.buyPrice, (int)User["tblUser"]["coin"]);
 			Assert.Equal(building.transform.localPosition.x, (float)(double)row["positionX"]);
 
 			Later(bed.buildTime + 1);
@@ -140,13 +105,13 @@ namespace MonsterLife.Tests
 			EnterCity(u => u["tblUser"]["level"] = 3);
 			BuildingBase building = bc.LoadBuildingFromType(BuildingType.Food).First();
 			MstBuildingDto next = CityDataManager.BuildingLevelUp(building.mst);
-			int coin = (int)user["tblUser"]["coin"];
+			int coin = (int)User["tblUser"]["coin"];
 			JObject material = Table("tblItem").Cast<JObject>().First(i => (int)i["mstType"] == 2 && (int)i["mstId"] == next.needItemId);
 			int materials = (int)material["volumeCurrent"];
 
 			bu.TouchBuilding(building);
 			bu.TouchLevelUp();
-			Call("LevelUpBuilding", Dialog<BuildingLevelUpDialog>("bld").LevelUp);
+			Call("LevelUpBuilding", MenuDialog<BuildingLevelUpDialog>("bld").LevelUp);
 
 			JObject row = Row("tblBuilding", building.Tbl.id);
 			Assert.Equal(next.id, (int)row["buildingId"]);
@@ -168,15 +133,15 @@ namespace MonsterLife.Tests
 
 			bu.TouchBuilding(building);
 			bu.TouchSale();
-			Call("StartSaleBuilding", Dialog<BuildingSaleDialog>("bsd").Sale);
+			Call("StartSaleBuilding", MenuDialog<BuildingSaleDialog>("bsd").Sale);
 			Assert.Equal(3, (int)Row("tblBuilding", id)["buildingState"]);
-			int coin = (int)user["tblUser"]["coin"];
-			int jewel = (int)user["tblUser"]["jewel"];
+			int coin = (int)User["tblUser"]["coin"];
+			int jewel = (int)User["tblUser"]["jewel"];
 
 			bu.TouchBuilding(building);
 			bu.TouchSkipBuild();
-			Call("SkipSaleBuilding", Dialog<FastConstructDialog>("fcd").DoFast);
-			Assert.True(jewel > (int)user["tblUser"]["jewel"]);
+			Call("SkipSaleBuilding", MenuDialog<FastConstructDialog>("fcd").DoFast);
+			Assert.True(jewel > (int)User["tblUser"]["jewel"]);
 			Call("FinishSaleBuilding", building.TouchBuilding);
 
 			Assert.DoesNotContain(Table("tblBuilding"), r => (int)r["id"] == id);
@@ -195,10 +160,10 @@ namespace MonsterLife.Tests
 			});
 			BuildingBase second = bc.LoadBuildingFromType(BuildingType.ExtensionLv2).First();
 			BuildingBase first = bc.LoadBuildingFromType(BuildingType.ExtensionLv1).First();
-			user["tblUser"]["coin"] = -first.mst.salePrice;
+			User["tblUser"]["coin"] = -first.mst.salePrice;
 			Later(0);
 
-			BuildingSaleDialog sale = Dialog<BuildingSaleDialog>("bsd");
+			BuildingSaleDialog sale = MenuDialog<BuildingSaleDialog>("bsd");
 			bu.TouchBuilding(second);
 			bu.TouchSale();
 			Assert.True(GameHost.Get<GameObject>(sale, "buttonCover").activeSelf);
@@ -226,8 +191,8 @@ namespace MonsterLife.Tests
 
 			bu.TouchBuilding(mine);
 			bu.TouchAction();
-			Dialog<BuildingMenuDialog>("bmd").ClickIcon(menu);
-			SelectUnitDialog select = Dialog<SelectUnitDialog>("sud");
+			MenuDialog<BuildingMenuDialog>("bmd").ClickIcon(menu);
+			SelectUnitDialog select = MenuDialog<SelectUnitDialog>("sud");
 			CityMonsterIcon icon = GameHost.Get<CityMonsterIcon[]>(select, "cmis").First(i => i.unitId == unit.unitId);
 			typeof(CityMonsterIcon).GetMethod("ClickIcon", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(icon, null);
 			Call("StartMultiBuildingMenu", select.ClickExecute);
@@ -238,7 +203,7 @@ namespace MonsterLife.Tests
 			Assert.Equal(mine.Tbl.id, (int)Row("tblUnit", unit.id)["buildingId"]);
 			Assert.Equal(mine.Tbl.id, CityDataManager.LoadTblUnitFromId(unit.id).buildingId);
 			Assert.True(mine.isAction);
-			int coin = (int)user["tblUser"]["coin"];
+			int coin = (int)User["tblUser"]["coin"];
 
 			Later(menu.time + 1);
 			Engine.Run(0.2f);
@@ -255,18 +220,19 @@ namespace MonsterLife.Tests
 		{
 			EnterCity(u => u["tblUser"]["jewel"] = 1000);
 			BuildingBase building = Build(BuildingType.Bed);
-			FastConstructDialog fast = Dialog<FastConstructDialog>("fcd");
+			FastConstructDialog fast = MenuDialog<FastConstructDialog>("fcd");
 			int need = (int)(building.mst.buildTime / Define.TIME_PER_JEWEL) + 1;
+			int jewel = CityDataManager.User.jewel;
 
 			bu.TouchBuilding(building);
 			bu.TouchSkipBuild();
 			Call("SkipBuild", fast.DoFast);
-			Assert.InRange(1000 - CityDataManager.User.jewel, need - 1, need);
+			Assert.InRange(jewel - CityDataManager.User.jewel, need - 1, need);
 			Call("FinishBuild", building.TouchBuilding);
 			Assert.Equal(1, (int)Row("tblBuilding", building.Tbl.id)["buildingState"]);
 
 			BuildingBase poor = Build(BuildingType.TrainingCenter);
-			user["tblUser"]["jewel"] = 0;
+			User["tblUser"]["jewel"] = 0;
 			Later(0);
 			bu.TouchBuilding(poor);
 			bu.TouchSkipBuild();

@@ -1,10 +1,14 @@
 using System;
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 using System.IO;
+using JALNEDOR;
 using MonsterLife.Start;
 using MonsterLife.Stubs;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -18,11 +22,17 @@ namespace MonsterLife.Tests
 		protected readonly AssetServer Assets = new AssetServer();
 		private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "monsterlife-test-" + Guid.NewGuid().ToString("N"));
 
+		/// <summary>The tables of the user EnterCity registered, as the server keeps them.</summary>
+		protected JObject User;
+
 		protected GameTest()
 		{
 			Engine.Reset();
 			// A new start of the app: the game's statics that outlive scenes begin as a fresh process has them.
 			CityDataManager.open = CityDataManager.Open.None;
+			CityDataManager.tblDeck = null;
+			CityDataManager.tblHor = null;
+			HorSearchDialog.horDeckDtoList = null;
 			TutorialManagerBase.isTutorial = false;
 			Environment.SetEnvironmentVariable("MONSTERLIFE_DATA", dataFolder);
 			Server = new GameServer();
@@ -34,16 +44,125 @@ namespace MonsterLife.Tests
 
 		public void Dispose()
 		{
-			// The game keeps its scene queue in a static list: let the loader finish so the next test starts clean.
-			IList sceneStack = (IList)typeof(MainManager).GetField("_sceneStackList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			Engine.RunUntil(() => sceneStack.Count == 0, 600);
-			sceneStack.Clear();
-			// Likewise the server-call queue: a request left failed would hold up the next test's.
-			((IList)typeof(Service).GetField("_stackList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-			Engine.Reset();
+			Quit();
 			Server.Dispose();
 			Assets.Dispose();
 			if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
+		}
+
+		/// <summary>Ends the app: every object goes, and the game's static queues are left empty as a new process finds them.</summary>
+		private static void Quit()
+		{
+			// The game keeps its scene queue in a static list: let the loader finish so the next start is clean.
+			IList sceneStack = (IList)typeof(MainManager).GetField("_sceneStackList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			Engine.RunUntil(() => sceneStack.Count == 0, 600);
+			sceneStack.Clear();
+			// Likewise the server-call queue: a request left failed would hold up the next one.
+			ServiceQueue.Clear();
+			Engine.Reset();
+		}
+
+		private static IList ServiceQueue
+		{
+			get { return (IList)typeof(Service).GetField("_stackList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
+		}
+
+		/// <summary>
+		/// Registers a user through UserService; prepare may change its server tables, in which the user stands past the
+		/// tutorial (tutorialProgress 11) unless prepare says otherwise. Answers its generateId.
+		/// </summary>
+		protected string Register(Action<JObject> prepare = null)
+		{
+			string id = null;
+			UserService.RegisterUser(u => id = u.generateId, null);
+			Assert.True(Engine.RunUntil(() => id != null, 300));
+			JObject tables = Server.UserTables(id);
+			tables["tblUser"]["tutorialProgress"] = 11;
+			prepare?.Invoke(tables);
+			return id;
+		}
+
+		/// <summary>
+		/// Registers a user (see Register), then starts the game as that returning user: the title logs in on its tap,
+		/// downloads every table and loads the City scene, whose calls on entering are answered.
+		/// </summary>
+		protected void EnterCity(Action<JObject> prepare = null)
+		{
+			UserStatus.GenerateId = Register(prepare);
+			User = Server.UserTables(UserStatus.GenerateId);
+			StartGame();
+		}
+
+		/// <summary>Starts the app again on the same device as the same user, and enters the city.</summary>
+		protected void RestartIntoCity()
+		{
+			Quit();
+			GameHost.Setup();
+			StartGame();
+		}
+
+		private void StartGame()
+		{
+			Engine.Start();
+			Assert.True(Engine.RunUntil(() => TitleManager.Inatance != null && UnityEngine.Object.FindObjectOfType<TitleManager>() == TitleManager.Inatance, 300));
+			TitleManager.Inatance.ClickButton();
+			Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("City").isLoaded && UnityEngine.Object.FindObjectOfType<CityDataManager>() != null, 3000), string.Join(" ", Server.Calls));
+			// The calls the city makes on entering (login rewards, badges) are answered.
+			Assert.True(Engine.RunUntil(() => ServiceQueue.Count == 0, 300));
+			Engine.Frame();
+		}
+
+		/// <summary>Taps (calls tap), then runs frames until the server has answered the product and the game has taken the answer in.</summary>
+		protected void Call(string product, Action tap)
+		{
+			int before = Server.Calls.Count(c => c.EndsWith("/" + product));
+			tap();
+			Assert.True(Engine.RunUntil(() => Server.Calls.Count(c => c.EndsWith("/" + product)) > before
+				&& (ServiceQueue.Count == 0 || UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>() != null), 300), product + " not answered");
+			Engine.Run(0.2f);
+		}
+
+		/// <summary>The City scene's object of type T, open or closed (one the canvas holds itself before one a dialog holds).</summary>
+		protected static T InCity<T>() where T : Component
+		{
+			Transform canvas = GameObject.Find("CityCanvas").transform;
+			return canvas.GetComponentsInChildren<T>(true).OrderBy(c => c.transform.parent == canvas ? 0 : 1).First();
+		}
+
+		/// <summary>
+		/// A dialog the scene does not hold, made as its prefab would hold it (references wired to the depth given, arrays
+		/// filled), closed under the city canvas unless active; setup adds what Fill cannot know.
+		/// </summary>
+		protected static T Dialog<T>(Action<T> setup = null, bool active = false, int depth = 2) where T : Component
+		{
+			GameObject canvas = GameObject.Find("CityCanvas");
+			return GameHost.Create<T>(canvas == null ? null : canvas.transform, d => { Fill(d); setup?.Invoke(d); }, depth, active);
+		}
+
+		/// <summary>A prefab holding T, to be copied (GameHost.Prefab).</summary>
+		protected static GameObject Prefab<T>(Action<T> setup = null, bool onChild = false) where T : Component
+		{
+			return GameHost.Prefab(setup, onChild);
+		}
+
+		/// <summary>Gives a list its node template (GameHost.Node).</summary>
+		protected static Component Node<N>(Component list, Action<N> then = null) where N : NodeBase
+		{
+			return GameHost.Node(list, then);
+		}
+
+		/// <summary>Fills a made object's arrays and controls as its prefab would (GameHost.Fill).</summary>
+		protected static void Fill(Component root)
+		{
+			GameHost.Fill(root);
+		}
+
+		private static readonly JObject data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameServerData.json")));
+
+		/// <summary>A master table of the server's data file.</summary>
+		protected static JArray Master(string table)
+		{
+			return (JArray)data["master"][table];
 		}
 	}
 }

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Reflection;
-using JALNEDOR;
 using MonsterLife.Start;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -17,73 +14,17 @@ namespace MonsterLife.Tests
 	/// <summary>Lessons, orders, the home dialogs and the tutorials (jobs 9 to 12).</summary>
 	public class HomeTests : GameTest
 	{
-		private JObject user;
-		private BuildingUI bu;
-		private Transform canvas;
+		private static BuildingUI bu => Object.FindObjectOfType<BuildingUI>();
 
-		/// <summary>Registers a user, lets the test change its tables, then enters the city as that returning user.</summary>
-		private void EnterCity(Action<JObject> prepare = null)
-		{
-			using (HttpClient client = new HttpClient())
-			{
-				HttpResponseMessage answer = client.PostAsync(Server.Url + "MonsterLifeWeb/rest/server/main/Evvibex/RegisterUser", new FormUrlEncodedContent(new Dictionary<string, string>())).Result;
-				UserStatus.GenerateId = (string)JObject.Parse(answer.Content.ReadAsStringAsync().Result)["generateId"];
-			}
-			user = Server.UserTables(UserStatus.GenerateId);
-			if (prepare != null) prepare(user);
-			Engine.Start();
-			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<TitleManager>() != null, 300));
-			Engine.Frame();
-			Object.FindObjectOfType<TitleManager>().ClickButton();
-			Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("City").isLoaded && Object.FindObjectOfType<CityDataManager>() != null, 3000), string.Join(" ", Server.Calls));
-			Engine.Frame();
-			bu = Object.FindObjectOfType<BuildingUI>();
-			canvas = GameObject.Find("CityCanvas").transform;
-		}
+		private JObject TblUser { get { return (JObject)User["tblUser"]; } }
 
-		private JObject TblUser { get { return (JObject)user["tblUser"]; } }
-
-		private IEnumerable<JObject> Table(string name) { return ((JArray)user[name]).Cast<JObject>(); }
+		private IEnumerable<JObject> Table(string name) { return ((JArray)User[name]).Cast<JObject>(); }
 
 		private JObject Item(int mstId) { return Table("tblItem").FirstOrDefault(i => (int)i["mstType"] == 2 && (int)i["mstId"] == mstId); }
 
 		private static JObject ItemRow(int id, int mstId, int volume)
 		{
 			return new JObject { ["id"] = id, ["userId"] = 0, ["mstType"] = 2, ["mstId"] = mstId, ["volumeCurrent"] = volume, ["volumeMax"] = volume, ["updateDatetime"] = DateTime.Now };
-		}
-
-		/// <summary>Runs frames until the server has answered the product and the game has taken the answer in.</summary>
-		private void Call(string product, Action tap)
-		{
-			int before = Server.Calls.Count(c => c.EndsWith("/" + product));
-			tap();
-			Assert.True(Engine.RunUntil(() => Server.Calls.Count(c => c.EndsWith("/" + product)) > before, 300), product + " not sent");
-			Engine.Run(0.2f);
-		}
-
-		/// <summary>A closed dialog under the city canvas as the scene would hold it; setup fills what Create leaves empty.</summary>
-		private T Dialog<T>(Action<T> setup = null) where T : Component
-		{
-			return GameHost.Create<T>(canvas, setup, 2, false);
-		}
-
-		/// <summary>The item dialog that shows what was obtained, with its icon prefab.</summary>
-		private ObtainItemDialog ObtainItemDialog()
-		{
-			ObtainItemIcon icon = GameHost.Create<ObtainItemIcon>(canvas, i => GameHost.Set(i, "raritys", new GameObject[0]), 0, false);
-			return Dialog<ObtainItemDialog>(d =>
-			{
-				GameHost.Set(d, "iconPrefab", icon.gameObject);
-				GameHost.Set(d, "acquisitionObject", new GameObject[0]);
-			});
-		}
-
-		/// <summary>A node of a list as its content's prefab holds it.</summary>
-		private static T Node<T>(Component content, Action<T> setup = null) where T : NodeBase
-		{
-			T node = GameHost.Create<T>(content.transform, setup, 0, false);
-			GameHost.Set(content, "_nodeBase", node);
-			return node;
 		}
 
 		/// <summary>A training center (mstBuilding 6) standing idle as tblBuilding 10, and two of each lesson book.</summary>
@@ -93,11 +34,10 @@ namespace MonsterLife.Tests
 			for (int i = 0; i < 3; i++) ((JArray)u["tblItem"]).Add(ItemRow(20 + i, 6 + i, 2));
 		}
 
-		/// <summary>The unit detail showing unit 1 (what SetUnit leaves in it), its creator set as the scene's.</summary>
-		private UnitDetailDialog UnitDetail()
+		/// <summary>The city's unit detail showing unit 1 (what SetUnit leaves in it).</summary>
+		private static UnitDetailDialog UnitDetail()
 		{
 			UnitDetailDialog udd = GameHost.Get<UnitDetailDialog>(bu, "udd");
-			GameHost.Set(udd, "bc", Object.FindObjectOfType<BuildingCreator>());
 			TblUnitDto tud = CityDataManager.LoadTblUnitFromId(1);
 			GameHost.Set(udd, "tud", tud);
 			GameHost.Set(udd, "mubd", CityDataManager.LoadMstUnitBaseFromId(CityDataManager.LoadMstUnitFromId(tud.unitId).unitBaseId));
@@ -110,7 +50,6 @@ namespace MonsterLife.Tests
 			EnterCity(TrainingCenter);
 			UnitDetailDialog udd = UnitDetail();
 			LessonCheckDialog lcd = GameHost.Get<LessonCheckDialog>(udd, "lcd");
-			GameHost.Set(lcd, "udd", udd);
 			MstLessonDto running = CityDataManager.LoadMstLessonFromId(3);
 			MstBuildingMenuDto menu = CityDataManager.GetLessonMenuFromStep(1);
 			int coin = (int)TblUser["coin"];
@@ -130,8 +69,6 @@ namespace MonsterLife.Tests
 
 			BuildingBase center = Object.FindObjectOfType<BuildingCreator>().LoadLessonBuilding()[0];
 			SkipLessonDialog slp = GameHost.Get<SkipLessonDialog>(bu, "slp");
-			GameHost.Set(slp, "itemVolumes", new[] { new GameObject().AddComponent<Text>(), new GameObject().AddComponent<Text>(), new GameObject().AddComponent<Text>() });
-			GameHost.Set(slp, "itemSliders", new[] { new GameObject().AddComponent<Slider>(), new GameObject().AddComponent<Slider>(), new GameObject().AddComponent<Slider>() });
 			DateTime end = center.buildTime;
 			slp.SetBuilding(center);
 			slp.ClickArrow(1);
@@ -147,8 +84,6 @@ namespace MonsterLife.Tests
 			EnterCity(TrainingCenter);
 			UnitDetailDialog udd = UnitDetail();
 			LessonProductionDialog lpd = GameHost.Get<LessonProductionDialog>(udd, "lpd");
-			GameHost.Set(lpd, "udd", udd);
-			GameHost.Set(lpd, "iconPrefab", GameHost.Create<Image>(canvas, null, 0, false).gameObject);
 			int coin = (int)TblUser["coin"];
 			int price = 2 * CityDataManager.GetLessonMenuFromStep(1).price;
 
@@ -171,7 +106,7 @@ namespace MonsterLife.Tests
 				u["tblUser"]["level"] = 5;
 				((JArray)u["tblBuilding"]).Add(new JObject { ["id"] = 11, ["buildingId"] = 1, ["buildingState"] = 1, ["positionX"] = 480.0, ["positionY"] = 360.0 });
 			});
-			ObtainItemDialog oid = ObtainItemDialog();
+			ObtainItemDialog oid = Dialog<ObtainItemDialog>();
 			OrderListDialog old = Dialog<OrderListDialog>(d => GameHost.Set(d, "oid", oid));
 			OrderDisplayDialog odd = GameHost.Get<OrderDisplayDialog>(old, "odd");
 			GameHost.Set(odd, "old", old);
@@ -205,9 +140,9 @@ namespace MonsterLife.Tests
 		public void ANoticeOpenedIsMarkedReadAndGivesWhatItCarries()
 		{
 			EnterCity();
-			NoticeMessage message = Dialog<NoticeMessage>(d => GameHost.Set(d, "_oid", ObtainItemDialog()));
+			NoticeMessage message = Dialog<NoticeMessage>(d => GameHost.Set(d, "_oid", Dialog<ObtainItemDialog>()));
 			NoticeDialog dialog = Dialog<NoticeDialog>(d => GameHost.Set(GameHost.Get<NoticeNode>(d, "_node"), "_noticeMessage", message));
-			UINotice badge = GameHost.Create<UINotice>(canvas, b => GameHost.Set(b, "_uiNoticeType", UINoticeType.Notice));
+			UINotice badge = GameHost.Create<UINotice>(null, b => GameHost.Set(b, "_uiNoticeType", UINoticeType.Notice));
 			int tickets = (int)Item(3)["volumeCurrent"];
 
 			Call("LoadNotice", dialog.Open);
@@ -229,7 +164,7 @@ namespace MonsterLife.Tests
 		public void ANameIsSavedAndAnEmptyNameCannotBeSent()
 		{
 			EnterCity();
-			NameInputDialog nid = Dialog<NameInputDialog>();
+			NameInputDialog nid = InCity<NameInputDialog>();
 			InputField field = GameHost.Get<InputField>(nid, "field");
 			Button ok = GameHost.Get<Button>(nid, "button");
 
@@ -267,12 +202,12 @@ namespace MonsterLife.Tests
 			EnterCity(u => u["tblUser"]["jewel"] = 120);
 			ShopDialog sd = GameHost.Get<ShopDialog>(GameHost.Get<BuildingLevelUpDialog>(bu, "bld"), "sd");
 			LifeBuyDialog dialog = Dialog<LifeBuyDialog>(d => GameHost.Set(d, "sd", sd));
-			int life = (int)TblUser["life"];
+			int life = (int)TblUser["life"], jewel = (int)TblUser["jewel"] - 50;
 
 			dialog.SetInfo();
 			Assert.Equal("50", GameHost.Get<Text>(dialog, "needJewel").text);
 			Call("BuyLife", dialog.ClickOKButton);
-			Assert.Equal(70, (int)TblUser["jewel"]);
+			Assert.Equal(jewel, (int)TblUser["jewel"]);
 			Assert.Equal(life + CityDataManager.mstUserDtoList[0].life, (int)TblUser["life"]);
 			Assert.Equal(life + CityDataManager.mstUserDtoList[0].life, CityDataManager.User.life);
 			Assert.Equal(1, CityDataManager.User.lifeBuyCount);
@@ -284,7 +219,7 @@ namespace MonsterLife.Tests
 			Engine.Run(0.2f);
 			Assert.DoesNotContain(Server.Calls.Skip(calls), c => c.EndsWith("/BuyLife"));
 			Assert.True(sd.gameObject.activeSelf);
-			Assert.Equal(70, (int)TblUser["jewel"]);
+			Assert.Equal(jewel, (int)TblUser["jewel"]);
 		}
 
 		[Fact]
@@ -292,17 +227,10 @@ namespace MonsterLife.Tests
 		{
 			EnterCity(u => u["tblUser"]["level"] = 5);
 			// The review request stands active in the scene (its canvas hidden) so that it loads its master rows at once.
-			MstRatingDialog rating = GameHost.Create<MstRatingDialog>(canvas);
+			MstRatingDialog rating = GameHost.Create<MstRatingDialog>();
 			Canvas shown = GameHost.Get<Canvas>(rating, "_canvas");
-			LevelUpIcon icon = GameHost.Create<LevelUpIcon>(canvas, null, 0, false);
-			Text[] before = Enumerable.Range(0, 3).Select(i => new GameObject().AddComponent<Text>()).ToArray();
-			Text[] after = Enumerable.Range(0, 3).Select(i => new GameObject().AddComponent<Text>()).ToArray();
-			LevelUpDialog dialog = Dialog<LevelUpDialog>(d =>
-			{
-				GameHost.Set(d, "iconPrefab", icon.gameObject);
-				GameHost.Set(d, "beforeValues", before);
-				GameHost.Set(d, "afterValues", after);
-			});
+			LevelUpDialog dialog = Dialog<LevelUpDialog>(d => GameHost.Set(d, "iconPrefab", Prefab<LevelUpIcon>()));
+			Text[] before = GameHost.Get<Text[]>(dialog, "beforeValues"), after = GameHost.Get<Text[]>(dialog, "afterValues");
 			Engine.RunUntil(() => Server.Calls.Any(c => c.EndsWith("/LoadMstRating")), 100);
 			Engine.Run(0.2f);
 
@@ -322,73 +250,54 @@ namespace MonsterLife.Tests
 			Assert.True(shown.gameObject.activeSelf);
 			Call("GetRatingItem", rating.ClickPositive);
 			Assert.Contains(Engine.OpenedUrls, u => u.Contains("monsterlife"));
-			Assert.Equal("2_3_1", (string)Table("tblPresentBox").Single()["item"]);
+			Assert.Contains(Table("tblPresentBox"), p => (string)p["item"] == "2_3_1");
 			Assert.Contains(Table("tblRating"), r => (int)r["ratingId"] == 1 && (int)r["answer"] == 0);
 		}
-		/// <summary>The tutorial's parts as its prefab holds them: each part speaks one phase.</summary>
-		private GameObject TutorialObject(int parts)
+		[Fact]
+		public void TheCityTutorialAsksTheNameAndResumesAfterItWhenTheCityIsEnteredAgain()
 		{
-			GameObject holder = new GameObject("TutorialObject");
-			holder.SetActive(false);
-			Type phaseType = typeof(TutorialParts).GetNestedType("TutorialFase", BindingFlags.NonPublic);
-			for (int i = 0; i < parts; i++)
-			{
-				Array phases = Array.CreateInstance(phaseType, 1);
-				object phase = Activator.CreateInstance(phaseType);
-				phaseType.GetField("texts").SetValue(phase, "説明" + i);
-				phaseType.GetField("textsEn").SetValue(phase, "Part " + i);
-				phases.SetValue(phase, 0);
-				GameHost.Create<TutorialParts>(holder.transform, p => GameHost.Set(p, "fase", phases), 1, false);
-			}
-			return holder;
-		}
+			EnterCity(u => u["tblUser"]["tutorialProgress"] = 0);
+			TutorialManagerCity1 tutorial = InCity<TutorialManagerCity1>();
+			// The camera's zoom onto the island starts the first step.
+			Assert.True(Engine.RunUntil(() => TutorialManagerBase.tutorialIdx == 1, 300));
+			TutorialParts first = GameHost.Get<TutorialParts[]>(tutorial, "tps")[0];
+			Assert.True(first.gameObject.activeSelf);
 
-		private TutorialManagerCity1 StartCityTutorial(GameObject parts)
-		{
-			return GameHost.Create<TutorialManagerCity1>(canvas, t =>
-			{
-				GameHost.Set(t, "cc", Object.FindObjectOfType<CityCamera>());
-				GameHost.Set(t, "bc", Object.FindObjectOfType<BuildingCreator>());
-				GameHost.Set(t, "tutorialObject", parts);
-				GameHost.Set(t, "backPos", new Vector2[5]);
-			}, 1);
+			first.OnClick();
+			first.OnClick();
+			Assert.Equal(2, TutorialManagerBase.tutorialIdx);
+			NameInputDialog nid = GameHost.Get<NameInputDialog>(tutorial, "nid");
+			Assert.True(nid.gameObject.activeSelf);
+			GameHost.Get<InputField>(nid, "field").text = "Mika";
+			Call("UpdateUserName", nid.ClickOK);
+			Assert.Equal(3, TutorialManagerBase.tutorialIdx);
+			Assert.Equal("Mika", (string)TblUser["name"]);
+
+			RestartIntoCity();
+			Assert.Equal(4, TutorialManagerBase.tutorialIdx);
+			Assert.True(TutorialManagerBase.isTutorial);
 		}
 
 		[Fact]
-		public void TheCityTutorialAdvancesItsStepsAndResumesAfterTheSavedName()
+		public void TheTutorialsFarmWorkSavesItsProgressAndTheCityResumesFromIt()
 		{
-			EnterCity();
-			GameObject parts = TutorialObject(2);
-			try
-			{
-				TutorialManagerCity1 tutorial = StartCityTutorial(parts);
-				Engine.Frame();
-				Assert.Equal(0, TutorialManagerBase.tutorialIdx);
-				Object.FindObjectOfType<CityCamera>().SetStartZoom();
-				Assert.True(Engine.RunUntil(() => TutorialManagerBase.tutorialIdx == 1, 300));
-				TutorialParts first = GameHost.Get<TutorialParts[]>(tutorial, "tps")[0];
-				Assert.True(first.gameObject.activeSelf);
+			// Back from the first quest (progress 1), at the step that points at the farm.
+			EnterCity(u => u["tblUser"]["tutorialProgress"] = 1);
+			Assert.Equal(7, TutorialManagerBase.tutorialIdx);
+			TutorialManagerCity1.SetIndex(10);
+			BuildingBase farm = Object.FindObjectOfType<BuildingCreator>().LoadBuildingFromType(BuildingType.Food)[0];
+			MstBuildingMenuDto menu = CityDataManager.GetMenuFromId(1);
 
-				first.OnClick();
-				first.OnClick();
-				Assert.Equal(2, TutorialManagerBase.tutorialIdx);
-				NameInputDialog nid = GameHost.Get<NameInputDialog>(tutorial, "nid");
-				Assert.True(nid.gameObject.activeSelf);
-				GameHost.Get<InputField>(nid, "field").text = "Mika";
-				Call("UpdateUserName", nid.ClickOK);
-				Assert.Equal(3, TutorialManagerBase.tutorialIdx);
-				Assert.Equal("Mika", (string)TblUser["name"]);
+			farm.TouchBuilding();
+			bu.TouchAction();
+			Call("StartMultiBuildingMenu", () => GameHost.Get<BuildingMenuDialog>(bu, "bmd").ClickIcon(menu));
 
-				Object.Destroy(tutorial.gameObject);
-				StartCityTutorial(parts);
-				Engine.Frame();
-				Assert.Equal(4, TutorialManagerBase.tutorialIdx);
-				Assert.True(TutorialManagerBase.isTutorial);
-			}
-			finally
-			{
-				Object.FindObjectOfType<TutorialManagerCity1>()?.FinishTutorial();
-			}
+			Assert.Equal(11, TutorialManagerBase.tutorialIdx);
+			Assert.Equal(2, (int)TblUser["tutorialProgress"]);
+			Assert.Equal(2, CityDataManager.User.tutorialProgress);
+			RestartIntoCity();
+			Assert.Equal(11, TutorialManagerBase.tutorialIdx);
+			Assert.True(GameHost.Get<TutorialParts[]>(InCity<TutorialManagerCity1>(), "tps")[5].gameObject.activeSelf);
 		}
 	}
 }

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using JALNEDOR;
 using MonsterLife.Start;
-using MonsterLife.Stubs;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -14,28 +12,14 @@ using Object = UnityEngine.Object;
 namespace MonsterLife.Tests
 {
 	/// <summary>Jobs 24, 25, 26 and 27: the Hor raid, the PvP arena, deck editing, the stage select and deck test screens.</summary>
-	public class HorPvpTests : GameTest, IDisposable
+	public class HorPvpTests : GameTest
 	{
-		private readonly AssetServer assets = new AssetServer();
-		private JObject tables;
-
-		public HorPvpTests()
-		{
-			Environment.SetEnvironmentVariable("MONSTERLIFE_ASSETS", assets.Url);
-		}
-
-		void IDisposable.Dispose()
-		{
-			Dispose();
-			assets.Dispose();
-		}
-
 		// ---- job 24: Hor ----
 
 		[Fact]
 		public void ARaidIsSearchedFoughtAndItsResultRecorded()
 		{
-			Login(t => t["tblUser"]["level"] = 30);
+			EnterCity(t => t["tblUser"]["level"] = 30);
 			HorTopDialog top = Dialog<HorTopDialog>(null, false);
 			top.Open();
 			Until(() => CityDataManager.tblHor != null);
@@ -46,34 +30,34 @@ namespace MonsterLife.Tests
 			HorDeckDto enemy = HorSearchDialog.GetHorDeckFromType(0);
 			Assert.Contains(enemy.enemyName, Master("mstOpponent").Select(r => (string)r["name"]));
 			int reward = CityDataManager.LoadTblHorFromType(0).rewardVolume;
-			Assert.Equal(reward, (int)tables["tblHor"][0]["rewardVolume"]);
+			Assert.Equal(reward, (int)User["tblHor"][0]["rewardVolume"]);
 
 			search.ClickBattle();
 			HorReadyDialog ready = GameHost.Get<HorReadyDialog>(search, "hrd");
 			Until(() => GameHost.Get<HorDeckDto>(ready, "horDeckDto") != null);
 			ready.ClickFormationButton();
-			int life = CityDataManager.User.horLife, coin = (int)tables["tblUser"]["coin"];
+			int life = CityDataManager.User.horLife, coin = (int)User["tblUser"]["coin"];
 			GameHost.Get<HorDeckDialog>(ready, "hdd").ClickPlay();
 			Until(() => Server.Calls.Contains("Cytevel/StartHorBattle"));
 			Until(() => SceneManager.GetSceneByName("Hor").isLoaded, 3000);
-			Assert.Equal(life - 1, (int)tables["tblUser"]["horLife"]);
+			Assert.Equal(life - 1, (int)User["tblUser"]["horLife"]);
 
 			bool win = Fight<BattleManagerHor>();
 			Until(() => Server.Calls.Contains("Cytevel/EndHorBattle"));
 			Engine.Run(1f);
-			JObject history = (JObject)tables["hstHor"].Last;
+			JObject history = (JObject)User["hstHor"].Last;
 			Assert.Equal(enemy.enemyName, (string)history["enemyName"]);
 			Assert.Equal(win, (bool)history["userWin"]);
 			Assert.Equal(1, (int)history["user"]);
-			Assert.Equal(coin + (win ? reward : 0), (int)tables["tblUser"]["coin"]);
-			Assert.Empty(tables["tblHorEnemy"]);
+			Assert.Equal(coin + (win ? reward : 0), (int)User["tblUser"]["coin"]);
+			Assert.Empty(User["tblHorEnemy"]);
 			CityDataManager.open = CityDataManager.Open.None;
 		}
 
 		[Fact]
 		public void TheStartingAndSupportingDecksAreSaved()
 		{
-			Login(t => { t["tblUser"]["level"] = 30; AddUnit(t, 4); AddUnit(t, 5); });
+			EnterCity(t => { t["tblUser"]["level"] = 30; AddUnit(t, 4); AddUnit(t, 5); });
 			LoadDecks();
 			HorReadyDialog ready = Dialog<HorReadyDialog>();
 			HorDeckDialog deck = GameHost.Get<HorDeckDialog>(ready, "hdd");
@@ -96,20 +80,20 @@ namespace MonsterLife.Tests
 		[InlineData(10, false)]
 		public void ALifeIsBoughtForJewelsAndRefusedForTooFew(int jewel, bool bought)
 		{
-			Login(t => { t["tblUser"]["level"] = 30; t["tblUser"]["horLife"] = 0; t["tblUser"]["horUpdateDatetime"] = DateTime.Now; });
+			EnterCity(t => { t["tblUser"]["level"] = 30; t["tblUser"]["horLife"] = 0; t["tblUser"]["horUpdateDatetime"] = DateTime.Now; });
 			HorTopDialog top = Dialog<HorTopDialog>(null, false);
 			top.Open();
 			top.ClickRobButton(0);
 			HorLifeBuyDialog buy = GameHost.Get<HorLifeBuyDialog>(top, "hld");
 			Assert.True(buy.gameObject.activeSelf);
-			tables["tblUser"]["jewel"] = jewel;
+			User["tblUser"]["jewel"] = jewel;
 
 			buy.ClickOKButton();
 
 			Until(() => Server.Calls.Contains("Cytevel/BuyHorLife"));
 			Engine.Run(0.5f);
-			Assert.Equal(bought ? 3 : 0, (int)tables["tblUser"]["horLife"]);
-			Assert.Equal(bought ? jewel - Define.JEWEL_PER_ADD_HOR_LIFE[0] : jewel, (int)tables["tblUser"]["jewel"]);
+			Assert.Equal(bought ? 3 : 0, (int)User["tblUser"]["horLife"]);
+			Assert.Equal(bought ? jewel - Define.JEWEL_PER_ADD_HOR_LIFE[0] : jewel, (int)User["tblUser"]["jewel"]);
 			Assert.Equal(bought, CityDataManager.User.horLife == 3);
 			Assert.Equal(!bought, Object.FindObjectOfType<FailureServiceCanvas>() != null);
 			if (!bought) Object.FindObjectOfType<FailureServiceCanvas>().Reboot();
@@ -119,7 +103,7 @@ namespace MonsterLife.Tests
 		public void ADefenderThatHeldTakesItsDefenceRewardOnce()
 		{
 			string defender = Register();
-			Login(t => t["tblUser"]["level"] = 30);
+			EnterCity(t => t["tblUser"]["level"] = 30);
 			string attacker = UserStatus.GenerateId;
 			HorTopDialog top = Dialog<HorTopDialog>(null, false);
 			top.Open();
@@ -155,13 +139,13 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void APvpMatchIsSearchedFoughtAndRegisteredWithItsRank()
 		{
-			Login();
+			EnterCity();
 			PvpDialog pvp = Dialog<PvpDialog>(d =>
 			{
 				foreach (string icons in new[] { "_topDeckIcons", "_readyDeckIcons", "_readyDeckEnemyIcons" }) GameHost.Set(d, icons, Icons(4));
-				Content(GameHost.Get<PvpEnemyContent>(d, "_pvpEnemyContent"), Prefab<PvpEnemyNode>(n => { GameHost.Set(n, "_pvpDialog", d); GameHost.Set(n, "_cityMonsterIconList", Icons(4)); }));
-				Content(GameHost.Get<HstPvpContent>(d, "_hstPvpContent"), Prefab<HstPvpNode>());
-				Content(GameHost.Get<PvpBoardContent>(d, "_pvpBoardContent"), Prefab<PvpBoardNode>());
+				Node<PvpEnemyNode>(GameHost.Get<PvpEnemyContent>(d, "_pvpEnemyContent"), n => { GameHost.Set(n, "_pvpDialog", d); GameHost.Set(n, "_cityMonsterIconList", Icons(4)); });
+				Node<HstPvpNode>(GameHost.Get<HstPvpContent>(d, "_hstPvpContent"));
+				Node<PvpBoardNode>(GameHost.Get<PvpBoardContent>(d, "_pvpBoardContent"));
 			}, false);
 			pvp.Open();
 			Until(() => pvp.PvpUserJo != null);
@@ -173,14 +157,14 @@ namespace MonsterLife.Tests
 			first.Click();
 			pvp.StartPvp();
 			Until(() => SceneManager.GetSceneByName("Pvp").isLoaded, 3000);
-			Assert.Equal(4, (int)tables["tblUser"]["pvpLife"]);
+			Assert.Equal(4, (int)User["tblUser"]["pvpLife"]);
 
 			bool win = Fight<BattleManagerPvp>();
 			Until(() => Server.Calls.Contains("PVP/RegisterHstPvp"));
 			Engine.Run(1f);
-			Assert.Equal(win ? 20 : 0, (int)tables["tblPvpUser"]["point"]);
-			Assert.Equal(win ? 9 : 10, (int)tables["tblPvpUser"]["rank"]);
-			Assert.Equal(PvpDialog.EnemyName, (string)tables["hstPvp"][0]["enemyName"]);
+			Assert.Equal(win ? 20 : 0, (int)User["tblPvpUser"]["point"]);
+			Assert.Equal(win ? 9 : 10, (int)User["tblPvpUser"]["rank"]);
+			Assert.Equal(PvpDialog.EnemyName, (string)User["hstPvp"][0]["enemyName"]);
 
 			pvp.OpenHistoryWindow();
 			Until(() => Server.Calls.Contains("PVP/LoadHstPvp"));
@@ -195,10 +179,10 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void ThePvpOpponentsAreSearchedAgainThreeTimesAtMost()
 		{
-			Login();
+			EnterCity();
 			for (int i = 0; i < 5; i++) Execute<PvpDeckJo>(Peltetix.GetTblPvpUserRandom, i == 0 ? 0 : 1);
 
-			Assert.Equal(4, (int)tables["tblPvpSearch"]["searchCount"]);
+			Assert.Equal(4, (int)User["tblPvpSearch"]["searchCount"]);
 			Assert.Equal(5, Server.Calls.Count(c => c.EndsWith("/GetTblPvpUserRandom")));
 			Object.FindObjectOfType<FailureServiceCanvas>().Reboot();
 		}
@@ -208,9 +192,9 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void TheTestDeckScreenOpensTheDeckEditedAndSavedAndAnUnchangedDeckIsNotSent()
 		{
-			Login();
+			EnterCity();
 			LoadDecks();
-			TestDeck test = GameHost.Create<TestDeck>(null, t => GameHost.Set(t, "dd", Dialog<DeckDialog>(d => GameHost.Set(d, "monsterIconPrefab", Prefab<CityMonsterIcon>()), false)));
+			TestDeck test = GameHost.Create<TestDeck>(null, t => GameHost.Set(t, "dd", Dialog<DeckDialog>(d => GameHost.Set(d, "monsterIconPrefab", Prefab<CityMonsterIcon>(null, true)), false)));
 			DeckDialog deck = GameHost.Get<DeckDialog>(test, "dd");
 			Engine.Frame();
 			test.ClickArrow(1);
@@ -233,7 +217,7 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void TheTestStageSelectScreenStartsTheTappedQuest()
 		{
-			Login();
+			EnterCity();
 			TestStageSelectDialog select = Dialog<TestStageSelectDialog>();
 			TestStageSelectIcon[] icons = GameHost.Get<TestStageSelectIcon[]>(select, "iconPrefab");
 			select.ClickArrow(1);
@@ -245,36 +229,6 @@ namespace MonsterLife.Tests
 		}
 
 		// ---- the part the title, the scenes and the prefabs play ----
-
-		/// <summary>Registers a user, lets the test change the user's server rows, then starts the game: the title logs in and loads the city.</summary>
-		private void Login(Action<JObject> arrange = null)
-		{
-			string id = Register();
-			UserStatus.GenerateId = id;
-			tables = Server.UserTables(id);
-			// Past the tutorial's first steps; the city's login bonus (past step 11) is left out of these jobs.
-			tables["tblUser"]["tutorialProgress"] = 10;
-			arrange?.Invoke(tables);
-			CityDataManager.open = CityDataManager.Open.None;
-			CityDataManager.tblDeck = null;
-			CityDataManager.tblHor = null;
-			HorSearchDialog.horDeckDtoList = null;
-			Engine.Start();
-			Until(() => Object.FindObjectOfType<TitleManager>() != null);
-			Engine.Frame();
-			Object.FindObjectOfType<TitleManager>().ClickButton();
-			Until(() => SceneManager.GetSceneByName("City").isLoaded && Object.FindObjectOfType<CityDataManager>() != null, 3000);
-			Engine.Frame();
-		}
-
-		private string Register()
-		{
-			using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient())
-			{
-				System.Net.Http.HttpResponseMessage answer = client.PostAsync(Server.Url + "MonsterLifeWeb/rest/server/main/Evvibex/RegisterUser", new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>())).Result;
-				return (string)JObject.Parse(answer.Content.ReadAsStringAsync().Result)["generateId"];
-			}
-		}
 
 		private void Until(Func<bool> condition, int frames = 300)
 		{
@@ -313,7 +267,7 @@ namespace MonsterLife.Tests
 
 		private int[] DeckRow(int deckId)
 		{
-			JToken deck = tables["tblDeck"].First(d => (int)d["deckId"] == deckId);
+			JToken deck = User["tblDeck"].First(d => (int)d["deckId"] == deckId);
 			return Enumerable.Range(1, 4).Select(n => (int)deck["unitId" + n]).ToArray();
 		}
 
@@ -324,28 +278,23 @@ namespace MonsterLife.Tests
 
 		private static List<CityMonsterIcon> Cmis(DeckDialog deck, string field) { return GameHost.Get<List<CityMonsterIcon>>(deck, field); }
 
-		/// <summary>A dialog as its prefab holds it: every serialized reference and array of objects filled, and the prefabs its lists clone.</summary>
+		/// <summary>
+		/// A dialog as its prefab holds it (see GameTest.Dialog; five levels deep, with the prefabs its lists clone), kept
+		/// outside the City scene so that the test may go on with it after a battle scene.
+		/// </summary>
 		private static T Dialog<T>(Action<T> setup = null, bool active = true) where T : Component
 		{
 			return GameHost.Create<T>(null, d => { Fill(d); Prefabs(d); setup?.Invoke(d); }, 5, active);
-		}
-
-		/// <summary>A prefab holding a T under its root, as the icon and node prefabs do.</summary>
-		private static GameObject Prefab<T>(Action<T> setup = null) where T : Component
-		{
-			return Engine.AddPrefab("Host/HorPvp/" + typeof(T).Name + "/" + Guid.NewGuid().ToString("N"), go => GameHost.Create<T>(go.transform, c => { Fill(c); setup?.Invoke(c); }, 2));
 		}
 
 		private static void Prefabs(Component dialog)
 		{
 			foreach (DeckDialog deck in dialog.GetComponentsInChildren<DeckDialog>(true))
 			{
-				GameHost.Set(deck, "monsterIconPrefab", deck is HorDeckDialog ? Prefab<HorDeckIcon>() : Prefab<CityMonsterIcon>());
+				GameHost.Set(deck, "monsterIconPrefab", deck is HorDeckDialog ? Prefab<HorDeckIcon>(null, true) : Prefab<CityMonsterIcon>(null, true));
 				if (deck is HorDeckDialog) GameHost.Set(deck, "positionCovers", new[] { new GameObject("Cover1"), new GameObject("Cover2") });
 			}
-			foreach (HstHorContent content in dialog.GetComponentsInChildren<HstHorContent>(true)) Content(content, Prefab<HstHorNode>());
-			foreach (ObtainItemDialog obtain in dialog.GetComponentsInChildren<ObtainItemDialog>(true)) GameHost.Set(obtain, "iconPrefab", GameHost.Create<ObtainItemIcon>(null, Fill, 1, false).gameObject);
-			foreach (UnityEngine.UI.Button button in dialog.GetComponentsInChildren<UnityEngine.UI.Button>(true)) if (button.image == null) button.gameObject.AddComponent<UnityEngine.UI.Image>();
+			foreach (HstHorContent content in dialog.GetComponentsInChildren<HstHorContent>(true)) Node<HstHorNode>(content);
 		}
 
 		/// <summary>The nodes a list shows.</summary>
@@ -354,55 +303,9 @@ namespace MonsterLife.Tests
 			return GameHost.Get<List<NodeBase>>(content, "nodeList").Where(n => n.Active);
 		}
 
-		private static void Content(Component content, GameObject node)
-		{
-			GameHost.Set(content, "_nodeBase", ((GameObject)Object.Instantiate(node, content.transform, false)).GetComponentInChildren<NodeBase>(true));
-		}
-
 		private static CityMonsterIcon[] Icons(int count)
 		{
-			return Enumerable.Range(0, count).Select(i => ((GameObject)Object.Instantiate(Prefab<CityMonsterIcon>())).GetComponentInChildren<CityMonsterIcon>(true)).ToArray();
+			return Enumerable.Range(0, count).Select(i => ((GameObject)Object.Instantiate(Prefab<CityMonsterIcon>(null, true))).GetComponentInChildren<CityMonsterIcon>(true)).ToArray();
 		}
-
-		private static readonly MethodInfo create = typeof(GameHost).GetMethod("Create");
-		private static int filling;
-
-		/// <summary>Fills each empty serialized array of objects with a dozen, made as their prefabs would be.</summary>
-		private static void Fill(Component component)
-		{
-			foreach (Component c in component.GetComponentsInChildren<Component>(true))
-			{
-				for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-				{
-					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					{
-						Type e = f.FieldType.GetElementType();
-						Array a = f.GetValue(c) as Array;
-						if (e == null || (a != null && a.Length > 0 && a.GetValue(0) != null) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
-						if (e != typeof(GameObject) && !typeof(Component).IsAssignableFrom(e)) continue;
-						Array filled = Array.CreateInstance(e, a != null && a.Length > 0 ? a.Length : 12);
-						for (int i = 0; i < filled.Length; i++)
-						{
-							GameObject go = new GameObject(f.Name + i);
-							go.transform.SetParent(c.transform, false);
-							if (typeof(MonoBehaviour).IsAssignableFrom(e) && e.Namespace == null && filling < 2)
-							{
-								// A game component in its own holder (an icon shows and hides its parent).
-								filling++;
-								try { filled.SetValue(create.MakeGenericMethod(e).Invoke(null, new object[] { go.transform, (Action<Component>)Fill, 1, true }), i); }
-								finally { filling--; }
-								continue;
-							}
-							filled.SetValue(e == typeof(GameObject) ? go : (object)go.AddComponent(e), i);
-						}
-						f.SetValue(c, filled);
-					}
-				}
-			}
-		}
-
-		private static readonly JObject data = JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "GameServerData.json")));
-
-		private static JArray Master(string name) { return (JArray)data["master"][name]; }
 	}
 }

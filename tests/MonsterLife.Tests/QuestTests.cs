@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
-using System.Reflection;
-using JALNEDOR;
 using MonsterLife.Start;
-using MonsterLife.Stubs;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -11,28 +8,14 @@ using Xunit;
 namespace MonsterLife.Tests
 {
 	/// <summary>Jobs 21, 22 and 23: quests (area, stage, ready, battle, clear, failure, skip, reset), extra challenges, survival.</summary>
-	public class QuestTests : GameTest, IDisposable
+	public class QuestTests : GameTest
 	{
-		private readonly AssetServer assets = new AssetServer();
-		private JObject tables;
-
-		public QuestTests()
-		{
-			Environment.SetEnvironmentVariable("MONSTERLIFE_ASSETS", assets.Url);
-		}
-
-		void IDisposable.Dispose()
-		{
-			Dispose();
-			assets.Dispose();
-		}
-
 		// ---- job 21: quest ----
 
 		[Fact]
 		public void AQuestIsChosenStartedForItsLifeFoughtAndClearedWithItsStarsAndRewards()
 		{
-			Login(Strong);
+			EnterCity(Strong);
 			QuestAreaDialog qad = QuestDialogs();
 			QuestStageDialog qsd = GameHost.Get<QuestStageDialog>(qad, "qsd");
 			QuestReadyDialog qrd = GameHost.Get<QuestReadyDialog>(qsd, "qrd");
@@ -44,31 +27,36 @@ namespace MonsterLife.Tests
 			GameHost.Get<QuestDialogButton[]>(qsd, "sbs")[0].OnClick();
 			Assert.True(Engine.RunUntil(() => qrd.gameObject.activeSelf, 300));
 			Assert.Equal("Green Forest 1", GameHost.Get<UnityEngine.UI.Text>(qrd, "nameText").text);
-			int life = (int)tables["tblUser"]["life"], coin = (int)tables["tblUser"]["coin"], food = (int)tables["tblUser"]["food"];
+			int life = (int)User["tblUser"]["life"], coin = (int)User["tblUser"]["coin"], food = (int)User["tblUser"]["food"];
 
 			qrd.ClickFormationButton();
 			GameHost.Get<DeckDialog>(qrd, "dd").ClickPlay();
 
 			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BattleManagerQuest>() != null, 600));
-			Assert.Equal(life - 3, (int)tables["tblUser"]["life"]);
-			Assert.Equal(1, (int)tables["questPlay"]["questId"]);
+			Assert.Equal(life - 3, (int)User["tblUser"]["life"]);
+			Assert.Equal(1, (int)User["questPlay"]["questId"]);
 			// The battle runs on its own (auto) until the boss falls; the result dialog sends the clear.
 			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblQuestFromQuestId(1) != null, 6000));
-			JObject row = (JObject)tables["tblQuest"].Single(), quest = (JObject)Master("mstQuest")[0];
+			JObject row = (JObject)User["tblQuest"].Single(), quest = (JObject)Master("mstQuest")[0];
 			Assert.Equal(1, (int)row["questId"]);
 			Assert.InRange((int)row["rank"], 1, 3);
 			Assert.Equal((int)row["rank"], CityDataManager.LoadTblQuestFromQuestId(1).rank);
-			Assert.Equal(coin + Reward(1, 1), (int)tables["tblUser"]["coin"]);
-			Assert.Equal(food + Reward(1, 2), (int)tables["tblUser"]["food"]);
-			Assert.Equal((int)quest["userExp"], (int)tables["tblUser"]["exp"]);
-			Assert.Equal((int)quest["unitExp"], (int)tables["tblUnit"][0]["exp"]);
-			Assert.Null(tables["questPlay"]);
+			Assert.Equal(coin + Reward(1, 1), (int)User["tblUser"]["coin"]);
+			Assert.Equal(food + Reward(1, 2), (int)User["tblUser"]["food"]);
+			Assert.Equal((int)quest["userExp"], (int)User["tblUser"]["exp"]);
+			Assert.Equal((int)quest["unitExp"], (int)User["tblUnit"][0]["exp"]);
+			Assert.Null(User["questPlay"]);
+			// The result dialog shows the stars won and the coins given.
+			QuestResultDialog result = GameHost.Get<QuestResultDialog>(UnityEngine.Object.FindObjectOfType<BattleManagerQuest>(), "qrd");
+			Assert.True(Engine.RunUntil(() => GameHost.Get<GameObject>(result, "buttons").activeSelf, 300));
+			Assert.Equal((int)row["rank"], GameHost.Get<GameObject[]>(result, "stars").Count(s => s.activeSelf));
+			Assert.Equal("+" + Reward(1, 1), GameHost.Get<UnityEngine.UI.Text>(result, "getCoin").text);
 		}
 
 		[Fact]
 		public void TooLittleLifeOpensTheLifeShopAndTheServerRefusesTheStart()
 		{
-			Login(t => t["tblUser"]["life"] = 2);
+			EnterCity(t => t["tblUser"]["life"] = 2);
 			QuestReadyDialog qrd = Ready(1, true);
 
 			qrd.ClickFormationButton();
@@ -77,38 +65,38 @@ namespace MonsterLife.Tests
 			// The client counts life the server no longer has (spent elsewhere): the server refuses the start.
 			CityDataManager.User.life = 20;
 			qrd.ClickFormationButton();
-			GameHost.Get<DeckDialog>(qrd, "dd").ClickPlay();
-			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>() != null, 300));
-			Assert.Equal(2, (int)tables["tblUser"]["life"]);
-			Assert.Null(tables["questPlay"]);
+			Call("QuestStart", GameHost.Get<DeckDialog>(qrd, "dd").ClickPlay);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>());
+			Assert.Equal(2, (int)User["tblUser"]["life"]);
+			Assert.Null(User["questPlay"]);
 			UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>().Reboot();
 		}
 
 		[Fact]
 		public void ALostBattleSendsTheFailureShowsTheHintAndNoClearIsTakenAfterIt()
 		{
-			Login(Strong);
+			EnterCity(Strong);
 			BattleManagerQuest bm = StartQuest(Ready(3, true));
-			int life = (int)tables["tblUser"]["life"];
+			int life = (int)User["tblUser"]["life"];
 
-			bm.GameOver();
+			Call("QuestFailure", bm.GameOver);
 
-			Assert.True(Engine.RunUntil(() => GameHost.Get<QuestHintDialog>(bm, "qhd").gameObject.activeSelf, 300));
-			Assert.Null(tables["questPlay"]);
-			Assert.Equal(life, (int)tables["tblUser"]["life"]);
-			GameHost.Get<QuestResultDialog>(bm, "qrd").SetFinish(3, new int[3], 60);
-			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>() != null, 300));
-			Assert.Empty(tables["tblQuest"]);
+			Assert.True(GameHost.Get<QuestHintDialog>(bm, "qhd").gameObject.activeSelf);
+			Assert.Null(User["questPlay"]);
+			Assert.Equal(life, (int)User["tblUser"]["life"]);
+			Call("QuestEnd", () => GameHost.Get<QuestResultDialog>(bm, "qrd").SetFinish(3, new int[3], 60));
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>());
+			Assert.Empty(User["tblQuest"]);
 			UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>().Reboot();
 		}
 
 		[Fact]
 		public void AThreeStarQuestIsSkippedForItsLifeWithItsRewardsAndBelowThreeStarsTheSkipIsRefused()
 		{
-			Login(t => t["tblQuest"] = JArray.FromObject(new[] { QuestRow(3, 3, 0), QuestRow(6, 2, 0) }));
+			EnterCity(t => t["tblQuest"] = JArray.FromObject(new[] { QuestRow(3, 3, 0), QuestRow(6, 2, 0) }));
 			QuestReadyDialog qrd = Ready(3, true);
 			Assert.True(GameHost.Get<GameObject>(qrd, "skipButton").activeSelf);
-			int life = (int)tables["tblUser"]["life"], coin = (int)tables["tblUser"]["coin"];
+			int life = (int)User["tblUser"]["life"], coin = (int)User["tblUser"]["coin"];
 
 			qrd.ClickSkip();
 
@@ -116,33 +104,33 @@ namespace MonsterLife.Tests
 			Assert.True(Engine.RunUntil(() => srd.gameObject.activeSelf, 600));
 			Assert.Equal("+" + Reward(1, 2), GameHost.Get<UnityEngine.UI.Text>(srd, "getFood").text);
 			Assert.Equal("+" + Reward(1, 1), GameHost.Get<UnityEngine.UI.Text>(srd, "getCoin").text);
-			Assert.Equal(life - 3, (int)tables["tblUser"]["life"]);
-			Assert.Equal(coin + Reward(1, 1), (int)tables["tblUser"]["coin"]);
+			Assert.Equal(life - 3, (int)User["tblUser"]["life"]);
+			Assert.Equal(coin + Reward(1, 1), (int)User["tblUser"]["coin"]);
 			Assert.Equal(1, CityDataManager.LoadTblQuestFromQuestId(3).dailyCount);
 
 			qrd = Ready(6, true);
 			Assert.False(GameHost.Get<GameObject>(qrd, "skipButton").activeSelf);
-			qrd.ClickSkip();
-			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>() != null, 300));
-			Assert.Equal(0, (int)tables["tblQuest"][1]["dailyCount"]);
+			Call("QuestSkip", qrd.ClickSkip);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>());
+			Assert.Equal(0, (int)User["tblQuest"][1]["dailyCount"]);
 			UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>().Reboot();
 		}
 
 		[Fact]
 		public void TheDailyLimitOfAHardQuestIsResetForJewels()
 		{
-			Login(t => t["tblQuest"] = JArray.FromObject(new[] { QuestRow(15, 1, 0), QuestRow(16, 1, 3) }));
+			EnterCity(t => t["tblQuest"] = JArray.FromObject(new[] { QuestRow(15, 1, 0), QuestRow(16, 1, 3) }));
 			QuestReadyDialog qrd = Ready(1, false);
-			int jewel = (int)tables["tblUser"]["jewel"];
+			int jewel = (int)User["tblUser"]["jewel"];
 
 			qrd.ClickFormationButton();
 			QuestResetDialog reset = GameHost.Get<QuestResetDialog>(qrd, "qrd");
 			Assert.True(reset.gameObject.activeSelf);
-			reset.ClickOKButton();
+			Call("ResetQuest", reset.ClickOKButton);
 
-			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblQuestFromQuestId(16).dailyCount == 0, 300));
-			Assert.Equal(jewel - Define.JEWEL_PER_RESET_QUEST[0], (int)tables["tblUser"]["jewel"]);
-			Assert.Equal(1, (int)tables["tblQuest"][1]["resetCount"]);
+			Assert.Equal(0, CityDataManager.LoadTblQuestFromQuestId(16).dailyCount);
+			Assert.Equal(jewel - Define.JEWEL_PER_RESET_QUEST[0], (int)User["tblUser"]["jewel"]);
+			Assert.Equal(1, (int)User["tblQuest"][1]["resetCount"]);
 			Assert.False(reset.gameObject.activeSelf);
 		}
 
@@ -151,26 +139,28 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void ACoinChallengeIsStartedFoughtAndEndedWithItsPointsPaidInCoins()
 		{
-			Login(Strong);
-			ExtraDialog ed = Dialog<ExtraDialog>(d => GameHost.Set(d, "iconPrefab", Prefab<ExtraIcon>()), false);
+			EnterCity(Strong);
+			ExtraDialog ed = Dialog<ExtraDialog>(d => { Layout(d); GameHost.Set(d, "iconPrefab", Prefab<ExtraIcon>()); }, false, 5);
 			ExtraReadyDialog erd = GameHost.Get<ExtraReadyDialog>(ed, "erd");
 			ed.Open();
 			ed.ClickIcon(CityDataManager.LoadMstAreaFromId(21));
 			Assert.True(Engine.RunUntil(() => erd.gameObject.activeSelf, 300));
-			int life = (int)tables["tblUser"]["life"], coin = (int)tables["tblUser"]["coin"];
+			int life = (int)User["tblUser"]["life"], coin = (int)User["tblUser"]["coin"];
 
 			erd.ClickFormationButton();
 			GameHost.Get<DeckDialog>(erd, "dd").ClickPlay();
 
 			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BattleManagerExtra>() != null, 600));
 			Assert.Contains("Belravel/QuestStart", Server.Calls);
-			Assert.Equal(life - 5, (int)tables["tblUser"]["life"]);
+			Assert.Equal(life - 5, (int)User["tblUser"]["life"]);
 			ExtraResultDialog result = GameHost.Get<ExtraResultDialog>(UnityEngine.Object.FindObjectOfType<BattleManagerExtra>(), "erd");
 			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblQuestFromQuestId(21) != null, 6000));
 			int volume = GameHost.Get<int>(result, "getVolumeNum");
 			Assert.True(volume > 0);
-			Assert.Equal(coin + volume, (int)tables["tblUser"]["coin"]);
-			Assert.Equal(1, (int)tables["tblQuest"][0]["dailyCount"]);
+			Assert.Equal(coin + volume, (int)User["tblUser"]["coin"]);
+			// The result dialog counts up to the coins given.
+			Assert.True(Engine.RunUntil(() => GameHost.Get<UnityEngine.UI.Text>(result, "getVolume").text == "x" + volume, 300));
+			Assert.Equal(1, (int)User["tblQuest"][0]["dailyCount"]);
 		}
 
 		// ---- job 23: survival ----
@@ -178,8 +168,8 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void ASurvivalStageShowsItsOpponentAndIsStartedOnTheSurvivalDeck()
 		{
-			Login(Strong);
-			ExtraDialog ed = Dialog<ExtraDialog>(d => GameHost.Set(d, "iconPrefab", Prefab<ExtraIcon>()), false);
+			EnterCity(Strong);
+			ExtraDialog ed = Dialog<ExtraDialog>(d => { Layout(d); GameHost.Set(d, "iconPrefab", Prefab<ExtraIcon>()); }, false, 5);
 			SurvivalMapDialog smd = GameHost.Get<SurvivalMapDialog>(ed, "smd");
 			SurvivalReadyDialog srd = GameHost.Get<SurvivalReadyDialog>(smd, "srd");
 			SurvivalReadyDialog.tsdList = null;
@@ -193,22 +183,22 @@ namespace MonsterLife.Tests
 			JObject opponent = (JObject)Master("mstOpponent")[0];
 			Assert.Equal((string)opponent["name"], GameHost.Get<UnityEngine.UI.Text>(srd, "vsName").text);
 			Assert.Equal(opponent["start"].Count(), SurvivalReadyDialog.tsdList.Count);
-			Assert.Equal(1, (int)tables["tblSurvival"][0]["stageNo"]);
+			Assert.Equal(1, (int)User["tblSurvival"][0]["stageNo"]);
 			srd.ClickFormationButton();
 			GameHost.Get<DeckDialog>(srd, "dd").ClickPlay();
 
 			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<SurvivalManager>() != null, 600));
 			Assert.Equal(23, SurvivalManager.questDto.id);
-			Assert.Equal(23, (int)tables["questPlay"]["questId"]);
+			Assert.Equal(23, (int)User["questPlay"]["questId"]);
 			// Cleared: today's count of the stage opens the next one on the map.
 			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblQuestFromQuestId(23) != null, 6000));
-			Assert.Equal(1, (int)tables["tblQuest"][0]["dailyCount"]);
+			Assert.Equal(1, (int)User["tblQuest"][0]["dailyCount"]);
 		}
 
 		[Fact]
 		public void ASurvivalContinueBoughtForJewelsRaisesTheFallenUnitsOncePerDay()
 		{
-			Login(t =>
+			EnterCity(t =>
 			{
 				Strong(t);
 				t["tblUser"]["jewel"] = 400;
@@ -217,65 +207,38 @@ namespace MonsterLife.Tests
 				t["tblUnit"][0]["survivalDatetime"] = DateTime.Now;
 			});
 			// Opened from the survival deck, whose decks the extra dialog has loaded.
-			Service.Execute<TblDeck>(ServiceAuthor.Cytevel, Cytevel.LoadTblDeck, null, null, null, false, r => CityDataManager.tblDeck = r, null);
-			Assert.True(Engine.RunUntil(() => CityDataManager.tblDeck != null, 300));
-			SurvivalContinueDialog scd = Dialog<SurvivalContinueDialog>(null, false);
+			Call("LoadTblDeck", () => Service.Execute<TblDeck>(ServiceAuthor.Cytevel, Cytevel.LoadTblDeck, null, null, null, false, r => CityDataManager.tblDeck = r, null));
+			SurvivalContinueDialog scd = Dialog<SurvivalContinueDialog>(Layout, false, 5);
 			scd.SetInfo();
+			int jewel = (int)User["tblUser"]["jewel"];
 
 			scd.ClickOKButton();
 
-			int unitId = (int)tables["tblUnit"][0]["id"];
+			int unitId = (int)User["tblUnit"][0]["id"];
 			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblUnitFromId(unitId).currentHp == 100, 300));
-			Assert.Equal(400 - Define.JEWEL_PER_CONTINUE_SURVIVAL, (int)tables["tblUser"]["jewel"]);
-			Assert.Equal(DateTime.Now.Date, ((DateTime)tables["tblUser"]["survivalContinueDatetime"]).Date);
+			Assert.Equal(jewel - Define.JEWEL_PER_CONTINUE_SURVIVAL, (int)User["tblUser"]["jewel"]);
+			Assert.Equal(DateTime.Now.Date, ((DateTime)User["tblUser"]["survivalContinueDatetime"]).Date);
 			Assert.True(Engine.RunUntil(() => GameHost.Get<DeckDialog>(GameHost.Get<SurvivalReadyDialog>(scd, "srd"), "dd").gameObject.activeSelf, 300));
 
 			// A second continue the same day is refused.
-			tables["tblUnit"][0]["currentHp"] = 0;
-			scd.ClickOKButton();
-			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>() != null, 300));
-			Assert.Equal(400 - Define.JEWEL_PER_CONTINUE_SURVIVAL, (int)tables["tblUser"]["jewel"]);
+			User["tblUnit"][0]["currentHp"] = 0;
+			Call("BuySurvivalContinue", scd.ClickOKButton);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>());
+			Assert.Equal(jewel - Define.JEWEL_PER_CONTINUE_SURVIVAL, (int)User["tblUser"]["jewel"]);
 			UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>().Reboot();
 		}
 
-		// ---- sign-in and tables ----
+		// ---- tables ----
 
 		private static void Strong(JObject t)
 		{
 			foreach (JObject unit in t["tblUnit"].Cast<JObject>()) unit["level"] = 20;
 		}
 
-		private void Login(Action<JObject> arrange = null)
-		{
-			string id = null;
-			UserService.RegisterUser(u => id = u.generateId, null);
-			Assert.True(Engine.RunUntil(() => id != null, 300));
-			UserStatus.GenerateId = id;
-			tables = Server.UserTables(id);
-			// Past the quest tutorial (10), short of the city's dialogs reopened on entering (11).
-			tables["tblUser"]["tutorialProgress"] = 10;
-			TutorialManagerBase.isTutorial = false;
-			arrange?.Invoke(tables);
-			Initialize init = GameHost.Create<Initialize>();
-			GameHost.Set(init, "_currentIndex", 1);
-			typeof(InitializeBase).GetMethod("StartTask", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(init, null);
-			Assert.True(Engine.RunUntil(() => init.CurrentIndex > init.MaxIndex, 3000));
-			// The game's own start (MainManager, which loads the mode scenes later), then the city.
-			Engine.Start();
-			Assert.True(Engine.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetSceneByName("Title").isLoaded, 300));
-			MainManager.LoadScene(null, Scene.City);
-			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<CityDataManager>() != null, 600));
-			CityDataManager.tblDeck = null;
-		}
-
 		private static JObject QuestRow(int questId, int rank, int dailyCount)
 		{
 			return new JObject { ["questId"] = questId, ["rank"] = rank, ["dailyCount"] = dailyCount, ["resetCount"] = 0, ["updateDatetime"] = DateTime.Now };
 		}
-
-		private static readonly JObject data = JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "GameServerData.json")));
-
-		private static JArray Master(string name) { return (JArray)data["master"][name]; }
 
 		/// <summary>The volume of a reward group's coins (1) or food (2).</summary>
 		private static int Reward(int group, int id) { return (int)Master("mstRewardPercent").First(r => (int)r["group"] == group && (int)r["typeId"] == id)["volume"]; }
@@ -306,7 +269,7 @@ namespace MonsterLife.Tests
 		/// <summary>The area dialog with its stage and ready dialogs, pointing at each other as the scene does.</summary>
 		private static QuestAreaDialog QuestDialogs()
 		{
-			QuestAreaDialog qad = Dialog<QuestAreaDialog>(null, false);
+			QuestAreaDialog qad = Dialog<QuestAreaDialog>(Layout, false, 5);
 			QuestStageDialog qsd = GameHost.Get<QuestStageDialog>(qad, "qsd");
 			GameHost.Set(qsd, "qad", qad);
 			GameHost.Set(qsd, "sbs", Made<QuestDialogButton>(qsd.transform, 15));
@@ -316,27 +279,10 @@ namespace MonsterLife.Tests
 			return qad;
 		}
 
-		private static T Dialog<T>(Action<T> setup = null, bool active = true) where T : Component
-		{
-			return GameHost.Create<T>(null, d =>
-			{
-				Fill(d);
-				Prefabs(d);
-				// The dialogs it opens are closed until then.
-				foreach (DialogBase closed in d.GetComponentsInChildren<DialogBase>(true).Where(c => c != (object)d)) closed.gameObject.SetActive(false);
-				setup?.Invoke(d);
-			}, 5, active);
-		}
-
-		private static GameObject Prefab<T>() where T : Component
-		{
-			return GameHost.Create<T>(null, c => Fill(c), 2, false).gameObject;
-		}
-
-		private static void Prefabs(Component dialog)
+		/// <summary>What the quest dialogs' prefabs hold beyond Fill: the icons they copy, a deck's four places; the dialogs they open are closed until then.</summary>
+		private static void Layout(Component dialog)
 		{
 			foreach (DeckDialog deck in dialog.GetComponentsInChildren<DeckDialog>(true)) GameHost.Set(deck, "monsterIconPrefab", Prefab<CityMonsterIcon>());
-			// A deck's four places.
 			foreach (QuestReadyDialog ready in dialog.GetComponentsInChildren<QuestReadyDialog>(true))
 			{
 				GameHost.Set(ready, "itemIconPrefab", Prefab<ObtainItemIcon>());
@@ -345,49 +291,20 @@ namespace MonsterLife.Tests
 			foreach (ExtraReadyDialog ready in dialog.GetComponentsInChildren<ExtraReadyDialog>(true)) GameHost.Set(ready, "cmi", Made<CityMonsterIcon>(ready.transform, 4));
 			foreach (SkipResultDialog skip in dialog.GetComponentsInChildren<SkipResultDialog>(true))
 			{
-				GameHost.Set(skip, "iconPrefab", GameHost.Create<ObtainItemIcon>(null, c => { Fill(c); c.gameObject.AddComponent<uTools.uTweenScale>(); }, 2, false).gameObject);
+				GameHost.Set(skip, "iconPrefab", Prefab<ObtainItemIcon>(c => c.gameObject.AddComponent<uTools.uTweenScale>()));
 			}
+			foreach (DialogBase closed in dialog.GetComponentsInChildren<DialogBase>(true).Where(c => c != (object)dialog)) closed.gameObject.SetActive(false);
 		}
 
+		/// <summary>Count components T, each in a holder of its own under parent (monster icons show and hide their holder).</summary>
 		private static T[] Made<T>(Transform parent, int count) where T : Component
 		{
-			return Enumerable.Range(0, count).Select(i => GameHost.Create<T>(parent, c => Fill(c), 1)).ToArray();
-		}
-
-		private static readonly MethodInfo create = typeof(GameHost).GetMethod("Create");
-		private static int filling;
-
-		/// <summary>Fills each empty serialized array of objects with a dozen, made as their prefabs would be.</summary>
-		private static void Fill(Component component)
-		{
-			foreach (Component c in component.GetComponentsInChildren<Component>(true))
+			return Enumerable.Range(0, count).Select(i =>
 			{
-				for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-				{
-					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					{
-						Type e = f.FieldType.GetElementType();
-						Array a = f.GetValue(c) as Array;
-						if (e == null || (a != null && a.Length > 0 && a.GetValue(0) != null) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
-						if (e != typeof(GameObject) && !typeof(Component).IsAssignableFrom(e)) continue;
-						Array filled = Array.CreateInstance(e, a != null && a.Length > 0 ? a.Length : 12);
-						for (int i = 0; i < filled.Length; i++)
-						{
-							if (typeof(MonoBehaviour).IsAssignableFrom(e) && e.Namespace == null && filling < 2)
-							{
-								filling++;
-								try { filled.SetValue(create.MakeGenericMethod(e).Invoke(null, new object[] { c.transform, (Action<Component>)Fill, 1, true }), i); }
-								finally { filling--; }
-								continue;
-							}
-							GameObject go = new GameObject(f.Name + i);
-							go.transform.SetParent(c.transform, false);
-							filled.SetValue(e == typeof(GameObject) ? go : (object)go.AddComponent(e.IsAbstract ? e.Assembly.GetTypes().First(x => e.IsAssignableFrom(x) && !x.IsAbstract) : e), i);
-						}
-						f.SetValue(c, filled);
-					}
-				}
-			}
+				GameObject holder = new GameObject(typeof(T).Name + i);
+				holder.transform.SetParent(parent, false);
+				return GameHost.Create<T>(holder.transform, c => Fill(c), 1);
+			}).ToArray();
 		}
 	}
 }

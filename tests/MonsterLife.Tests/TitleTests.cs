@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using JALNEDOR;
 using MonsterLife.Start;
-using MonsterLife.Stubs;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -12,21 +11,8 @@ using Xunit;
 namespace MonsterLife.Tests
 {
 	/// <summary>The title screen: register or log in, the initial download, the asset bundles, then the city; the maintenance notice.</summary>
-	public class TitleTests : GameTest, IDisposable
+	public class TitleTests : GameTest
 	{
-		private readonly AssetServer assets = new AssetServer();
-
-		public TitleTests()
-		{
-			Environment.SetEnvironmentVariable("MONSTERLIFE_ASSETS", assets.Url);
-		}
-
-		void IDisposable.Dispose()
-		{
-			Dispose();
-			assets.Dispose();
-		}
-
 		/// <summary>Starts the game and waits for the title screen's Start.</summary>
 		private static TitleManager StartTitle()
 		{
@@ -113,8 +99,8 @@ namespace MonsterLife.Tests
 				Assert.NotEmpty((System.Collections.IEnumerable)master);
 			}
 			// The title's bundles and one per unit the new user holds came from the asset host; art is found through them.
-			Assert.Equal(11 + CityDataManager.userUnit.list.Count, assets.Calls.Count);
-			Assert.Contains("monster" + CityDataManager.userUnit.list[0].unitId, assets.Calls);
+			Assert.Equal(11 + CityDataManager.userUnit.list.Count, Assets.Calls.Count);
+			Assert.Contains("monster" + CityDataManager.userUnit.list[0].unitId, Assets.Calls);
 			Assert.NotNull(Resources.Load<Sprite>("AssetBundle/Common/Image/Icon/MonsterIcon/monster_1"));
 		}
 

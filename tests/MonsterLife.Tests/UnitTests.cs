@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using JALNEDOR;
 using MonsterLife.Start;
-using MonsterLife.Stubs;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,15 +13,14 @@ namespace MonsterLife.Tests
 	/// <summary>Jobs 13, 14, 15 and 27: unit detail, unit catalog and profile, item box, the all-unit test catalog.</summary>
 	public class UnitTests : GameTest
 	{
-		private JObject tables;
-		private BuildingCreator city;
+		private static BuildingUI bu => UnityEngine.Object.FindObjectOfType<BuildingUI>();
 
 		// ---- job 13: unit detail ----
 
 		[Fact]
 		public void LevelUpFeedsFoodToTheUnit()
 		{
-			Login(t => t["tblUser"]["level"] = 5);
+			EnterCity(t => t["tblUser"]["level"] = 5);
 			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
 			int food = CityDataManager.User.food;
 			int exp = (int)Master("mstUser")[1]["expUnit"] - unit.exp;
@@ -32,14 +29,14 @@ namespace MonsterLife.Tests
 
 			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblUnitFromId(unit.id).level == 2, 300));
 			Assert.Equal(2, (int)Row("tblUnit", unit.id)["level"]);
-			Assert.Equal(food - exp, (int)tables["tblUser"]["food"]);
+			Assert.Equal(food - exp, (int)User["tblUser"]["food"]);
 			Assert.Equal(food - exp, CityDataManager.User.food);
 		}
 
 		[Fact]
 		public void LevelUpIsRefusedForTooLittleFood()
 		{
-			Login(t => { t["tblUser"]["level"] = 5; t["tblUser"]["food"] = 0; });
+			EnterCity(t => { t["tblUser"]["level"] = 5; t["tblUser"]["food"] = 0; });
 			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
 
 			udd.LevelUp(3);
@@ -53,7 +50,7 @@ namespace MonsterLife.Tests
 		public void EvolutionSpendsShardsAndCoins()
 		{
 			JObject shard = null;
-			Login(t =>
+			EnterCity(t =>
 			{
 				shard = AddItem(t, 2, ShardOf((int)t["tblUnit"][0]["unitId"]), 60);
 				t["tblUser"]["coin"] = 100000;
@@ -73,7 +70,7 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void ClassUpNeedsTheClassLessonsDoneAndCoins()
 		{
-			Login(t =>
+			EnterCity(t =>
 			{
 				JObject unit = (JObject)t["tblUnit"][0];
 				int pattern = (int)UnitBase((int)unit["unitId"])["classPatternId"];
@@ -100,7 +97,7 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void ClassUpIsRefusedWhileALessonIsNotDone()
 		{
-			Login(t => t["hstLesson"] = new JArray());
+			EnterCity(t => t["hstLesson"] = new JArray());
 			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
 
 			udd.ClickClassUp();
@@ -112,7 +109,7 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void SkillUpCostsSkillLevelThousandCoins()
 		{
-			Login(t => t["tblUnit"][0]["level"] = 3);
+			EnterCity(t => t["tblUnit"][0]["level"] = 3);
 			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
 			int coin = CityDataManager.User.coin;
 
@@ -120,14 +117,14 @@ namespace MonsterLife.Tests
 
 			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblUnitFromId(unit.id).skillLevel == unit.skillLevel + 1, 300));
 			Assert.Equal(unit.skillLevel + 1, (int)Row("tblUnit", unit.id)["skillLevel"]);
-			Assert.Equal(coin - unit.skillLevel * 1000, (int)tables["tblUser"]["coin"]);
+			Assert.Equal(coin - unit.skillLevel * 1000, (int)User["tblUser"]["coin"]);
 		}
 
 		[Fact]
 		public void AWeaponHeldByAnotherUnitIsTakenFromIt()
 		{
 			JObject arms = null;
-			Login(t =>
+			EnterCity(t =>
 			{
 				arms = AddItem(t, 8, (int)Master("mstArms").First(a => (int)a["unlockUnitLevel"] <= 1)["id"], 1);
 				arms["volumeCurrent"] = 0;
@@ -135,7 +132,7 @@ namespace MonsterLife.Tests
 				t["tblUnit"][1]["armsId"] = arms["id"];
 			});
 			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
-			int holder = (int)tables["tblUnit"][1]["id"];
+			int holder = (int)User["tblUnit"][1]["id"];
 
 			GameHost.Get<List<CityItemIcon>>(udd, "ciiList")[0].OnPointerClick(null);
 			EquipUnitDialog eud = GameHost.Get<EquipUnitDialog>(udd, "eud");
@@ -153,7 +150,7 @@ namespace MonsterLife.Tests
 		{
 			JObject ability = null;
 			int abilityId = (int)Master("mstItem").First(m => (int)m["int1"] == 6 && (int)m["int2"] > 0)["int2"];
-			Login(t =>
+			EnterCity(t =>
 			{
 				((JArray)t["tblBuilding"]).Add(new JObject { ["id"] = 100, ["buildingId"] = Master("mstBuilding").First(b => (int)b["type"] == 5)["id"], ["buildingState"] = 1, ["positionX"] = 520.0, ["positionY"] = 0.0 });
 				ability = AddItem(t, 6, abilityId, 1);
@@ -187,7 +184,7 @@ namespace MonsterLife.Tests
 		[InlineData(MonsterSortType.stress)]
 		public void TheCatalogSortsByTheChosenType(MonsterSortType type)
 		{
-			Login(t =>
+			EnterCity(t =>
 			{
 				JArray units = (JArray)t["tblUnit"];
 				for (int i = 0; i < units.Count; i++)
@@ -218,7 +215,7 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void AnElementFilterHidesTheOtherUnits()
 		{
-			Login();
+			EnterCity();
 			UnitCatalogDialog ucd = Catalog();
 			CityMonsterSort sort = GameHost.Get<CityMonsterSort>(ucd, "cityMonsterSort");
 			ucd.OpenFromUI();
@@ -235,14 +232,14 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void TheProfileIconBecomesTheChosenUnit()
 		{
-			Login();
-			PersonalDialog pd = Dialog<PersonalDialog>(active: false);
-			Dialog<PersonalManager>(d => d.personalDialog = pd);
+			EnterCity();
+			PersonalDialog pd = Dialog<PersonalDialog>();
+			Dialog<PersonalManager>(d => d.personalDialog = pd, true);
 			PersonalUnitIconSelectDialog select = Dialog<PersonalUnitIconSelectDialog>(d =>
 			{
 				GameHost.Set(d, "iconPrefab", Prefab<PersonalUnitIcon>());
 				GameHost.Set(d, "personalDialog", pd);
-			}, false);
+			});
 			TblUnitDto chosen = CityDataManager.userUnit.list.Last(u => u.unitId != CityDataManager.User.iconNum);
 
 			select.Open();
@@ -251,15 +248,15 @@ namespace MonsterLife.Tests
 			select.Close();
 
 			Assert.True(Engine.RunUntil(() => CityDataManager.User.iconNum == chosen.unitId && !select.gameObject.activeSelf, 300));
-			Assert.Equal(chosen.unitId, (int)tables["tblUser"]["iconNum"]);
+			Assert.Equal(chosen.unitId, (int)User["tblUser"]["iconNum"]);
 		}
 
 		[Fact]
 		public void TheProfileSettingsAreKept()
 		{
-			Login();
-			PersonalDialog pd = Dialog<PersonalDialog>(active: false);
-			Dialog<PersonalManager>(d => d.personalDialog = pd);
+			EnterCity();
+			PersonalDialog pd = Dialog<PersonalDialog>();
+			Dialog<PersonalManager>(d => d.personalDialog = pd, true);
 			pd.Open();
 
 			GameHost.Get<Toggle>(pd, "se").isOn = false;
@@ -278,7 +275,7 @@ namespace MonsterLife.Tests
 		public void ARecoveryItemIsUsedFromTheItemBox()
 		{
 			JObject item = null;
-			Login(t => item = AddItem(t, 2, 4, 2));
+			EnterCity(t => item = AddItem(t, 2, 4, 2));
 			ItemDialog id = ItemBox();
 			int life = CityDataManager.User.life;
 			id.Open();
@@ -297,7 +294,7 @@ namespace MonsterLife.Tests
 		{
 			JToken shardMst = null;
 			JObject shard = null;
-			Login(t =>
+			EnterCity(t =>
 			{
 				shardMst = Master("mstItem").First(m => (int)m["int1"] == 3 && !t["tblUnit"].Any(u => (int)u["unitId"] == (int)m["int2"]));
 				shard = AddItem(t, 2, (int)shardMst["id"], (int)shardMst["int3"]);
@@ -306,14 +303,12 @@ namespace MonsterLife.Tests
 			ItemDialog id = ItemBox();
 			id.Open();
 			id.SelectItem((int)shardMst["id"]);
-			using AssetServer assets = new AssetServer();
-			Environment.SetEnvironmentVariable("MONSTERLIFE_ASSETS", assets.Url);
 
 			Assert.True(GameHost.Get<Button>(id, "synthesisButton").interactable);
 			id.SynthesisStart();
 
 			Assert.True(Engine.RunUntil(() => CityDataManager.IsPossesionTblUnitFromUnitId((int)shardMst["int2"]), 600));
-			Assert.Contains(tables["tblUnit"], u => (int)u["unitId"] == (int)shardMst["int2"]);
+			Assert.Contains(User["tblUnit"], u => (int)u["unitId"] == (int)shardMst["int2"]);
 			Assert.Equal(0, (int)shard["volumeCurrent"]);
 			Assert.Equal(0, CityDataManager.LoadTblItemFromId((int)shard["id"]).volumeCurrent);
 		}
@@ -323,7 +318,7 @@ namespace MonsterLife.Tests
 		{
 			JObject shard = null;
 			int unitId = 0;
-			Login(t =>
+			EnterCity(t =>
 			{
 				unitId = (int)t["tblUnit"][0]["unitId"];
 				shard = AddItem(t, 2, ShardOf(unitId), 5);
@@ -340,7 +335,7 @@ namespace MonsterLife.Tests
 			int coins = 2 * (int)UnitBase(unitId)["rare"] * Define.SHARD_PRICE_PER_RARITY;
 			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblItemFromId((int)shard["id"]).volumeCurrent == 3, 300));
 			Assert.Equal(3, (int)shard["volumeCurrent"]);
-			Assert.Equal(coins, (int)tables["tblUser"]["shardCoin"]);
+			Assert.Equal(coins, (int)User["tblUser"]["shardCoin"]);
 			Assert.Equal(coins, CityDataManager.User.shardCoin);
 		}
 
@@ -348,7 +343,7 @@ namespace MonsterLife.Tests
 		public void AStressItemTakesStressOffTheUnit()
 		{
 			JObject item = null;
-			Login(t =>
+			EnterCity(t =>
 			{
 				item = AddItem(t, 2, 9, 1);
 				t["tblUnit"][0]["stress"] = 80;
@@ -379,7 +374,7 @@ namespace MonsterLife.Tests
 			{
 				GameHost.Set(d, "sprite", new[] { Sprite.Create(null, default, default), Sprite.Create(null, default, default) });
 				GameHost.Set(d, "icon", Prefab<TestIcon>().GetComponent<TestIcon>());
-			}, false);
+			});
 			catalog.Open();
 			TestIcon second = GameHost.Get<TestIcon[]>(catalog, "icons")[1];
 
@@ -390,125 +385,22 @@ namespace MonsterLife.Tests
 			Assert.False(catalog.gameObject.activeSelf);
 		}
 
-		// ---- the part the title and the City scene play ----
+		// ---- the City scene's dialogs ----
 
-		/// <summary>Registers a user, lets the test change the user's server rows, then downloads the data as the title does.</summary>
-		private void Login(Action<JObject> arrange = null)
+		private static UnitDetailDialog UnitDetail(out TblUnitDto unit)
 		{
-			string id = null;
-			UserService.RegisterUser(u => id = u.generateId, null);
-			Assert.True(Engine.RunUntil(() => id != null, 300));
-			UserStatus.GenerateId = id;
-			tables = Server.UserTables(id);
-			arrange?.Invoke(tables);
-			Initialize init = GameHost.Create<Initialize>();
-			GameHost.Set(init, "_currentIndex", 1);
-			typeof(InitializeBase).GetMethod("StartTask", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(init, null);
-			Assert.True(Engine.RunUntil(() => init.CurrentIndex > init.MaxIndex, 3000));
-			// The City scene's part: the island laid out from the user's buildings, the camera, and CityDataManager.
-			city = GameHost.Create<BuildingCreator>(null, null, 0);
-			CityCamera cc = GameHost.Create<CityCamera>(null, c => GameHost.Set(c, "_bc", city), 0);
-			GameHost.Create<CityDataManager>(null, d =>
-			{
-				GameHost.Set(d, "bc", city);
-				GameHost.Set(d, "cc", cc);
-				GameHost.Set(d, "ur", Dialog<UnitStressRecoverDialog>(u => GameHost.Set(u, "buildingCreator", city), false));
-			}, 0);
-		}
-
-		private UnitDetailDialog UnitDetail(out TblUnitDto unit)
-		{
-			UnitDetailDialog udd = Dialog<UnitDetailDialog>(d =>
-			{
-				GameHost.Set(d, "unitIconPrefab", Prefab<CityMonsterIcon>(true));
-				GameHost.Set(d, "armsIconPrefab", Prefab<CityItemIcon>());
-				GameHost.Set(d, "lessonIconPrefab", Prefab<LessonIcon>());
-				GameHost.Set(d, "bc", city);
-				GameHost.Set(GameHost.Get<DojoDialog>(d, "dd"), "iconPrefab", Prefab<DojoIcon>());
-			}, false);
-			GameHost.Set(GameHost.Get<EquipUnitDialog>(udd, "eud"), "monsterIconPrefab", Prefab<CityMonsterIcon>(true));
-			foreach (string dialog in new[] { "ed", "eud", "dad", "dd", "dcd" }) GameHost.Set(GameHost.Get<Component>(udd, dialog), "udd", udd);
+			UnitDetailDialog udd = GameHost.Get<UnitDetailDialog>(bu, "udd");
 			unit = CityDataManager.userUnit.list[0];
 			udd.SetUnit(unit);
 			udd.Open();
 			return udd;
 		}
 
-		private static UnitCatalogDialog Catalog()
-		{
-			return Dialog<UnitCatalogDialog>(d =>
-			{
-				GameHost.Set(d, "iconPrefab", Prefab<CityMonsterIcon>(true));
-				Dropdown sortType = GameHost.Get<Dropdown>(GameHost.Get<CityMonsterSort>(d, "cityMonsterSort"), "dropdown");
-				sortType.options = Enum.GetNames(typeof(MonsterSortType)).Select(n => new Dropdown.OptionData { text = n }).ToList();
-			});
-		}
+		private static UnitCatalogDialog Catalog() { return GameHost.Get<UnitCatalogDialog>(bu, "ucd"); }
 
-		private ItemDialog ItemBox()
-		{
-			ItemDialog id = Dialog<ItemDialog>(d =>
-			{
-				GameHost.Set(d, "_itemIcon", Prefab<ItemIcon>().GetComponent<ItemIcon>());
-				GameHost.Set(d, "buildingCreator", city);
-			}, false);
-			GameHost.Set(id.unitStressRecoverDialog, "iconPrefab", Prefab<CityMonsterIcon>(true));
-			CityDataManager.unitStressRecoverDialog = id.unitStressRecoverDialog;
-			return id;
-		}
-
-		/// <summary>A dialog as its prefab holds it: every serialized reference and array of objects filled (the scene's part).</summary>
-		private static T Dialog<T>(Action<T> setup = null, bool active = true) where T : Component
-		{
-			return GameHost.Create<T>(null, d => { Fill(d); setup?.Invoke(d); }, 2, active);
-		}
-
-		/// <summary>A prefab to copy: kept under an inactive holder so that it never wakes itself (the icon lists put T on a child).</summary>
-		private static GameObject Prefab<T>(bool onChild = false) where T : Component
-		{
-			GameObject holder = new GameObject("Prefab");
-			holder.SetActive(false);
-			if (!onChild) return GameHost.Create<T>(holder.transform, Fill, 2).gameObject;
-			GameObject root = new GameObject(typeof(T).Name);
-			root.transform.SetParent(holder.transform, false);
-			GameHost.Create<T>(root.transform, Fill, 2);
-			return root;
-		}
-
-		private static void Fill(Component component)
-		{
-			foreach (Component c in component.GetComponentsInChildren<Component>(true))
-			{
-				for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-				{
-					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					{
-						Type e = f.FieldType.GetElementType();
-						Array a = f.GetValue(c) as Array;
-						if (e == null || (a != null && a.Length > 0 && a.GetValue(0) != null) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
-						if (e != typeof(GameObject) && !typeof(Component).IsAssignableFrom(e)) continue;
-						Array filled = Array.CreateInstance(e, a != null && a.Length > 0 ? a.Length : 12);
-						for (int i = 0; i < filled.Length; i++)
-						{
-							GameObject go = new GameObject(f.Name + i);
-							go.transform.SetParent(c.transform, false);
-							bool engineType = e.Namespace != null && e.Namespace.StartsWith("UnityEngine");
-							filled.SetValue(e == typeof(GameObject) ? go : engineType ? go.AddComponent(e) : typeof(GameHost).GetMethod("Create").MakeGenericMethod(e).Invoke(null, new object[] { go.transform, null, 1, true }), i);
-						}
-						f.SetValue(c, filled);
-					}
-				}
-			}
-			foreach (Selectable button in component.GetComponentsInChildren<Selectable>(true))
-			{
-				if (button.image == null) button.image = button.gameObject.AddComponent<Image>();
-			}
-		}
+		private static ItemDialog ItemBox() { return InCity<ItemDialog>(); }
 
 		// ---- rows ----
-
-		private static readonly JObject data = JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "GameServerData.json")));
-
-		private static JArray Master(string name) { return (JArray)data["master"][name]; }
 
 		private static JToken MstItem(int id) { return Master("mstItem").First(m => (int)m["id"] == id); }
 
@@ -520,7 +412,7 @@ namespace MonsterLife.Tests
 			return Master("mstUnitBase").First(b => (int)b["id"] == baseId);
 		}
 
-		private JObject Row(string table, int id) { return (JObject)tables[table].First(r => (int)r["id"] == id); }
+		private JObject Row(string table, int id) { return (JObject)User[table].First(r => (int)r["id"] == id); }
 
 		private static JObject AddItem(JObject t, int mstType, int mstId, int volume)
 		{
