@@ -173,6 +173,35 @@ namespace MonsterLife.Tests
 			Assert.Equal((int)ability["id"], (int)dojo["buildingMenuValue"]);
 			Assert.Equal(100, (int)Row("tblUnit", unit.id)["buildingId"]);
 			Assert.True(CityDataManager.User.coin < coin);
+			Assert.Equal(0, (int)ability["volumeCurrent"]);
+		}
+
+		[Fact]
+		public void AnAbilityTakenOffAtTheDojoGoesBackToTheFreeStockWhenTheLessonEnds()
+		{
+			EnterCity(t =>
+			{
+				((JArray)t["tblBuilding"]).Add(new JObject { ["id"] = 100, ["buildingId"] = Master("mstBuilding").First(b => (int)b["type"] == 5)["id"], ["buildingState"] = 1, ["positionX"] = 520.0, ["positionY"] = 0.0 });
+				t["tblUser"]["level"] = 5;
+				t["tblUnit"][0]["level"] = 5;
+			});
+			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
+			int held = unit.abilityId1;
+			udd.SetUnitInDojo(unit);
+			GameHost.Set(udd, "slotIdx", 0);
+
+			udd.ClickRemoveAbility();
+			Call("StartBuildingMenu", GameHost.Get<DojoCheckDialog>(udd, "dcd").OnClick);
+			Assert.Equal(2, (int)Row("tblBuilding", 100)["buildingMenuValue2"]);
+			Server.Now = () => DateTime.Now.AddDays(1);
+			BuildingBase dojo = UnityEngine.Object.FindObjectsOfType<BuildingBase>().First(b => b.Tbl.id == 100);
+			Call("LoadTblUser", () => Service.Execute<TblUserDtoMirror>(ServiceAuthor.Evvibex, Evvibex.LoadTblUser, null, null, null, null, null));
+			Engine.Run(0.2f);
+			Call("FinishBuildingMenu", dojo.TouchBuilding);
+
+			Assert.Equal(0, (int)Row("tblUnit", unit.id)["abilityId1"]);
+			Assert.Equal(1, (int)Row("tblItem", held)["volumeCurrent"]);
+			Assert.Equal(0, CityDataManager.LoadTblUnitFromId(unit.id).abilityId1);
 		}
 
 		// ---- job 14: unit catalog and profile ----
