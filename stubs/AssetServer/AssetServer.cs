@@ -8,64 +8,32 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 
 namespace MonsterLife.Stubs
 {
-	public sealed class AssetServer : IDisposable
+	public sealed class AssetServer : LoopbackServer
 	{
-		private readonly HttpListener listener = new HttpListener();
 		private readonly string folder;
 
 		/// <summary>The base URL to give the client (the MONSTERLIFE_ASSETS setting); bundle names follow it.</summary>
-		public string Url { get; private set; }
+		public string Url { get { return Root; } }
 
 		/// <summary>The bundles asked for, in order.</summary>
 		public List<string> Calls { get; } = new List<string>();
 
-		public AssetServer(string bundleFolder = null)
+		public AssetServer(string bundleFolder = null) : base("AssetServer")
 		{
 			folder = bundleFolder ?? Path.Combine(AppContext.BaseDirectory, "AssetBundles");
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			Url = "http://127.0.0.1:" + port + "/";
-			listener.Prefixes.Add(Url);
-			listener.Start();
-			new Thread(Serve) { IsBackground = true, Name = "AssetServer" }.Start();
 		}
 
-		public void Dispose()
-		{
-			listener.Close();
-		}
-
-		private void Serve()
-		{
-			while (listener.IsListening)
-			{
-				HttpListenerContext context;
-				try { context = listener.GetContext(); }
-				catch (Exception) { return; }
-				ThreadPool.QueueUserWorkItem(_ => Answer(context));
-			}
-		}
-
-		private void Answer(HttpListenerContext context)
+		protected override void Answer(HttpListenerContext context)
 		{
 			string bundle = Path.GetFileName(context.Request.Url.AbsolutePath);
 			lock (Calls) Calls.Add(bundle);
 			string listing = Listing(bundle);
-			byte[] bytes = Encoding.UTF8.GetBytes(listing ?? string.Empty);
-			context.Response.StatusCode = listing == null ? 404 : 200;
-			context.Response.ContentType = "text/plain; charset=utf-8";
-			context.Response.ContentLength64 = bytes.Length;
-			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-			context.Response.Close();
+			Reply(context, listing == null ? 404 : 200, "text/plain; charset=utf-8", listing ?? string.Empty);
 		}
 
 		/// <summary>The asset names of a bundle, one a line; null when no file lists it.</summary>

@@ -16,8 +16,6 @@ namespace MonsterLife.Stubs
 		/// <summary>How far the client's clock may run ahead of the server's when it reports a timer as done.</summary>
 		private static readonly TimeSpan ClockTolerance = TimeSpan.FromSeconds(2);
 
-		private readonly Random cityRandom = new Random();
-
 		partial void RegisterCityProducts()
 		{
 			products["BuyBuilding"] = BuyBuilding;
@@ -292,7 +290,7 @@ namespace MonsterLife.Stubs
 						JObject[] finds = Master("mstRewardPercent").Cast<JObject>().Where(r => (int)r["group"] == (int)menu["rewardPercentGroup"]).ToArray();
 						if (finds.Length > 0)
 						{
-							JObject find = finds[cityRandom.Next(finds.Length)];
+							JObject find = finds[random.Next(finds.Length)];
 							CityAddItem(user, (int)find["type"], (int)find["typeId"], 1, itemList, addItemList);
 						}
 					}

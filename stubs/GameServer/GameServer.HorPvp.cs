@@ -41,8 +41,6 @@ namespace MonsterLife.Stubs
 		private const int PvpWinPoint = 20;
 		private const int PvpLosePoint = 10;
 
-		private readonly Random horPvpRandom = new Random();
-
 		partial void RegisterHorPvpProducts()
 		{
 			products["LoadTblHor"] = request => new JObject { ["list"] = new JArray(HorRows(UserOf(request)).Select(r => r.DeepClone())) };
@@ -84,7 +82,7 @@ namespace MonsterLife.Stubs
 				.Select(u => HorPvpUserOpponent(u.Key, u.Value, HorStartDeckId, HorSupportDeckId)).ToList();
 			if (found.Count == 0) found = Master("mstOpponent").Cast<JObject>().Select(HorPvpDataOpponent).ToList();
 			if (found.Count > 1 && current != null) found.RemoveAll(o => o.Value<string>("key") == current.Value<string>("key"));
-			JObject enemy = found[horPvpRandom.Next(found.Count)];
+			JObject enemy = found[random.Next(found.Count)];
 
 			JObject mstHor = HorMaster(type);
 			int resource = enemy.Value<int>(type == 0 ? "coin" : "food");
@@ -187,9 +185,9 @@ namespace MonsterLife.Stubs
 			if (request.Int(1) == 1 && search != null && search.Value<int>("searchCount") > PvpSearchMax) throw new RefusedException("E711", "no searches left");
 			if (request.Int(1) == 1 || search == null)
 			{
-				List<JObject> found = users.Where(u => u.Value != user && HorPvpDeck(u.Value, PvpDeckId) != null).OrderBy(u => horPvpRandom.Next())
+				List<JObject> found = users.Where(u => u.Value != user && HorPvpDeck(u.Value, PvpDeckId) != null).OrderBy(u => random.Next())
 					.Select(u => HorPvpUserOpponent(u.Key, u.Value, PvpDeckId, 0)).ToList();
-				found.AddRange(Master("mstOpponent").Cast<JObject>().OrderBy(r => horPvpRandom.Next()).Select(HorPvpDataOpponent));
+				found.AddRange(Master("mstOpponent").Cast<JObject>().OrderBy(r => random.Next()).Select(HorPvpDataOpponent));
 				found = found.Take(PvpEnemyCount).ToList();
 				search = new JObject
 				{

@@ -32,8 +32,6 @@ namespace MonsterLife.Stubs
 		// A unit's survival HP when whole (TblUnitDto.currentHp is a percentage).
 		private const int QuestFullHp = 100;
 
-		private readonly Random questRandom = new Random();
-
 		partial void RegisterQuestProducts()
 		{
 			products["QuestStart"] = QuestStart;
@@ -258,12 +256,12 @@ namespace MonsterLife.Stubs
 			// Food first: the skip result reads food only from the first gain.
 			foreach (JObject reward in Master("mstRewardPercent").Cast<JObject>().Where(r => (int)r["group"] == (int)quest["rewardPercentGroup"]).OrderBy(r => (int)r["type"] == 2 && (int)r["typeId"] == 2 ? 0 : 1))
 			{
-				if (questRandom.Next(100) < ((int?)reward["percent"] ?? 100)) ShopGive(user, (int)reward["type"], (int)reward["typeId"], (int?)reward["volume"] ?? 1, gain);
+				if (random.Next(100) < ((int?)reward["percent"] ?? 100)) ShopGive(user, (int)reward["type"], (int)reward["typeId"], (int?)reward["volume"] ?? 1, gain);
 			}
 			List<JObject> draws = (Master("mstRewardWeightData") ?? new JArray()).Cast<JObject>().Where(r => (int)r["rewardWeightId"] == (int)quest["rewardWeightId"]).ToList();
 			if ((int)quest["rewardWeightId"] != 0 && draws.Count > 0)
 			{
-				int pick = questRandom.Next(draws.Sum(r => (int)r["weight"]));
+				int pick = random.Next(draws.Sum(r => (int)r["weight"]));
 				JObject drawn = draws.First(r => (pick -= (int)r["weight"]) < 0);
 				ShopGive(user, (int)drawn["type"], (int)drawn["typeId"], (int)drawn["volume"], gain);
 			}

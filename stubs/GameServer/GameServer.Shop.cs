@@ -40,8 +40,6 @@ namespace MonsterLife.Stubs
 		private const int AchieveDaily = 0;
 		private const int AchieveWeekly = 2;
 
-		private readonly Random shopRandom = new Random();
-
 		// Order ids the purchase check server has credited (a receipt counts once).
 		private readonly HashSet<string> creditedOrders = new HashSet<string>();
 
@@ -240,7 +238,7 @@ namespace MonsterLife.Stubs
 			if (total <= 0) throw new RefusedException("E716", "nothing to summon");
 			for (int i = 0, count = (int?)gacha["count"] ?? 1; i < count; i++)
 			{
-				int pick = shopRandom.Next(total);
+				int pick = random.Next(total);
 				JObject drawn = pool.First(r => (pick -= (int)r["weight"]) < 0);
 				ShopGive(user, (int)drawn["type"], (int)drawn["typeId"], (int?)drawn["volume"] ?? 1, gain);
 			}

@@ -7,25 +7,21 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace MonsterLife.Stubs
 {
-	public sealed partial class GameServer : IDisposable
+	public sealed partial class GameServer : LoopbackServer
 	{
-		private readonly HttpListener listener = new HttpListener();
-		private readonly Thread thread;
 		private readonly JObject master;
 		private readonly JObject newUser;
 		private readonly Dictionary<string, JObject> users = new Dictionary<string, JObject>();
 		private readonly Dictionary<string, Func<Request, JObject>> products = new Dictionary<string, Func<Request, JObject>>();
+		private readonly Random random = new Random();
 
 		/// <summary>The base URL to give the client (the MONSTERLIFE_SERVER setting).</summary>
-		public string Url { get; private set; }
+		public string Url { get { return Root; } }
 
 		/// <summary>The products asked for, in order, as "Author/Product".</summary>
 		public List<string> Calls { get; } = new List<string>();
@@ -36,21 +32,12 @@ namespace MonsterLife.Stubs
 		/// <summary>Products named here answer with an HTTP error (a test's way to make a call fail).</summary>
 		public HashSet<string> Failing { get; } = new HashSet<string>();
 
-		public GameServer(string dataFile = null)
+		public GameServer(string dataFile = null) : base("GameServer")
 		{
 			JObject data = JObject.Parse(File.ReadAllText(dataFile ?? Path.Combine(AppContext.BaseDirectory, "GameServerData.json")));
 			master = (JObject)data["master"];
 			newUser = (JObject)data["newUser"];
 			RegisterProducts();
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			Url = "http://127.0.0.1:" + port + "/";
-			listener.Prefixes.Add(Url);
-			listener.Start();
-			thread = new Thread(Serve) { IsBackground = true, Name = "GameServer" };
-			thread.Start();
 		}
 
 		// Each area of the game registers its products in its own GameServer.<Area>.cs.
@@ -74,27 +61,7 @@ namespace MonsterLife.Stubs
 			RegisterHorPvpProducts();
 		}
 
-		public void Dispose()
-		{
-			listener.Close();
-		}
-
-		private void Serve()
-		{
-			while (listener.IsListening)
-			{
-				HttpListenerContext context;
-				try { context = listener.GetContext(); }
-				catch (Exception) { return; }
-				ThreadPool.QueueUserWorkItem(_ =>
-				{
-					try { Answer(context); }
-					catch (Exception) when (!listener.IsListening) { }
-				});
-			}
-		}
-
-		private void Answer(HttpListenerContext context)
+		protected override void Answer(HttpListenerContext context)
 		{
 			string[] path = context.Request.Url.AbsolutePath.Trim('/').Split('/');
 			string product = path[path.Length - 1];
@@ -137,33 +104,7 @@ namespace MonsterLife.Stubs
 					body = result.ToString(Formatting.None);
 				}
 			}
-			byte[] bytes = Encoding.UTF8.GetBytes(body);
-			try
-			{
-				context.Response.StatusCode = code;
-				context.Response.ContentType = "application/json; charset=utf-8";
-				context.Response.ContentLength64 = bytes.Length;
-				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-				context.Response.Close();
-			}
-			catch (Exception) when (!listener.IsListening)
-			{
-				// The server was stopped while this answer was on its way: nobody is left to read it.
-			}
-		}
-
-		private static Dictionary<string, string> ReadForm(HttpListenerRequest request)
-		{
-			Dictionary<string, string> form = new Dictionary<string, string>();
-			string text;
-			using (StreamReader reader = new StreamReader(request.InputStream, Encoding.UTF8)) text = reader.ReadToEnd();
-			foreach (string pair in text.Split('&', StringSplitOptions.RemoveEmptyEntries))
-			{
-				int eq = pair.IndexOf('=');
-				string key = WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq));
-				form[key] = eq < 0 ? string.Empty : WebUtility.UrlDecode(pair.Substring(eq + 1));
-			}
-			return form;
+			Reply(context, code, "application/json; charset=utf-8", body);
 		}
 
 		/// <summary>A user's tables (a test may read or change them).</summary>

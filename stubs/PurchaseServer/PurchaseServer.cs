@@ -4,74 +4,34 @@
 // user, and answers {"status": true} or {"status": false} (unknown user or product, no order id, or an order already counted).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 
 namespace MonsterLife.Stubs
 {
-	public sealed class PurchaseServer : IDisposable
+	public sealed class PurchaseServer : LoopbackServer
 	{
-		private readonly HttpListener listener = new HttpListener();
 		private readonly GameServer gameServer;
 
 		/// <summary>The check URL to give the client (the MONSTERLIFE_PURCHASE_SERVER setting).</summary>
-		public string Url { get; private set; }
+		public string Url { get { return Root + "MonsterLifePurchaseWeb/rest/PurchaseServer/purchase"; } }
 
 		/// <summary>The receipt forms received, in order.</summary>
 		public List<Dictionary<string, string>> Receipts { get; } = new List<Dictionary<string, string>>();
 
-		public PurchaseServer(GameServer gameServer)
+		public PurchaseServer(GameServer gameServer) : base("PurchaseServer")
 		{
 			this.gameServer = gameServer;
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			Url = "http://127.0.0.1:" + port + "/MonsterLifePurchaseWeb/rest/PurchaseServer/purchase";
-			listener.Start();
-			new Thread(Serve) { IsBackground = true, Name = "PurchaseServer" }.Start();
 		}
 
-		public void Dispose()
+		protected override void Answer(HttpListenerContext context)
 		{
-			listener.Close();
-		}
-
-		private void Serve()
-		{
-			while (listener.IsListening)
-			{
-				HttpListenerContext context;
-				try { context = listener.GetContext(); }
-				catch (Exception) { return; }
-				ThreadPool.QueueUserWorkItem(_ => Answer(context));
-			}
-		}
-
-		private void Answer(HttpListenerContext context)
-		{
-			Dictionary<string, string> form = new Dictionary<string, string>();
-			string text;
-			using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) text = reader.ReadToEnd();
-			foreach (string pair in text.Split('&', StringSplitOptions.RemoveEmptyEntries))
-			{
-				int eq = pair.IndexOf('=');
-				form[WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq))] = eq < 0 ? string.Empty : WebUtility.UrlDecode(pair.Substring(eq + 1));
-			}
+			Dictionary<string, string> form = ReadForm(context.Request);
 			lock (Receipts) Receipts.Add(form);
 			form.TryGetValue("generateId", out string generateId);
 			form.TryGetValue("productId", out string productId);
 			form.TryGetValue("orderId", out string orderId);
 			bool credited = gameServer.CreditPurchase(generateId, productId, orderId);
-			byte[] bytes = Encoding.UTF8.GetBytes("{\"status\":" + (credited ? "true" : "false") + "}");
-			context.Response.ContentType = "application/json; charset=utf-8";
-			context.Response.ContentLength64 = bytes.Length;
-			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-			context.Response.Close();
+			Reply(context, 200, "application/json; charset=utf-8", "{\"status\":" + (credited ? "true" : "false") + "}");
 		}
 	}
 }
