@@ -149,10 +149,10 @@ namespace UnityEngine
 		public static Touch GetTouch(int index) { return touches[index]; }
 
 		public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDownFrame == Time.frameCount + 1; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUpFrame == Time.frameCount + 1; }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDownFrame == Time.frameCount; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUpFrame == Time.frameCount; }
 		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return keyFrame == Time.frameCount + 1 && keysDown.Contains(key); }
+		public static bool GetKeyDown(KeyCode key) { return keyFrame == Time.frameCount && keysDown.Contains(key); }
 
 		/// <summary>Presses or releases the pointer at a screen position for the next frame.</summary>
 		public static void SetMouse(Vector3 position, bool held)
