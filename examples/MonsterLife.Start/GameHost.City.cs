@@ -315,6 +315,7 @@ namespace MonsterLife.Start
 			ShopDialog sd = CityDialog<ShopDialog>(canvas, ShopLayout);
 			ObtainItemDialog oid = CityDialog<ObtainItemDialog>(canvas, Fill);
 			ItemDetailDialog idd = CityDialog<ItemDetailDialog>(canvas);
+			HomeDialogs(canvas);
 			UnitDetailDialog udd = Create<UnitDetailDialog>(canvas, d =>
 			{
 				// The unit's page and the dialogs it opens (evolution, lessons, dojo, equipment, weapon) linked to it and the city.
@@ -471,6 +472,7 @@ namespace MonsterLife.Start
 				Fill(d);
 			});
 			Create<PresentUINotice>(ma.transform, null, 0);
+			HomeMenu(canvas, ma, cdm);
 
 			// The tutorials: each switches itself off unless the user's tutorialProgress is its part.
 			cameraObject.AddComponent<uTools.uTweenPosition>().enabled = false;

@@ -32,20 +32,7 @@ namespace MonsterLife.Start
 			AddButton(languageView, "Japanese").onClick.AddListener(() => title.ClickLanguage((int)Language.Japanese));
 			AddButton(languageView, "English").onClick.AddListener(() => title.ClickLanguage((int)Language.English));
 
-			Create<MstFlagDialog>(canvas.transform, dialog =>
-			{
-				// One content per MstFlagDto.category: 0 maintenance, 1 version up; its button is the dialog's YES.
-				Transform parent = Get<Canvas>(dialog, "_canvas").transform;
-				foreach (string name in new[] { "Maintenance", "VersionUp" })
-				{
-					GameObject content = new GameObject(name);
-					content.transform.SetParent(parent, false);
-					MaintenaceContent maintenaceContent = content.AddComponent<MaintenaceContent>();
-					Wire(maintenaceContent, 0);
-					Get<GameObject>(maintenaceContent, "_buttonObject").AddComponent<Button>().onClick.AddListener(dialog.ClickYES);
-					Get<System.Collections.Generic.List<MaintenaceContent>>(dialog, "_maintenaceContentList").Add(maintenaceContent);
-				}
-			});
+			Create<MstFlagDialog>(canvas.transform, MstFlagLayout);
 		}
 
 		private static void BuildAssetLoadCanvas(GameObject go)

@@ -34,6 +34,9 @@ namespace MonsterLife.Tests
 			CityDataManager.tblHor = null;
 			HorSearchDialog.horDeckDtoList = null;
 			TutorialManagerBase.isTutorial = false;
+			ShopUpdateFlag._mstShop = null;
+			typeof(ShopUpdateFlag).GetField("initialze", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			typeof(ShopUpdateFlag).GetField("tabOpend", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new bool[7]);
 			Environment.SetEnvironmentVariable("MONSTERLIFE_DATA", dataFolder);
 			Server = new GameServer();
 			Environment.SetEnvironmentVariable("MONSTERLIFE_SERVER", Server.Url);

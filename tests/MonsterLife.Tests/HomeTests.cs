@@ -16,6 +16,9 @@ namespace MonsterLife.Tests
 	{
 		private static BuildingUI bu => Object.FindObjectOfType<BuildingUI>();
 
+		/// <summary>The home menu's button of that name.</summary>
+		private static Button MenuButton(string name) { return InCity<MenuAnimation>().GetComponentsInChildren<Button>(true).Single(b => b.name == name); }
+
 		private JObject TblUser { get { return (JObject)User["tblUser"]; } }
 
 		private IEnumerable<JObject> Table(string name) { return ((JArray)User[name]).Cast<JObject>(); }
@@ -106,17 +109,12 @@ namespace MonsterLife.Tests
 				u["tblUser"]["level"] = 5;
 				((JArray)u["tblBuilding"]).Add(new JObject { ["id"] = 11, ["buildingId"] = 1, ["buildingState"] = 1, ["positionX"] = 480.0, ["positionY"] = 360.0 });
 			});
-			ObtainItemDialog oid = Dialog<ObtainItemDialog>();
-			OrderListDialog old = Dialog<OrderListDialog>(d => GameHost.Set(d, "oid", oid));
+			OrderListDialog old = InCity<OrderListDialog>();
 			OrderDisplayDialog odd = GameHost.Get<OrderDisplayDialog>(old, "odd");
-			GameHost.Set(odd, "old", old);
-			Node<OrderListNode>(GameHost.Get<OrderContent>(old, "olc"), n => GameHost.Set(n, "old", old));
-			Node<OrderCategoryNode>(GameHost.Get<OrderContent>(odd, "oc"));
-			Node<PresentNode>(GameHost.Get<PresentContent>(odd, "pc"));
 			int jewel = (int)TblUser["jewel"];
 			int tickets = (int)Item(3)["volumeCurrent"];
 
-			Call("LoadOrderDto", old.Open);
+			Call("LoadOrderDto", MenuButton("Order").onClick.Invoke);
 			List<NodeBase> groups = GameHost.Get<List<NodeBase>>(GameHost.Get<OrderContent>(old, "olc"), "nodeList");
 			Assert.Equal(new[] { 1, 2 }, groups.Select(n => ((OrderDto)n.Data).groupId).OrderBy(g => g));
 			groups.First(n => ((OrderDto)n.Data).groupId == 1).OnClick();
@@ -133,19 +131,19 @@ namespace MonsterLife.Tests
 			Assert.Equal(3, (int)Item(6)["volumeCurrent"]);
 			Assert.Equal(tickets + 1, (int)Item(3)["volumeCurrent"]);
 			Assert.All(Table("tblOrder").Where(o => (int)o["orderId"] <= 2), o => Assert.Equal(1, (int)o["get"]));
-			Assert.True(oid.gameObject.activeSelf);
+			Assert.True(InCity<ObtainItemDialog>().gameObject.activeSelf);
 			Assert.Equal(2, ((OrderDto)groups.Single(n => n.Active).Data).groupId);
 		}
 		[Fact]
 		public void ANoticeOpenedIsMarkedReadAndGivesWhatItCarries()
 		{
 			EnterCity();
-			NoticeMessage message = Dialog<NoticeMessage>(d => GameHost.Set(d, "_oid", Dialog<ObtainItemDialog>()));
-			NoticeDialog dialog = Dialog<NoticeDialog>(d => GameHost.Set(GameHost.Get<NoticeNode>(d, "_node"), "_noticeMessage", message));
-			UINotice badge = GameHost.Create<UINotice>(null, b => GameHost.Set(b, "_uiNoticeType", UINoticeType.Notice));
+			NoticeDialog dialog = InCity<NoticeDialog>();
+			NoticeMessage message = InCity<NoticeMessage>();
+			UINotice badge = MenuButton("Notice").GetComponentInChildren<UINotice>();
 			int tickets = (int)Item(3)["volumeCurrent"];
 
-			Call("LoadNotice", dialog.Open);
+			Call("LoadNotice", MenuButton("Notice").onClick.Invoke);
 			Assert.Equal(2, badge.NoticeStatus);
 			List<NoticeNode> nodes = GameHost.Get<List<NoticeNode>>(dialog, "_nodeList");
 			nodes.First(n => n.NoticeDto.mstType > 0).OnClick();
@@ -153,7 +151,7 @@ namespace MonsterLife.Tests
 			Call("OpenNotice", message.Close);
 
 			Assert.Equal(tickets + 1, (int)Item(3)["volumeCurrent"]);
-			Assert.True(GameHost.Get<ObtainItemDialog>(message, "_oid").gameObject.activeSelf);
+			Assert.True(InCity<ObtainItemDialog>().gameObject.activeSelf);
 			Call("LoadNotice", dialog.Refresh);
 			Assert.Equal(1, badge.NoticeStatus);
 			Call("OpenNotice", message.Close);
@@ -186,7 +184,7 @@ namespace MonsterLife.Tests
 		public void ChangingTheLanguageSavesItAndRestartsFromTheTitle()
 		{
 			EnterCity();
-			LanguageCheckDialog dialog = Dialog<LanguageCheckDialog>();
+			LanguageCheckDialog dialog = InCity<LanguageCheckDialog>();
 
 			dialog.SetInfo(Language.English);
 			Call("UpdateUserLanguage", dialog.ClickYes);
@@ -197,11 +195,59 @@ namespace MonsterLife.Tests
 		}
 
 		[Fact]
+		public void TheHomeMenusButtonsOpenTheirDialogsAndTheMenuFoldsAway()
+		{
+			EnterCity();
+			ShopDialog shop = GameHost.Get<ShopDialog>(Object.FindObjectOfType<CityTouchManager>(), "sd");
+			(string, Component)[] opens =
+			{
+				("Unit", InCity<UnitCatalogDialog>()), ("Item", InCity<ItemDialog>()), ("Shop", shop), ("Achieve", InCity<AchieveDialog>()),
+				("Present", InCity<PresentBoxDialog>()), ("Notice", InCity<NoticeDialog>()), ("Help", InCity<HelpDialog>()),
+			};
+			foreach ((string button, Component dialog) in opens)
+			{
+				MenuButton(button).onClick.Invoke();
+				Assert.True(Engine.RunUntil(() => dialog.gameObject.activeSelf, 300), button);
+			}
+			// A help topic opens the city's help message.
+			HelpDialogNode topic = InCity<HelpDialog>().GetComponentsInChildren<HelpDialogNode>().First();
+			topic.OnClick();
+			Assert.Equal(GameHost.Get<Text>(topic, "_title").text, GameHost.Get<Text>(InCity<HelpMessage>(), "_title").text);
+			// The header's life shows when it comes back.
+			GameHost.Get<Text[]>(InCity<CityFrontUIUser>(), "_life")[0].GetComponent<Button>().onClick.Invoke();
+			Engine.Frame();
+			Assert.StartsWith("次回回復時間", GameHost.Get<Text>(InCity<LifeInfoDialog>(), "nextLifeTimeText").text);
+
+			MenuAnimation menu = InCity<MenuAnimation>();
+			GameHost.Get<Image>(menu, "menu").GetComponent<Button>().onClick.Invoke();
+			Engine.Run(0.5f);
+			Assert.False(MenuButton("Notice").gameObject.activeSelf);
+			GameHost.Get<Image>(menu, "menu").GetComponent<Button>().onClick.Invoke();
+			Assert.True(MenuButton("Notice").gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void AMaintenanceFlagArrivingInTheCityShowsTheNoticeWhoseButtonQuits()
+		{
+			EnterCity();
+			Canvas canvas = GameHost.Get<Canvas>(InCity<MstFlagDialog>(), "_canvas");
+			Server.SetMstFlag(new JObject { ["category"] = 0, ["title"] = "Maintenance", ["message"] = "Back at 15:00.", ["button"] = "OK" });
+
+			Call("LoadNotice", MenuButton("Notice").onClick.Invoke);
+
+			Assert.True(canvas.gameObject.activeSelf);
+			MaintenaceContent maintenance = canvas.GetComponentsInChildren<MaintenaceContent>().Single();
+			Assert.Equal("Back at 15:00.", GameHost.Get<Text>(maintenance, "_message").text);
+			maintenance.GetComponentInChildren<Button>().onClick.Invoke();
+			Assert.True(Engine.QuitRequested);
+		}
+
+		[Fact]
 		public void LifeBoughtWithJewelsThenTheNextCostsMoreThanIsLeft()
 		{
 			EnterCity(u => u["tblUser"]["jewel"] = 120);
 			ShopDialog sd = GameHost.Get<ShopDialog>(GameHost.Get<BuildingLevelUpDialog>(bu, "bld"), "sd");
-			LifeBuyDialog dialog = Dialog<LifeBuyDialog>(d => GameHost.Set(d, "sd", sd));
+			LifeBuyDialog dialog = InCity<LifeBuyDialog>();
 			int life = (int)TblUser["life"], jewel = (int)TblUser["jewel"] - 50;
 
 			dialog.SetInfo();
@@ -226,13 +272,11 @@ namespace MonsterLife.Tests
 		public void TheLevelUpDialogShowsTheNewCapsThenTheReviewRequestSendsAPresent()
 		{
 			EnterCity(u => u["tblUser"]["level"] = 5);
-			// The review request stands active in the scene (its canvas hidden) so that it loads its master rows at once.
-			MstRatingDialog rating = GameHost.Create<MstRatingDialog>();
+			// The review request stands active in the scene (its canvas hidden): it loaded its master rows on entering.
+			MstRatingDialog rating = InCity<MstRatingDialog>();
 			Canvas shown = GameHost.Get<Canvas>(rating, "_canvas");
-			LevelUpDialog dialog = Dialog<LevelUpDialog>(d => GameHost.Set(d, "iconPrefab", Prefab<LevelUpIcon>()));
+			LevelUpDialog dialog = InCity<LevelUpDialog>();
 			Text[] before = GameHost.Get<Text[]>(dialog, "beforeValues"), after = GameHost.Get<Text[]>(dialog, "afterValues");
-			Engine.RunUntil(() => Server.Calls.Any(c => c.EndsWith("/LoadMstRating")), 100);
-			Engine.Run(0.2f);
 
 			dialog.SetInfo(5, 20);
 			List<LevelUpIcon> icons = GameHost.Get<List<LevelUpIcon>>(dialog, "iconList");
@@ -248,7 +292,7 @@ namespace MonsterLife.Tests
 			Assert.False(shown.gameObject.activeSelf);
 			dialog.Close();
 			Assert.True(shown.gameObject.activeSelf);
-			Call("GetRatingItem", rating.ClickPositive);
+			Call("GetRatingItem", shown.GetComponentsInChildren<Button>().Single(b => b.name == "Positive").onClick.Invoke);
 			Assert.Contains(Engine.OpenedUrls, u => u.Contains("monsterlife"));
 			Assert.Contains(Table("tblPresentBox"), p => (string)p["item"] == "2_3_1");
 			Assert.Contains(Table("tblRating"), r => (int)r["ratingId"] == 1 && (int)r["answer"] == 0);

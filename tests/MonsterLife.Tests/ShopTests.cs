@@ -95,23 +95,30 @@ namespace MonsterLife.Tests
 		}
 
 		[Fact]
-		public void TheShopBadgeCountsTheTimedTabsNotYetSeen()
+		public void TheShopBadgeCountsTheTimedTabsNotYetSeenAndATabWhoseLineupHasChanged()
 		{
 			EnterCity();
+			// The item tab's lineup changes every 6 hours (mstShop updateSpan): the server stands 3 seconds before a change.
+			DateTime epoch = new DateTime(2000, 1, 1), change = epoch.AddHours(Math.Ceiling((DateTime.Now - epoch).TotalHours / 6) * 6);
+			Server.Now = () => change.AddSeconds(-3);
 			ShopDialog sd = Shop();
-			ShopUpdateFlag flag = GameHost.Create<ShopUpdateFlag>(null, f =>
-			{
-				GameHost.Set(f, "shopDialog", sd);
-				GameHost.Set(f, "_shopScroll", GameHost.Get<ShopScroll[]>(sd, "_shopScroll"));
-			});
+			ShopUpdateFlag flag = InCity<ShopUpdateFlag>();
 			Text count = GameHost.Get<Text>(flag, "text");
+			Image itemTab = GameHost.Get<Image[]>(flag, "shopFlagImages")[(int)ShopDialog.ShopMenu.Item];
+			// The item and shard tabs, never opened on this device.
 			Assert.True(Engine.RunUntil(() => count.text == "2", 300));
+			Assert.Contains("Abe/LoadMstShop", Server.Calls);
 
 			sd.Open((int)ShopDialog.ShopMenu.Item);
+			Icons(sd, ShopDialog.ShopMenu.Item);
 			Engine.Run(1f);
-
 			Assert.Equal("1", count.text);
-			Assert.Contains("Abe/LoadMstShop", Server.Calls);
+			Assert.False(itemTab.gameObject.activeSelf);
+
+			sd.Close();
+			Engine.Run(3f);
+			Assert.Equal("2", count.text);
+			Assert.True(itemTab.gameObject.activeSelf);
 		}
 
 		// ---- job 17: jewels for real money ----
