@@ -441,7 +441,7 @@ namespace MonsterLife.Start
 			Set(cdm, "ed", CityDialog<ExtraDialog>(canvas));
 			Set(cdm, "erd", CityDialog<ExtraReadyDialog>(canvas));
 			Set(cdm, "smd", CityDialog<SurvivalMapDialog>(canvas));
-			Set(cdm, "pd", CityDialog<PvpDialog>(canvas));
+			Set(cdm, "pd", CityDialog<PvpDialog>(canvas, PvpLayout));
 			RewardLoginDialog rld = CityDialog<RewardLoginDialog>(canvas, d =>
 			{
 				Fill(d);
@@ -449,7 +449,9 @@ namespace MonsterLife.Start
 				Node<RewardLoginNode>(Get<RewardLoginContent>(d, "_rewardLoginContentStartDash"));
 			});
 			Set(cdm, "rld", rld);
-			Set(cdm, "htd", CityDialog<HorTopDialog>(canvas));
+			Set(cdm, "htd", CityDialog<HorTopDialog>(canvas, HorTopLayout));
+			IslandPlaces(city.transform, touch, Get<PvpDialog>(cdm, "pd"), Get<HorTopDialog>(cdm, "htd"));
+			TestScreens(canvas);
 
 			// The home menu and what it opens: achievements, the present box (with its badge).
 			MenuAnimation ma = CityAdd<MenuAnimation>(canvas, "Menu");

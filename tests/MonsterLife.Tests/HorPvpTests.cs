@@ -6,6 +6,7 @@ using MonsterLife.Start;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -20,8 +21,9 @@ namespace MonsterLife.Tests
 		public void ARaidIsSearchedFoughtAndItsResultRecorded()
 		{
 			EnterCity(t => t["tblUser"]["level"] = 30);
-			HorTopDialog top = Dialog<HorTopDialog>(null, false);
-			top.Open();
+			TapOn("Hor");
+			HorTopDialog top = InCity<HorTopDialog>();
+			Assert.True(top.gameObject.activeSelf);
 			Until(() => CityDataManager.tblHor != null);
 
 			top.ClickRobButton(0);
@@ -59,7 +61,7 @@ namespace MonsterLife.Tests
 		{
 			EnterCity(t => { t["tblUser"]["level"] = 30; AddUnit(t, 4); AddUnit(t, 5); });
 			LoadDecks();
-			HorReadyDialog ready = Dialog<HorReadyDialog>();
+			HorReadyDialog ready = InCity<HorReadyDialog>();
 			HorDeckDialog deck = GameHost.Get<HorDeckDialog>(ready, "hdd");
 			ready.ClickFormationButton();
 
@@ -81,8 +83,8 @@ namespace MonsterLife.Tests
 		public void ALifeIsBoughtForJewelsAndRefusedForTooFew(int jewel, bool bought)
 		{
 			EnterCity(t => { t["tblUser"]["level"] = 30; t["tblUser"]["horLife"] = 0; t["tblUser"]["horUpdateDatetime"] = DateTime.Now; });
-			HorTopDialog top = Dialog<HorTopDialog>(null, false);
-			top.Open();
+			TapOn("Hor");
+			HorTopDialog top = InCity<HorTopDialog>();
 			top.ClickRobButton(0);
 			HorLifeBuyDialog buy = GameHost.Get<HorLifeBuyDialog>(top, "hld");
 			Assert.True(buy.gameObject.activeSelf);
@@ -105,8 +107,8 @@ namespace MonsterLife.Tests
 			string defender = Register();
 			EnterCity(t => t["tblUser"]["level"] = 30);
 			string attacker = UserStatus.GenerateId;
-			HorTopDialog top = Dialog<HorTopDialog>(null, false);
-			top.Open();
+			TapOn("Hor");
+			HorTopDialog top = InCity<HorTopDialog>();
 			top.ClickRobButton(1);
 			Until(() => HorSearchDialog.GetHorDeckFromType(1) != null);
 			Execute<TblHorDto>(Cytevel.StartHorBattle, 1);
@@ -140,19 +142,16 @@ namespace MonsterLife.Tests
 		public void APvpMatchIsSearchedFoughtAndRegisteredWithItsRank()
 		{
 			EnterCity();
-			PvpDialog pvp = Dialog<PvpDialog>(d =>
-			{
-				foreach (string icons in new[] { "_topDeckIcons", "_readyDeckIcons", "_readyDeckEnemyIcons" }) GameHost.Set(d, icons, Icons(4));
-				Node<PvpEnemyNode>(GameHost.Get<PvpEnemyContent>(d, "_pvpEnemyContent"), n => { GameHost.Set(n, "_pvpDialog", d); GameHost.Set(n, "_cityMonsterIconList", Icons(4)); });
-				Node<HstPvpNode>(GameHost.Get<HstPvpContent>(d, "_hstPvpContent"));
-				Node<PvpBoardNode>(GameHost.Get<PvpBoardContent>(d, "_pvpBoardContent"));
-			}, false);
-			pvp.Open();
+			TapOn("Arena");
+			PvpDialog pvp = InCity<PvpDialog>();
+			Assert.True(pvp.gameObject.activeSelf);
 			Until(() => pvp.PvpUserJo != null);
+			Assert.Contains("PVP/LoadTblPvpUser", Server.Calls);
 			Assert.Equal(10, pvp.PvpUserJo.rank);
 
 			pvp.OpenSearchWindow();
 			Until(() => GameHost.Get<PvpDeckJo>(pvp, "_pvpDeckJo") != null);
+			Assert.Contains("PVP/GetTblPvpUserRandom", Server.Calls);
 			PvpEnemyNode first = (PvpEnemyNode)Nodes(GameHost.Get<PvpEnemyContent>(pvp, "_pvpEnemyContent")).First();
 			first.Click();
 			pvp.StartPvp();
@@ -166,6 +165,10 @@ namespace MonsterLife.Tests
 			Assert.Equal(win ? 9 : 10, (int)User["tblPvpUser"]["rank"]);
 			Assert.Equal(PvpDialog.EnemyName, (string)User["hstPvp"][0]["enemyName"]);
 
+			// Back from the result, the City opens the arena again.
+			Object.FindObjectOfType<PvpResultDialog>().ClickStage();
+			Until(() => SceneManager.GetSceneByName("City").isLoaded && Object.FindObjectOfType<PvpDialog>() != null && Object.FindObjectOfType<PvpDialog>().PvpUserJo != null, 3000);
+			pvp = InCity<PvpDialog>();
 			pvp.OpenHistoryWindow();
 			Until(() => Server.Calls.Contains("PVP/LoadHstPvp"));
 			Engine.Frame();
@@ -174,6 +177,35 @@ namespace MonsterLife.Tests
 			Until(() => GameHost.Get<PvpBoardJo>(pvp, "pvpBoardJo") != null);
 			Assert.Equal(Master("mstPvpBoard").Count, Nodes(GameHost.Get<PvpBoardContent>(pvp, "_pvpBoardContent")).Count());
 			CityDataManager.open = CityDataManager.Open.None;
+		}
+
+		[Fact]
+		public void TheRewardWindowListsTheRanksWithTheirRewards()
+		{
+			EnterCity();
+			TapOn("Arena");
+			PvpDialog pvp = InCity<PvpDialog>();
+			Until(() => pvp.PvpUserJo != null);
+
+			pvp.OpenRewardWindow(1);
+
+			Until(() => Server.Calls.Contains("PVP/LoadMstPvp") && GameHost.Get<DialogScale>(pvp, "_rewardDialog").gameObject.activeSelf);
+			JToken[] weekly = Master("mstPvp").Where(r => (int)r["dayOrWeek"] == 1).ToArray();
+			MstPvpNode[] rows = Nodes(GameHost.Get<MstPvpContent>(pvp, "_mstPvpContent")).Cast<MstPvpNode>().ToArray();
+			Assert.Equal(weekly.Select(r => (int)r["rank"]), rows.Select(n => ((MstPvpDto)n.Data).rank));
+			Assert.Equal(weekly.Select(r => "x" + (int)r["rewardValue"]), rows.Select(n => GameHost.Get<Text[]>(n, "_rewardTexts")[0].text));
+		}
+
+		[Fact]
+		public void TheShardShopOpensFromItsPlaceOnTheIsland()
+		{
+			EnterCity();
+
+			TapOn("ShardShop");
+
+			ShopDialog shop = InCity<ShopDialog>();
+			Assert.True(shop.gameObject.activeSelf);
+			Assert.Equal((int)ShopQueryType.Other, shop.CurrentTab);
 		}
 
 		[Fact]
@@ -194,7 +226,8 @@ namespace MonsterLife.Tests
 		{
 			EnterCity();
 			LoadDecks();
-			TestDeck test = GameHost.Create<TestDeck>(null, t => GameHost.Set(t, "dd", Dialog<DeckDialog>(d => GameHost.Set(d, "monsterIconPrefab", Prefab<CityMonsterIcon>(null, true)), false)));
+			TestDeck test = InCity<TestDeck>();
+			test.gameObject.SetActive(true);
 			DeckDialog deck = GameHost.Get<DeckDialog>(test, "dd");
 			Engine.Frame();
 			test.ClickArrow(1);
@@ -218,7 +251,8 @@ namespace MonsterLife.Tests
 		public void TheTestStageSelectScreenStartsTheTappedQuest()
 		{
 			EnterCity();
-			TestStageSelectDialog select = Dialog<TestStageSelectDialog>();
+			TestStageSelectDialog select = InCity<TestStageSelectDialog>();
+			select.Open();
 			TestStageSelectIcon[] icons = GameHost.Get<TestStageSelectIcon[]>(select, "iconPrefab");
 			select.ClickArrow(1);
 
@@ -233,6 +267,26 @@ namespace MonsterLife.Tests
 		private void Until(Func<bool> condition, int frames = 300)
 		{
 			Assert.True(Engine.RunUntil(condition, frames), string.Join(",", Server.Calls.Skip(Math.Max(0, Server.Calls.Count - 8))));
+		}
+
+		/// <summary>
+		/// Taps the island's place on the given layer: once the camera's start zoom is over, the island is scrolled to
+		/// the place, and the pointer goes down over it and up in the next frame.
+		/// </summary>
+		private static void TapOn(string layer)
+		{
+			GameObject place = Object.FindObjectsOfType<BoxCollider>().Select(b => b.gameObject).Single(g => g.layer == LayerMask.NameToLayer(layer));
+			Engine.Run(1f);
+			Camera.main.transform.position = new Vector3(place.transform.position.x, place.transform.position.y, Camera.main.transform.position.z);
+			Engine.Frame();
+			Vector3 screen = Camera.main.WorldToScreenPoint(place.transform.position);
+			Assert.InRange(screen.x, 0f, Screen.width);
+			Assert.InRange(screen.y, 0f, Screen.height);
+			Input.SetMouse(screen, true);
+			Engine.Frame();
+			Input.SetMouse(screen, false);
+			Engine.Frame();
+			Engine.Frame();
 		}
 
 		private void Execute<T>(Enum product, params int?[] ints) where T : CommonJoExtentions
@@ -278,34 +332,10 @@ namespace MonsterLife.Tests
 
 		private static List<CityMonsterIcon> Cmis(DeckDialog deck, string field) { return GameHost.Get<List<CityMonsterIcon>>(deck, field); }
 
-		/// <summary>
-		/// A dialog as its prefab holds it (see GameTest.Dialog; five levels deep, with the prefabs its lists clone), kept
-		/// outside the City scene so that the test may go on with it after a battle scene.
-		/// </summary>
-		private static T Dialog<T>(Action<T> setup = null, bool active = true) where T : Component
-		{
-			return GameHost.Create<T>(null, d => { Fill(d); Prefabs(d); setup?.Invoke(d); }, 5, active);
-		}
-
-		private static void Prefabs(Component dialog)
-		{
-			foreach (DeckDialog deck in dialog.GetComponentsInChildren<DeckDialog>(true))
-			{
-				GameHost.Set(deck, "monsterIconPrefab", deck is HorDeckDialog ? Prefab<HorDeckIcon>(null, true) : Prefab<CityMonsterIcon>(null, true));
-				if (deck is HorDeckDialog) GameHost.Set(deck, "positionCovers", new[] { new GameObject("Cover1"), new GameObject("Cover2") });
-			}
-			foreach (HstHorContent content in dialog.GetComponentsInChildren<HstHorContent>(true)) Node<HstHorNode>(content);
-		}
-
 		/// <summary>The nodes a list shows.</summary>
 		private static IEnumerable<NodeBase> Nodes(Component content)
 		{
 			return GameHost.Get<List<NodeBase>>(content, "nodeList").Where(n => n.Active);
-		}
-
-		private static CityMonsterIcon[] Icons(int count)
-		{
-			return Enumerable.Range(0, count).Select(i => ((GameObject)Object.Instantiate(Prefab<CityMonsterIcon>(null, true))).GetComponentInChildren<CityMonsterIcon>(true)).ToArray();
 		}
 	}
 }
