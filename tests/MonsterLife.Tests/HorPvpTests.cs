@@ -154,7 +154,10 @@ namespace MonsterLife.Tests
 			Assert.Contains("PVP/GetTblPvpUserRandom", Server.Calls);
 			PvpEnemyNode first = (PvpEnemyNode)Nodes(GameHost.Get<PvpEnemyContent>(pvp, "_pvpEnemyContent")).First();
 			first.Click();
-			pvp.StartPvp();
+			pvp.OpenDeckDialog();
+			DeckDialog deck = GameHost.Get<DeckDialog>(pvp, "_deckDialog");
+			Assert.True(deck.gameObject.activeSelf);
+			deck.ClickPlay();
 			Until(() => SceneManager.GetSceneByName("Pvp").isLoaded, 3000);
 			Assert.Equal(4, (int)User["tblUser"]["pvpLife"]);
 
