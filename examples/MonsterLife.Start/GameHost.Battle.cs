@@ -49,7 +49,7 @@ namespace MonsterLife.Start
 			AddMonsterPrefabs(116, 38);
 
 			SceneContent(Scene.Quest, () => BattleScene<QuestManager, BattleManagerQuest>(QuestBattle));
-			// Survival fights its stage's quest on the quest battle (SurvivalManager hands the quest on).
+			// Survival fights on the quest battle: its survival deck against the opponent the ready dialog showed (SurvivalManager hands the quest on).
 			SceneContent(Scene.Survival, () => BattleScene<SurvivalManager, BattleManagerQuest>(QuestBattle));
 			SceneContent(Scene.Extra, () => BattleScene<ExtraManager, BattleManagerExtra>(b =>
 			{

@@ -435,12 +435,6 @@ namespace MonsterLife.Start
 			Set(cdm, "hm", CityDialog<HelpMessage>(canvas));
 			Set(cdm, "ucd", ucd);
 			Set(cdm, "udd", udd);
-			Set(cdm, "qad", CityDialog<QuestAreaDialog>(canvas));
-			Set(cdm, "qsd", CityDialog<QuestStageDialog>(canvas));
-			Set(cdm, "qrd", CityDialog<QuestReadyDialog>(canvas));
-			Set(cdm, "ed", CityDialog<ExtraDialog>(canvas));
-			Set(cdm, "erd", CityDialog<ExtraReadyDialog>(canvas));
-			Set(cdm, "smd", CityDialog<SurvivalMapDialog>(canvas));
 			Set(cdm, "pd", CityDialog<PvpDialog>(canvas));
 			RewardLoginDialog rld = CityDialog<RewardLoginDialog>(canvas, d =>
 			{
@@ -450,6 +444,8 @@ namespace MonsterLife.Start
 			});
 			Set(cdm, "rld", rld);
 			Set(cdm, "htd", CityDialog<HorTopDialog>(canvas));
+			// The quest, extra and survival dialogs (GameHost.Quest.cs; the extra list opens the Hor top).
+			QuestDialogs(canvas, cdm);
 
 			// The home menu and what it opens: achievements, the present box (with its badge).
 			MenuAnimation ma = CityAdd<MenuAnimation>(canvas, "Menu");

@@ -13,18 +13,18 @@ namespace MonsterLife.Tests
 		// ---- job 21: quest ----
 
 		[Fact]
-		public void AQuestIsChosenStartedForItsLifeFoughtAndClearedWithItsStarsAndRewards()
+		public void AQuestIsChosenOnTheCitysMapsStartedFoughtAndClearedWithItsStarsAndRewards()
 		{
 			EnterCity(Strong);
-			QuestAreaDialog qad = QuestDialogs();
+			QuestAreaDialog qad = InCity<QuestAreaDialog>();
 			QuestStageDialog qsd = GameHost.Get<QuestStageDialog>(qad, "qsd");
 			QuestReadyDialog qrd = GameHost.Get<QuestReadyDialog>(qsd, "qrd");
 			qad.Open();
 
-			GameHost.Get<QuestDialogButton[]>(qad, "abs")[0].OnClick();
+			Tap(GameHost.Get<QuestDialogButton[]>(qad, "abs")[0]);
 			Assert.True(Engine.RunUntil(() => qsd.gameObject.activeSelf, 300));
 			Assert.Equal("Green Forest", GameHost.Get<UnityEngine.UI.Text>(qsd, "areaName").text);
-			GameHost.Get<QuestDialogButton[]>(qsd, "sbs")[0].OnClick();
+			Tap(GameHost.Get<QuestDialogButton[]>(qsd, "sbs")[0]);
 			Assert.True(Engine.RunUntil(() => qrd.gameObject.activeSelf, 300));
 			Assert.Equal("Green Forest 1", GameHost.Get<UnityEngine.UI.Text>(qrd, "nameText").text);
 			int life = (int)User["tblUser"]["life"], coin = (int)User["tblUser"]["coin"], food = (int)User["tblUser"]["food"];
@@ -51,6 +51,10 @@ namespace MonsterLife.Tests
 			Assert.True(Engine.RunUntil(() => GameHost.Get<GameObject>(result, "buttons").activeSelf, 300));
 			Assert.Equal((int)row["rank"], GameHost.Get<GameObject[]>(result, "stars").Count(s => s.activeSelf));
 			Assert.Equal("+" + Reward(1, 1), GameHost.Get<UnityEngine.UI.Text>(result, "getCoin").text);
+
+			// Back to the city's stage map.
+			result.ClickStage();
+			Assert.True(Engine.RunUntil(() => GameObject.Find("CityCanvas") != null && InCity<QuestStageDialog>().gameObject.activeInHierarchy, 600));
 		}
 
 		[Fact]
@@ -73,7 +77,7 @@ namespace MonsterLife.Tests
 		}
 
 		[Fact]
-		public void ALostBattleSendsTheFailureShowsTheHintAndNoClearIsTakenAfterIt()
+		public void ALostBattleSendsTheFailureShowsTheHintWhoseCloseReopensTheQuestsReadyDialog()
 		{
 			EnterCity(Strong);
 			BattleManagerQuest bm = StartQuest(Ready(3, true));
@@ -81,13 +85,13 @@ namespace MonsterLife.Tests
 
 			Call("QuestFailure", bm.GameOver);
 
-			Assert.True(GameHost.Get<QuestHintDialog>(bm, "qhd").gameObject.activeSelf);
+			QuestHintDialog qhd = GameHost.Get<QuestHintDialog>(bm, "qhd");
+			Assert.True(qhd.gameObject.activeSelf);
 			Assert.Null(User["questPlay"]);
 			Assert.Equal(life, (int)User["tblUser"]["life"]);
-			Call("QuestEnd", () => GameHost.Get<QuestResultDialog>(bm, "qrd").SetFinish(3, new int[3], 60));
-			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>());
-			Assert.Empty(User["tblQuest"]);
-			UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>().Reboot();
+			qhd.Close();
+			Assert.True(Engine.RunUntil(() => GameObject.Find("CityCanvas") != null && InCity<QuestReadyDialog>().gameObject.activeInHierarchy, 600));
+			Assert.Equal("Green Forest 3", GameHost.Get<UnityEngine.UI.Text>(InCity<QuestReadyDialog>(), "nameText").text);
 		}
 
 		[Fact]
@@ -137,13 +141,13 @@ namespace MonsterLife.Tests
 		// ---- job 22: extra challenges ----
 
 		[Fact]
-		public void ACoinChallengeIsStartedFoughtAndEndedWithItsPointsPaidInCoins()
+		public void ACoinChallengeIsChosenOnTheCitysExtraListStartedFoughtAndEndedWithItsPointsPaidInCoins()
 		{
 			EnterCity(Strong);
-			ExtraDialog ed = Dialog<ExtraDialog>(d => { Layout(d); GameHost.Set(d, "iconPrefab", Prefab<ExtraIcon>()); }, false, 5);
+			ExtraDialog ed = InCity<ExtraDialog>();
 			ExtraReadyDialog erd = GameHost.Get<ExtraReadyDialog>(ed, "erd");
 			ed.Open();
-			ed.ClickIcon(CityDataManager.LoadMstAreaFromId(21));
+			Tap(Extra(ed, "Coin Challenge"));
 			Assert.True(Engine.RunUntil(() => erd.gameObject.activeSelf, 300));
 			int life = (int)User["tblUser"]["life"], coin = (int)User["tblUser"]["coin"];
 
@@ -166,50 +170,82 @@ namespace MonsterLife.Tests
 		// ---- job 23: survival ----
 
 		[Fact]
-		public void ASurvivalStageShowsItsOpponentAndIsStartedOnTheSurvivalDeck()
-		{
-			EnterCity(Strong);
-			ExtraDialog ed = Dialog<ExtraDialog>(d => { Layout(d); GameHost.Set(d, "iconPrefab", Prefab<ExtraIcon>()); }, false, 5);
-			SurvivalMapDialog smd = GameHost.Get<SurvivalMapDialog>(ed, "smd");
-			SurvivalReadyDialog srd = GameHost.Get<SurvivalReadyDialog>(smd, "srd");
-			SurvivalReadyDialog.tsdList = null;
-			ed.Open();
-			ed.ClickIcon(CityDataManager.LoadMstAreaFromId(23));
-			Assert.True(Engine.RunUntil(() => smd.gameObject.activeSelf, 300));
-
-			GameHost.Get<QuestDialogButton[]>(smd, "qdb")[0].OnClick();
-
-			Assert.True(Engine.RunUntil(() => srd.gameObject.activeSelf, 300));
-			JObject opponent = (JObject)Master("mstOpponent")[0];
-			Assert.Equal((string)opponent["name"], GameHost.Get<UnityEngine.UI.Text>(srd, "vsName").text);
-			Assert.Equal(opponent["start"].Count(), SurvivalReadyDialog.tsdList.Count);
-			Assert.Equal(1, (int)User["tblSurvival"][0]["stageNo"]);
-			srd.ClickFormationButton();
-			GameHost.Get<DeckDialog>(srd, "dd").ClickPlay();
-
-			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<SurvivalManager>() != null, 600));
-			Assert.Equal(23, SurvivalManager.questDto.id);
-			Assert.Equal(23, (int)User["questPlay"]["questId"]);
-			// Cleared: today's count of the stage opens the next one on the map.
-			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblQuestFromQuestId(23) != null, 6000));
-			Assert.Equal(1, (int)User["tblQuest"][0]["dailyCount"]);
-		}
-
-		[Fact]
-		public void ASurvivalContinueBoughtForJewelsRaisesTheFallenUnitsOncePerDay()
+		public void ASurvivalStageFieldsTheSurvivalDeckAgainstTheOpponentShownWithoutTheFallenAndIsClearedBackToTheMap()
 		{
 			EnterCity(t =>
 			{
 				Strong(t);
+				t["tblUser"]["level"] = 20;
+				// Unit 1 fell in today's survival; the quest deck holds only it.
+				t["tblUnit"][0]["survivalDatetime"] = DateTime.Now;
+				t["tblDeck"][0]["unitId2"] = t["tblDeck"][0]["unitId3"] = 0;
+				// Today's opponent of stage 1, whose second unit has fallen.
+				t["tblSurvival"] = new JArray(new JObject
+				{
+					["stageNo"] = 1, ["createDatetime"] = DateTime.Now, ["vsUserName"] = "Rival", ["vsUserIcon"] = 2,
+					["list"] = new JArray(new[] { 100, 0, 40 }.Select((hp, i) => new JObject
+					{
+						["stageNo"] = 1, ["vsUserLevel"] = 30, ["unitId"] = i + 1, ["level"] = 1, ["rarity"] = 1, ["lessonClass"] = 1, ["skillLevel"] = 1, ["currentHp"] = hp,
+					})),
+				});
+			});
+			ExtraDialog ed = InCity<ExtraDialog>();
+			SurvivalMapDialog smd = GameHost.Get<SurvivalMapDialog>(ed, "smd");
+			SurvivalReadyDialog srd = GameHost.Get<SurvivalReadyDialog>(smd, "srd");
+			ed.Open();
+			Tap(Extra(ed, "Survival Tower"));
+			Assert.True(Engine.RunUntil(() => smd.gameObject.activeSelf, 300));
+			Tap(GameHost.Get<QuestDialogButton[]>(smd, "qdb")[0]);
+			Assert.True(Engine.RunUntil(() => srd.gameObject.activeSelf, 300));
+			Assert.Equal("Rival", GameHost.Get<UnityEngine.UI.Text>(srd, "vsName").text);
+
+			srd.ClickFormationButton();
+			Call("UpdateTblDeck", GameHost.Get<DeckDialog>(srd, "dd").ClickPlay);
+
+			BattleManagerQuest bm = null;
+			Assert.True(Engine.RunUntil(() => (bm = UnityEngine.Object.FindObjectOfType<BattleManagerQuest>()) != null, 600));
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<SurvivalManager>());
+			Assert.Equal(23, (int)User["questPlay"]["questId"]);
+			// The survival deck's standing units against the opponent's standing units, each made from its row.
+			Assert.Equal(new[] { 2, 3 }, bm.PlayerMonster.Select(m => m.tblUnit.id));
+			MonsterBase[] enemies = bm.EnemyList.SelectMany(g => g.monsters).ToArray();
+			Assert.Equal(new[] { 1, 3 }, enemies.Select(m => m.tblSurvival.unitId));
+			Assert.All(enemies, m => Assert.Equal(CityDataManager.GetMonsterAllStatus(m.tblSurvival).HpMax, m.status.HpMax));
+
+			// The opponent falls: the clear counts today's stage, and the result goes back to the survival map.
+			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblQuestFromQuestId(23) != null, 6000));
+			Assert.Equal(1, (int)User["tblQuest"][0]["dailyCount"]);
+			QuestResultDialog result = GameHost.Get<QuestResultDialog>(bm, "qrd");
+			Assert.True(Engine.RunUntil(() => GameHost.Get<GameObject>(result, "buttons").activeSelf, 300));
+			result.ClickStage();
+			Assert.True(Engine.RunUntil(() => GameObject.Find("CityCanvas") != null && InCity<SurvivalMapDialog>().gameObject.activeInHierarchy, 600));
+		}
+
+		[Fact]
+		public void ASurvivalContinueBoughtForJewelsFromTheSurvivalDeckRaisesTheFallenUnitsOncePerDay()
+		{
+			EnterCity(t =>
+			{
+				Strong(t);
+				t["tblUser"]["level"] = 20;
 				t["tblUser"]["jewel"] = 400;
 				t["tblUser"]["survivalContinueDatetime"] = DateTime.Now.AddDays(-1);
 				t["tblUnit"][0]["currentHp"] = 0;
 				t["tblUnit"][0]["survivalDatetime"] = DateTime.Now;
 			});
-			// Opened from the survival deck, whose decks the extra dialog has loaded.
-			Call("LoadTblDeck", () => Service.Execute<TblDeck>(ServiceAuthor.Cytevel, Cytevel.LoadTblDeck, null, null, null, false, r => CityDataManager.tblDeck = r, null));
-			SurvivalContinueDialog scd = Dialog<SurvivalContinueDialog>(Layout, false, 5);
-			scd.SetInfo();
+			ExtraDialog ed = InCity<ExtraDialog>();
+			ed.Open();
+			ed.OpenSurvivalFromSearchItemDialog();
+			SurvivalMapDialog smd = GameHost.Get<SurvivalMapDialog>(ed, "smd");
+			SurvivalReadyDialog srd = GameHost.Get<SurvivalReadyDialog>(smd, "srd");
+			Assert.True(Engine.RunUntil(() => smd.gameObject.activeSelf, 300));
+			Tap(GameHost.Get<QuestDialogButton[]>(smd, "qdb")[0]);
+			Assert.True(Engine.RunUntil(() => srd.gameObject.activeSelf, 300));
+			srd.ClickFormationButton();
+			DeckDialog dd = GameHost.Get<DeckDialog>(srd, "dd");
+			SurvivalContinueDialog scd = InCity<SurvivalContinueDialog>();
+			GameHost.Get<UnityEngine.UI.Button>(dd, "_survivalRiviveButton").OnPointerClick(null);
+			Assert.True(scd.gameObject.activeSelf);
 			int jewel = (int)User["tblUser"]["jewel"];
 
 			scd.ClickOKButton();
@@ -218,7 +254,8 @@ namespace MonsterLife.Tests
 			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblUnitFromId(unitId).currentHp == 100, 300));
 			Assert.Equal(jewel - Define.JEWEL_PER_CONTINUE_SURVIVAL, (int)User["tblUser"]["jewel"]);
 			Assert.Equal(DateTime.Now.Date, ((DateTime)User["tblUser"]["survivalContinueDatetime"]).Date);
-			Assert.True(Engine.RunUntil(() => GameHost.Get<DeckDialog>(GameHost.Get<SurvivalReadyDialog>(scd, "srd"), "dd").gameObject.activeSelf, 300));
+			// The deck shows the raised unit again.
+			Assert.True(Engine.RunUntil(() => dd.gameObject.activeSelf && !GameHost.Get<UnityEngine.UI.Button>(dd, "_survivalRiviveButton").interactable, 300));
 
 			// A second continue the same day is refused.
 			User["tblUnit"][0]["currentHp"] = 0;
@@ -243,10 +280,10 @@ namespace MonsterLife.Tests
 		/// <summary>The volume of a reward group's coins (1) or food (2).</summary>
 		private static int Reward(int group, int id) { return (int)Master("mstRewardPercent").First(r => (int)r["group"] == group && (int)r["typeId"] == id)["volume"]; }
 
-		/// <summary>The ready dialog of a stage, opened as the item search's way to a quest does (area 1).</summary>
+		/// <summary>The city's ready dialog of a stage, opened as the item search's way to a quest does (area 1).</summary>
 		private static QuestReadyDialog Ready(int no, bool normal)
 		{
-			QuestAreaDialog qad = QuestDialogs();
+			QuestAreaDialog qad = InCity<QuestAreaDialog>();
 			QuestReadyDialog qrd = GameHost.Get<QuestReadyDialog>(GameHost.Get<QuestStageDialog>(qad, "qsd"), "qrd");
 			qad.Open();
 			qad.StartQuestFromItemSearch(1, normal, no);
@@ -264,47 +301,16 @@ namespace MonsterLife.Tests
 			return bm;
 		}
 
-		// ---- dialogs as their prefabs hold them ----
-
-		/// <summary>The area dialog with its stage and ready dialogs, pointing at each other as the scene does.</summary>
-		private static QuestAreaDialog QuestDialogs()
+		/// <summary>The extra list's icon of the challenge named.</summary>
+		private static ExtraIcon Extra(ExtraDialog ed, string name)
 		{
-			QuestAreaDialog qad = Dialog<QuestAreaDialog>(Layout, false, 5);
-			QuestStageDialog qsd = GameHost.Get<QuestStageDialog>(qad, "qsd");
-			GameHost.Set(qsd, "qad", qad);
-			GameHost.Set(qsd, "sbs", Made<QuestDialogButton>(qsd.transform, 15));
-			GameHost.Set(qsd, "bgs", Made<UnityEngine.UI.Image>(qsd.transform, 4));
-			QuestReadyDialog qrd = GameHost.Get<QuestReadyDialog>(qsd, "qrd");
-			GameHost.Set(GameHost.Get<QuestResetDialog>(qrd, "qrd"), "qrd", qrd);
-			return qad;
+			return GameHost.Get<GameObject>(ed, "iconContent").GetComponentsInChildren<ExtraIcon>().Single(i => GameHost.Get<UnityEngine.UI.Text>(i, "name").text == name);
 		}
 
-		/// <summary>What the quest dialogs' prefabs hold beyond Fill: the icons they copy, a deck's four places; the dialogs they open are closed until then.</summary>
-		private static void Layout(Component dialog)
+		/// <summary>Taps a map button or an icon (its button calls it when interactable).</summary>
+		private static void Tap(Component c)
 		{
-			foreach (DeckDialog deck in dialog.GetComponentsInChildren<DeckDialog>(true)) GameHost.Set(deck, "monsterIconPrefab", Prefab<CityMonsterIcon>());
-			foreach (QuestReadyDialog ready in dialog.GetComponentsInChildren<QuestReadyDialog>(true))
-			{
-				GameHost.Set(ready, "itemIconPrefab", Prefab<ObtainItemIcon>());
-				GameHost.Set(ready, "deckIcons", Made<CityMonsterIcon>(ready.transform, 4));
-			}
-			foreach (ExtraReadyDialog ready in dialog.GetComponentsInChildren<ExtraReadyDialog>(true)) GameHost.Set(ready, "cmi", Made<CityMonsterIcon>(ready.transform, 4));
-			foreach (SkipResultDialog skip in dialog.GetComponentsInChildren<SkipResultDialog>(true))
-			{
-				GameHost.Set(skip, "iconPrefab", Prefab<ObtainItemIcon>(c => c.gameObject.AddComponent<uTools.uTweenScale>()));
-			}
-			foreach (DialogBase closed in dialog.GetComponentsInChildren<DialogBase>(true).Where(c => c != (object)dialog)) closed.gameObject.SetActive(false);
-		}
-
-		/// <summary>Count components T, each in a holder of its own under parent (monster icons show and hide their holder).</summary>
-		private static T[] Made<T>(Transform parent, int count) where T : Component
-		{
-			return Enumerable.Range(0, count).Select(i =>
-			{
-				GameObject holder = new GameObject(typeof(T).Name + i);
-				holder.transform.SetParent(parent, false);
-				return GameHost.Create<T>(holder.transform, c => Fill(c), 1);
-			}).ToArray();
+			GameHost.Get<UnityEngine.UI.Button>(c, "button").OnPointerClick(null);
 		}
 	}
 }

@@ -29,6 +29,8 @@ public class BattleManagerQuest : BattleManagerBase
     private QuestHintDialog qhd;
 
     private static Action onVerificationBack;
+    // サバイバル (対戦相手のモンスターと戦う)
+    private bool isSurvival;
 
     /// <summary>
     /// 生成処理
@@ -83,13 +85,14 @@ public class BattleManagerQuest : BattleManagerBase
             qmis[i].gameObject.SetActive(false);
         }
 
-        // ユーザー編成情報の生成
+        // ユーザー編成情報の生成 (サバイバルはサバイバルデッキの倒れていないモンスター)
+        isSurvival = mQuest.difficulty == 3;
         List<TblUnitDto> lUnitDto = new List<TblUnitDto>();
-        TblDeckDto tmpTblDeckDto = CityDataManager.LoadTblDeckFromDeckId(Define.QUEST_DECK);
+        TblDeckDto tmpTblDeckDto = CityDataManager.LoadTblDeckFromDeckId(isSurvival ? Define.SURVIVAL_DECK : Define.QUEST_DECK);
         for (int i = 0, max = tmpTblDeckDto.unitId.Length; i < max; ++i)
         {
             TblUnitDto tmpTblUnitDto = CityDataManager.LoadTblUnitFromId(tmpTblDeckDto.unitId[i]);
-            if (tmpTblUnitDto != null)
+            if (tmpTblUnitDto != null && (!isSurvival || tmpTblUnitDto.currentHp > 0))
             {
                 lUnitDto.Add(tmpTblUnitDto);
             }
@@ -125,11 +128,11 @@ public class BattleManagerQuest : BattleManagerBase
         // クエストに設定された編成情報
         MstQuestDataDto[] lQuestDatas = CityDataManager.LoadMstQuestDataFromGroupId(mQuest.dataGroupId);
 
-        // 敵生成
+        // 敵生成 (サバイバルはクエストの敵ではなく対戦相手)
         List<MstQuestEnemyDto[]> lMstQuestEnemyDtos = new List<MstQuestEnemyDto[]>();
         List<MstQuestEnemyDto> mqeds = CityDataManager.LoadMstQuestEnemyFromQuestId(mQuest.id);
         mqeds.Sort(MstQuestEnemyDto.Compare);
-        for (int j = 0, max = mqeds[mqeds.Count - 1].order; j <= max; ++j)
+        for (int j = 0, max = isSurvival ? -1 : mqeds[mqeds.Count - 1].order; j <= max; ++j)
         {
             bool add = false;
             List<MstQuestEnemyDto> tmp = new List<MstQuestEnemyDto>();
@@ -230,6 +233,11 @@ public class BattleManagerQuest : BattleManagerBase
 
         wall[lMstQuestEnemyDtos.Count] = mQuest.distance;
 
+        if (isSurvival)
+        {
+            CreateSurvivalEnemy(lQuestDatas[0], mQuest.distance);
+        }
+
         // 制限時間処理
         timeLimit = mQuest.timeLimit + 1;
         int questTimerFloat = (int)timeLimit - 1;
@@ -253,6 +261,47 @@ public class BattleManagerQuest : BattleManagerBase
             isAuto = auto == 0 ? true : false;
             TouchAutoButton();
         }
+    }
+
+    /// <summary>
+    /// サバイバルの対戦相手: 倒れていないモンスターを1部隊で出す
+    /// </summary>
+    private void CreateSurvivalEnemy(MstQuestDataDto _mqdd, float _distance)
+    {
+        List<MonsterBase> enemies = new List<MonsterBase>();
+        int? forefront = null;
+        List<TblSurvivalDto> tsdList = SurvivalReadyDialog.tsdList;
+        for (int i = 0, max = tsdList.Count; i < max; ++i)
+        {
+            if (tsdList[i].currentHp <= 0)
+            {
+                continue;
+            }
+            GameObject go = UnityEngine.Object.Instantiate(monsterPrefab) as GameObject;
+            go.transform.SetParent(fieldParent.transform, false);
+            go.transform.SetLocalPosition((float)_mqdd.x, (float)_mqdd.y, 0);
+            MstUnitDto mud = CityDataManager.LoadMstUnitFromId(tsdList[i].unitId);
+            MstUnitBaseDto mubd = CityDataManager.LoadMstUnitBaseFromId(mud.unitBaseId);
+            if (forefront == null || mubd.range < forefront.Value)
+            {
+                forefront = mubd.range;
+            }
+            MonsterBase mb = AddComponentMonster(go, mubd.scriptId);
+            mb.SetInfoEnemySurvival(tsdList[i], enemies.Count, this, ssibp, damageArea);
+            mb.SetVisible(true);
+            enemies.Add(mb);
+        }
+
+        MonsterGroup monsterGroup;
+        monsterGroup.monsters = enemies.ToArray();
+        monsterGroup.isBattle = true;
+        monsterGroup.mqdd = _mqdd;
+        monsterGroup.isDestruction = false;
+        monsterGroup.forefront = forefront.Value;
+        enemyList.Add(monsterGroup);
+
+        wall = new float[] { _mqdd.wall, _distance };
+        SetFormation(false, monsterGroup.monsters, _mqdd.x, _mqdd.y);
     }
 
     /// <summary>
@@ -407,7 +456,12 @@ public class BattleManagerQuest : BattleManagerBase
                 break;
             }
         }
-        if (allDead)
+        if (allDead && isSurvival)
+        {
+            // サバイバルは対戦相手が全滅したら勝ち
+            FinishBattle(true);
+        }
+        else if (allDead)
         {
             MonsterGroup tmpMonsterGroup = enemyList[_monster.formationId];
             tmpMonsterGroup.isDestruction = true;

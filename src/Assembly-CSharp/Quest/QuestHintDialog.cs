@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// クエスト失敗時の強くなるためのヒント。閉じると街に戻り、同じクエストの準備画面を開く
+/// クエスト失敗時の強くなるためのヒント。閉じると街に戻り、同じクエストの準備画面 (サバイバルはマップ) を開く
 /// </summary>
 public class QuestHintDialog : DialogScale
 {
@@ -16,7 +16,7 @@ public class QuestHintDialog : DialogScale
         isLoad = true;
 
         base.Close();
-        CityDataManager.open = CityDataManager.Open.QuestRetry;
+        CityDataManager.open = QuestManager.questDto.difficulty == 3 ? CityDataManager.Open.SurvivalStage : CityDataManager.Open.QuestRetry;
         MainManager.LoadScene(null, Scene.City);
     }
 }

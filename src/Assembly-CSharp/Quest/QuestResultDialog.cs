@@ -268,7 +268,7 @@ public class QuestResultDialog : DialogScale
     }
 
     /// <summary>
-    /// ステージ選択に戻る
+    /// ステージ選択 (サバイバルはマップ) に戻る
     /// </summary>
     public void ClickStage()
     {
@@ -278,7 +278,7 @@ public class QuestResultDialog : DialogScale
         }
         isLoad = true;
 
-        CityDataManager.open = CityDataManager.Open.QuestHome;
+        CityDataManager.open = QuestManager.questDto.difficulty == 3 ? CityDataManager.Open.SurvivalStage : CityDataManager.Open.QuestHome;
         MainManager.LoadScene(null, Scene.City);
     }
 

@@ -201,6 +201,20 @@ public class MonsterBase : MonoBehaviour, IPointerClickHandler
         SkillCur = _starter ? Define.HOR_SKILL_STARTER : Define.HOR_SKILL_SUPPORTER;
     }
 
+    /// <summary>
+    /// サバイバルの対戦相手: TblSurvivalDto から作る
+    /// </summary>
+    public void SetInfoEnemySurvival(TblSurvivalDto _tblSurvival, int _formationNo, BattleManagerBase _bm, SortSiblingIndexByPositionY _ssibp, GameObject _damageArea)
+    {
+        tblSurvival = _tblSurvival;
+        MstUnitDto mstUnit = CityDataManager.LoadMstUnitFromId(_tblSurvival.unitId);
+        mstUnitBase = CityDataManager.LoadMstUnitBaseFromId(mstUnit.unitBaseId);
+        status = CityDataManager.GetMonsterAllStatus(_tblSurvival);
+        skill = LoadSkill(status.SkillId, _tblSurvival.skillLevel, _tblSurvival.lessonClass);
+        skillUse = skill.Id > 0 && _tblSurvival.skillLevel > 0;
+        SetInfo(false, 0, _formationNo, _bm, _ssibp, _damageArea);
+    }
+
     public void SetQuestMonsterIconIdx(int _idx)
     {
         qmiIdx = _idx;

@@ -14,7 +14,7 @@ public class SurvivalManager : MonoBehaviour
 	{
 		if (bm)
 		{
-			// 戦うのはステージのクエスト (クエストのバトルが読む)
+			// ステージのクエストで、サバイバルデッキが対戦相手 (SurvivalReadyDialog.tsdList) と戦う (クエストのバトルが読む)
 			if (questDto != null)
 				QuestManager.questDto = questDto;
 			bm.CreateMonster();
