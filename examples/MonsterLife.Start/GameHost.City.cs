@@ -436,12 +436,6 @@ namespace MonsterLife.Start
 			Set(cdm, "hm", CityDialog<HelpMessage>(canvas));
 			Set(cdm, "ucd", ucd);
 			Set(cdm, "udd", udd);
-			Set(cdm, "qad", CityDialog<QuestAreaDialog>(canvas));
-			Set(cdm, "qsd", CityDialog<QuestStageDialog>(canvas));
-			Set(cdm, "qrd", CityDialog<QuestReadyDialog>(canvas));
-			Set(cdm, "ed", CityDialog<ExtraDialog>(canvas));
-			Set(cdm, "erd", CityDialog<ExtraReadyDialog>(canvas));
-			Set(cdm, "smd", CityDialog<SurvivalMapDialog>(canvas));
 			Set(cdm, "pd", CityDialog<PvpDialog>(canvas, PvpLayout));
 			RewardLoginDialog rld = CityDialog<RewardLoginDialog>(canvas, d =>
 			{
@@ -452,6 +446,8 @@ namespace MonsterLife.Start
 			Set(cdm, "rld", rld);
 			Set(cdm, "htd", CityDialog<HorTopDialog>(canvas, HorTopLayout));
 			IslandPlaces(city.transform, touch, Get<PvpDialog>(cdm, "pd"), Get<HorTopDialog>(cdm, "htd"));
+			// The quest, extra and survival dialogs (GameHost.Quest.cs; the extra list opens the Hor top).
+			QuestDialogs(canvas, cdm);
 			TestScreens(canvas);
 
 			// The home menu and what it opens: achievements, the present box (with its badge).
