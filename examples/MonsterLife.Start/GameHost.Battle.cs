@@ -14,24 +14,12 @@ using UnityEngine.UI;
 
 namespace MonsterLife.Start
 {
-	/// <summary>
-	/// Plays a banner's animation (clear, game over, time up): once shown for its length, its last animation event
-	/// calls the battle manager (Clear, GameOver, OpenResult).
-	/// </summary>
+	/// <summary>A banner (clear, game over, time up): its clip's last event calls the battle manager (Clear, GameOver, OpenResult).</summary>
 	public class BattleBanner : MonoBehaviour
 	{
-		public float length = 2f;
 		public UnityEvent onFinish = new UnityEvent();
-		private float time;
 
-		void OnEnable() { time = 0f; }
-
-		void Update()
-		{
-			if (time >= length) return;
-			time += Time.unscaledDeltaTime;
-			if (time >= length) onFinish.Invoke();
-		}
+		public void Finish() { onFinish.Invoke(); }
 	}
 
 	public static partial class GameHost
@@ -94,21 +82,16 @@ namespace MonsterLife.Start
 		}
 
 		/// <summary>
-		/// A unit base's monster: its body "Prefabs/Monster/Monster{id}" (the MonsterAnimation whose clips send the events
-		/// its script counts: AttackAction per stab, SkillAction per step of its skill) and its effects
+		/// A unit base's monster: its body "Prefabs/Monster/Monster{id}" (the MonsterAnimation, and the Animator whose clips send
+		/// the events its script counts: AttackAction per stab, SkillAction per step of its skill) and its effects
 		/// "Prefabs/MonsterEffect/Monster{id}Attack|Attack2|Attack3|Skill|Skill2" (an effect over two nested parts).
 		/// </summary>
 		public static void AddMonsterPrefabs(int unitBaseId, int scriptId)
 		{
 			Engine.AddPrefab("Prefabs/Monster/Monster" + unitBaseId, go =>
 			{
-				MonsterAnimation ma = go.AddComponent<MonsterAnimation>();
-				// Monster6 and Monster15 stab three times in one attack.
-				if (scriptId == 6 || scriptId == 15) ma.attackActionTimes = new[] { 0.2f, 0.35f, 0.5f };
-				int steps = SkillSteps(scriptId);
-				ma.skillActionTimes = new float[steps];
-				for (int i = 0; i < steps; i++) ma.skillActionTimes[i] = 0.3f + 0.2f * i;
-				ma.skillFinishTime = 0.5f + 0.2f * steps;
+				go.AddComponent<MonsterAnimation>();
+				MonsterClips(go, scriptId);
 				go.AddComponent<Image>();
 			});
 			foreach (string effect in new[] { "Attack", "Attack2", "Attack3", "Skill", "Skill2" })
@@ -315,6 +298,7 @@ namespace MonsterLife.Start
 			{
 				GameObject banner = Get<GameObject>(b, names[i]);
 				banner.AddComponent<BattleBanner>().onFinish.AddListener(ends[i]);
+				Animate(banner, ("Show", Clip(2f, "Finish")));
 				banner.SetActive(false);
 			}
 		}

@@ -92,6 +92,7 @@ namespace MonsterLife.Start
 				Type component = path.IndexOf('_', path.IndexOf("Building_") + 9) < 0 ? BuildingComponent(type) : typeof(BuildingDecoration);
 				BuildingBase building = (BuildingBase)go.AddComponent(component);
 				if (type == 29 || type == 30) go.AddComponent<BuildingGrass>();
+				if (component == typeof(BuildingObstacle)) ObstacleRemoval((BuildingObstacle)building);
 				GameObject colliderObject = new GameObject("Collider") { layer = LayerMask.NameToLayer("Grass") };
 				colliderObject.transform.SetParent(go.transform, false);
 				colliderObject.AddComponent<BoxCollider>().size = new Vector3(260f, 153f, 10f);
@@ -397,10 +398,13 @@ namespace MonsterLife.Start
 				Set(sa, "oii", Create<ObtainItemIcon>(sa.transform));
 				Set(sa, "sd", d);
 				Fill(d);
+				SummonReveal(sa);
 				Set(Get<CheckSummonBonus>(d, "csb"), "sd", d);
 			}));
 			Set(bu, "oid", oid);
 			Set(bu, "slp", CityDialog<SkipLessonDialog>(canvas, Fill));
+
+			CityQuitDialog(canvas);
 
 			// The build list (the header's build button opens it).
 			CityDialog<BuildingDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BuildingIcon>()));

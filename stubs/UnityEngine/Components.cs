@@ -105,7 +105,6 @@ namespace UnityEngine
 		public Material(Material source) { if (source != null) { name = source.name; color = source.color; } }
 	}
 
-	/// <summary>Keeps the state it is told to play and the parameters it is given; plays no clips.</summary>
 	/// <summary>A sound asset; nothing is heard.</summary>
 	public class AudioClip : Object { }
 
@@ -120,21 +119,75 @@ namespace UnityEngine
 		public void Stop() { isPlaying = false; }
 	}
 
-	/// <summary>The state machine an Animator plays (its clips send the animation events); none exists in the stand-in.</summary>
-	public class RuntimeAnimatorController : Object
+	/// <summary>An event of a clip: at its time the Animator sends functionName to the scripts on its object.</summary>
+	public class AnimationEvent
 	{
+		public float time;
+		public string functionName;
 	}
 
+	/// <summary>A clip: here only its events, in the order of their times (it moves nothing).</summary>
+	public class AnimationClip : Object
+	{
+		public AnimationEvent[] events = new AnimationEvent[0];
+	}
+
+	/// <summary>
+	/// The state machine an Animator plays, as the host builds it: its states' clips (it starts in the first one), each
+	/// state reached by the trigger of its name. A clip plays once and holds at its end (after its last event).
+	/// </summary>
+	public class RuntimeAnimatorController : Object
+	{
+		internal readonly Dictionary<string, AnimationClip> states = new Dictionary<string, AnimationClip>();
+		internal string defaultState;
+
+		public void AddState(string state, AnimationClip clip)
+		{
+			states[state] = clip;
+			if (defaultState == null) defaultState = state;
+		}
+	}
+
+	/// <summary>Plays its controller's states on the frame loop and sends their clips' events; keeps nothing else of animation.</summary>
 	public class Animator : Behaviour
 	{
-		private readonly HashSet<string> triggers = new HashSet<string>();
 		public float speed = 1f;
 		public RuntimeAnimatorController runtimeAnimatorController;
 		public string currentState { get; private set; }
+		private float stateTime;
 
-		public void Play(string stateName) { currentState = stateName; }
-		public void Play(string stateName, int layer, float normalizedTime) { currentState = stateName; }
-		public void SetTrigger(string name) { triggers.Add(name); }
+		public void Play(string stateName) { Play(stateName, 0, 0f); }
+
+		public void Play(string stateName, int layer, float normalizedTime)
+		{
+			currentState = stateName;
+			stateTime = 0f;
+		}
+
+		public void SetTrigger(string name)
+		{
+			if (runtimeAnimatorController != null && runtimeAnimatorController.states.ContainsKey(name)) Play(name);
+		}
+
+		/// <summary>A deactivated Animator starts again in its first state when next active.</summary>
+		internal void Rewind() { currentState = null; }
+
+		/// <summary>Advances the state's clip by one frame, sending the events it passes.</summary>
+		internal void Step(float deltaTime)
+		{
+			if (runtimeAnimatorController == null) return;
+			if (currentState == null) Play(runtimeAnimatorController.defaultState);
+			if (currentState == null || !runtimeAnimatorController.states.TryGetValue(currentState, out AnimationClip clip)) return;
+			string state = currentState;
+			float from = stateTime, to = stateTime + deltaTime * speed;
+			stateTime = to;
+			foreach (AnimationEvent e in clip.events)
+			{
+				if (e.time < from || e.time >= to) continue;
+				foreach (Component c in gameObject.components.ToArray()) if (c is MonoBehaviour b && !b.destroyed) Messages.Send(b, e.functionName);
+				if (currentState != state || stateTime != to) return;
+			}
+		}
 	}
 
 	/// <summary>A downloaded bundle: the names of the assets it holds; each asset is a blank placeholder.</summary>

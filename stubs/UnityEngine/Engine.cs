@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's player loop: the host program (examples/, tests) plays Unity's part through
 // this class. It keeps the live objects, runs one frame at a time with a fixed time step (Start, Update,
-// coroutines, LateUpdate, end of frame, deferred Destroy), builds scenes and prefabs from the host's code
-// (no scene or prefab files exist), and sends the application messages (pause, quit).
+// coroutines, the Animators' clip events, LateUpdate, end of frame, deferred Destroy), builds scenes and prefabs
+// from the host's code (no scene or prefab files exist), and sends the application messages (pause, quit).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -110,6 +110,11 @@ namespace UnityEngine
 			Contacts.Step();
 			foreach (MonoBehaviour b in live) if (b.started && b.isActiveAndEnabled && !b.destroyed) Messages.Send(b, "Update");
 			StepCoroutines(CoroutinePhase.Update);
+			foreach (GameObject go in AllGameObjects())
+			{
+				if (!go.activeInHierarchy) continue;
+				foreach (Component c in go.components.ToArray()) if (c is Animator a && a.enabled && !a.destroyed) a.Step(Time.deltaTime);
+			}
 			foreach (MonoBehaviour b in live) if (b.started && b.isActiveAndEnabled && !b.destroyed) Messages.Send(b, "LateUpdate");
 			StepCoroutines(CoroutinePhase.EndOfFrame);
 
@@ -248,6 +253,7 @@ namespace UnityEngine
 					b.StopAllCoroutines();
 					if (b.awoken && b.enabled) Messages.Send(b, "OnDisable");
 				}
+				else if (c is Animator a) a.Rewind();
 			}
 			foreach (Transform child in t.children.ToArray())
 			{

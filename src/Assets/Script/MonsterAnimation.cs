@@ -2,36 +2,34 @@ using UnityEngine;
 
 /// <summary>
 /// モンスターのアニメーション (モンスターのプレハブに付く。街では実行時に付ける)
-/// Animator の状態を切り替え、アニメーションイベント (AttackAction, FinishAttack, SkillAction, FinishSkill) を mb に渡す
-/// 状態機械 (RuntimeAnimatorController) が無い時は、下の時間割でイベントを自分で送る
+/// Animator の状態を切り替え、そのクリップのアニメーションイベント (AttackAction, FinishAttack, SkillAction, FinishSkill) を mb に渡す
 /// </summary>
 public class MonsterAnimation : MonoBehaviour
 {
     public MonsterBase mb;
 
-    // 状態機械が無い時のイベントの時間割 (状態に入ってからの秒)
-    public float[] attackActionTimes = new float[] { 0.3f };
-    public float attackFinishTime = 0.6f;
-    public float[] skillActionTimes = new float[] { 0.4f, 0.8f };
-    public float skillFinishTime = 1.2f;
-    public float damageFinishTime = 0.5f;
-
     private Animator animator;
     private string state = "Idle";
-    private float stateTime;
-    private int eventIdx;
     private bool isEvent = true;
     private string nextState;
     private float nextStateTime;
 
-    private bool isTimeline
-    {
-        get { return animator == null || animator.runtimeAnimatorController == null; }
-    }
-
     void Awake()
     {
         animator = GetComponent<Animator>();
+    }
+
+    // 止められている間 (暗転中) はクリップも止まる
+    void OnEnable()
+    {
+        if (animator != null)
+            animator.speed = 1f;
+    }
+
+    void OnDisable()
+    {
+        if (animator != null)
+            animator.speed = 0f;
     }
 
     /// <summary>
@@ -41,9 +39,9 @@ public class MonsterAnimation : MonoBehaviour
     {
         isEvent = true;
         nextState = null;
+        state = _state;
         if (animator != null)
             animator.Play(_state);
-        StartState(_state);
     }
 
     public void SetTrigger(string _trigger)
@@ -79,86 +77,25 @@ public class MonsterAnimation : MonoBehaviour
 
     private void Trigger(string _trigger)
     {
+        state = _trigger;
         if (animator != null)
             animator.SetTrigger(_trigger);
-        // 同じ繰り返しの状態へのトリガーはそのまま続ける
-        if (state == _trigger && !IsOneShot(_trigger))
-            return;
-        StartState(_trigger);
-    }
-
-    private void StartState(string _state)
-    {
-        state = _state;
-        stateTime = 0f;
-        eventIdx = 0;
-    }
-
-    private static bool IsSkillState(string _state)
-    {
-        return _state == "Skill" || _state == "Attack2" || _state == "Attack3";
-    }
-
-    /// <summary>
-    /// 一度流れて Idle に戻る状態か
-    /// </summary>
-    private static bool IsOneShot(string _state)
-    {
-        return _state == "Attack" || _state == "Damage" || IsSkillState(_state);
     }
 
     void Update()
     {
-        if (nextState != null)
+        if (nextState == null)
+            return;
+        nextStateTime -= Time.deltaTime;
+        if (nextStateTime <= 0f)
         {
-            nextStateTime -= Time.deltaTime;
-            if (nextStateTime <= 0f)
-            {
-                string trigger = nextState;
-                nextState = null;
-                Trigger(trigger);
-            }
-        }
-
-        stateTime += Time.deltaTime;
-        string current = state;
-        if (current == "Attack")
-        {
-            while (state == current && eventIdx < attackActionTimes.Length && stateTime >= attackActionTimes[eventIdx])
-            {
-                eventIdx++;
-                if (isTimeline)
-                    AttackAction();
-            }
-            if (state == current && eventIdx >= attackActionTimes.Length && stateTime >= attackFinishTime)
-            {
-                StartState("Idle");
-                if (isTimeline)
-                    FinishAttack();
-            }
-        }
-        else if (IsSkillState(current))
-        {
-            while (state == current && eventIdx < skillActionTimes.Length && stateTime >= skillActionTimes[eventIdx])
-            {
-                eventIdx++;
-                if (isTimeline)
-                    SkillAction();
-            }
-            if (state == current && eventIdx >= skillActionTimes.Length && stateTime >= skillFinishTime)
-            {
-                StartState("Idle");
-                if (isTimeline)
-                    FinishSkill();
-            }
-        }
-        else if (current == "Damage" && stateTime >= damageFinishTime)
-        {
-            StartState("Idle");
+            string trigger = nextState;
+            nextState = null;
+            Trigger(trigger);
         }
     }
 
-    // アニメーションイベント: mb がいなければ (街、ダイアログ) 何もしない
+    // アニメーションイベント: 攻撃とスキルは終わると Idle に戻る。mb がいなければ (街、ダイアログ) 何もしない
 
     public void AttackAction()
     {
@@ -168,6 +105,7 @@ public class MonsterAnimation : MonoBehaviour
 
     public void FinishAttack()
     {
+        state = "Idle";
         if (mb != null && isEvent)
             mb.FinishAttack();
     }
@@ -180,6 +118,7 @@ public class MonsterAnimation : MonoBehaviour
 
     public void FinishSkill()
     {
+        state = "Idle";
         if (mb != null && isEvent)
             mb.FinishSkill();
     }
