@@ -405,8 +405,6 @@ namespace MonsterLife.Start
 			Set(bu, "oid", oid);
 			Set(bu, "slp", CityDialog<SkipLessonDialog>(canvas, Fill));
 
-			CityQuitDialog(canvas);
-
 			// The build list (the header's build button opens it).
 			CityDialog<BuildingDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BuildingIcon>()));
 

@@ -57,13 +57,5 @@ namespace MonsterLife.Start
 		{
 			Set(obstacle, "animator", Animate(obstacle.gameObject, ("Idle", new AnimationClip()), ("RemoveTrigger", Clip(1f, "Remove"))));
 		}
-
-		/// <summary>The quit dialog: it stands active with its parts hidden, and opens on the back key (Escape).</summary>
-		private static void CityQuitDialog(Transform canvas)
-		{
-			QuitDialog quit = Create<QuitDialog>(canvas, null, 0);
-			Get<uTools.uTweenAlpha>(quit, "jl").gameObject.SetActive(false);
-			Get<uTools.uTweenScale>(quit, "dialog").gameObject.SetActive(false);
-		}
 	}
 }
