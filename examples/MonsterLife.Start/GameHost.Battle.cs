@@ -102,6 +102,7 @@ namespace MonsterLife.Start
 		{
 			Engine.AddPrefab("Prefabs/Monster/Monster" + unitBaseId, go =>
 			{
+				go.AddComponent<Animator>();
 				MonsterAnimation ma = go.AddComponent<MonsterAnimation>();
 				// Monster6 and Monster15 stab three times in one attack.
 				if (scriptId == 6 || scriptId == 15) ma.attackActionTimes = new[] { 0.2f, 0.35f, 0.5f };

@@ -48,7 +48,7 @@ namespace MonsterLife.Start
 
 		private static void AddCityPrefabs()
 		{
-			GameObject timer = Engine.AddPrefab("Prefabs/City/BuildingTimer", go => Wire(go.AddComponent<BuildingTimer>(), 0));
+			GameObject timer = Engine.AddPrefab("Prefabs/City/BuildingTimer", go => TimerLayout(go.AddComponent<BuildingTimer>()));
 			GameObject notice = Engine.AddPrefab("Prefabs/City/Notice", go => Wire(go.AddComponent<WorldToScreenCityObject>(), 0));
 			Engine.AddPrefab("Prefabs/City/CompleteNotice", go =>
 			{
@@ -323,7 +323,7 @@ namespace MonsterLife.Start
 				Fill(d);
 				Set(d, "unitIconPrefab", Prefab<CityMonsterIcon>(null, true));
 				Set(d, "armsIconPrefab", Prefab<CityItemIcon>());
-				Set(d, "lessonIconPrefab", Prefab<LessonIcon>());
+				Set(d, "lessonIconPrefab", Prefab<LessonIcon>(i => HeldText(i, "errorText")));
 				Set(Get<DojoDialog>(d, "dd"), "iconPrefab", Prefab<DojoIcon>());
 				Set(Get<EquipUnitDialog>(d, "eud"), "monsterIconPrefab", Prefab<CityMonsterIcon>(null, true));
 				Set(Get<LessonProductionDialog>(d, "lpd"), "iconPrefab", Prefab<Image>());
@@ -388,8 +388,8 @@ namespace MonsterLife.Start
 				Set(d, "cityMonsterSort", null);
 				Set(d, "iconPrefab", Prefab<CityMonsterIcon>(null, true));
 			}));
-			Set(bu, "bmd", CityDialog<BuildingMenuDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BuildingMenuIcon>())));
-			Set(bu, "bd", CityDialog<BlacksmithDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BlacksmithIcon>())));
+			Set(bu, "bmd", CityDialog<BuildingMenuDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BuildingMenuIcon>(i => HeldText(i, "unlock")))));
+			Set(bu, "bd", CityDialog<BlacksmithDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BlacksmithIcon>(i => HeldText(i, "unlock")))));
 			Set(bu, "dd", CityDialog<DojoDialog>(canvas));
 			Set(bu, "std", CityDialog<SummonDialog>(canvas, d =>
 			{
@@ -403,7 +403,7 @@ namespace MonsterLife.Start
 			Set(bu, "slp", CityDialog<SkipLessonDialog>(canvas, Fill));
 
 			// The build list (the header's build button opens it).
-			CityDialog<BuildingDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BuildingIcon>()));
+			CityDialog<BuildingDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BuildingIcon>(i => HeldText(i, "unlock"))));
 
 			// Touch on the island.
 			CityTouchManager touch = CityAdd<CityTouchManager>(canvas, "CityTouchManager");
@@ -486,6 +486,9 @@ namespace MonsterLife.Start
 				Tutorial(t, cc, bc, 1, CityTutorial2Texts);
 				Set(t, "rld", rld);
 			}, 0);
+
+			// The unit and item dialogs' own parts, the profile and the test catalog.
+			UnitsLayout(canvas);
 		}
 
 		/// <summary>The shop as its prefab holds it: one scroll per tab (ShopType = tab + 1), the currency nodes and icons.</summary>

@@ -216,6 +216,47 @@ namespace MonsterLife.Tests
 		}
 
 		[Fact]
+		public void TheBuildListAndAFacilitysMenusShowTheirIcons()
+		{
+			EnterCity();
+
+			InCity<BuildingDialog>().Open();
+			bu.TouchBuilding(bc.LoadBuildingFromType(BuildingType.Food).First());
+			bu.TouchAction();
+
+			List<BuildingIcon> build = GameHost.Get<List<BuildingIcon>>(InCity<BuildingDialog>(), "biList");
+			Assert.Equal(8, build.Count(i => i.gameObject.activeSelf));
+			Assert.Contains(build, i => GameHost.Get<UnityEngine.UI.Text>(i, "unlock").gameObject.activeInHierarchy);
+			Assert.All(GameHost.Get<List<BuildingMenuIcon>>(MenuDialog<BuildingMenuDialog>("bmd"), "bmis"), i => Assert.True(i.gameObject.activeSelf));
+		}
+
+		[Fact]
+		public void ATapOnAWorkingFarmSelectsIt()
+		{
+			EnterCity(u =>
+			{
+				JObject farm = (JObject)u["tblBuilding"][1];
+				farm["buildingState"] = 2;
+				farm["buildingMenuId"] = 1;
+				farm["startDatetime"] = DateTime.Now.ToString("s");
+			});
+			BuildingBase farm = bc.LoadBuildingFromType(BuildingType.Food).First();
+			Assert.True(farm.isAction);
+
+			// Once the camera's opening zoom is over, the island dragged to bring the farm to the middle of the screen, its timer over it.
+			Engine.Run(1.1f);
+			Camera.main.transform.position = new Vector3(farm.transform.position.x, farm.transform.position.y, -100f);
+			Engine.Frame();
+			Vector3 at = Camera.main.WorldToScreenPoint(farm.transform.position);
+			Input.SetMouse(at, true);
+			Engine.Frame();
+			Input.SetMouse(at, false);
+			Engine.Frame();
+
+			Assert.Same(farm, bu.selectBb);
+		}
+
+		[Fact]
 		public void SkippingAConstructionPaysJewelsAndTooFewJewelsOpenTheShopInstead()
 		{
 			EnterCity(u => u["tblUser"]["jewel"] = 1000);

@@ -129,7 +129,7 @@ public class CityMonsterSort : DialogScale
 	}
 
 	int CompareTotalPower ( TblUnitDto a, TblUnitDto b ) {
-		int c			= CityDataManager.GetMonsterPowerFromUnitId( b.unitId ) - CityDataManager.GetMonsterPowerFromUnitId( a.unitId );
+		int c			= CityDataManager.GetMonsterPower( b ) - CityDataManager.GetMonsterPower( a );
 		if ( c == 0 ) {
 			return CompareID( a, b );
 		} else {
