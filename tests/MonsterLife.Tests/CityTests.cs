@@ -29,7 +29,7 @@ namespace MonsterLife.Tests
 		private BuildingBase Build(BuildingType type)
 		{
 			int count = bc.LoadBuilding().Count;
-			BuildingDialog dialog = GameObject.Find("CityCanvas").transform.Find("BuildingDialog").GetComponent<BuildingDialog>();
+			BuildingDialog dialog = InCity<BuildingDialog>();
 			dialog.Open();
 			dialog.ClickIcon(Level1(type));
 			// Dragged to a free place on the grid, away from the other buildings.

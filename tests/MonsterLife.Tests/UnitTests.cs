@@ -204,6 +204,38 @@ namespace MonsterLife.Tests
 			Assert.Equal(0, CityDataManager.LoadTblUnitFromId(unit.id).abilityId1);
 		}
 
+		[Fact]
+		public void TheElementTableRatesEachElementAgainstTheUnit()
+		{
+			EnterCity();
+			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
+			UnitElementInfoDialog table = GameHost.Get<UnitElementInfoDialog>(udd, "unitElementInfoDialog");
+			int element = (int)UnitBase(unit.unitId)["element"];
+
+			udd.UnitElementInfoDialogOpen();
+
+			Assert.True(table.gameObject.activeSelf);
+			Assert.Equal(Enumerable.Range(1, 9).Select(e => (int)Math.Round(CityDataManager.CheckElementRate(e, element) * 100) + "%"),
+				GameHost.Get<Text[]>(table, "elementTexts").Select(t => t.text));
+		}
+
+		[Fact]
+		public void TheUnitsLessonsAndACategorysFreeLessonsAreListed()
+		{
+			// An idle training center: the unit can take its lessons.
+			EnterCity(t => ((JArray)t["tblBuilding"]).Add(new JObject { ["id"] = 100, ["buildingId"] = Master("mstBuilding").First(b => (int)b["type"] == 4)["id"], ["buildingState"] = 1, ["positionX"] = 520.0, ["positionY"] = 0.0 }));
+			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
+			FreeLessonDialog fld = GameHost.Get<FreeLessonDialog>(udd, "fld");
+
+			udd.ClickCategory(1);
+
+			List<LessonIcon> lessons = GameHost.Get<List<LessonIcon>>(udd, "lIconList");
+			Assert.Equal(Master("mstLessonClass").Count(c => (int)c["pattern"] == (int)UnitBase(unit.unitId)["classPatternId"] && (int)c["step"] == unit.lessonClass), lessons.Count(i => i.gameObject.activeSelf));
+			Assert.True(fld.gameObject.activeSelf);
+			Assert.Equal(CityDataManager.LoadMstLessonFromNeedLevelAndCategory(unit.level, 1).Select(l => l.id),
+				GameHost.Get<List<LessonIcon>>(fld, "liList").Where(i => i.gameObject.activeSelf).Select(i => i.mld.id));
+		}
+
 		// ---- job 14: unit catalog and profile ----
 
 		[Theory]
@@ -216,11 +248,23 @@ namespace MonsterLife.Tests
 			EnterCity(t =>
 			{
 				JArray units = (JArray)t["tblUnit"];
+				// Five units: List.Sort takes each out of the list while placing it (more than three to sort).
+				foreach (JToken mst in Master("mstUnit").Where(m => !units.Any(u => (int)u["unitId"] == (int)m["id"])).Take(2))
+				{
+					JObject added = (JObject)units[0].DeepClone();
+					added["id"] = units.Count + 1;
+					added["unitId"] = mst["id"];
+					added["armsId"] = 0;
+					added["abilityId1"] = 0;
+					units.Add(added);
+				}
 				for (int i = 0; i < units.Count; i++)
 				{
 					units[i]["level"] = i + 1;
 					units[i]["rarity"] = i + 1;
 					units[i]["stress"] = 30 - i * 10;
+					// Power in the order opposite to level (the catalog opens sorted by level).
+					units[i]["hp"] = 5000 * (units.Count - i);
 				}
 			});
 			UnitCatalogDialog ucd = Catalog();
@@ -233,7 +277,7 @@ namespace MonsterLife.Tests
 			List<TblUnitDto> list = CityDataManager.userUnit.list;
 			Func<TblUnitDto, double> key = type == MonsterSortType.level ? u => -u.level
 				: type == MonsterSortType.rare ? u => -u.rarity
-				: type == MonsterSortType.total_power ? u => -CityDataManager.GetMonsterPowerFromUnitId(u.unitId)
+				: type == MonsterSortType.total_power ? u => -CityDataManager.GetMonsterPower(u)
 				: (Func<TblUnitDto, double>)(u => u.stress);
 			Assert.Equal(list.OrderBy(key).ThenByDescending(u => u.id).Select(u => u.id), list.Select(u => u.id));
 			CityMonsterIcon[] icons = GameHost.Get<CityMonsterIcon[]>(ucd, "cmis");
@@ -262,13 +306,7 @@ namespace MonsterLife.Tests
 		public void TheProfileIconBecomesTheChosenUnit()
 		{
 			EnterCity();
-			PersonalDialog pd = Dialog<PersonalDialog>();
-			Dialog<PersonalManager>(d => d.personalDialog = pd, true);
-			PersonalUnitIconSelectDialog select = Dialog<PersonalUnitIconSelectDialog>(d =>
-			{
-				GameHost.Set(d, "iconPrefab", Prefab<PersonalUnitIcon>());
-				GameHost.Set(d, "personalDialog", pd);
-			});
+			PersonalUnitIconSelectDialog select = InCity<PersonalUnitIconSelectDialog>();
 			TblUnitDto chosen = CityDataManager.userUnit.list.Last(u => u.unitId != CityDataManager.User.iconNum);
 
 			select.Open();
@@ -284,8 +322,7 @@ namespace MonsterLife.Tests
 		public void TheProfileSettingsAreKept()
 		{
 			EnterCity();
-			PersonalDialog pd = Dialog<PersonalDialog>();
-			Dialog<PersonalManager>(d => d.personalDialog = pd, true);
+			PersonalDialog pd = InCity<PersonalDialog>();
 			pd.Open();
 
 			GameHost.Get<Toggle>(pd, "se").isOn = false;
@@ -366,6 +403,9 @@ namespace MonsterLife.Tests
 			Assert.Equal(3, (int)shard["volumeCurrent"]);
 			Assert.Equal(coins, (int)User["tblUser"]["shardCoin"]);
 			Assert.Equal(coins, CityDataManager.User.shardCoin);
+			Assert.False(ssd.gameObject.activeSelf);
+			// The sale's answer has been taken in: the next call goes out and is answered.
+			Call("LoadTblUser", () => Service.Execute<TblUserDtoMirror>(ServiceAuthor.Evvibex, Evvibex.LoadTblUser, null, null, null, null, null));
 		}
 
 		[Fact]
@@ -393,24 +433,76 @@ namespace MonsterLife.Tests
 			Assert.Equal(stress, unit.stress, 0);
 		}
 
+		[Fact]
+		public void TheItemBoxAndTheItemDetailShowWhereAnItemIsFound()
+		{
+			EnterCity();
+			ItemDialog id = ItemBox();
+			SearchItemDialog search = InCity<SearchItemDialog>();
+			JToken potion = MstItem(4);
+			id.Open();
+			id.SelectItem(4);
+
+			id.GoSearchItemDialog();
+
+			Assert.True(search.gameObject.activeSelf);
+			Assert.Equal(Enumerable.Range(1, 3).Where(i => (int)potion["drop_spot_" + i] > 0).Select(i => (string)potion["string" + i]),
+				GameHost.Get<List<SearchItemDialogNode>>(search, "_nodeList").Where(n => n.gameObject.activeSelf).Select(n => GameHost.Get<Text>(n, "_title").text));
+			search.Close();
+			id.LeftItemIconClick();
+			Assert.Equal((string)potion["name"], GameHost.Get<Text>(InCity<ItemDetailDialog>(), "leftName").text);
+			InCity<ItemDetailDialog>().SearchItemDialogOpen();
+			Assert.True(search.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheUnitsHoldingAWeaponAreListedAndOneOpensItsPage()
+		{
+			EnterCity();
+			ItemDialog id = ItemBox();
+			JToken holder = User["tblUnit"].First(u => (int)u["armsId"] > 0);
+			id.Open();
+			id.SelectItem(GameHost.Get<List<ItemIcon>>(id, "_itemIconList").First(i => i.tdata.id == (int)holder["armsId"]));
+
+			id.EquipUnitListDialogOpen();
+
+			EquipUnitListDialog list = GameHost.Get<EquipUnitListDialog>(id, "eqlDialog");
+			CityMonsterIcon icon = GameHost.Get<List<CityMonsterIcon>>(list, "cmiList").Single();
+			Assert.Equal((int)holder["unitId"], icon.unitId);
+			icon.OnPointerClick(null);
+			Assert.True(GameHost.Get<UnitDetailDialog>(bu, "udd").gameObject.activeSelf);
+			Assert.False(list.gameObject.activeSelf);
+			Assert.False(id.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void AnObtainedItemOpensItsDetail()
+		{
+			EnterCity();
+			bu.OpenObtainItemDialog(ObtainItemDialog.Types.None, new ItemAddData(2, 4, 3, 0));
+
+			GameHost.Get<List<ObtainItemIcon>>(InCity<ObtainItemDialog>(), "iconList")[0].OnPointerClick(null);
+
+			ItemDetailDialog idd = InCity<ItemDetailDialog>();
+			Assert.True(idd.gameObject.activeSelf);
+			Assert.Equal((string)MstItem(4)["name"], GameHost.Get<Text>(idd, "leftName").text);
+		}
+
 		// ---- job 27: the all-unit test catalog ----
 
 		[Fact]
 		public void TheTestCatalogShowsTheTappedMonster()
 		{
-			Engine.AddPrefab("Prefabs/Monster/Monster2", go => go.AddComponent<Animator>());
-			TestAllUnitCatalogTialog catalog = Dialog<TestAllUnitCatalogTialog>(d =>
-			{
-				GameHost.Set(d, "sprite", new[] { Sprite.Create(null, default, default), Sprite.Create(null, default, default) });
-				GameHost.Set(d, "icon", Prefab<TestIcon>().GetComponent<TestIcon>());
-			});
+			EnterCity();
+			TestAllUnitCatalogTialog catalog = InCity<TestAllUnitCatalogTialog>();
 			catalog.Open();
-			TestIcon second = GameHost.Get<TestIcon[]>(catalog, "icons")[1];
 
-			second.OnPointerClick(null);
+			GameHost.Get<TestIcon[]>(catalog, "icons")[1].OnPointerClick(null);
 
-			Animator shown = GameHost.Get<Animator>(GameHost.Get<TestUnitDisplay>(catalog, "display"), "_animator");
+			TestUnitDisplay display = GameHost.Get<TestUnitDisplay>(catalog, "display");
+			Animator shown = GameHost.Get<Animator>(display, "_animator");
 			Assert.Equal("Monster2(Clone)", shown.name);
+			Assert.Same(GameHost.Get<ScrollRect>(display, "_monsterView").transform, shown.transform.parent);
 			Assert.False(catalog.gameObject.activeSelf);
 		}
 
