@@ -29,7 +29,7 @@ namespace MonsterLife.Tests
 		private BuildingBase Build(BuildingType type)
 		{
 			int count = bc.LoadBuilding().Count;
-			BuildingDialog dialog = GameObject.Find("CityCanvas").transform.Find("BuildingDialog").GetComponent<BuildingDialog>();
+			BuildingDialog dialog = InCity<BuildingDialog>();
 			dialog.Open();
 			dialog.ClickIcon(Level1(type));
 			// Dragged to a free place on the grid, away from the other buildings.
@@ -213,6 +213,47 @@ namespace MonsterLife.Tests
 			Assert.Equal(coin + menu.value, CityDataManager.User.coin);
 			Assert.Equal(0, CityDataManager.LoadTblUnitFromId(unit.id).buildingId);
 			Assert.False(mine.isAction);
+		}
+
+		[Fact]
+		public void TheBuildListAndAFacilitysMenusShowTheirIcons()
+		{
+			EnterCity();
+
+			InCity<BuildingDialog>().Open();
+			bu.TouchBuilding(bc.LoadBuildingFromType(BuildingType.Food).First());
+			bu.TouchAction();
+
+			List<BuildingIcon> build = GameHost.Get<List<BuildingIcon>>(InCity<BuildingDialog>(), "biList");
+			Assert.Equal(8, build.Count(i => i.gameObject.activeSelf));
+			Assert.Contains(build, i => GameHost.Get<UnityEngine.UI.Text>(i, "unlock").gameObject.activeInHierarchy);
+			Assert.All(GameHost.Get<List<BuildingMenuIcon>>(MenuDialog<BuildingMenuDialog>("bmd"), "bmis"), i => Assert.True(i.gameObject.activeSelf));
+		}
+
+		[Fact]
+		public void ATapOnAWorkingFarmSelectsIt()
+		{
+			EnterCity(u =>
+			{
+				JObject farm = (JObject)u["tblBuilding"][1];
+				farm["buildingState"] = 2;
+				farm["buildingMenuId"] = 1;
+				farm["startDatetime"] = DateTime.Now.ToString("s");
+			});
+			BuildingBase farm = bc.LoadBuildingFromType(BuildingType.Food).First();
+			Assert.True(farm.isAction);
+
+			// Once the camera's opening zoom is over, the island dragged to bring the farm to the middle of the screen, its timer over it.
+			Engine.Run(1.1f);
+			Camera.main.transform.position = new Vector3(farm.transform.position.x, farm.transform.position.y, -100f);
+			Engine.Frame();
+			Vector3 at = Camera.main.WorldToScreenPoint(farm.transform.position);
+			Input.SetMouse(at, true);
+			Engine.Frame();
+			Input.SetMouse(at, false);
+			Engine.Frame();
+
+			Assert.Same(farm, bu.selectBb);
 		}
 
 		[Fact]
