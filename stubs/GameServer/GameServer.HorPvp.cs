@@ -5,7 +5,7 @@
 // reward of a held raid (taken once), and lives bought for jewels.
 // PvP: the user's rank and points, three opponents searched (other users with a PvP deck, then opponent rows; three
 // new searches), a match started for a life, then registered with its points, the rank the board's points give and
-// the history of both sides; the reward table, the rank board, and lives bought for jewels.
+// the history of both sides; the reward table, the board of the players ranked by points, and lives bought for jewels.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -256,13 +256,21 @@ namespace MonsterLife.Stubs
 			};
 		}
 
-		/// <summary>The board: the points each rank starts at, as counted at the start of today.</summary>
+		/// <summary>
+		/// The board: every PvP player the server holds (its users and the data file's opponents, whom the search lists as
+		/// players) with its rank and points, best points first, as counted now.
+		/// </summary>
 		private JObject LoadTblPvpBoard(Request request)
 		{
 			UserOf(request);
-			JArray board = (JArray)Master("mstPvpBoard").DeepClone();
-			foreach (JObject row in board) row["updateDatetime"] = Now().Date;
-			return new JObject { ["tblPvpBoardDtoList"] = board };
+			DateTime now = Now();
+			IEnumerable<JObject> players = users.Values.Select(PvpUser)
+				.Concat(Master("mstOpponent").Cast<JObject>().Select(r => new JObject { ["rank"] = r["rank"], ["point"] = r["point"] }));
+			return new JObject
+			{
+				["tblPvpBoardDtoList"] = new JArray(players.OrderByDescending(p => p.Value<int>("point")).ThenBy(p => p.Value<int>("rank"))
+					.Select(p => new JObject { ["rank"] = p["rank"], ["point"] = p["point"], ["updateDatetime"] = now })),
+			};
 		}
 
 		/// <summary>Fills a mode's lives (hor or pvp) for jewels: the price grows with today's purchases, five a day.</summary>
