@@ -1,4 +1,6 @@
+using System.Linq;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using MonsterLife.Start;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -188,6 +190,31 @@ namespace MonsterLife.Tests
 			// Skill 1: two hits of weight 1 of 2, each (200% of ATK - DEF) / 2 x 2.0 for the element.
 			Assert.Equal(360, before - near.status.Hp);
 			Assert.Equal(100000, far.status.Hp);
+		}
+
+		[Fact]
+		public void EveryUnitANewUserIsGivenFiresItsSkillInAFight()
+		{
+			// The server's own data: the new user's deck fights quest 1; the monsters are those of the data's scripts.
+			EnterCity();
+			foreach (JToken unitBase in Master("mstUnitBase")) GameHost.AddMonsterPrefabs((int)unitBase["id"], (int)unitBase["scriptId"]);
+			CityDataManager.tblDeck = Rows<TblDeck>(User["tblDeck"].ToString());
+			QuestManager.questDto = CityDataManager.LoadMstQuestFromId(1);
+			BattleManagerQuest bm = StartBattle();
+			foreach (MonsterBase enemy in bm.EnemyList.SelectMany(g => g.monsters)) enemy.status.Hp = enemy.status.HpMax = 100000;
+			Assert.Equal(User["tblUnit"].Count(), bm.PlayerMonster.Count(m => m != null));
+			Assert.True(Engine.RunUntil(() => bm.PlayerMonster.All(m => m.DamageAggregate > 0), 1500));
+
+			foreach (MonsterBase unit in bm.PlayerMonster)
+			{
+				unit.status.Hp = unit.status.HpMax / 2;
+				GameHost.Set(unit, "skillCur", 100f);
+				Assert.True(Engine.RunUntil(() => unit.isSkill, 100), unit.mstUnitBase.name);
+				int hp = unit.status.Hp, damage = unit.DamageAggregate;
+				Assert.True(Engine.RunUntil(() => !unit.isSkill, 200), unit.mstUnitBase.name);
+				// A skill against the foes hurts them; a healing one heals (the caster at least).
+				Assert.True(unit.DamageAggregate > damage || unit.status.Hp > hp, unit.mstUnitBase.name);
+			}
 		}
 
 		[Fact]

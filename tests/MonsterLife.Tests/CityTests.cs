@@ -215,6 +215,72 @@ namespace MonsterLife.Tests
 			Assert.False(mine.isAction);
 		}
 
+		/// <summary>Adds a working building of the type (level 1) to the user's island.</summary>
+		private static void AddBuilding(JObject t, BuildingType type)
+		{
+			((JArray)t["tblBuilding"]).Add(new JObject
+			{
+				["id"] = 100, ["buildingId"] = Master("mstBuilding").First(b => (int)b["type"] == (int)type && (int)b["level"] == 1)["id"], ["buildingMenuId"] = 0,
+				["buildingState"] = 1, ["positionX"] = 520.0, ["positionY"] = 0.0, ["startDatetime"] = DateTime.Now, ["insertDatetime"] = DateTime.Now,
+			});
+		}
+
+		[Fact]
+		public void AFishingPierWorksWithAUnitAndItsCatchIsCollected()
+		{
+			EnterCity(t => { AddBuilding(t, BuildingType.Fishing); t["tblUser"]["level"] = 4; t["tblUnit"][0]["level"] = 4; });
+			BuildingBase pier = bc.LoadBuildingFromType(BuildingType.Fishing).First();
+			TblUnitDto unit = CityDataManager.LoadTblUnitFromId((int)Table("tblUnit")[0]["id"]);
+			MstBuildingMenuDto menu = CityDataManager.GetMenuFromType((int)BuildingType.Fishing).First();
+			int[] catches = Master("mstRewardPercent").Where(r => (int)r["group"] == menu.rewardPercentGroup).Select(r => (int)r["typeId"]).ToArray();
+			Func<int> caught = () => Table("tblItem").Where(i => (int)i["mstType"] == 2 && catches.Contains((int)i["mstId"])).Sum(i => (int)i["volumeCurrent"]);
+			int before = caught();
+
+			bu.TouchBuilding(pier);
+			bu.TouchAction();
+			MenuDialog<BuildingMenuDialog>("bmd").ClickIcon(menu);
+			SelectUnitDialog select = MenuDialog<SelectUnitDialog>("sud");
+			CityMonsterIcon icon = GameHost.Get<CityMonsterIcon[]>(select, "cmis").First(i => i.unitId == unit.unitId);
+			typeof(CityMonsterIcon).GetMethod("ClickIcon", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(icon, null);
+			Call("StartMultiBuildingMenu", select.ClickExecute);
+			Assert.True(pier.isAction);
+			Assert.Equal(pier.Tbl.id, CityDataManager.LoadTblUnitFromId(unit.id).buildingId);
+
+			Later(menu.time + 1);
+			Engine.Run(0.2f);
+			Call("FinishBuildingMenu", pier.TouchBuilding);
+
+			Assert.Equal(before + 1, caught());
+			Assert.Equal(before + 1, CityDataManager.tblItem.list.Where(i => i.mstType == 2 && catches.Contains(i.mstId)).Sum(i => i.volumeCurrent));
+			Assert.False(pier.isAction);
+		}
+
+		[Fact]
+		public void TheForgeListsEachArmsWithTheMaterialItNeeds()
+		{
+			EnterCity(t =>
+			{
+				AddBuilding(t, BuildingType.BlackSmith);
+				JToken ore = Master("mstItem").First(m => (int)m["int1"] == 8 && (int)m["int2"] == 1);
+				((JArray)t["tblItem"]).Add(new JObject { ["id"] = 100, ["userId"] = 0, ["mstType"] = 2, ["mstId"] = ore["id"], ["volumeCurrent"] = ore["int3"], ["volumeMax"] = ore["int3"] });
+			});
+			BuildingBase forge = bc.LoadBuildingFromType(BuildingType.BlackSmith).First();
+
+			bu.TouchBuilding(forge);
+			bu.TouchAction();
+
+			BlacksmithDialog list = MenuDialog<BlacksmithDialog>("bd");
+			Assert.True(list.gameObject.activeSelf);
+			BlacksmithIcon[] icons = GameHost.Get<BlacksmithIcon[]>(list, "bsis");
+			Assert.Equal(CityDataManager.mstArms.list.Count, icons.Length);
+			for (int i = 0; i < icons.Length; i++)
+			{
+				JToken material = Master("mstItem").First(m => (int)m["int1"] == 8 && (int)m["int2"] == CityDataManager.mstArms.list[i].id);
+				Assert.EndsWith((i == 0 ? (string)material["int3"] : "0</color>") + "/" + material["int3"], GameHost.Get<UnityEngine.UI.Text>(icons[i], "value").text);
+			}
+			Assert.True(GameHost.Get<UnityEngine.UI.Button>(icons[0], "button").interactable);
+		}
+
 		[Fact]
 		public void SkippingAConstructionPaysJewelsAndTooFewJewelsOpenTheShopInstead()
 		{

@@ -172,8 +172,30 @@ namespace MonsterLife.Tests
 			Assert.Single(Nodes(GameHost.Get<HstPvpContent>(pvp, "_hstPvpContent")));
 			pvp.OpenBoardWindow();
 			Until(() => GameHost.Get<PvpBoardJo>(pvp, "pvpBoardJo") != null);
-			Assert.Equal(Master("mstPvpBoard").Count, Nodes(GameHost.Get<PvpBoardContent>(pvp, "_pvpBoardContent")).Count());
+			Assert.Equal(Master("mstOpponent").Select(r => (int)r["rank"]).Append((int)User["tblPvpUser"]["rank"]).Distinct().Count(), Nodes(GameHost.Get<PvpBoardContent>(pvp, "_pvpBoardContent")).Count());
 			CityDataManager.open = CityDataManager.Open.None;
+		}
+
+		[Fact]
+		public void TheBoardRanksThePlayersByTheirPoints()
+		{
+			Register(t => t["tblPvpUser"] = new JObject { ["rank"] = 7, ["point"] = 450 });
+			EnterCity(t => t["tblPvpUser"] = new JObject { ["rank"] = 9, ["point"] = 120 });
+			PvpDialog pvp = InCity<PvpDialog>();
+			// The board's row as the dialog's prefab holds it (until the City scene lays the arena out).
+			Node<PvpBoardNode>(GameHost.Get<PvpBoardContent>(pvp, "_pvpBoardContent"));
+			pvp.Open();
+			Until(() => pvp.PvpUserJo != null);
+
+			pvp.OpenBoardWindow();
+
+			Until(() => GameHost.Get<PvpBoardJo>(pvp, "pvpBoardJo") != null);
+			int[] points = Master("mstOpponent").Select(r => (int)r["point"]).Concat(new[] { 450, 120 }).OrderByDescending(p => p).ToArray();
+			Assert.Equal(points, GameHost.Get<PvpBoardJo>(pvp, "pvpBoardJo").tblPvpBoardDtoList.Select(r => r.point));
+			// One row per rank held, best first (7, 8, 9, 10), each showing its best points; the player's own rank (9) carries its icon.
+			List<PvpBoardNode> nodes = Nodes(GameHost.Get<PvpBoardContent>(pvp, "_pvpBoardContent")).Cast<PvpBoardNode>().ToList();
+			Assert.Equal("450", GameHost.Get<UnityEngine.UI.Text>(nodes[0], "_point").text);
+			Assert.Equal(2, nodes.FindIndex(n => GameHost.Get<CityFrontUIUserIcon>(n, "_userIcon").gameObject.activeSelf));
 		}
 
 		[Fact]

@@ -54,6 +54,22 @@ namespace MonsterLife.Tests
 		}
 
 		[Fact]
+		public void AQuestsBossComesOnTheFieldAndItsFallClearsTheQuest()
+		{
+			JToken boss = Master("mstQuestEnemy").First(e => (int)e["bossFlag"] == 1 && Master("mstUnitBase").Any(b => (int)b["scriptId"] == 37
+				&& (int)b["id"] == (int)Master("mstEnemy").First(n => (int)n["id"] == (int)e["enemyId"])["unitBaseId"]));
+			int questId = (int)boss["questId"];
+			EnterCity(Strong);
+			BattleManagerQuest bm = StartQuest(Ready((int)Master("mstQuest").First(q => (int)q["id"] == questId)["no"], true));
+
+			MonsterBase queen = bm.EnemyList.SelectMany(g => g.monsters).Single(m => m.isBoss);
+			Assert.IsType<Monster37>(queen);
+			Assert.True(Engine.RunUntil(() => queen.isBattle, 6000));
+			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblQuestFromQuestId(questId) != null, 6000));
+			Assert.True(queen.isDead);
+		}
+
+		[Fact]
 		public void TooLittleLifeOpensTheLifeShopAndTheServerRefusesTheStart()
 		{
 			EnterCity(t => t["tblUser"]["life"] = 2);
@@ -161,6 +177,25 @@ namespace MonsterLife.Tests
 			// The result dialog counts up to the coins given.
 			Assert.True(Engine.RunUntil(() => GameHost.Get<UnityEngine.UI.Text>(result, "getVolume").text == "x" + volume, 300));
 			Assert.Equal(1, (int)User["tblQuest"][0]["dailyCount"]);
+		}
+
+		[Fact]
+		public void TheExtraListOpensTheRaidOfItsHorArea()
+		{
+			EnterCity(t => t["tblUser"]["level"] = 30);
+			ExtraDialog ed = InCity<ExtraDialog>();
+			// Until the City scene lays the extra list out and points it at its raid top (the quest and Hor/PvP layouts).
+			GameHost.Set(ed, "iconPrefab", Prefab<ExtraIcon>());
+			GameHost.Set(ed, "htd", InCity<HorTopDialog>());
+			HorTopDialog top = GameHost.Get<HorTopDialog>(ed, "htd");
+			ed.Open();
+			ExtraIcon hor = GameHost.Get<GameObject>(ed, "iconContent").GetComponentsInChildren<ExtraIcon>(true).Single(i => GameHost.Get<MstAreaDto>(i, "mad").type == 4);
+
+			Call("LoadTblHor", hor.OnClick);
+
+			Assert.True(top.gameObject.activeSelf);
+			Assert.False(ed.gameObject.activeSelf);
+			Assert.Equal(Master("mstHor").Count, CityDataManager.tblHor.list.Count);
 		}
 
 		// ---- job 23: survival ----

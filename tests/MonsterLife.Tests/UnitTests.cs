@@ -204,6 +204,26 @@ namespace MonsterLife.Tests
 			Assert.Equal(0, CityDataManager.LoadTblUnitFromId(unit.id).abilityId1);
 		}
 
+		[Fact]
+		public void TheDetailOfTheWolfTheTutorialSummonGivesShowsIt()
+		{
+			int wolf = (int)Master("mstRewardWeightData").First(r => (string)Master("mstRewardWeight").First(w => (int)w["id"] == (int)r["rewardWeightId"])["use"] == "tutorial")["typeId"];
+			EnterCity(t =>
+			{
+				JObject unit = (JObject)t["tblUnit"][0].DeepClone();
+				unit["id"] = 4;
+				unit["unitId"] = wolf;
+				((JArray)t["tblUnit"]).Add(unit);
+			});
+			UnitDetailDialog udd = GameHost.Get<UnitDetailDialog>(bu, "udd");
+
+			udd.SetUnit(CityDataManager.LoadTblUnitFromId(4));
+			udd.Open();
+
+			Assert.Equal((string)UnitBase(wolf)["name"], GameHost.Get<Text>(udd, "unitName").text);
+			Assert.Equal((string)Master("mstSkill").First(k => (int)k["id"] == (int)UnitBase(wolf)["skillId"])["name"], GameHost.Get<Text>(udd, "skillName").text);
+		}
+
 		// ---- job 14: unit catalog and profile ----
 
 		[Theory]
