@@ -2,7 +2,7 @@
 // the header, the building menu, the dialogs the city opens with the layouts their prefabs hold, the home menu, the
 // login rewards and the tutorials) and the prefabs the city loads by Resources.Load (buildings by type, their timers
 // and notices, grass, smoke, the objects that fly to the header). Fill, Prefab and Node lay out what a prefab holds
-// beyond single references; the tests use them for the dialogs they make themselves.
+// beyond single references.
 using System;
 using System.Linq;
 using System.Reflection;

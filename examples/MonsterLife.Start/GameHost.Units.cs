@@ -50,9 +50,10 @@ namespace MonsterLife.Start
 			// An obtained item opens the scene's item detail (the obtained items' dialog is made before it).
 			Replace(cityObjects.OfType<ObtainItemDialog>().First(), "idd", idd);
 
-			// The profile (the City tutorial's part 3 goes through it), the manager of its settings and its icon choice.
+			// The profile (the header's user part opens it), the manager of its settings and its icon choice.
 			PersonalDialog profile = CityDialog<PersonalDialog>(canvas, Fill);
 			CityAdd<PersonalManager>(canvas, "PersonalManager").personalDialog = profile;
+			AddButton(canvas.GetComponentInChildren<CityFrontUIUser>().gameObject, "Profile").onClick.AddListener(profile.Open);
 			CityDialog<PersonalUnitIconSelectDialog>(canvas, d => Set(d, "iconPrefab", Prefab<PersonalUnitIcon>()));
 
 			// The test catalog of every monster: an icon (from its template) per unit base, numbered as the monster prefabs.

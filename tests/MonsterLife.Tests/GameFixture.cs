@@ -132,34 +132,6 @@ namespace MonsterLife.Tests
 			return canvas.GetComponentsInChildren<T>(true).OrderBy(c => c.transform.parent == canvas ? 0 : 1).First();
 		}
 
-		/// <summary>
-		/// A dialog the scene does not hold, made as its prefab would hold it (references wired to the depth given, arrays
-		/// filled), closed under the city canvas unless active; setup adds what Fill cannot know.
-		/// </summary>
-		protected static T Dialog<T>(Action<T> setup = null, bool active = false, int depth = 2) where T : Component
-		{
-			GameObject canvas = GameObject.Find("CityCanvas");
-			return GameHost.Create<T>(canvas == null ? null : canvas.transform, d => { Fill(d); setup?.Invoke(d); }, depth, active);
-		}
-
-		/// <summary>A prefab holding T, to be copied (GameHost.Prefab).</summary>
-		protected static GameObject Prefab<T>(Action<T> setup = null, bool onChild = false) where T : Component
-		{
-			return GameHost.Prefab(setup, onChild);
-		}
-
-		/// <summary>Gives a list its node template (GameHost.Node).</summary>
-		protected static Component Node<N>(Component list, Action<N> then = null) where N : NodeBase
-		{
-			return GameHost.Node(list, then);
-		}
-
-		/// <summary>Fills a made object's arrays and controls as its prefab would (GameHost.Fill).</summary>
-		protected static void Fill(Component root)
-		{
-			GameHost.Fill(root);
-		}
-
 		private static readonly JObject data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameServerData.json")));
 
 		/// <summary>A master table of the server's data file.</summary>

@@ -343,7 +343,8 @@ namespace MonsterLife.Tests
 		{
 			EnterCity();
 			PersonalDialog pd = InCity<PersonalDialog>();
-			pd.Open();
+			InCity<CityFrontUIUser>().transform.Find("Profile").GetComponent<Button>().onClick.Invoke();
+			Assert.True(pd.gameObject.activeSelf);
 
 			GameHost.Get<Toggle>(pd, "se").isOn = false;
 			GameHost.Get<Toggle>(pd, "bgm").isOn = false;
