@@ -189,13 +189,7 @@ namespace MonsterLife.Tests
 			TblUnitDto unit = CityDataManager.userUnit.list.First(u => u.buildingId == 0);
 			MstBuildingMenuDto menu = CityDataManager.GetMenuFromType((int)BuildingType.Mine).First(m => m.buildingLevel <= 1);
 
-			bu.TouchBuilding(mine);
-			bu.TouchAction();
-			MenuDialog<BuildingMenuDialog>("bmd").ClickIcon(menu);
-			SelectUnitDialog select = MenuDialog<SelectUnitDialog>("sud");
-			CityMonsterIcon icon = GameHost.Get<CityMonsterIcon[]>(select, "cmis").First(i => i.unitId == unit.unitId);
-			typeof(CityMonsterIcon).GetMethod("ClickIcon", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(icon, null);
-			Call("StartMultiBuildingMenu", select.ClickExecute);
+			StartWork(mine, menu, unit);
 
 			JObject row = Row("tblBuilding", mine.Tbl.id);
 			Assert.Equal(2, (int)row["buildingState"]);
@@ -213,6 +207,18 @@ namespace MonsterLife.Tests
 			Assert.Equal(coin + menu.value, CityDataManager.User.coin);
 			Assert.Equal(0, CityDataManager.LoadTblUnitFromId(unit.id).buildingId);
 			Assert.False(mine.isAction);
+		}
+
+		/// <summary>Starts a facility's menu with the unit, as the user picks them in the building menu and the unit choice.</summary>
+		private void StartWork(BuildingBase building, MstBuildingMenuDto menu, TblUnitDto unit)
+		{
+			bu.TouchBuilding(building);
+			bu.TouchAction();
+			MenuDialog<BuildingMenuDialog>("bmd").ClickIcon(menu);
+			SelectUnitDialog select = MenuDialog<SelectUnitDialog>("sud");
+			CityMonsterIcon icon = GameHost.Get<CityMonsterIcon[]>(select, "cmis").First(i => i.unitId == unit.unitId);
+			typeof(CityMonsterIcon).GetMethod("ClickIcon", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(icon, null);
+			Call("StartMultiBuildingMenu", select.ClickExecute);
 		}
 
 		/// <summary>Adds a working building of the type (level 1) to the user's island.</summary>
@@ -236,13 +242,7 @@ namespace MonsterLife.Tests
 			Func<int> caught = () => Table("tblItem").Where(i => (int)i["mstType"] == 2 && catches.Contains((int)i["mstId"])).Sum(i => (int)i["volumeCurrent"]);
 			int before = caught();
 
-			bu.TouchBuilding(pier);
-			bu.TouchAction();
-			MenuDialog<BuildingMenuDialog>("bmd").ClickIcon(menu);
-			SelectUnitDialog select = MenuDialog<SelectUnitDialog>("sud");
-			CityMonsterIcon icon = GameHost.Get<CityMonsterIcon[]>(select, "cmis").First(i => i.unitId == unit.unitId);
-			typeof(CityMonsterIcon).GetMethod("ClickIcon", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(icon, null);
-			Call("StartMultiBuildingMenu", select.ClickExecute);
+			StartWork(pier, menu, unit);
 			Assert.True(pier.isAction);
 			Assert.Equal(pier.Tbl.id, CityDataManager.LoadTblUnitFromId(unit.id).buildingId);
 
