@@ -402,6 +402,8 @@ namespace MonsterLife.Start
 				SummonReveal(sa);
 				Set(Get<CheckSummonBonus>(d, "csb"), "sd", d);
 			}));
+			// The bonus check runs from the City's start (it sets the summon's bonus and the City's Summon badge), not in the closed dialog.
+			Get<CheckSummonBonus>(Get<SummonDialog>(bu, "std"), "csb").transform.SetParent(canvas, false);
 			Set(bu, "oid", oid);
 			Set(bu, "slp", CityDialog<SkipLessonDialog>(canvas, Fill));
 

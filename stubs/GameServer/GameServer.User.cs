@@ -25,8 +25,9 @@ namespace MonsterLife.Stubs
 			DateTime now = Now();
 			foreach (JProperty p in tblUser.Properties())
 			{
-				// Recovery clocks start now; a "last bought / continued" time is long past, so nothing is used up yet.
-				if (p.Name.EndsWith("Datetime")) p.Value = p.Name.Contains("Buy") || p.Name.Contains("Continue") ? new DateTime(2000, 1, 1) : now;
+				// Recovery clocks start now; a "last bought / continued / bonus summon" time is long past, so nothing is used up
+				// yet (the tutorial's summons take the bonus summon that is due: SummonDialog, CheckSummonBonus).
+				if (p.Name.EndsWith("Datetime")) p.Value = p.Name.Contains("Buy") || p.Name.Contains("Continue") || p.Name == "gachaDatetime" ? new DateTime(2000, 1, 1) : now;
 			}
 			users[generateId] = user;
 			request.User = user;

@@ -45,18 +45,15 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void TheTutorialSummonsRevealPlaysToItsEndAndTheTutorialGoesOn()
 		{
-			// At the tutorial's step that points at the summon building, with the bonus summon due.
-			EnterCity(u =>
-			{
-				u["tblUser"]["tutorialProgress"] = 7;
-				u["tblUser"]["gachaDatetime"] = System.DateTime.Now.AddDays(-4);
-			});
+			// A new user at the tutorial's step that points at the summon building; its first summon is the tutorial's own.
+			EnterCity(u => u["tblUser"]["tutorialProgress"] = 7);
 			Assert.Equal(27, TutorialManagerBase.tutorialIdx);
 			Building(BuildingType.Summon).TouchBuilding();
 			bu.TouchAction();
 			SummonDialog std = GameHost.Get<SummonDialog>(bu, "std");
 			Assert.True(Engine.RunUntil(() => std.gameObject.activeSelf, 300));
-			Call("DoSummon", () => std.StartSummon(3));
+			Call("DoTutorialSummon", () => std.StartSummon(3));
+			Assert.Equal(8, (int)User["tblUser"]["tutorialProgress"]);
 			GameObject[] stages = GameHost.Get<GameObject[]>(GameHost.Get<SummonAnimation>(std, "sa"), "animationObjects");
 
 			// The opening's clip ends (FinishAnimation1), the draws come out one by one, a tap on a unit shown goes on.

@@ -187,7 +187,7 @@ namespace MonsterLife.Tests
 			EnterCity(u => u["tblUser"]["jewel"] = 10);
 			SummonDialog std = Summon();
 
-			std.StartSummon(3);
+			std.StartSummon(4);
 			Engine.Run(0.5f);
 
 			Assert.DoesNotContain("Cytevel/DoSummon", Server.Calls);
