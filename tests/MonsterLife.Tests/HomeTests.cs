@@ -343,5 +343,37 @@ namespace MonsterLife.Tests
 			Assert.Equal(11, TutorialManagerBase.tutorialIdx);
 			Assert.True(GameHost.Get<TutorialParts[]>(InCity<TutorialManagerCity1>(), "tps")[5].gameObject.activeSelf);
 		}
+
+		[Fact]
+		public void TheSecondTutorialsBonusSummonIsTheTutorialBonusSummon()
+		{
+			// Back from the second quest (progress 10) holding the unit the tutorial summon gave (SummonDialog looks for it).
+			JToken tutorialSummon = Master("mstRewardWeight").First(w => (string)w["use"] == "tutorial");
+			int given = (int)Master("mstRewardWeightData").First(r => (int)r["rewardWeightId"] == (int)tutorialSummon["id"])["typeId"];
+			EnterCity(u =>
+			{
+				u["tblUser"]["tutorialProgress"] = 10;
+				JObject unit = (JObject)u["tblUnit"][0].DeepClone();
+				unit["id"] = 4;
+				unit["unitId"] = given;
+				((JArray)u["tblUnit"]).Add(unit);
+			});
+			// The ruins' explanation read, the tutorial points at the summon building.
+			TutorialParts ruins = GameHost.Get<TutorialParts[]>(InCity<TutorialManagerCity2>(), "tps")[0];
+			Assert.True(Engine.RunUntil(() =>
+			{
+				if (ruins.gameObject.activeSelf) ruins.OnClick();
+				return TutorialManagerBase.tutorialIdx == 2;
+			}, 300));
+			Object.FindObjectOfType<BuildingCreator>().LoadBuildingFromType(BuildingType.Summon)[0].TouchBuilding();
+			bu.TouchAction();
+			SummonDialog std = GameHost.Get<SummonDialog>(bu, "std");
+			Assert.True(Engine.RunUntil(() => std.gameObject.activeSelf, 300));
+
+			Call("DoSummon", () => std.StartSummon(3));
+
+			Assert.Equal(1, (int)User["tblSummon"]["5"]);
+			Assert.Equal(11, (int)TblUser["tutorialProgress"]);
+		}
 	}
 }
