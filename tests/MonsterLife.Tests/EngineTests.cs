@@ -7,27 +7,12 @@ using Object = UnityEngine.Object;
 
 namespace MonsterLife.Tests
 {
-	/// <summary>A user's taps and keys reach the game's Update handlers; the clips' animation events play.</summary>
+	/// <summary>A user's keys reach the game's Update handlers (a tap: CityTests.ATapOnAWorkingFarmSelectsIt); the clips' animation events play.</summary>
 	public class EngineTests : GameTest
 	{
 		private static BuildingUI bu => Object.FindObjectOfType<BuildingUI>();
 
 		private static BuildingBase Building(BuildingType type) { return Object.FindObjectOfType<BuildingCreator>().LoadBuildingFromType(type).First(); }
-
-		[Fact]
-		public void ATapOnABuildingSelectsIt()
-		{
-			EnterCity();
-			BuildingBase mine = Building(BuildingType.Mine);
-			Vector3 screen = Camera.main.WorldToScreenPoint(mine.GetComponentInChildren<BuildingCollider>().transform.position);
-
-			Input.SetMouse(screen, true);
-			Engine.Frame();
-			Input.SetMouse(screen, false);
-			Engine.Frame();
-
-			Assert.Same(mine, bu.selectBb);
-		}
 
 		[Fact]
 		public void TheBackKeyOpensTheQuitDialog()
