@@ -325,7 +325,7 @@ namespace MonsterLife.Start
 				Fill(d);
 				Set(d, "unitIconPrefab", Prefab<CityMonsterIcon>(null, true));
 				Set(d, "armsIconPrefab", Prefab<CityItemIcon>());
-				Set(d, "lessonIconPrefab", Prefab<LessonIcon>(i => HeldText(i, "errorText")));
+				Set(d, "lessonIconPrefab", Prefab<LessonIcon>(i => Held(i, "errorText")));
 				Set(Get<DojoDialog>(d, "dd"), "iconPrefab", Prefab<DojoIcon>());
 				Set(Get<EquipUnitDialog>(d, "eud"), "monsterIconPrefab", Prefab<CityMonsterIcon>(null, true));
 				Set(Get<LessonProductionDialog>(d, "lpd"), "iconPrefab", Prefab<Image>());
@@ -390,8 +390,8 @@ namespace MonsterLife.Start
 				Set(d, "cityMonsterSort", null);
 				Set(d, "iconPrefab", Prefab<CityMonsterIcon>(null, true));
 			}));
-			Set(bu, "bmd", CityDialog<BuildingMenuDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BuildingMenuIcon>(i => HeldText(i, "unlock")))));
-			Set(bu, "bd", CityDialog<BlacksmithDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BlacksmithIcon>(i => HeldText(i, "unlock")))));
+			Set(bu, "bmd", CityDialog<BuildingMenuDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BuildingMenuIcon>(i => Held(i, "unlock")))));
+			Set(bu, "bd", CityDialog<BlacksmithDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BlacksmithIcon>(i => Held(i, "unlock")))));
 			Set(bu, "dd", CityDialog<DojoDialog>(canvas));
 			Set(bu, "std", CityDialog<SummonDialog>(canvas, d =>
 			{
@@ -408,7 +408,7 @@ namespace MonsterLife.Start
 			Set(bu, "slp", CityDialog<SkipLessonDialog>(canvas, Fill));
 
 			// The build list (the header's build button opens it).
-			CityDialog<BuildingDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BuildingIcon>(i => HeldText(i, "unlock"))));
+			CityDialog<BuildingDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BuildingIcon>(i => Held(i, "unlock"))));
 
 			// Touch on the island.
 			CityTouchManager touch = CityAdd<CityTouchManager>(canvas, "CityTouchManager");

@@ -33,7 +33,7 @@ namespace MonsterLife.Start
 				NoticeNode node = Create<NoticeNode>(d.transform, n => Set(n, "_noticeMessage", message), 0, false);
 				Set(d, "_node", node);
 			});
-			OrderListDialog old = HomeDialog<OrderListDialog>(canvas, d => Set(d, "olc", Node<OrderListNode>(Create<OrderContent>(d.transform, null, 0), n => HomeRelink(n, "old", d))));
+			OrderListDialog old = HomeDialog<OrderListDialog>(canvas, d => Set(d, "olc", Node<OrderListNode>(Create<OrderContent>(d.transform, null, 0), n => Replace(n, "old", d))));
 			HomeDialog<OrderDisplayDialog>(canvas, d =>
 			{
 				Set(d, "old", old);
@@ -41,7 +41,7 @@ namespace MonsterLife.Start
 				Set(d, "pc", Node<PresentNode>(Create<PresentContent>(d.transform, null, 0)));
 				AddButton(d.gameObject, "Get").onClick.AddListener(d.ClickGetButton);
 			});
-			HomeRelink(old, "odd", cityObjects.OfType<OrderDisplayDialog>().Last());
+			Replace(old, "odd", cityObjects.OfType<OrderDisplayDialog>().Last());
 			HomeDialog<LanguageCheckDialog>(canvas, d => AddButton(d.gameObject, "Yes").onClick.AddListener(d.ClickYes));
 			// These stand active (their parts hidden): the quit dialog waits for Escape, the review request loads its rows at
 			// once, the maintenance notice hooks the server's answers.
@@ -165,14 +165,6 @@ namespace MonsterLife.Start
 			}, 0, active);
 			cityObjects.Add(dialog);
 			return dialog;
-		}
-
-		/// <summary>Links owner's field to the scene's object, in place of the bare copy Wire made under it.</summary>
-		private static void HomeRelink(Component owner, string field, Component linked)
-		{
-			Component bare = Get<Component>(owner, field);
-			if (bare != null && bare != linked && bare.transform.parent == owner.transform) UnityEngine.Object.DestroyImmediate(bare.gameObject);
-			Set(owner, field, linked);
 		}
 
 		private static T InScene<T>() where T : Component { return cityObjects.OfType<T>().First(); }

@@ -122,7 +122,7 @@ namespace MonsterLife.Start
 		{
 			foreach (string field in fields)
 			{
-				Set(owner, field, Enumerable.Range(0, 4).Select(i => Held<CityMonsterIcon>(owner.transform, field.TrimStart('_') + i)).ToArray());
+				Set(owner, field, HeldChildren<CityMonsterIcon>(owner.transform, field.TrimStart('_'), 4));
 			}
 		}
 

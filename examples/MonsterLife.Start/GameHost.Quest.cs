@@ -120,16 +120,13 @@ namespace MonsterLife.Start
 		/// </summary>
 		private static void DeckLayout(DeckDialog d)
 		{
-			Set(d, "monsterIconPrefab", Prefab<CityMonsterIcon>(null, true));
-			Set(d, "iconPositions", Enumerable.Range(1, 4).Select(i => CityChild(d.transform, "IconPosition" + i)).ToArray());
+			DeckLayout(d, Prefab<CityMonsterIcon>(null, true));
 			// All, near, middle, far.
 			Set(d, "buttonImages", new Image[4]);
 			UnityEngine.Object.DestroyImmediate(Get<CityMonsterSort>(d, "cityMonsterSort").gameObject);
 			Set(d, "cityMonsterSort", null);
-			Set(Get<DeckElementDialog>(d, "ded"), "dd", d);
 			// The info text shows and hides its frame.
-			Text info = Get<Text>(d, "infoText");
-			info.transform.SetParent(CityChild(d.transform, "Info").transform, false);
+			Held(d, "infoText");
 			Fill(d);
 		}
 
@@ -139,11 +136,11 @@ namespace MonsterLife.Start
 			foreach (QuestDialogButton b in map.GetComponentsInChildren<QuestDialogButton>(true)) Get<Button>(b, "button").onClick.AddListener(b.OnClick);
 		}
 
-		/// <summary>Puts a monster icon the dialog holds in a holder of its own (it shows and hides its parent).</summary>
-		private static void Held(Component dialog, string field)
+		/// <summary>Puts a part the owner holds (a monster icon, a lock or error text) in a holder of its own (the part shows and hides its parent).</summary>
+		private static void Held(Component owner, string field)
 		{
-			Component icon = Get<Component>(dialog, field);
-			icon.transform.SetParent(CityChild(dialog.transform, field + "Holder").transform, false);
+			Component part = Get<Component>(owner, field);
+			part.transform.SetParent(CityChild(owner.transform, field + "Holder").transform, false);
 		}
 	}
 }

@@ -45,7 +45,7 @@ namespace MonsterLife.Start
 			UnitElementInfoDialog elements = Get<UnitElementInfoDialog>(udd, "unitElementInfoDialog");
 			foreach (Text row in Get<Text[]>(elements, "elementTexts")) Object.DestroyImmediate(row.gameObject);
 			Set(elements, "elementTexts", Enumerable.Range(0, Elements).Select(i => CityAdd<Text>(elements.transform, "ElementText" + i)).ToArray());
-			Replace(Get<FreeLessonDialog>(udd, "fld"), "iconPrefab", Prefab<LessonIcon>(i => HeldText(i, "errorText")));
+			Replace(Get<FreeLessonDialog>(udd, "fld"), "iconPrefab", Prefab<LessonIcon>(i => Held(i, "errorText")));
 
 			// An obtained item opens the scene's item detail (the obtained items' dialog is made before it).
 			Replace(cityObjects.OfType<ObtainItemDialog>().First(), "idd", idd);
@@ -63,12 +63,6 @@ namespace MonsterLife.Start
 				Set(d, "sprite", UnitBases().Select(u => u.Key).OrderBy(id => id)
 					.Select(id => global::Resources.Load<Sprite>("AssetBundle/Common/Image/Icon/MonsterIcon/monster_" + id)).ToArray());
 			});
-		}
-
-		/// <summary>An icon's lock or error text in a holder of its own, as the icon prefab holds it (the icon shows and hides the text's parent).</summary>
-		private static void HeldText(Component icon, string field)
-		{
-			Get<Text>(icon, field).transform.SetParent(CityChild(icon.transform, "Lock").transform, false);
 		}
 
 		/// <summary>The building timer as its prefab holds it: its gauge and time over the building take no taps.</summary>

@@ -37,6 +37,7 @@ namespace MonsterLife.Tests
 			ShopUpdateFlag._mstShop = null;
 			typeof(ShopUpdateFlag).GetField("initialze", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			typeof(ShopUpdateFlag).GetField("tabOpend", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new bool[7]);
+			typeof(AchieveDialog).GetField("Load", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			Environment.SetEnvironmentVariable("MONSTERLIFE_DATA", dataFolder);
 			Server = new GameServer();
 			Environment.SetEnvironmentVariable("MONSTERLIFE_SERVER", Server.Url);
