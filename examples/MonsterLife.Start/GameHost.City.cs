@@ -479,6 +479,8 @@ namespace MonsterLife.Start
 			// The tutorials: each switches itself off unless the user's tutorialProgress is its part.
 			cameraObject.AddComponent<uTools.uTweenPosition>().enabled = false;
 			NameInputDialog nid = CityDialog<NameInputDialog>(canvas);
+			Get<InputField>(nid, "field").onValueChanged.AddListener(text => nid.UpdateText());
+			Get<Button>(nid, "button").onClick.AddListener(nid.ClickOK);
 			Create<TutorialManagerCity1>(canvas, t =>
 			{
 				Tutorial(t, cc, bc, 5, CityTutorialTexts);

@@ -168,12 +168,10 @@ namespace MonsterLife.Tests
 
 			nid.Open();
 			field.text = "[]{}";
-			nid.UpdateText();
 			Assert.False(ok.interactable);
 			field.text = "Mi[k]a";
-			nid.UpdateText();
 			Assert.True(ok.interactable);
-			Call("UpdateUserName", nid.ClickOK);
+			Call("UpdateUserName", ok.onClick.Invoke);
 
 			Assert.Equal("Mika", (string)TblUser["name"]);
 			Assert.Equal("Mika", CityDataManager.User.name);
