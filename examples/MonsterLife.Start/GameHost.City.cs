@@ -338,6 +338,7 @@ namespace MonsterLife.Start
 				Get<Dropdown>(Get<CityMonsterSort>(d, "cityMonsterSort"), "dropdown").options = Enum.GetNames(typeof(MonsterSortType)).Select(n => new Dropdown.OptionData { text = n }).ToList();
 			});
 			TutorialDialog td = CityDialog<TutorialDialog>(canvas);
+			Replace(sd, "tutorialDialog", td);
 			UnitStressRecoverDialog ur = CityDialog<UnitStressRecoverDialog>(canvas, d =>
 			{
 				Fill(d);
@@ -349,11 +350,11 @@ namespace MonsterLife.Start
 				Join(d, 1, cityObjects.ToArray());
 				Fill(d);
 				Set(d, "_itemIcon", Prefab<ItemIcon>().GetComponent<ItemIcon>());
-				Set(ur, "itemDialog", d);
 			}, 0, false);
 			cityObjects.Add(itemDialog);
-			Set(udd, "ucd", ucd);
-			Set(udd, "itemDialog", itemDialog);
+			Replace(ur, "itemDialog", itemDialog);
+			Replace(udd, "ucd", ucd);
+			Replace(udd, "itemDialog", itemDialog);
 
 			// The building menu under a selected building, and the dialogs its buttons open.
 			Set(bc, "bm", bu);
@@ -390,7 +391,12 @@ namespace MonsterLife.Start
 				Set(d, "cityMonsterSort", null);
 				Set(d, "iconPrefab", Prefab<CityMonsterIcon>(null, true));
 			}));
-			Set(bu, "bmd", CityDialog<BuildingMenuDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BuildingMenuIcon>(i => Held(i, "unlock")))));
+			Set(bu, "bmd", CityDialog<BuildingMenuDialog>(canvas, d =>
+			{
+				Set(d, "iconPrefab", Prefab<BuildingMenuIcon>(i => Held(i, "unlock")));
+				// The choice of how many facilities work goes back to the menu (or the shop for coins).
+				Join(Get<BuildingProductionDialog>(d, "bpd"), 0, d, sd);
+			}));
 			Set(bu, "bd", CityDialog<BlacksmithDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BlacksmithIcon>(i => Held(i, "unlock")))));
 			Set(bu, "dd", CityDialog<DojoDialog>(canvas));
 			Set(bu, "std", CityDialog<SummonDialog>(canvas, d =>
@@ -398,6 +404,7 @@ namespace MonsterLife.Start
 				SummonAnimation sa = Get<SummonAnimation>(d, "sa");
 				Set(sa, "oii", Create<ObtainItemIcon>(sa.transform));
 				Set(sa, "sd", d);
+				Set(sa, "idd", idd);
 				Fill(d);
 				SummonReveal(sa);
 				Set(Get<CheckSummonBonus>(d, "csb"), "sd", d);
@@ -457,13 +464,17 @@ namespace MonsterLife.Start
 			// The home menu and what it opens: achievements, the present box (with its badge).
 			MenuAnimation ma = CityAdd<MenuAnimation>(canvas, "Menu");
 			Wire(ma, 0);
-			CityDialog<AchieveDialog>(canvas, d =>
+			AchieveDialog ad = CityDialog<AchieveDialog>(canvas, d =>
 			{
 				Set(d, "_content", Enum.GetValues(typeof(AchieveType)).Cast<AchieveType>().Select(type =>
 					(AchieveContent)Node<AchieveNode>(Create<AchieveContent>(d.transform, c => Set(c, "_type", type), 0),
 						n => Node<AchieveRewardNode>(Get<AchieveRewardContent>(n, "_achieveRewardContent")))).ToArray());
 				Fill(d);
 			});
+			// A cleared island extension's notice (shown as the sale dialog closes, so beside it) leads to the achievements.
+			ExtensionDialog ed = Get<ExtensionDialog>(Get<BuildingSaleDialog>(bu, "bsd"), "ed");
+			ed.transform.SetParent(canvas, false);
+			Set(ed, "ad", ad);
 			CityDialog<PresentBoxDialog>(canvas, d =>
 			{
 				Set(d, "_content", new[]

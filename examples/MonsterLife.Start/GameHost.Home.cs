@@ -55,7 +55,7 @@ namespace MonsterLife.Start
 			HomeDialog<MstRatingDialog>(canvas, d =>
 			{
 				GameObject shown = Get<Canvas>(d, "_canvas").gameObject;
-				Set(d, "_ratingContent", Create<RatingContent>(shown.transform, null, 0));
+				Set(d, "_ratingContent", Create<RatingContent>(shown.transform, null, 1));
 				AddButton(shown, "Positive").onClick.AddListener(d.ClickPositive);
 				AddButton(shown, "Later").onClick.AddListener(d.ClickLater);
 				AddButton(shown, "Negative").onClick.AddListener(d.ClickNegative);

@@ -40,6 +40,10 @@ namespace MonsterLife.Start
 			Replace(equip, "iDialog", itemDialog);
 			Replace(equip, "monsterIconPrefab", Prefab<CityMonsterIcon>(null, true));
 			Replace(Get<ShardSaleDialog>(itemDialog, "ssd"), "_id", itemDialog);
+			// Its buttons to the summon and the forge open the city's.
+			BuildingUI bu = cityObjects.OfType<BuildingUI>().First();
+			Replace(itemDialog, "summonDialog", Get<SummonDialog>(bu, "std"));
+			Replace(itemDialog, "blacksmithDialog", Get<BlacksmithDialog>(bu, "bd"));
 
 			// The unit's element table: a rate for each element.
 			UnitElementInfoDialog elements = Get<UnitElementInfoDialog>(udd, "unitElementInfoDialog");

@@ -175,6 +175,11 @@ namespace MonsterLife.Tests
 			Assert.DoesNotContain(Table("tblBuilding"), r => (int)r["id"] == first.Tbl.id);
 			Assert.Equal(0, CityDataManager.User.coin);
 			Assert.DoesNotContain(bc.LoadBuilding(), b => b.Tbl.id == first.Tbl.id);
+			// The island's new ground is announced, and the notice leads to the achievements.
+			ExtensionDialog notice = GameHost.Get<ExtensionDialog>(sale, "ed");
+			Assert.True(notice.gameObject.activeInHierarchy);
+			notice.ClickButton();
+			Assert.True(Engine.RunUntil(() => InCity<AchieveDialog>().gameObject.activeSelf, 300));
 
 			bu.TouchBuilding(second);
 			bu.TouchSale();
@@ -207,6 +212,32 @@ namespace MonsterLife.Tests
 			Assert.Equal(coin + menu.value, CityDataManager.User.coin);
 			Assert.Equal(0, CityDataManager.LoadTblUnitFromId(unit.id).buildingId);
 			Assert.False(mine.isAction);
+		}
+
+		[Fact]
+		public void TwoMinesWorkAtOnceForTheNumberChosen()
+		{
+			EnterCity(t => AddBuilding(t, BuildingType.Mine));
+			List<BuildingBase> mines = bc.LoadBuildingFromType(BuildingType.Mine);
+			MstBuildingMenuDto menu = CityDataManager.GetMenuFromType((int)BuildingType.Mine).First(m => m.buildingLevel <= 1);
+			bu.TouchBuilding(mines[0]);
+			bu.TouchAction();
+			MenuDialog<BuildingMenuDialog>("bmd").ClickIcon(menu);
+
+			// The number of mines to work is chosen, then a unit for each.
+			BuildingProductionDialog count = GameHost.Get<BuildingProductionDialog>(MenuDialog<BuildingMenuDialog>("bmd"), "bpd");
+			GameHost.Get<UnityEngine.UI.Slider>(count, "slider").value = 2;
+			count.UpdateSlider();
+			count.ClickButton();
+			SelectUnitDialog select = MenuDialog<SelectUnitDialog>("sud");
+			foreach (CityMonsterIcon icon in GameHost.Get<CityMonsterIcon[]>(select, "cmis").Where(i => i.gameObject.activeInHierarchy).Take(2 * menu.unitNeedCount))
+			{
+				typeof(CityMonsterIcon).GetMethod("ClickIcon", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(icon, null);
+			}
+			Call("StartMultiBuildingMenu", select.ClickExecute);
+
+			Assert.All(mines, m => Assert.Equal(2, (int)Row("tblBuilding", m.Tbl.id)["buildingState"]));
+			Assert.All(mines, m => Assert.True(m.isAction));
 		}
 
 		/// <summary>Starts a facility's menu with the unit, as the user picks them in the building menu and the unit choice.</summary>

@@ -179,6 +179,9 @@ namespace MonsterLife.Tests
 			Assert.Equal(((JArray)User["tblUnit"]).Select(u => (int)u["unitId"]).OrderBy(i => i), CityDataManager.userUnit.list.Select(u => u.unitId).OrderBy(i => i));
 			// A unit the user had already comes as its shards.
 			Assert.All(drawn.Where(d => d.beforeChangeId > 0), d => Assert.Equal(d.beforeChangeId, CityDataManager.LoadMstItemFromId(d.id).int2));
+			// A revealed draw, tapped, opens its detail.
+			GameHost.Get<ObtainItemIcon[]>(GameHost.Get<SummonAnimation>(std, "sa"), "icons")[0].OnPointerClick(null);
+			Assert.True(InCity<ItemDetailDialog>().gameObject.activeSelf);
 		}
 
 		[Fact]

@@ -452,6 +452,27 @@ namespace MonsterLife.Tests
 			Assert.True(Engine.RunUntil(() => (int)item["volumeCurrent"] == 0 && CityDataManager.LoadTblItemFromId((int)item["id"]).volumeCurrent == 0, 300));
 			Assert.Equal(stress, (double)Row("tblUnit", unit.id)["stress"]);
 			Assert.Equal(stress, unit.stress, 0);
+			// The item box no longer lists the item used up.
+			Assert.DoesNotContain(GameHost.Get<ItemIcon[]>(id, "itemIcons"), i => i.ActiveSelf() && i.tdata.id == (int)item["id"]);
+		}
+
+		[Fact]
+		public void TheItemBoxsButtonsOpenTheCitysSummonAndForge()
+		{
+			EnterCity(t =>
+			{
+				AddItem(t, 2, 9, 1);
+				((JArray)t["tblBuilding"]).Add(new JObject { ["id"] = 100, ["buildingId"] = Master("mstBuilding").First(b => (int)b["type"] == 7)["id"], ["buildingState"] = 1, ["positionX"] = 520.0, ["positionY"] = 0.0 });
+			});
+			ItemDialog id = ItemBox();
+			id.Open();
+			GameHost.Get<Button>(id, "goSummonButton").onClick.Invoke();
+			Assert.True(Engine.RunUntil(() => InCity<SummonDialog>().gameObject.activeSelf, 300));
+
+			id.Open();
+			id.SelectItem(9);
+			id.GoBlackSmithDialog();
+			Assert.True(Engine.RunUntil(() => InCity<BlacksmithDialog>().gameObject.activeSelf, 300));
 		}
 
 		[Fact]
