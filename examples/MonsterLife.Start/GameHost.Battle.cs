@@ -68,6 +68,7 @@ namespace MonsterLife.Start
 				PvpResultDialog srd = Get<PvpResultDialog>(b, "srd");
 				Set(srd, "_resultDeckIcons", HeldChildren<CityMonsterIcon>(srd.transform, "ResultDeckIcon", 4));
 				Set(srd, "_itemPrefab", IconPrefab<ObtainItemIcon>(typeof(uTweenScale)));
+				PvpStatusRows(Get<PvpStatusDialog>(srd, "_pvpStatusDialog"));
 			}));
 		}
 
@@ -226,12 +227,17 @@ namespace MonsterLife.Start
 				Replace(pd, "bm", b);
 				pd.gameObject.SetActive(false);
 				Button(b.transform, "PauseButton", b.TouchPauseButton);
-				foreach (string dialog in new[] { "qrd", "qhd", "erd", "hrd", "srd" })
-				{
-					if (b.GetType().GetField(dialog, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null)
-						Get<Component>(b, dialog).gameObject.SetActive(false);
-				}
 				setup(b);
+				// The dialogs the scene holds (results, hints, and what a result opens: status, level up, rank up, item detail) stay closed until opened.
+				foreach (DialogBase dialog in b.GetComponentsInChildren<DialogBase>(true)) dialog.gameObject.SetActive(false);
+				// The item detail a result's reward icon opens shows the item on its own icons.
+				foreach (ItemDetailDialog idd in b.GetComponentsInChildren<ItemDetailDialog>(true))
+				{
+					Wire(idd, 1);
+					Fill(idd);
+					// No item search in a battle.
+					Replace(idd, "searchItemDialog", null);
+				}
 			});
 			Create<TManager>(null, m => Replace(m, "bm", bm));
 		}
@@ -247,6 +253,12 @@ namespace MonsterLife.Start
 			Replace(qrd, "monsterPrefab", Prefab<QuestResultMonsterIcon>(null, true));
 			StatusDialog(Get<QuestStatusDialog>(qrd, "qsd"), "monsterPrefab");
 			Set(qrd, "iconPrefab", IconPrefab<ObtainItemIcon>(typeof(uTweenScale)));
+			// The level up it opens: the level, life and building level before and after, the new buildings' icons in InfoFrame/Content (its holder hides when none).
+			LevelUpDialog lud = Get<LevelUpDialog>(qrd, "lud");
+			Set(lud, "beforeValues", Children<Text>(lud.transform, "Before", 3, null));
+			Set(lud, "afterValues", Children<Text>(lud.transform, "After", 3, null));
+			Get<GameObject>(lud, "infoContent").transform.SetParent(BattleChild(BattleChild(lud.transform, "Info").transform, "InfoFrame").transform, false);
+			Set(lud, "iconPrefab", Prefab<LevelUpIcon>());
 			Set(b, "tutorialUIPrefab", Engine.AddPrefab("Host/Battle/TutorialUI", go =>
 			{
 				go.AddComponent<Image>();
@@ -341,6 +353,7 @@ namespace MonsterLife.Start
 			{
 				children[i] = BattleChild(BattleChild(parent, name + i).transform, "Icon").AddComponent<T>();
 				Wire(children[i], 0);
+				Fill(children[i]);
 			}
 			return children;
 		}
@@ -371,7 +384,10 @@ namespace MonsterLife.Start
 		{
 			return Engine.AddPrefab("Host/Battle/" + typeof(T).Name + "/" + Guid.NewGuid().ToString("N"), go =>
 			{
-				Wire(go.AddComponent<T>(), 0);
+				T icon = go.AddComponent<T>();
+				Wire(icon, 0);
+				// Its lists too (the rarity stars).
+				Fill(icon);
 				foreach (Type t in more) go.AddComponent(t);
 			});
 		}

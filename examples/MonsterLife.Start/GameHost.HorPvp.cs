@@ -44,19 +44,7 @@ namespace MonsterLife.Start
 			Deep(d, 5, cityObjects.ToArray());
 			Decks(d, "_topDeckIcons", "_readyDeckIcons", "_readyDeckEnemyIcons");
 			Set(d, "_pvpRankImageList", new List<Image> { CityAdd<Image>(d.transform, "Rank") });
-			PvpStatusDialog status = Create<PvpStatusDialog>(d.transform, s =>
-			{
-				foreach (string side in new[] { "_playerUnitList", "_enemyUnitList" })
-				{
-					Set(s, side, Enumerable.Range(0, 4).Select(i => new PvpStatusDialog.UnitStatus
-					{
-						activeObject = CityChild(s.transform, side + i),
-						cityMonsterIcon = Held<CityMonsterIcon>(s.transform, side + "Icon" + i),
-						damage = CityAdd<Text>(s.transform, side + "Damage" + i),
-						meter = CityAdd<Image>(s.transform, side + "Meter" + i),
-					}).ToList());
-				}
-			}, 0, false);
+			PvpStatusDialog status = Create<PvpStatusDialog>(d.transform, PvpStatusRows, 0, false);
 			Window(d, "_serachDialog", Row<PvpEnemyNode>(Get<PvpEnemyContent>(d, "_pvpEnemyContent"), d, n => Decks(n, "_cityMonsterIconList")));
 			Window(d, "_historyDialog", Row<HstPvpNode>(Get<HstPvpContent>(d, "_hstPvpContent"), status, n => Set(n, "_cityMonsterIcon", Held<CityMonsterIcon>(n.transform, "Icon"))));
 			Window(d, "_rewardDialog", Row<MstPvpNode>(Get<MstPvpContent>(d, "_mstPvpContent"), null, n =>
@@ -69,12 +57,33 @@ namespace MonsterLife.Start
 			Fill(d);
 		}
 
+		/// <summary>The status dialog's rows, four a side: each unit's icon (in a holder), its damage and meter.</summary>
+		private static void PvpStatusRows(PvpStatusDialog s)
+		{
+			foreach (string side in new[] { "_playerUnitList", "_enemyUnitList" })
+			{
+				Set(s, side, Enumerable.Range(0, 4).Select(i => new PvpStatusDialog.UnitStatus
+				{
+					activeObject = CityChild(s.transform, side + i),
+					cityMonsterIcon = Held<CityMonsterIcon>(s.transform, side + "Icon" + i),
+					damage = CityAdd<Text>(s.transform, side + "Damage" + i),
+					meter = CityAdd<Image>(s.transform, side + "Meter" + i),
+				}).ToList());
+			}
+			Fill(s);
+		}
+
 		/// <summary>The deck editor: the icon it copies for the list and the deck, the deck's four places, its element filter linked back.</summary>
 		private static void DeckLayout(DeckDialog dd, GameObject iconPrefab)
 		{
 			Set(dd, "monsterIconPrefab", iconPrefab);
 			Set(dd, "iconPositions", Enumerable.Range(1, 4).Select(i => CityChild(dd.transform, "IconPosition" + i)).ToArray());
+			// The range tabs: all, near, middle, far.
+			Set(dd, "buttonImages", new Image[4]);
 			Set(Get<DeckElementDialog>(dd, "ded"), "dd", dd);
+			// The sort panel the deck opens with: its dropdown's choices (level, rare, total power, stress).
+			CityMonsterSort sort = Get<CityMonsterSort>(dd, "cityMonsterSort");
+			if (sort != null) Get<Dropdown>(sort, "dropdown").options = Enum.GetNames(typeof(MonsterSortType)).Select(n => new Dropdown.OptionData { text = n }).ToList();
 		}
 
 		/// <summary>

@@ -121,8 +121,6 @@ namespace MonsterLife.Start
 		private static void DeckLayout(DeckDialog d)
 		{
 			DeckLayout(d, Prefab<CityMonsterIcon>(null, true));
-			// All, near, middle, far.
-			Set(d, "buttonImages", new Image[4]);
 			UnityEngine.Object.DestroyImmediate(Get<CityMonsterSort>(d, "cityMonsterSort").gameObject);
 			Set(d, "cityMonsterSort", null);
 			// The info text shows and hides its frame.

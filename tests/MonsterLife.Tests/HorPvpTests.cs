@@ -167,9 +167,16 @@ namespace MonsterLife.Tests
 			Assert.Equal(win ? 20 : 0, (int)User["tblPvpUser"]["point"]);
 			Assert.Equal(win ? 9 : 10, (int)User["tblPvpUser"]["rank"]);
 			Assert.Equal(PvpDialog.EnemyName, (string)User["hstPvp"][0]["enemyName"]);
+			// The result shows the rank up only when the rank rose; its status window lists each side's units.
+			PvpResultDialog result = Object.FindObjectOfType<PvpResultDialog>();
+			Until(() => GameHost.Get<GameObject>(result, "buttons").activeSelf);
+			Assert.Equal(win, GameHost.Get<PvpRankUpDialog>(result, "pvpRankUpDialog").gameObject.activeSelf);
+			result.OpenPvpStatusWindow();
+			PvpStatusDialog status = GameHost.Get<PvpStatusDialog>(result, "_pvpStatusDialog");
+			Assert.Equal(PvpDialog.PlayerDeck.Split(',').Length, GameHost.Get<List<PvpStatusDialog.UnitStatus>>(status, "_playerUnitList").Count(u => u.activeObject.activeSelf));
 
 			// Back from the result, the City opens the arena again.
-			Object.FindObjectOfType<PvpResultDialog>().ClickStage();
+			result.ClickStage();
 			Until(() => SceneManager.GetSceneByName("City").isLoaded && Object.FindObjectOfType<PvpDialog>() != null && Object.FindObjectOfType<PvpDialog>().PvpUserJo != null, 3000);
 			pvp = InCity<PvpDialog>();
 			pvp.OpenHistoryWindow();
@@ -243,6 +250,23 @@ namespace MonsterLife.Tests
 		}
 
 		// ---- jobs 26 and 27: deck editing, the deck and stage select test screens ----
+
+		[Fact]
+		public void TheArenasDeckOpensWithItsSortPanelFilteringAsTheUserLeftIt()
+		{
+			EnterCity();
+			TapOn("Arena");
+			PvpDialog pvp = InCity<PvpDialog>();
+			Until(() => pvp.PvpUserJo != null);
+			// The sort panel was left hiding the units of element 2 (unit 1's).
+			PlayerPrefs.SetInt("CityMonsterSort:FilterElement.1", 0);
+
+			pvp.OpenDeckDialog();
+
+			DeckDialog deck = GameHost.Get<DeckDialog>(pvp, "_deckDialog");
+			Assert.True(GameHost.Get<CityMonsterSort>(deck, "cityMonsterSort").gameObject.activeSelf);
+			Assert.Equal(new[] { 2, 3 }, Cmis(deck, "listCmis").Where(i => i.transform.parent.gameObject.activeSelf).Select(i => i.unitId).OrderBy(id => id));
+		}
 
 		[Fact]
 		public void TheTestDeckScreenOpensTheDeckEditedAndSavedAndAnUnchangedDeckIsNotSent()

@@ -58,6 +58,26 @@ namespace MonsterLife.Tests
 		}
 
 		[Fact]
+		public void AClearThatRaisesTheUsersLevelShowsTheLevelUpOverTheResult()
+		{
+			EnterCity(t => { Strong(t); t["tblUser"]["exp"] = 95; });
+			BattleManagerQuest bm = StartQuest(Ready(1, true));
+			QuestResultDialog result = GameHost.Get<QuestResultDialog>(bm, "qrd");
+			LevelUpDialog lud = GameHost.Get<LevelUpDialog>(result, "lud");
+
+			// The result opens alone (its status and level up closed); once it has shown all, the level up comes over it.
+			Assert.True(Engine.RunUntil(() => result.gameObject.activeInHierarchy, 6000));
+			Assert.False(lud.gameObject.activeSelf);
+			Assert.False(GameHost.Get<QuestStatusDialog>(result, "qsd").gameObject.activeSelf);
+			Assert.True(Engine.RunUntil(() => GameHost.Get<GameObject>(result, "buttons").activeSelf, 300));
+			Assert.True(lud.gameObject.activeSelf);
+			Assert.Equal("Lv.2", GameHost.Get<UnityEngine.UI.Text[]>(lud, "afterValues")[0].text);
+			lud.Close();
+			Assert.True(Engine.RunUntil(() => !lud.gameObject.activeSelf, 300));
+			Assert.True(result.gameObject.activeInHierarchy);
+		}
+
+		[Fact]
 		public void AQuestsBossComesOnTheFieldAndItsFallClearsTheQuest()
 		{
 			JToken boss = Master("mstQuestEnemy").First(e => (int)e["bossFlag"] == 1 && Master("mstUnitBase").Any(b => (int)b["scriptId"] == 37
