@@ -42,9 +42,14 @@ namespace MonsterLife.Tests
 			Server = new GameServer();
 			Environment.SetEnvironmentVariable("MONSTERLIFE_SERVER", Server.Url);
 			Environment.SetEnvironmentVariable("MONSTERLIFE_ASSETS", Assets.Url);
-			Debug.logToConsole = false;
+			// The engine logs an exception the game's code throws in a frame and goes on, as Unity does: the test keeps the log.
+			Debug.logToConsole = true;
+			Console.SetOut(TextWriter.Null);
+			Console.SetError(log);
 			GameHost.Setup();
 		}
+
+		private readonly StringWriter log = new StringWriter();
 
 		public void Dispose()
 		{
@@ -52,6 +57,8 @@ namespace MonsterLife.Tests
 			Server.Dispose();
 			Assets.Dispose();
 			if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
+			// No job may throw on its way, even where the frame loop goes on.
+			Assert.False(log.ToString().Contains("Exception: "), log.ToString());
 		}
 
 		/// <summary>Ends the app: every object goes, and the game's static queues are left empty as a new process finds them.</summary>

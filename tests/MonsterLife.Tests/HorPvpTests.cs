@@ -298,6 +298,7 @@ namespace MonsterLife.Tests
 		public void TheTestStageSelectScreenStartsTheTappedQuest()
 		{
 			EnterCity();
+			LoadDecks();
 			TestStageSelectDialog select = InCity<TestStageSelectDialog>();
 			select.Open();
 			TestStageSelectIcon[] icons = GameHost.Get<TestStageSelectIcon[]>(select, "iconPrefab");
