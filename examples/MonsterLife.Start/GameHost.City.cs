@@ -415,7 +415,10 @@ namespace MonsterLife.Start
 			Set(bu, "slp", CityDialog<SkipLessonDialog>(canvas, Fill));
 
 			// The build list (the header's build button opens it).
-			CityDialog<BuildingDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BuildingIcon>(i => Held(i, "unlock"))));
+			BuildingDialog buildList = CityDialog<BuildingDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BuildingIcon>(i => Held(i, "unlock"))));
+			Button buildButton = Get<Button>(bc, "DialogButton");
+			buildButton.onClick.AddListener(buildList.Open);
+			Create<UINotice>(buildButton.transform, n => Set(n, "_uiNoticeType", UINoticeType.Building), 0);
 
 			// Touch on the island.
 			CityTouchManager touch = CityAdd<CityTouchManager>(canvas, "CityTouchManager");

@@ -87,6 +87,8 @@ namespace MonsterLife.Start
 			Create<UINotice>(order.transform, n => Set(n, "_uiNoticeType", UINoticeType.OrderOpen), 0);
 			MenuButton(ma, buttons, "Notice", InScene<NoticeDialog>().Open, UINoticeType.Notice);
 			MenuButton(ma, buttons, "Help", help.Open);
+			MenuButton(ma, buttons, "Quest", InScene<QuestAreaDialog>().Open);
+			MenuButton(ma, buttons, "Extra", InScene<ExtraDialog>().Open, UINoticeType.Extra);
 
 			// The shop's badge: the count of timed tabs whose lineup has changed, and a mark on each such tab of the shop.
 			GameObject toggles = Get<GameObject>(sd, "_toggles");

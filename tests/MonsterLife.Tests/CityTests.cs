@@ -30,7 +30,7 @@ namespace MonsterLife.Tests
 		{
 			int count = bc.LoadBuilding().Count;
 			BuildingDialog dialog = InCity<BuildingDialog>();
-			dialog.Open();
+			GameHost.Get<UnityEngine.UI.Button>(bc, "DialogButton").onClick.Invoke();
 			dialog.ClickIcon(Level1(type));
 			// Dragged to a free place on the grid, away from the other buildings.
 			GameHost.Get<GameObject>(bc, "movingPad").transform.localPosition = new Vector3(-2600f + 520f * count, -1530f, 0f);
@@ -317,7 +317,7 @@ namespace MonsterLife.Tests
 		{
 			EnterCity();
 
-			InCity<BuildingDialog>().Open();
+			GameHost.Get<UnityEngine.UI.Button>(bc, "DialogButton").onClick.Invoke();
 			bu.TouchBuilding(bc.LoadBuildingFromType(BuildingType.Food).First());
 			bu.TouchAction();
 

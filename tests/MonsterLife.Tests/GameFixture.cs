@@ -140,6 +140,12 @@ namespace MonsterLife.Tests
 			return canvas.GetComponentsInChildren<T>(true).OrderBy(c => c.transform.parent == canvas ? 0 : 1).First();
 		}
 
+		/// <summary>A button of the City's home menu.</summary>
+		protected static UnityEngine.UI.Button MenuButton(string name)
+		{
+			return InCity<MenuAnimation>().GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == name);
+		}
+
 		private static readonly JObject data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameServerData.json")));
 
 		/// <summary>A master table of the server's data file.</summary>

@@ -17,7 +17,6 @@ namespace MonsterLife.Tests
 		private static BuildingUI bu => Object.FindObjectOfType<BuildingUI>();
 
 		/// <summary>The home menu's button of that name.</summary>
-		private static Button MenuButton(string name) { return InCity<MenuAnimation>().GetComponentsInChildren<Button>(true).Single(b => b.name == name); }
 
 		private JObject TblUser { get { return (JObject)User["tblUser"]; } }
 
@@ -286,6 +285,12 @@ namespace MonsterLife.Tests
 			Assert.Equal(texts, icons.Where(i => i.gameObject.activeSelf).Select(i => GameHost.Get<Text>(i, "des").text.Split('>')[1].Split('<')[0]));
 			Assert.Equal("20/" + b.life, before[1].text);
 			Assert.Equal(a.life + "/" + a.life, after[1].text);
+			// The build button's badge shows what the new level lets the user build, until the build list is opened.
+			Button build = GameHost.Get<Button>(Object.FindObjectOfType<BuildingCreator>(), "DialogButton");
+			Assert.Equal(1, build.GetComponentInChildren<UINotice>().NoticeStatus);
+			build.onClick.Invoke();
+			Assert.Equal(0, build.GetComponentInChildren<UINotice>().NoticeStatus);
+			InCity<BuildingDialog>().Close();
 
 			Assert.False(shown.gameObject.activeSelf);
 			dialog.Close();

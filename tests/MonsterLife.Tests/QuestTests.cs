@@ -19,7 +19,7 @@ namespace MonsterLife.Tests
 			QuestAreaDialog qad = InCity<QuestAreaDialog>();
 			QuestStageDialog qsd = GameHost.Get<QuestStageDialog>(qad, "qsd");
 			QuestReadyDialog qrd = GameHost.Get<QuestReadyDialog>(qsd, "qrd");
-			qad.Open();
+			MenuButton("Quest").onClick.Invoke();
 
 			Tap(GameHost.Get<QuestDialogButton[]>(qad, "abs")[0]);
 			Assert.True(Engine.RunUntil(() => qsd.gameObject.activeSelf, 300));
@@ -182,7 +182,7 @@ namespace MonsterLife.Tests
 			EnterCity(Strong);
 			ExtraDialog ed = InCity<ExtraDialog>();
 			ExtraReadyDialog erd = GameHost.Get<ExtraReadyDialog>(ed, "erd");
-			ed.Open();
+			MenuButton("Extra").onClick.Invoke();
 			Tap(Extra(ed, "Coin Challenge"));
 			Assert.True(Engine.RunUntil(() => erd.gameObject.activeSelf, 300));
 			int life = (int)User["tblUser"]["life"], coin = (int)User["tblUser"]["coin"];
