@@ -58,7 +58,11 @@ namespace MonsterLife.Start
 			PersonalDialog profile = CityDialog<PersonalDialog>(canvas, Fill);
 			CityAdd<PersonalManager>(canvas, "PersonalManager").personalDialog = profile;
 			AddButton(canvas.GetComponentInChildren<CityFrontUIUser>().gameObject, "Profile").onClick.AddListener(profile.Open);
-			CityDialog<PersonalUnitIconSelectDialog>(canvas, d => Set(d, "iconPrefab", Prefab<PersonalUnitIcon>()));
+			PersonalUnitIconSelectDialog iconSelect = CityDialog<PersonalUnitIconSelectDialog>(canvas, d => Set(d, "iconPrefab", Prefab<PersonalUnitIcon>()));
+			// The profile's buttons: its icon opens the icon choice; the language ones ask to change the language.
+			AddButton(profile.gameObject, "Icon").onClick.AddListener(iconSelect.Open);
+			AddButton(profile.gameObject, "Japanese").onClick.AddListener(() => profile.ClickLanguege((int)Language.Japanese));
+			AddButton(profile.gameObject, "English").onClick.AddListener(() => profile.ClickLanguege((int)Language.English));
 
 			// The test catalog of every monster: an icon (from its template) per unit base, numbered as the monster prefabs.
 			CityDialog<TestAllUnitCatalogTialog>(canvas, d =>

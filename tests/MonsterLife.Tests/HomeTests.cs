@@ -182,8 +182,9 @@ namespace MonsterLife.Tests
 		{
 			EnterCity();
 			LanguageCheckDialog dialog = InCity<LanguageCheckDialog>();
+			InCity<CityFrontUIUser>().transform.Find("Profile").GetComponent<Button>().onClick.Invoke();
 
-			dialog.SetInfo(Language.English);
+			InCity<PersonalDialog>().transform.Find("English").GetComponent<Button>().onClick.Invoke();
 			Call("UpdateUserLanguage", dialog.ClickYes);
 
 			Assert.Equal("en", (string)TblUser["language"]);

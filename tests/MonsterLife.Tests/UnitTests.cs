@@ -329,7 +329,8 @@ namespace MonsterLife.Tests
 			PersonalUnitIconSelectDialog select = InCity<PersonalUnitIconSelectDialog>();
 			TblUnitDto chosen = CityDataManager.userUnit.list.Last(u => u.unitId != CityDataManager.User.iconNum);
 
-			select.Open();
+			InCity<CityFrontUIUser>().transform.Find("Profile").GetComponent<Button>().onClick.Invoke();
+			InCity<PersonalDialog>().transform.Find("Icon").GetComponent<Button>().onClick.Invoke();
 			PersonalUnitIcon icon = GameHost.Get<List<PersonalUnitIcon>>(select, "createIcons").First(i => i.data == chosen);
 			icon.Click();
 			select.Close();
