@@ -63,10 +63,7 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void RebootDropsTheQueueAndGoesBackToTitle()
 		{
-			Engine.Start();
-			Engine.RunUntil(() => SceneManager.GetSceneByName("Title").isLoaded, 300);
-			MainManager.LoadScene(null, Scene.City);
-			Engine.RunUntil(() => SceneManager.GetSceneByName("City").isLoaded, 300);
+			EnterCity();
 			Server.Failing.Add("LoadMstUserList");
 			Service.Execute<UserJo>(ServiceAuthor.Evvibex, Evvibex.LoadMstUserList, null, null, null, null, null);
 			Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>() != null, 100);
