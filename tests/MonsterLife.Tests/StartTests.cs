@@ -20,20 +20,18 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void SceneChangeButtonFadesOutLoadsItsSceneUnloadsTheOthersAndFadesIn()
 		{
-			Engine.Start();
-			Engine.RunUntil(() => SceneManager.GetSceneByName("Title").isLoaded, 300);
-			Engine.Run(3f);
+			EnterCity();
 			Image fade = Object.FindObjectOfType<MainManager>().GetComponentInChildren<Image>(true);
-			SceneChangeButton button = new GameObject("CityButton").AddComponent<SceneChangeButton>();
-			MonsterLife.Start.GameHost.Set(button, "scene", Scene.City);
+			SceneChangeButton button = new GameObject("TitleButton").AddComponent<SceneChangeButton>();
+			MonsterLife.Start.GameHost.Set(button, "scene", Scene.Title);
 
 			button.OnClick();
 			Engine.Run(0.5f);
 
 			Assert.True(fade.gameObject.activeInHierarchy);
 			Assert.True(fade.color.a > 0f && fade.color.a < 1f);
-			Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("City").isLoaded, 300));
-			Assert.False(SceneManager.GetSceneByName("Title").isLoaded);
+			Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("Title").isLoaded, 300));
+			Assert.False(SceneManager.GetSceneByName("City").isLoaded);
 			Assert.Equal(0, SceneManager.GetSceneAt(0).buildIndex);
 			Assert.Equal(2, SceneManager.sceneCount);
 			Assert.True(Engine.RunUntil(() => !fade.gameObject.activeInHierarchy, 300));
