@@ -30,7 +30,6 @@ namespace MonsterLife.Stubs
 		private const int HorSearchPriceMax = 10000;
 
 		// The client's Define: the decks, the opponents listed and the new searches a list allows.
-		private const int QuestDeckId = 1;
 		private const int PvpDeckId = 2;
 		private const int HorStartDeckId = 4;
 		private const int HorSupportDeckId = 5;

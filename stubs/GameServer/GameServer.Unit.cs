@@ -11,10 +11,8 @@ namespace MonsterLife.Stubs
 {
 	public sealed partial class GameServer
 	{
-		// TblItemDto.mstType of materials (shards, recovery items) and of weapons; MstItemDto.int1 of a unit's shards.
-		private const int UnitItemTypeItem = 2;
+		// TblItemDto.mstType of weapons (materials are ShopTypeItem; a unit's shards have MstItemDto.int1 ShopItemCategoryShard).
 		private const int UnitItemTypeWeapon = 8;
-		private const int UnitItemCategoryUnit = 3;
 
 		// Shard coins paid per shard and per rarity of the unit (the sale dialog shows Define.SHARD_PRICE_PER_RARITY).
 		private const int UnitShardPricePerRarity = 50;
@@ -188,7 +186,7 @@ namespace MonsterLife.Stubs
 			JObject user = UserOf(request);
 			JObject item = UnitRows(user, "tblItem").FirstOrDefault(r => r.Value<int>("mstType") == request.Int(1) && r.Value<int>("mstId") == request.Int(2));
 			JToken mstItem = item == null ? null : UnitMstItem(item.Value<int>("mstId"));
-			if (mstItem == null || mstItem.Value<int>("int1") != UnitItemCategoryUnit) throw new RefusedException("E613", "not a unit's shard");
+			if (mstItem == null || mstItem.Value<int>("int1") != ShopItemCategoryShard) throw new RefusedException("E613", "not a unit's shard");
 			int unitId = mstItem.Value<int>("int2");
 			if (UnitRows(user, "tblUnit").Any(r => r.Value<int>("unitId") == unitId)) throw new RefusedException("E614", "the user has this unit already");
 			int need = mstItem.Value<int>("int3");
@@ -223,8 +221,8 @@ namespace MonsterLife.Stubs
 			JObject user = UserOf(request);
 			int count = request.Int(2) ?? 0;
 			JObject item = UnitRows(user, "tblItem").FirstOrDefault(r => r.Value<int>("id") == request.Int(1));
-			JToken mstItem = item == null || item.Value<int>("mstType") != UnitItemTypeItem ? null : UnitMstItem(item.Value<int>("mstId"));
-			if (mstItem == null || mstItem.Value<int>("int1") != UnitItemCategoryUnit) throw new RefusedException("E613", "not a unit's shard");
+			JToken mstItem = item == null || item.Value<int>("mstType") != ShopTypeItem ? null : UnitMstItem(item.Value<int>("mstId"));
+			if (mstItem == null || mstItem.Value<int>("int1") != ShopItemCategoryShard) throw new RefusedException("E613", "not a unit's shard");
 			if (count < 1 || count > item.Value<int>("volumeCurrent")) throw new RefusedException("E612", "too few of this item");
 			item["volumeCurrent"] = item.Value<int>("volumeCurrent") - count;
 			JObject tblUser = (JObject)user["tblUser"];
@@ -296,8 +294,8 @@ namespace MonsterLife.Stubs
 		/// <summary>The user's shards of a unit: the tblItem row of the mstItem whose int1 is Unit and int2 the unit.</summary>
 		private JObject UnitShardItem(JObject user, int unitId)
 		{
-			JToken mstItem = Master("mstItem").FirstOrDefault(r => r.Value<int>("int1") == UnitItemCategoryUnit && r.Value<int>("int2") == unitId);
-			return mstItem == null ? null : UnitRows(user, "tblItem").FirstOrDefault(r => r.Value<int>("mstType") == UnitItemTypeItem && r.Value<int>("mstId") == mstItem.Value<int>("id"));
+			JToken mstItem = Master("mstItem").FirstOrDefault(r => r.Value<int>("int1") == ShopItemCategoryShard && r.Value<int>("int2") == unitId);
+			return mstItem == null ? null : UnitRows(user, "tblItem").FirstOrDefault(r => r.Value<int>("mstType") == ShopTypeItem && r.Value<int>("mstId") == mstItem.Value<int>("id"));
 		}
 
 		private JToken UnitMstItem(int id)
