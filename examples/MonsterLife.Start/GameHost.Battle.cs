@@ -240,6 +240,7 @@ namespace MonsterLife.Start
 				}
 			});
 			Create<TManager>(null, m => Replace(m, "bm", bm));
+			Wired(canvas);
 		}
 
 		/// <summary>The quest battle: its buttons, banners, result dialog, boss gauge and the tutorial's parts.</summary>
@@ -389,6 +390,7 @@ namespace MonsterLife.Start
 				// Its lists too (the rarity stars).
 				Fill(icon);
 				foreach (Type t in more) go.AddComponent(t);
+				Wired(go.transform);
 			});
 		}
 	}

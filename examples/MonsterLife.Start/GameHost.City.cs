@@ -14,6 +14,11 @@ namespace MonsterLife.Start
 {
 	public static partial class GameHost
 	{
+		/// <summary>What the buttons of the island's buildings: the building menu, the creator, the build list, facility work, lessons and their skips call (see GameHost.Buttons.cs).</summary>
+		private static readonly Control[] cityControls =
+		{
+		};
+
 		static partial void AddCity()
 		{
 			AddCityPrefabs();
@@ -149,6 +154,7 @@ namespace MonsterLife.Start
 				Wire(component, 1);
 				Fill(component);
 				if (setup != null) setup(component);
+				Wired(go.transform);
 			});
 		}
 
@@ -509,6 +515,8 @@ namespace MonsterLife.Start
 
 			// The unit and item dialogs' own parts, the profile and the test catalog.
 			UnitsLayout(canvas);
+			Wired(canvas);
+			Wired(city.transform);
 		}
 
 		/// <summary>The shop as its prefab holds it: one scroll per tab (ShopType = tab + 1), the currency nodes and icons.</summary>

@@ -12,6 +12,11 @@ namespace MonsterLife.Start
 {
 	public static partial class GameHost
 	{
+		/// <summary>What the buttons of the home dialogs, the shop, the summon, the login rewards, achievements, presents and orders call (see GameHost.Buttons.cs).</summary>
+		private static readonly Control[] homeControls =
+		{
+		};
+
 		/// <summary>
 		/// The home dialogs the city's other dialogs link to (the quest and extra ready dialogs' life buying, the
 		/// achievements' and present box's level-up): made before them, each joined to the scene's shop and obtained items.

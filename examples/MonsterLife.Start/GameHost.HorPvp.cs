@@ -13,6 +13,11 @@ namespace MonsterLife.Start
 {
 	public static partial class GameHost
 	{
+		/// <summary>What the buttons of Hor and PvP: their dialogs, rows, decks, and their battles' results call (see GameHost.Buttons.cs).</summary>
+		private static readonly Control[] horPvpControls =
+		{
+		};
+
 		/// <summary>
 		/// The raid's top and what it opens: the search (the enemy's start and support decks), the ready dialog (both
 		/// sides' decks), the Hor deck (its icons with the support mark, the covers over the support places a low level

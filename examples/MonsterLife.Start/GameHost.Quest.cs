@@ -11,6 +11,11 @@ namespace MonsterLife.Start
 {
 	public static partial class GameHost
 	{
+		/// <summary>What the buttons of the quest, extra and survival dialogs, the deck dialogs, and the quest and extra battles' results call (see GameHost.Buttons.cs).</summary>
+		private static readonly Control[] questControls =
+		{
+		};
+
 		/// <summary>Makes the quest, extra and survival dialogs under the canvas and gives them to the city's data manager.</summary>
 		private static void QuestDialogs(Transform canvas, CityDataManager cdm)
 		{

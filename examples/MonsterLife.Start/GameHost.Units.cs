@@ -10,6 +10,11 @@ namespace MonsterLife.Start
 {
 	public static partial class GameHost
 	{
+		/// <summary>What the buttons of the unit detail, the catalog and its sort panel, the item box and the item detail, the profile and the test catalog call (see GameHost.Buttons.cs).</summary>
+		private static readonly Control[] unitControls =
+		{
+		};
+
 		/// <summary>The number of elements (MstUnitBaseDto.element 1-9): the element table has a row for each.</summary>
 		private const int Elements = 9;
 

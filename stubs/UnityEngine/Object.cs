@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -189,6 +190,20 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>A listener made of a lambda (a call with its argument, as the editor wires one): what it captured inside the copied hierarchy pointed at the copies.</summary>
+		private static object Captured(object closure, Dictionary<Object, Object> map)
+		{
+			object copy = RuntimeHelpers.GetUninitializedObject(closure.GetType());
+			foreach (FieldInfo f in closure.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				object value = f.GetValue(closure);
+				if (value is Object o && map.TryGetValue(o, out Object mapped)) value = mapped;
+				else if (value != null && value.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false)) value = Captured(value, map);
+				f.SetValue(copy, value);
+			}
+			return copy;
+		}
+
 		private static object Copy(object value, Dictionary<Object, Object> map, Dictionary<object, object> done)
 		{
 			if (value == null) return null;
@@ -202,6 +217,10 @@ namespace UnityEngine
 					if (part.Target is Object target && map.TryGetValue(target, out Object newTarget))
 					{
 						copy = Delegate.CreateDelegate(part.GetType(), newTarget, part.Method);
+					}
+					else if (part.Target != null && part.Target.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false))
+					{
+						copy = Delegate.CreateDelegate(part.GetType(), Captured(part.Target, map), part.Method);
 					}
 					result = Delegate.Combine(result, copy);
 				}

@@ -140,6 +140,26 @@ namespace MonsterLife.Tests
 			return canvas.GetComponentsInChildren<T>(true).OrderBy(c => c.transform.parent == canvas ? 0 : 1).First();
 		}
 
+		/// <summary>A player's tap on a button: shown and taking taps, it calls what it is for.</summary>
+		protected static void Tap(UnityEngine.UI.Button button)
+		{
+			Assert.True(button.gameObject.activeInHierarchy && button.interactable, button.name + " cannot be tapped");
+			button.OnPointerClick(null);
+		}
+
+		/// <summary>Taps the button that holder holds in its field of that name, or else the button of that name on holder's object.</summary>
+		protected static void Tap(Component holder, string button)
+		{
+			Tap(Button(holder, button));
+		}
+
+		/// <summary>The button that holder holds in its field of that name, or else the button of that name on holder's object.</summary>
+		protected static UnityEngine.UI.Button Button(Component holder, string name)
+		{
+			Transform made = holder.transform.Find(name);
+			return made != null ? made.GetComponent<UnityEngine.UI.Button>() : GameHost.Get<UnityEngine.UI.Button>(holder, name);
+		}
+
 		/// <summary>A button of the City's home menu.</summary>
 		protected static UnityEngine.UI.Button MenuButton(string name)
 		{

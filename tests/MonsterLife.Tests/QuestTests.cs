@@ -21,10 +21,10 @@ namespace MonsterLife.Tests
 			QuestReadyDialog qrd = GameHost.Get<QuestReadyDialog>(qsd, "qrd");
 			MenuButton("Quest").onClick.Invoke();
 
-			Tap(GameHost.Get<QuestDialogButton[]>(qad, "abs")[0]);
+			Tap(GameHost.Get<QuestDialogButton[]>(qad, "abs")[0], "button");
 			Assert.True(Engine.RunUntil(() => qsd.gameObject.activeSelf, 300));
 			Assert.Equal("Green Forest", GameHost.Get<UnityEngine.UI.Text>(qsd, "areaName").text);
-			Tap(GameHost.Get<QuestDialogButton[]>(qsd, "sbs")[0]);
+			Tap(GameHost.Get<QuestDialogButton[]>(qsd, "sbs")[0], "button");
 			Assert.True(Engine.RunUntil(() => qrd.gameObject.activeSelf, 300));
 			Assert.Equal("Green Forest 1", GameHost.Get<UnityEngine.UI.Text>(qrd, "nameText").text);
 			int life = (int)User["tblUser"]["life"], coin = (int)User["tblUser"]["coin"], food = (int)User["tblUser"]["food"];
@@ -183,7 +183,7 @@ namespace MonsterLife.Tests
 			ExtraDialog ed = InCity<ExtraDialog>();
 			ExtraReadyDialog erd = GameHost.Get<ExtraReadyDialog>(ed, "erd");
 			MenuButton("Extra").onClick.Invoke();
-			Tap(Extra(ed, "Coin Challenge"));
+			Tap(Extra(ed, "Coin Challenge"), "button");
 			Assert.True(Engine.RunUntil(() => erd.gameObject.activeSelf, 300));
 			int life = (int)User["tblUser"]["life"], coin = (int)User["tblUser"]["coin"];
 
@@ -245,9 +245,9 @@ namespace MonsterLife.Tests
 			SurvivalMapDialog smd = GameHost.Get<SurvivalMapDialog>(ed, "smd");
 			SurvivalReadyDialog srd = GameHost.Get<SurvivalReadyDialog>(smd, "srd");
 			ed.Open();
-			Tap(Extra(ed, "Survival Tower"));
+			Tap(Extra(ed, "Survival Tower"), "button");
 			Assert.True(Engine.RunUntil(() => smd.gameObject.activeSelf, 300));
-			Tap(GameHost.Get<QuestDialogButton[]>(smd, "qdb")[0]);
+			Tap(GameHost.Get<QuestDialogButton[]>(smd, "qdb")[0], "button");
 			Assert.True(Engine.RunUntil(() => srd.gameObject.activeSelf, 300));
 			Assert.Equal("Rival", GameHost.Get<UnityEngine.UI.Text>(srd, "vsName").text);
 
@@ -291,7 +291,7 @@ namespace MonsterLife.Tests
 			SurvivalMapDialog smd = GameHost.Get<SurvivalMapDialog>(ed, "smd");
 			SurvivalReadyDialog srd = GameHost.Get<SurvivalReadyDialog>(smd, "srd");
 			Assert.True(Engine.RunUntil(() => smd.gameObject.activeSelf, 300));
-			Tap(GameHost.Get<QuestDialogButton[]>(smd, "qdb")[0]);
+			Tap(GameHost.Get<QuestDialogButton[]>(smd, "qdb")[0], "button");
 			Assert.True(Engine.RunUntil(() => srd.gameObject.activeSelf, 300));
 			srd.ClickFormationButton();
 			DeckDialog dd = GameHost.Get<DeckDialog>(srd, "dd");
@@ -357,12 +357,6 @@ namespace MonsterLife.Tests
 		private static ExtraIcon Extra(ExtraDialog ed, string name)
 		{
 			return GameHost.Get<GameObject>(ed, "iconContent").GetComponentsInChildren<ExtraIcon>().Single(i => GameHost.Get<UnityEngine.UI.Text>(i, "name").text == name);
-		}
-
-		/// <summary>Taps a map button or an icon (its button calls it when interactable).</summary>
-		private static void Tap(Component c)
-		{
-			GameHost.Get<UnityEngine.UI.Button>(c, "button").OnPointerClick(null);
 		}
 	}
 }

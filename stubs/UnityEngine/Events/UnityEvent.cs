@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Events (UnityEvent, UnityEvent<T0>, UnityAction): listeners added at run time, called in order by Invoke.
-// Instantiate gives each copy its own event holding the same listeners (their targets inside the copied hierarchy pointed at
-// the copies), which stands in for the calls a prefab has wired in the editor.
+// Instantiate gives each copy its own event holding the same listeners (their targets, and what a lambda listener captured,
+// inside the copied hierarchy pointed at the copies), which stands in for the calls a prefab has wired in the editor.
 using System;
 using System.Collections.Generic;
 
