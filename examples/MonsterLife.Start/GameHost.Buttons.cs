@@ -67,7 +67,8 @@ namespace MonsterLife.Start
 		/// <summary>Gives every control under root that the areas list, and calls nothing yet, its call; and each dialog its Close button.</summary>
 		private static void Wired(Transform root)
 		{
-			Control[] controls = Controls.ToArray();
+			// A class's own call for a control comes before its base class's (PvpEnemyNode's get button before NodeBase's).
+			Control[] controls = Controls.OrderByDescending(k => Depth(k.Holder)).ToArray();
 			foreach (Component c in root.GetComponentsInChildren<Component>(true))
 			{
 				if (c == null || IsEngineType(c.GetType())) continue;
@@ -103,6 +104,11 @@ namespace MonsterLife.Start
 				: control is Dropdown d ? (object)d.onValueChanged : null;
 			if (e == null || Calls(e)) return;
 			e.GetType().GetMethod("AddListener").Invoke(e, new object[] { call });
+		}
+
+		private static int Depth(Type t)
+		{
+			return t == null ? 0 : 1 + Depth(t.BaseType);
 		}
 
 		private static bool Calls(object unityEvent)
