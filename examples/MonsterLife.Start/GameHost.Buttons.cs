@@ -56,8 +56,8 @@ namespace MonsterLife.Start
 			return new Control { Holder = typeof(T), Field = field, Call = (c, i) => call((T)c, i) };
 		}
 
-		/// <summary>The dialogs that leave only by their own buttons (a result's way back, the maintenance notice's YES): no Close button.</summary>
-		private static readonly Type[] noClose = { typeof(MstFlagDialog), typeof(QuestResultDialog), typeof(ExtraResultDialog), typeof(PvpResultDialog), typeof(HorResultDialog) };
+		/// <summary>The dialogs that leave only by their own buttons (a result's way back, the maintenance notice's YES, the tutorial's name OK): no Close button.</summary>
+		private static readonly Type[] noClose = { typeof(MstFlagDialog), typeof(QuestResultDialog), typeof(ExtraResultDialog), typeof(PvpResultDialog), typeof(HorResultDialog), typeof(NameInputDialog) };
 
 		private static IEnumerable<Control> Controls
 		{
