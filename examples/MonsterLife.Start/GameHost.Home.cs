@@ -15,6 +15,32 @@ namespace MonsterLife.Start
 		/// <summary>What the buttons of the home dialogs, the shop, the summon, the login rewards, achievements, presents and orders call (see GameHost.Buttons.cs).</summary>
 		private static readonly Control[] homeControls =
 		{
+			// Every node template's button (a list's row: an achievement, a present, an order, a login day).
+			Tap<NodeBase>("_getButton", n => n.OnClick),
+			Made<NoticeNode>("Button", n => n.OnClick),
+			Made<HelpDialogNode>("Button", n => n.OnClick),
+			// The login rewards: the stamp, and the tabs between the stamps and the start dash.
+			Tap<RewardLoginDialog>("_stampButton", d => d.ClickStamp),
+			Tap<RewardLoginDialog>("_tabStartDashActive", d => d.OpenStartDash),
+			Tap<RewardLoginDialog>("_tabStampActive", d => d.Open),
+			// The achievements' tabs, one per AchieveType.
+			Made<AchieveDialog>("Tab", Enum.GetNames(typeof(AchieveType)).Length, (d, i) => () => d.Set((AchieveType)i)),
+			// The order display: the group's reward, and the jewels' way to the shop.
+			Tap<OrderDisplayDialog>("getButton", d => d.ClickGetButton),
+			Made<OrderDisplayDialog>("DiamondShop", d => d.OpenDiamondShop),
+			// The header's life info closes on a tap as well as by its time.
+			Made<LifeInfoDialog>("Close", d => d.Close),
+			// The shop: an item's icon, the purchase's confirmation.
+			Tap<ShopIcon>("button", i => i.OnClick),
+			Made<BuyConfirmationDialog>("Buy", d => d.BuyConfirmation),
+			// The summon's buttons (silver 1 and 10, gold 1 or the bonus, gold 10), and the reveal's retry, OK and skip (its cover).
+			Tap<SummonDialog>("silver1Button", d => () => d.StartSummon(1)),
+			Tap<SummonDialog>("silver10Button", d => () => d.StartSummon(2)),
+			Tap<SummonDialog>("gold1Button", d => () => d.StartSummon(3)),
+			Tap<SummonDialog>("gold10Button", d => () => d.StartSummon(4)),
+			Tap<SummonAnimation>("retryButton", a => () => Get<SummonDialog>(a, "sd").RetrySummon()),
+			Made<SummonAnimation>("OK", a => a.ClickButton),
+			Tap<SummonAnimation>("cover", a => a.Skip),
 		};
 
 		/// <summary>
@@ -44,7 +70,6 @@ namespace MonsterLife.Start
 				Set(d, "old", old);
 				Set(d, "oc", Node<OrderCategoryNode>(Create<OrderContent>(d.transform, null, 0)));
 				Set(d, "pc", Node<PresentNode>(Create<PresentContent>(d.transform, null, 0)));
-				AddButton(d.gameObject, "Get").onClick.AddListener(d.ClickGetButton);
 			});
 			Replace(old, "odd", cityObjects.OfType<OrderDisplayDialog>().Last());
 			HomeDialog<LanguageCheckDialog>(canvas, d => AddButton(d.gameObject, "Yes").onClick.AddListener(d.ClickYes));
@@ -94,6 +119,15 @@ namespace MonsterLife.Start
 			MenuButton(ma, buttons, "Help", help.Open);
 			MenuButton(ma, buttons, "Quest", InScene<QuestAreaDialog>().Open);
 			MenuButton(ma, buttons, "Extra", InScene<ExtraDialog>().Open, UINoticeType.Extra);
+			// The login rewards (its badge: a stamp or a start-dash day waiting); the stamp button sits on the stamps' page, the
+			// start-dash tab in its holder, shown once the start dash has a day.
+			RewardLoginDialog rld = Get<RewardLoginDialog>(cdm, "rld");
+			MenuButton(ma, buttons, "Stamp", rld.Open, UINoticeType.Stamp);
+			Get<GameObject>(rld, "_stampButton").transform.SetParent(Get<GameObject>(rld, "_stamp").transform, false);
+			Get<GameObject>(rld, "_tabStartDashActive").transform.SetParent(Get<GameObject>(rld, "_tabStartDash").transform, false);
+			// The pick-up summon's button sits on its panel, shown while the event runs.
+			SummonDialog std = InScene<SummonDialog>();
+			AddButton(Get<GameObject>(std, "eventGacha"), "PickUp5").onClick.AddListener(() => std.StartSummon(5));
 
 			// The shop's badge: the count of timed tabs whose lineup has changed, and a mark on each such tab of the shop.
 			GameObject toggles = Get<GameObject>(sd, "_toggles");

@@ -113,20 +113,20 @@ namespace MonsterLife.Tests
 			int jewel = (int)TblUser["jewel"];
 			int tickets = (int)Item(3)["volumeCurrent"];
 
-			Call("LoadOrderDto", MenuButton("Order").onClick.Invoke);
+			Call("LoadOrderDto", () => Tap(MenuButton("Order")));
 			List<NodeBase> groups = GameHost.Get<List<NodeBase>>(GameHost.Get<OrderContent>(old, "olc"), "nodeList");
 			Assert.Equal(new[] { 1, 2 }, groups.Select(n => ((OrderDto)n.Data).groupId).OrderBy(g => g));
-			groups.First(n => ((OrderDto)n.Data).groupId == 1).OnClick();
+			Tap(groups.First(n => ((OrderDto)n.Data).groupId == 1), "_getButton");
 			List<NodeBase> orders = GameHost.Get<List<NodeBase>>(GameHost.Get<OrderContent>(odd, "oc"), "nodeList");
 			Assert.False(GameHost.Get<Button>(odd, "getButton").interactable);
 
 			NodeBase monsters = orders.First(n => ((OrderDto)n.Data).finish == 0);
-			Call("ShortcutOrder", monsters.OnClick);
+			Call("ShortcutOrder", () => Tap(monsters, "_getButton"));
 			Assert.Equal(jewel - 20, (int)TblUser["jewel"]);
 			Assert.Equal(jewel - 20, CityDataManager.User.jewel);
 			Assert.True(GameHost.Get<Button>(odd, "getButton").interactable);
 
-			Call("GetOrderReward", odd.ClickGetButton);
+			Call("GetOrderReward", () => Tap(odd, "getButton"));
 			Assert.Equal(3, (int)Item(6)["volumeCurrent"]);
 			Assert.Equal(tickets + 1, (int)Item(3)["volumeCurrent"]);
 			Assert.All(Table("tblOrder").Where(o => (int)o["orderId"] <= 2), o => Assert.Equal(1, (int)o["get"]));
@@ -142,18 +142,23 @@ namespace MonsterLife.Tests
 			UINotice badge = MenuButton("Notice").GetComponentInChildren<UINotice>();
 			int tickets = (int)Item(3)["volumeCurrent"];
 
-			Call("LoadNotice", MenuButton("Notice").onClick.Invoke);
+			Call("LoadNotice", () => Tap(MenuButton("Notice")));
 			Assert.Equal(2, badge.NoticeStatus);
 			List<NoticeNode> nodes = GameHost.Get<List<NoticeNode>>(dialog, "_nodeList");
-			nodes.First(n => n.NoticeDto.mstType > 0).OnClick();
+			Tap(nodes.First(n => n.NoticeDto.mstType > 0), "Button");
 			Assert.Equal("A gift for you", GameHost.Get<Text>(message, "_title").text);
-			Call("OpenNotice", message.Close);
+			Call("OpenNotice", () => Tap(message, "Close"));
 
 			Assert.Equal(tickets + 1, (int)Item(3)["volumeCurrent"]);
 			Assert.True(InCity<ObtainItemDialog>().gameObject.activeSelf);
-			Call("LoadNotice", dialog.Refresh);
+			// Opened again, the list shows it read; opening it again gives nothing more.
+			Tap(InCity<ObtainItemDialog>(), "Close");
+			Tap(dialog, "Close");
+			Engine.Run(0.5f);
+			Call("LoadNotice", () => Tap(MenuButton("Notice")));
 			Assert.Equal(1, badge.NoticeStatus);
-			Call("OpenNotice", message.Close);
+			Tap(GameHost.Get<List<NoticeNode>>(dialog, "_nodeList").First(n => n.NoticeDto.mstType > 0), "Button");
+			Call("OpenNotice", () => Tap(message, "Close"));
 			Assert.Equal(tickets + 1, (int)Item(3)["volumeCurrent"]);
 		}
 
@@ -170,7 +175,7 @@ namespace MonsterLife.Tests
 			Assert.False(ok.interactable);
 			field.text = "Mi[k]a";
 			Assert.True(ok.interactable);
-			Call("UpdateUserName", ok.onClick.Invoke);
+			Call("UpdateUserName", () => Tap(ok));
 
 			Assert.Equal("Mika", (string)TblUser["name"]);
 			Assert.Equal("Mika", CityDataManager.User.name);
@@ -182,10 +187,10 @@ namespace MonsterLife.Tests
 		{
 			EnterCity();
 			LanguageCheckDialog dialog = InCity<LanguageCheckDialog>();
-			InCity<CityFrontUIUser>().transform.Find("Profile").GetComponent<Button>().onClick.Invoke();
+			Tap(InCity<CityFrontUIUser>(), "Profile");
 
-			InCity<PersonalDialog>().transform.Find("English").GetComponent<Button>().onClick.Invoke();
-			Call("UpdateUserLanguage", dialog.ClickYes);
+			Tap(InCity<PersonalDialog>(), "English");
+			Call("UpdateUserLanguage", () => Tap(dialog, "Yes"));
 
 			Assert.Equal("en", (string)TblUser["language"]);
 			Assert.Equal(Language.English, CityDataManager.Language);
@@ -204,23 +209,25 @@ namespace MonsterLife.Tests
 			};
 			foreach ((string button, Component dialog) in opens)
 			{
-				MenuButton(button).onClick.Invoke();
+				Tap(MenuButton(button));
 				Assert.True(Engine.RunUntil(() => dialog.gameObject.activeSelf, 300), button);
 			}
 			// A help topic opens the city's help message.
 			HelpDialogNode topic = InCity<HelpDialog>().GetComponentsInChildren<HelpDialogNode>().First();
-			topic.OnClick();
+			Tap(topic, "Button");
 			Assert.Equal(GameHost.Get<Text>(topic, "_title").text, GameHost.Get<Text>(InCity<HelpMessage>(), "_title").text);
 			// The header's life shows when it comes back.
-			GameHost.Get<Text[]>(InCity<CityFrontUIUser>(), "_life")[0].GetComponent<Button>().onClick.Invoke();
+			Tap(GameHost.Get<Text[]>(InCity<CityFrontUIUser>(), "_life")[0].GetComponent<Button>());
 			Engine.Frame();
 			Assert.StartsWith("次回回復時間", GameHost.Get<Text>(InCity<LifeInfoDialog>(), "nextLifeTimeText").text);
+			Tap(InCity<LifeInfoDialog>(), "Close");
+			Assert.False(InCity<LifeInfoDialog>().gameObject.activeSelf);
 
 			MenuAnimation menu = InCity<MenuAnimation>();
-			GameHost.Get<Image>(menu, "menu").GetComponent<Button>().onClick.Invoke();
+			Tap(GameHost.Get<Image>(menu, "menu").GetComponent<Button>());
 			Engine.Run(0.5f);
 			Assert.False(MenuButton("Notice").gameObject.activeSelf);
-			GameHost.Get<Image>(menu, "menu").GetComponent<Button>().onClick.Invoke();
+			Tap(GameHost.Get<Image>(menu, "menu").GetComponent<Button>());
 			Assert.True(MenuButton("Notice").gameObject.activeSelf);
 		}
 
@@ -231,12 +238,12 @@ namespace MonsterLife.Tests
 			Canvas canvas = GameHost.Get<Canvas>(InCity<MstFlagDialog>(), "_canvas");
 			Server.SetMstFlag(new JObject { ["category"] = 0, ["title"] = "Maintenance", ["message"] = "Back at 15:00.", ["button"] = "OK" });
 
-			Call("LoadNotice", MenuButton("Notice").onClick.Invoke);
+			Call("LoadNotice", () => Tap(MenuButton("Notice")));
 
 			Assert.True(canvas.gameObject.activeSelf);
 			MaintenaceContent maintenance = canvas.GetComponentsInChildren<MaintenaceContent>().Single();
 			Assert.Equal("Back at 15:00.", GameHost.Get<Text>(maintenance, "_message").text);
-			maintenance.GetComponentInChildren<Button>().onClick.Invoke();
+			Tap(maintenance.GetComponentInChildren<Button>());
 			Assert.True(Engine.QuitRequested);
 		}
 
@@ -250,7 +257,7 @@ namespace MonsterLife.Tests
 
 			dialog.SetInfo();
 			Assert.Equal("50", GameHost.Get<Text>(dialog, "needJewel").text);
-			Call("BuyLife", dialog.ClickOKButton);
+			Call("BuyLife", () => Tap(dialog, "OK"));
 			Assert.Equal(jewel, (int)TblUser["jewel"]);
 			Assert.Equal(life + CityDataManager.mstUserDtoList[0].life, (int)TblUser["life"]);
 			Assert.Equal(life + CityDataManager.mstUserDtoList[0].life, CityDataManager.User.life);
@@ -259,7 +266,7 @@ namespace MonsterLife.Tests
 			dialog.SetInfo();
 			Assert.Equal("100", GameHost.Get<Text>(dialog, "needJewel").text);
 			int calls = Server.Calls.Count;
-			dialog.ClickOKButton();
+			Tap(dialog, "OK");
 			Engine.Run(0.2f);
 			Assert.DoesNotContain(Server.Calls.Skip(calls), c => c.EndsWith("/BuyLife"));
 			Assert.True(sd.gameObject.activeSelf);
@@ -289,14 +296,14 @@ namespace MonsterLife.Tests
 			// The build button's badge shows what the new level lets the user build, until the build list is opened.
 			Button build = GameHost.Get<Button>(Object.FindObjectOfType<BuildingCreator>(), "DialogButton");
 			Assert.Equal(1, build.GetComponentInChildren<UINotice>().NoticeStatus);
-			build.onClick.Invoke();
+			Tap(build);
 			Assert.Equal(0, build.GetComponentInChildren<UINotice>().NoticeStatus);
-			InCity<BuildingDialog>().Close();
+			Tap(InCity<BuildingDialog>(), "Close");
 
 			Assert.False(shown.gameObject.activeSelf);
-			dialog.Close();
+			Tap(dialog, "Close");
 			Assert.True(shown.gameObject.activeSelf);
-			Call("GetRatingItem", shown.GetComponentsInChildren<Button>().Single(b => b.name == "Positive").onClick.Invoke);
+			Call("GetRatingItem", () => Tap(shown.GetComponentsInChildren<Button>().Single(b => b.name == "Positive")));
 			Assert.Contains(Engine.OpenedUrls, u => u.Contains("monsterlife"));
 			Assert.Contains(Table("tblPresentBox"), p => (string)p["item"] == "2_3_1");
 			Assert.Contains(Table("tblRating"), r => (int)r["ratingId"] == 1 && (int)r["answer"] == 0);
@@ -374,7 +381,7 @@ namespace MonsterLife.Tests
 			SummonDialog std = GameHost.Get<SummonDialog>(bu, "std");
 			Assert.True(Engine.RunUntil(() => std.gameObject.activeSelf, 300));
 
-			Call("DoSummon", () => std.StartSummon(3));
+			Call("DoSummon", () => Tap(std, "gold1Button"));
 
 			Assert.Equal(1, (int)User["tblSummon"]["5"]);
 			Assert.Equal(11, (int)TblUser["tutorialProgress"]);

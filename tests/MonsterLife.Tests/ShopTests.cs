@@ -36,15 +36,14 @@ namespace MonsterLife.Tests
 		public void AShopTabListsItsLineupAndBuysAnItemWithCoins()
 		{
 			EnterCity();
-			ShopDialog sd = Shop();
+			ShopDialog sd = OpenShop(ShopDialog.ShopMenu.Item);
 
-			sd.Open((int)ShopDialog.ShopMenu.Item);
 			List<ShopIcon> icons = Icons(sd, ShopDialog.ShopMenu.Item);
 			ShopIcon icon = icons[0];
 			int coin = CityDataManager.User.coin;
 			int potions = ItemVolume(User, icon.Data.itemId);
-			icon.OnClick();
-			Call("BuyItem", GameHost.Get<BuyConfirmationDialog>(sd, "buyConfirmationDialog").BuyConfirmation);
+			Tap(icon.button);
+			Call("BuyItem", () => Tap(GameHost.Get<BuyConfirmationDialog>(sd, "buyConfirmationDialog"), "Buy"));
 
 			Assert.Equal(3, icons.Count(i => i.gameObject.activeSelf));
 			Assert.Equal(CityDataManager.LoadMstItemFromId(icon.Data.itemId).name, icon.shopTitle.text);
@@ -62,10 +61,9 @@ namespace MonsterLife.Tests
 			// Five jewels left after the login bonus.
 			User["tblUser"]["jewel"] = 5;
 			Call("LoadTblUser", () => UserService.LoadUser(null, null));
-			ShopDialog sd = Shop();
-			sd.Open((int)ShopDialog.ShopMenu.Coin);
+			ShopDialog sd = OpenShop(ShopDialog.ShopMenu.Coin);
 
-			Icons(sd, ShopDialog.ShopMenu.Coin)[0].OnClick();
+			Tap(Icons(sd, ShopDialog.ShopMenu.Coin)[0].button);
 			Engine.Run(0.5f);
 
 			Assert.Equal((int)ShopDialog.ShopMenu.Jewel, sd.CurrentTab);
@@ -77,20 +75,19 @@ namespace MonsterLife.Tests
 		public void AnItemGoneFromTheTimedLineupIsNotSold()
 		{
 			EnterCity();
-			ShopDialog sd = Shop();
-			sd.Open((int)ShopDialog.ShopMenu.Item);
+			ShopDialog sd = OpenShop(ShopDialog.ShopMenu.Item);
 			ShopIcon icon = Icons(sd, ShopDialog.ShopMenu.Item)[0];
 			int coin = CityDataManager.User.coin;
 
 			// The item tab changes its lineup every 6 hours (mstShop updateSpan).
 			Server.Now = () => DateTime.Now.AddHours(6);
-			icon.OnClick();
-			Call("BuyItem", GameHost.Get<BuyConfirmationDialog>(sd, "buyConfirmationDialog").BuyConfirmation);
+			Tap(icon.button);
+			Call("BuyItem", () => Tap(GameHost.Get<BuyConfirmationDialog>(sd, "buyConfirmationDialog"), "Buy"));
 
 			BuyResultDialog result = GameHost.Get<BuyResultDialog>(sd, "buyResultDialog");
 			Assert.True(GameHost.Get<GameObject>(result, "failure").activeSelf);
 			Assert.Equal(coin, (int)User["tblUser"]["coin"]);
-			result.Close();
+			Tap(result, "Close");
 			Assert.False(sd.gameObject.activeSelf);
 		}
 
@@ -109,13 +106,13 @@ namespace MonsterLife.Tests
 			Assert.True(Engine.RunUntil(() => count.text == "2", 300));
 			Assert.Contains("Abe/LoadMstShop", Server.Calls);
 
-			sd.Open((int)ShopDialog.ShopMenu.Item);
+			OpenShop(ShopDialog.ShopMenu.Item);
 			Icons(sd, ShopDialog.ShopMenu.Item);
 			Engine.Run(1f);
 			Assert.Equal("1", count.text);
 			Assert.False(itemTab.gameObject.activeSelf);
 
-			sd.Close();
+			Tap(sd, "Close");
 			Engine.Run(3f);
 			Assert.Equal("2", count.text);
 			Assert.True(itemTab.gameObject.activeSelf);
@@ -130,8 +127,8 @@ namespace MonsterLife.Tests
 			ShopIcon jewels = JewelShop(out ShopDialog sd);
 			int jewel = Jewel;
 
-			jewels.OnClick();
-			GameHost.Get<BuyConfirmationDialog>(sd, "buyConfirmationDialog").BuyConfirmation();
+			Tap(jewels.button);
+			Tap(GameHost.Get<BuyConfirmationDialog>(sd, "buyConfirmationDialog"), "Buy");
 			Engine.Run(0.5f);
 
 			// The game shows no message of its own: the spinner goes and nothing is bought.
@@ -150,8 +147,8 @@ namespace MonsterLife.Tests
 			int jewel = Jewel + 10;
 			StandInStoreController.AnswersPaid = true;
 
-			jewels.OnClick();
-			GameHost.Get<BuyConfirmationDialog>(sd, "buyConfirmationDialog").BuyConfirmation();
+			Tap(jewels.button);
+			Tap(GameHost.Get<BuyConfirmationDialog>(sd, "buyConfirmationDialog"), "Buy");
 
 			Assert.True(Engine.RunUntil(() => CityDataManager.User.jewel == jewel, 300));
 			Assert.Equal("diamond_1", purchases.Receipts.Single()["productId"]);
@@ -168,7 +165,7 @@ namespace MonsterLife.Tests
 			SummonDialog std = Summon();
 			int units = CityDataManager.userUnit.list.Count, jewel = Jewel - 450;
 
-			std.StartSummon(4);
+			Tap(std, "gold10Button");
 
 			Assert.True(Engine.RunUntil(() => Server.Calls.Contains("Cytevel/DoSummon") && !GameHost.Get<bool>(std, "isLoading"), 600));
 			ItemAddData[] drawn = GameHost.Get<ItemAddData[]>(GameHost.Get<SummonAnimation>(std, "sa"), "itemData");
@@ -180,8 +177,17 @@ namespace MonsterLife.Tests
 			// A unit the user had already comes as its shards.
 			Assert.All(drawn.Where(d => d.beforeChangeId > 0), d => Assert.Equal(d.beforeChangeId, CityDataManager.LoadMstItemFromId(d.id).int2));
 			// A revealed draw, tapped, opens its detail.
-			GameHost.Get<ObtainItemIcon[]>(GameHost.Get<SummonAnimation>(std, "sa"), "icons")[0].OnPointerClick(null);
+			SummonAnimation sa = GameHost.Get<SummonAnimation>(std, "sa");
+			GameHost.Get<ObtainItemIcon[]>(sa, "icons")[0].OnPointerClick(null);
 			Assert.True(InCity<ItemDetailDialog>().gameObject.activeSelf);
+			// The reveal skipped to its end, its retry draws again, and its OK closes it.
+			Tap(sa, "cover");
+			Call("DoSummon", () => Tap(sa, "retryButton"));
+			Assert.True(Engine.RunUntil(() => !GameHost.Get<bool>(std, "isLoading"), 600));
+			Assert.Equal(jewel - 450, Jewel);
+			Tap(sa, "cover");
+			Tap(sa, "OK");
+			Assert.False(sa.gameObject.activeSelf);
 		}
 
 		[Fact]
@@ -190,7 +196,7 @@ namespace MonsterLife.Tests
 			EnterCity(u => u["tblUser"]["jewel"] = 10);
 			SummonDialog std = Summon();
 
-			std.StartSummon(4);
+			Tap(std, "gold10Button");
 			Engine.Run(0.5f);
 
 			Assert.DoesNotContain("Cytevel/DoSummon", Server.Calls);
@@ -226,7 +232,7 @@ namespace MonsterLife.Tests
 
 			Assert.True(Engine.RunUntil(() => rld.gameObject.activeSelf, 300));
 			Assert.True(GameHost.Get<GameObject>(rld, "_stampButton").activeSelf);
-			Call("RewardLoginStamp", rld.ClickStamp);
+			Call("RewardLoginStamp", () => Tap(Held(rld, "_stampButton")));
 
 			Assert.Equal(1, (int)User["tblRewardLogin"]["stampCount"]);
 			Assert.Equal(tickets + 1, ItemVolume(User, 3));
@@ -244,16 +250,19 @@ namespace MonsterLife.Tests
 			// Entering the city took the first day's.
 			int jewel = Jewel;
 
-			rld.Close();
-			Call("RewardLoginStartDash", rld.OpenStartDash);
+			Assert.True(Engine.RunUntil(() => rld.gameObject.activeSelf, 300));
+			Call("RewardLoginStartDash", () => Tap(Held(rld, "_tabStartDashActive")));
 
 			Assert.Equal(1, (int)User["tblRewardLogin"]["startDashCount"]);
 			Assert.Equal(120, jewel);
 			Assert.Equal(jewel, Jewel);
 			Assert.Equal(jewel, CityDataManager.User.jewel);
-			rld.Close();
+			Tap(rld, "Close");
+			Engine.Run(0.5f);
+			// The next day the menu's login rewards open the stamps again, and their start-dash tab.
 			Server.Now = () => DateTime.Now.AddDays(1);
-			Call("RewardLoginStartDash", rld.OpenStartDash);
+			Call("RewardLoginStamp", () => Tap(MenuButton("Stamp")));
+			Call("RewardLoginStartDash", () => Tap(Held(rld, "_tabStartDashActive")));
 			Assert.Equal(2, (int)User["tblRewardLogin"]["startDashCount"]);
 		}
 
@@ -262,14 +271,14 @@ namespace MonsterLife.Tests
 		{
 			EnterCity(u => u["tblUser"]["level"] = 2);
 			AchieveDialog ad = InCity<AchieveDialog>();
-			ad.Open();
+			Tap(MenuButton("Achieve"));
 			Assert.True(Engine.RunUntil(() => Server.Calls.Contains("Evvibex/LoadAchieve") && Object.FindObjectOfType<LoadingServiceCanvas>() == null, 300));
 			NodeBase node = GameHost.Get<List<NodeBase>>(GameHost.Get<AchieveContent[]>(ad, "_content")[(int)AchieveType.Total], "nodeList").First(n => n.Active);
 			AchieveDto level2 = (AchieveDto)node.Data;
 			Assert.Equal(1, level2.get);
 
 			int jewel = Jewel + 20;
-			Call("GetAchieve", node.OnClick);
+			Call("GetAchieve", () => Tap(node, "_getButton"));
 
 			Assert.Equal(jewel, Jewel);
 			Assert.Equal(jewel, CityDataManager.User.jewel);
@@ -293,10 +302,10 @@ namespace MonsterLife.Tests
 			PresentBoxDialog pbd = InCity<PresentBoxDialog>();
 			int tickets = ItemVolume(User, 3), jewel = Jewel + 30;
 
-			pbd.Open();
+			Tap(MenuButton("Present"));
 			Assert.True(Engine.RunUntil(() => Server.Calls.Contains("Evvibex/LoadPresentBox") && Object.FindObjectOfType<LoadingServiceCanvas>() == null, 300));
 			NodeBase welcome = GameHost.Get<List<NodeBase>>(GameHost.Get<PresentBoxContent[]>(pbd, "_content")[0], "nodeList").First(n => ((TblPresentBox)n.Data).id == 1);
-			Call("GetPresentBox", welcome.OnClick);
+			Call("GetPresentBox", () => Tap(welcome, "_getButton"));
 
 			Assert.DoesNotContain((JArray)User["tblPresentBox"], p => (int)p["id"] == 1);
 			Assert.Equal(tickets + 2, CityDataManager.LoadTblItemFromMstTypeAndMstId(2, 3).volumeCurrent);
@@ -316,6 +325,17 @@ namespace MonsterLife.Tests
 
 		private static ShopDialog Shop() { return GameHost.Get<ShopDialog>(Object.FindObjectOfType<CityTouchManager>(), "sd"); }
 
+		/// <summary>The button on the object that holder holds in its field of that name.</summary>
+		private static Button Held(Component holder, string field) { return GameHost.Get<GameObject>(holder, field).GetComponent<Button>(); }
+
+		/// <summary>The shop the home menu opens, at the tab its tab button shows.</summary>
+		private static ShopDialog OpenShop(ShopDialog.ShopMenu tab)
+		{
+			Tap(MenuButton("Shop"));
+			Tap(GameHost.Get<GameObject>(Shop(), "_toggles").transform.Find("Tab" + (int)tab).GetComponent<Button>());
+			return Shop();
+		}
+
 		/// <summary>The icons a shop tab shows once it has loaded.</summary>
 		private static List<ShopIcon> Icons(ShopDialog sd, ShopDialog.ShopMenu tab)
 		{
@@ -331,7 +351,7 @@ namespace MonsterLife.Tests
 		{
 			Assert.True(Engine.RunUntil(() => PurchaseManager._instance.IsInitialized, 30));
 			sd = Shop();
-			sd.Open((int)ShopDialog.ShopMenu.Jewel);
+			Tap(MenuButton("Shop"));
 			return Icons(sd, ShopDialog.ShopMenu.Jewel)[0];
 		}
 
