@@ -7,6 +7,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -17,6 +18,30 @@ namespace MonsterLife.Start
 		/// <summary>What the buttons of the island's buildings: the building menu, the creator, the build list, facility work, lessons and their skips call (see GameHost.Buttons.cs).</summary>
 		private static readonly Control[] cityControls =
 		{
+			// The building menu, in BuildingUI.Menu's order.
+			Tap<BuildingUI>("buttons", (t, i) => new UnityAction[] { t.TouchLevelUp, t.TouchSale, t.TouchAction, t.TouchSkipAction, t.TouchSkipBuild, t.TouchSkipLesson }[i]),
+			Tap<BuildingCreator>("okButton", t => t.OK),
+			Tap<BuildingLevelUpDialog>("okButton", t => t.LevelUp),
+			Made<BuildingSaleDialog>("Sale", t => t.Sale),
+			Made<FastConstructDialog>("Skip", t => t.DoFast),
+			Made<SkipActionDialog>("Skip", t => t.DoSkip),
+			Change<BuildingProductionDialog>("slider", (t, i) => (UnityAction<float>)(v => t.UpdateSlider())),
+			Made<BuildingProductionDialog>("Minus", t => () => t.ClickArrow(-1)),
+			Made<BuildingProductionDialog>("Plus", t => () => t.ClickArrow(1)),
+			Made<BuildingProductionDialog>("OK", t => t.ClickButton),
+			Tap<SelectUnitDialog>("executeButton", t => t.ClickExecute),
+			Tap<SelectUnitDialog>("stressRecovorButton", t => t.OpenStressRecoverDialog),
+			Tap<BuildingMenuIcon>("button", t => t.Click),
+			// The build list's tabs: buildings, decorations.
+			Made<BuildingDialog>("Tab", 2, (t, i) => () => t.ClickCategory(i)),
+			Tap<BuildingIcon>("button", t => t.Click),
+			Tap<BlacksmithIcon>("button", t => t.Click),
+			// The arms' picture opens their detail.
+			Made<BlacksmithIcon>("Detail", t => t.ClickIcon),
+			Tap<SkipLessonDialog>("lessonButton", t => t.DoSkipLesson),
+			Change<SkipLessonDialog>("itemSliders", (t, i) => (UnityAction<float>)(v => t.UpdateSlider(i))),
+			// Each lesson book's arrows: Arrow0 fewer of the first, Arrow1 more of it, and so on.
+			Made<SkipLessonDialog>("Arrow", 6, (t, i) => () => t.ClickArrow(i)),
 		};
 
 		static partial void AddCity()
@@ -309,6 +334,7 @@ namespace MonsterLife.Start
 			Set(bc, "createButtons", createButtons);
 			Set(bc, "cc", cc);
 			Set(bc, "okButton", CityAdd<Button>(createButtons.transform, "OK"));
+			CityAdd<Button>(createButtons.transform, "Cancel").onClick.AddListener(bc.Cancel);
 			Set(bc, "DialogButton", CityAdd<Button>(canvas, "BuildButton"));
 			Text buildingName = CityAdd<Text>(canvas, "BuildingName");
 			Set(bc, "buildingName", buildingName);
@@ -400,8 +426,9 @@ namespace MonsterLife.Start
 			Set(bu, "bmd", CityDialog<BuildingMenuDialog>(canvas, d =>
 			{
 				Set(d, "iconPrefab", Prefab<BuildingMenuIcon>(i => Held(i, "unlock")));
-				// The choice of how many facilities work goes back to the menu (or the shop for coins).
+				// The choice of how many facilities work (one at least) goes back to the menu (or the shop for coins).
 				Join(Get<BuildingProductionDialog>(d, "bpd"), 0, d, sd);
+				Get<Slider>(Get<BuildingProductionDialog>(d, "bpd"), "slider").minValue = 1;
 			}));
 			Set(bu, "bd", CityDialog<BlacksmithDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BlacksmithIcon>(i => Held(i, "unlock")))));
 			Set(bu, "dd", CityDialog<DojoDialog>(canvas));
@@ -418,7 +445,13 @@ namespace MonsterLife.Start
 			// The bonus check runs from the City's start (it sets the summon's bonus and the City's Summon badge), not in the closed dialog.
 			Get<CheckSummonBonus>(Get<SummonDialog>(bu, "std"), "csb").transform.SetParent(canvas, false);
 			Set(bu, "oid", oid);
-			Set(bu, "slp", CityDialog<SkipLessonDialog>(canvas, Fill));
+			// The lesson skip's three lesson books, each with its count and slider.
+			Set(bu, "slp", CityDialog<SkipLessonDialog>(canvas, d =>
+			{
+				Set(d, "itemVolumes", new Text[3]);
+				Set(d, "itemSliders", new Slider[3]);
+				Fill(d);
+			}));
 
 			// The build list (the header's build button opens it).
 			BuildingDialog buildList = CityDialog<BuildingDialog>(canvas, d => Set(d, "iconPrefab", Prefab<BuildingIcon>(i => Held(i, "unlock"))));
@@ -484,6 +517,7 @@ namespace MonsterLife.Start
 			ExtensionDialog ed = Get<ExtensionDialog>(Get<BuildingSaleDialog>(bu, "bsd"), "ed");
 			ed.transform.SetParent(canvas, false);
 			Set(ed, "ad", ad);
+			Get<uTools.uTweenScale>(ed, "button").gameObject.AddComponent<Button>().onClick.AddListener(ed.ClickButton);
 			CityDialog<PresentBoxDialog>(canvas, d =>
 			{
 				Set(d, "_content", new[]

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using MonsterLife.Start;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -25,17 +24,16 @@ namespace MonsterLife.Tests
 
 		private static MstBuildingDto Level1(BuildingType type) { return CityDataManager.BuildingLevel1((int)type); }
 
-		/// <summary>Builds a building of the type through the build list and the creator's OK button; answers it once placed.</summary>
+		/// <summary>Builds a building of the type through the build button, its icon in the build list and the creator's OK button; answers it once placed.</summary>
 		private BuildingBase Build(BuildingType type)
 		{
 			int count = bc.LoadBuilding().Count;
-			BuildingDialog dialog = InCity<BuildingDialog>();
-			GameHost.Get<UnityEngine.UI.Button>(bc, "DialogButton").onClick.Invoke();
-			dialog.ClickIcon(Level1(type));
+			Tap(bc, "DialogButton");
+			Tap(GameHost.Get<List<BuildingIcon>>(InCity<BuildingDialog>(), "biList").First(i => i.gameObject.activeSelf && GameHost.Get<MstBuildingDto>(i, "data").id == Level1(type).id), "button");
 			// Dragged to a free place on the grid, away from the other buildings.
 			GameHost.Get<GameObject>(bc, "movingPad").transform.localPosition = new Vector3(-2600f + 520f * count, -1530f, 0f);
 			Engine.Frame();
-			Call("UpdateBuildingPosition", bc.OK);
+			Call("UpdateBuildingPosition", () => Tap(bc, "okButton"));
 			Assert.Equal(count + 1, bc.LoadBuilding().Count);
 			return bc.LoadBuilding().Last();
 		}
@@ -89,7 +87,7 @@ namespace MonsterLife.Tests
 			Later(bed.buildTime + 1);
 			building.GetComponentInChildren<BuildingCollider>().SetMove();
 			GameHost.Get<GameObject>(bc, "movingPad").transform.localPosition = new Vector3(520f, 306f, 0f);
-			Call("UpdateBuildingPosition", bc.OK);
+			Call("UpdateBuildingPosition", () => Tap(bc, "okButton"));
 			Assert.Equal(520.0, (double)row["positionX"]);
 			Assert.Equal(520f, building.transform.localPosition.x);
 
@@ -110,8 +108,8 @@ namespace MonsterLife.Tests
 			int materials = (int)material["volumeCurrent"];
 
 			bu.TouchBuilding(building);
-			bu.TouchLevelUp();
-			Call("LevelUpBuilding", MenuDialog<BuildingLevelUpDialog>("bld").LevelUp);
+			Tap(bu, "LevelUp");
+			Call("LevelUpBuilding", () => Tap(MenuDialog<BuildingLevelUpDialog>("bld"), "okButton"));
 
 			JObject row = Row("tblBuilding", building.Tbl.id);
 			Assert.Equal(next.id, (int)row["buildingId"]);
@@ -132,15 +130,15 @@ namespace MonsterLife.Tests
 			int id = building.Tbl.id;
 
 			bu.TouchBuilding(building);
-			bu.TouchSale();
-			Call("StartSaleBuilding", MenuDialog<BuildingSaleDialog>("bsd").Sale);
+			Tap(bu, "Sale");
+			Call("StartSaleBuilding", () => Tap(MenuDialog<BuildingSaleDialog>("bsd"), "Sale"));
 			Assert.Equal(3, (int)Row("tblBuilding", id)["buildingState"]);
 			int coin = (int)User["tblUser"]["coin"];
 			int jewel = (int)User["tblUser"]["jewel"];
 
 			bu.TouchBuilding(building);
-			bu.TouchSkipBuild();
-			Call("SkipSaleBuilding", MenuDialog<FastConstructDialog>("fcd").DoFast);
+			Tap(bu, "SkipBuild");
+			Call("SkipSaleBuilding", () => Tap(MenuDialog<FastConstructDialog>("fcd"), "Skip"));
 			Assert.True(jewel > (int)User["tblUser"]["jewel"]);
 			Call("FinishSaleBuilding", building.TouchBuilding);
 
@@ -165,24 +163,26 @@ namespace MonsterLife.Tests
 
 			BuildingSaleDialog sale = MenuDialog<BuildingSaleDialog>("bsd");
 			bu.TouchBuilding(second);
-			bu.TouchSale();
+			Tap(bu, "Sale");
 			Assert.True(GameHost.Get<GameObject>(sale, "buttonCover").activeSelf);
 
 			bu.TouchBuilding(first);
-			bu.TouchSale();
+			Tap(bu, "Sale");
 			Assert.False(GameHost.Get<GameObject>(sale, "buttonCover").activeSelf);
-			Call("SaleBuildingObstacle", sale.Sale);
+			Call("SaleBuildingObstacle", () => Tap(sale, "Sale"));
 			Assert.DoesNotContain(Table("tblBuilding"), r => (int)r["id"] == first.Tbl.id);
 			Assert.Equal(0, CityDataManager.User.coin);
 			Assert.DoesNotContain(bc.LoadBuilding(), b => b.Tbl.id == first.Tbl.id);
 			// The island's new ground is announced, and the notice leads to the achievements.
 			ExtensionDialog notice = GameHost.Get<ExtensionDialog>(sale, "ed");
 			Assert.True(notice.gameObject.activeInHierarchy);
-			notice.ClickButton();
+			// Its button shows half a second after it opens.
+			Engine.Run(0.6f);
+			Tap(notice, "button");
 			Assert.True(Engine.RunUntil(() => InCity<AchieveDialog>().gameObject.activeSelf, 300));
 
 			bu.TouchBuilding(second);
-			bu.TouchSale();
+			Tap(bu, "Sale");
 			Assert.False(GameHost.Get<GameObject>(sale, "buttonCover").activeSelf);
 		}
 
@@ -215,26 +215,44 @@ namespace MonsterLife.Tests
 		}
 
 		[Fact]
+		public void AMinesWorkSkippedWithJewelsIsReadyToCollect()
+		{
+			EnterCity(u => u["tblUser"]["jewel"] = 1000);
+			BuildingBase mine = bc.LoadBuildingFromType(BuildingType.Mine).First();
+			MstBuildingMenuDto menu = CityDataManager.GetMenuFromType((int)BuildingType.Mine).First(m => m.buildingLevel <= 1);
+			StartWork(mine, menu, CityDataManager.userUnit.list.First(u => u.buildingId == 0));
+			int jewel = (int)User["tblUser"]["jewel"];
+
+			bu.TouchBuilding(mine);
+			Tap(bu, "SkipAction");
+			Call("SkipBuildingMenu", () => Tap(MenuDialog<SkipActionDialog>("sap"), "Skip"));
+
+			Assert.True(jewel > (int)User["tblUser"]["jewel"]);
+			Call("FinishBuildingMenu", mine.TouchBuilding);
+			Assert.Equal(1, (int)Row("tblBuilding", mine.Tbl.id)["buildingState"]);
+			Assert.False(mine.isAction);
+		}
+
+		[Fact]
 		public void TwoMinesWorkAtOnceForTheNumberChosen()
 		{
 			EnterCity(t => AddBuilding(t, BuildingType.Mine));
 			List<BuildingBase> mines = bc.LoadBuildingFromType(BuildingType.Mine);
 			MstBuildingMenuDto menu = CityDataManager.GetMenuFromType((int)BuildingType.Mine).First(m => m.buildingLevel <= 1);
 			bu.TouchBuilding(mines[0]);
-			bu.TouchAction();
-			MenuDialog<BuildingMenuDialog>("bmd").ClickIcon(menu);
+			Tap(bu, "Action");
+			TapMenu(menu);
 
 			// The number of mines to work is chosen, then a unit for each.
 			BuildingProductionDialog count = GameHost.Get<BuildingProductionDialog>(MenuDialog<BuildingMenuDialog>("bmd"), "bpd");
 			GameHost.Get<UnityEngine.UI.Slider>(count, "slider").value = 2;
-			count.UpdateSlider();
-			count.ClickButton();
+			Tap(count, "OK");
 			SelectUnitDialog select = MenuDialog<SelectUnitDialog>("sud");
 			foreach (CityMonsterIcon icon in GameHost.Get<CityMonsterIcon[]>(select, "cmis").Where(i => i.gameObject.activeInHierarchy).Take(2 * menu.unitNeedCount))
 			{
-				typeof(CityMonsterIcon).GetMethod("ClickIcon", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(icon, null);
+				icon.OnPointerClick(null);
 			}
-			Call("StartMultiBuildingMenu", select.ClickExecute);
+			Call("StartMultiBuildingMenu", () => Tap(select, "executeButton"));
 
 			Assert.All(mines, m => Assert.Equal(2, (int)Row("tblBuilding", m.Tbl.id)["buildingState"]));
 			Assert.All(mines, m => Assert.True(m.isAction));
@@ -244,12 +262,18 @@ namespace MonsterLife.Tests
 		private void StartWork(BuildingBase building, MstBuildingMenuDto menu, TblUnitDto unit)
 		{
 			bu.TouchBuilding(building);
-			bu.TouchAction();
-			MenuDialog<BuildingMenuDialog>("bmd").ClickIcon(menu);
+			// (A fishing pier opens its menus on the tap on it.)
+			if (building.mst.type != (int)BuildingType.Fishing) Tap(bu, "Action");
+			TapMenu(menu);
 			SelectUnitDialog select = MenuDialog<SelectUnitDialog>("sud");
-			CityMonsterIcon icon = GameHost.Get<CityMonsterIcon[]>(select, "cmis").First(i => i.unitId == unit.unitId);
-			typeof(CityMonsterIcon).GetMethod("ClickIcon", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(icon, null);
-			Call("StartMultiBuildingMenu", select.ClickExecute);
+			GameHost.Get<CityMonsterIcon[]>(select, "cmis").First(i => i.unitId == unit.unitId).OnPointerClick(null);
+			Call("StartMultiBuildingMenu", () => Tap(select, "executeButton"));
+		}
+
+		/// <summary>Taps the menu's icon in the facility's menu list.</summary>
+		private static void TapMenu(MstBuildingMenuDto menu)
+		{
+			Tap(GameHost.Get<List<BuildingMenuIcon>>(MenuDialog<BuildingMenuDialog>("bmd"), "bmis").First(i => i.gameObject.activeSelf && GameHost.Get<MstBuildingMenuDto>(i, "data").id == menu.id), "button");
 		}
 
 		/// <summary>Adds a working building of the type (level 1) to the user's island.</summary>
@@ -298,7 +322,7 @@ namespace MonsterLife.Tests
 			BuildingBase forge = bc.LoadBuildingFromType(BuildingType.BlackSmith).First();
 
 			bu.TouchBuilding(forge);
-			bu.TouchAction();
+			Tap(bu, "Action");
 
 			BlacksmithDialog list = MenuDialog<BlacksmithDialog>("bd");
 			Assert.True(list.gameObject.activeSelf);
@@ -309,7 +333,9 @@ namespace MonsterLife.Tests
 				JToken material = Master("mstItem").First(m => (int)m["int1"] == 8 && (int)m["int2"] == CityDataManager.mstArms.list[i].id);
 				Assert.EndsWith((i == 0 ? (string)material["int3"] : "0</color>") + "/" + material["int3"], GameHost.Get<UnityEngine.UI.Text>(icons[i], "value").text);
 			}
-			Assert.True(GameHost.Get<UnityEngine.UI.Button>(icons[0], "button").interactable);
+			// The first arms, its material at hand, leads to the choice of a unit to forge it.
+			Tap(icons[0], "button");
+			Assert.True(MenuDialog<SelectUnitDialog>("sud").gameObject.activeSelf);
 		}
 
 		[Fact]
@@ -317,14 +343,16 @@ namespace MonsterLife.Tests
 		{
 			EnterCity();
 
-			GameHost.Get<UnityEngine.UI.Button>(bc, "DialogButton").onClick.Invoke();
+			Tap(bc, "DialogButton");
 			bu.TouchBuilding(bc.LoadBuildingFromType(BuildingType.Food).First());
-			bu.TouchAction();
+			Tap(bu, "Action");
 
 			List<BuildingIcon> build = GameHost.Get<List<BuildingIcon>>(InCity<BuildingDialog>(), "biList");
 			Assert.Equal(8, build.Count(i => i.gameObject.activeSelf));
 			Assert.Contains(build, i => GameHost.Get<UnityEngine.UI.Text>(i, "unlock").gameObject.activeInHierarchy);
-			Assert.All(GameHost.Get<List<BuildingMenuIcon>>(MenuDialog<BuildingMenuDialog>("bmd"), "bmis"), i => Assert.True(i.gameObject.activeSelf));
+			Tap(InCity<BuildingDialog>(), "Tab1");
+			Assert.Equal(Master("mstBuilding").Count(b => (int)b["category"] == 2), build.Count(i => i.gameObject.activeSelf));
+			Assert.Equal(CityDataManager.GetMenuFromType((int)BuildingType.Food).Length, GameHost.Get<List<BuildingMenuIcon>>(MenuDialog<BuildingMenuDialog>("bmd"), "bmis").Count(i => i.gameObject.activeSelf));
 		}
 
 		[Fact]
@@ -363,8 +391,8 @@ namespace MonsterLife.Tests
 			int jewel = CityDataManager.User.jewel;
 
 			bu.TouchBuilding(building);
-			bu.TouchSkipBuild();
-			Call("SkipBuild", fast.DoFast);
+			Tap(bu, "SkipBuild");
+			Call("SkipBuild", () => Tap(fast, "Skip"));
 			Assert.InRange(jewel - CityDataManager.User.jewel, need - 1, need);
 			Call("FinishBuild", building.TouchBuilding);
 			Assert.Equal(1, (int)Row("tblBuilding", building.Tbl.id)["buildingState"]);
@@ -373,9 +401,9 @@ namespace MonsterLife.Tests
 			User["tblUser"]["jewel"] = 0;
 			Later(0);
 			bu.TouchBuilding(poor);
-			bu.TouchSkipBuild();
+			Tap(bu, "SkipBuild");
 			int skips = Server.Calls.Count(c => c.EndsWith("/SkipBuild"));
-			fast.DoFast();
+			Tap(fast, "Skip");
 			Engine.Run(0.5f);
 			Assert.Equal(skips, Server.Calls.Count(c => c.EndsWith("/SkipBuild")));
 			Assert.Equal(0, (int)Row("tblBuilding", poor.Tbl.id)["buildingState"]);
