@@ -39,7 +39,7 @@ namespace MonsterLife.Start
 			return new Control { Holder = typeof(T), Field = field, Call = (c, i) => call((T)c, i) };
 		}
 
-		/// <summary>A button named name (or count of them, name0, name1...) on T's object, which the class names no field for.</summary>
+		/// <summary>A button named name (or count of them, name0, name1...) on T's object (a path, "buttons/Stage", puts it under that child), which the class names no field for.</summary>
 		private static Control Made<T>(string name, Func<T, UnityAction> call) where T : Component
 		{
 			return new Control { Holder = typeof(T), Field = name, Made = -1, Call = (c, i) => call((T)c) };
@@ -79,7 +79,8 @@ namespace MonsterLife.Start
 						for (int i = 0; i < Math.Max(control.Made, 1); i++)
 						{
 							string name = control.Made < 0 ? control.Field : control.Field + i;
-							if (c.transform.Find(name) == null) AddButton(c.gameObject, name).onClick.AddListener((UnityAction)control.Call(c, i));
+							int slash = name.LastIndexOf('/');
+							if (c.transform.Find(name) == null) AddButton(slash < 0 ? c.gameObject : c.transform.Find(name.Substring(0, slash)).gameObject, name.Substring(slash + 1)).onClick.AddListener((UnityAction)control.Call(c, i));
 						}
 						continue;
 					}

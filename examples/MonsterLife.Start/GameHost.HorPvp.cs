@@ -16,6 +16,40 @@ namespace MonsterLife.Start
 		/// <summary>What the buttons of Hor and PvP: their dialogs, rows, decks, and their battles' results call (see GameHost.Buttons.cs).</summary>
 		private static readonly Control[] horPvpControls =
 		{
+			// The raid's top: a rob button per raid (0 coins, 1 food) on its panel for level 30 and up, the history, the life buy.
+			Made<HorTopDialog>("normal/RobButton", 2, (t, i) => () => t.ClickRobButton(i)),
+			Made<HorTopDialog>("HistoryButton", t => t.ClickHistoryButton),
+			Tap<HorTopDialog>("lifeBuyButton", t => Get<HorLifeBuyDialog>(t, "hld").SetInfo),
+			Made<HorSearchDialog>("UpdateButton", t => t.ClickUpdate),
+			Made<HorSearchDialog>("BattleButton", t => t.ClickBattle),
+			Made<HorReadyDialog>("FormationButton", t => t.ClickFormationButton),
+			Made<HorDeckDialog>("StartButton", t => () => t.ClickDeckButton(true)),
+			Made<HorDeckDialog>("SupportButton", t => () => t.ClickDeckButton(false)),
+			// The OK on the panel shown while a buy is left today.
+			Made<HorLifeBuyDialog>("reset/OKButton", t => t.ClickOKButton),
+			// A history row: its get button (the rewardButton shown while the defence reward waits) takes it; its status button.
+			Tap<HstHorNode>("_getButton", t => t.OnClick),
+			Made<HstHorNode>("StatusButton", t => t.ClickStatusButton),
+			// The arena: its life buy, the windows its top opens once the user is loaded, the search's update, the reward
+			// window's tabs (each shown while the other list is), the ready window's deck (whose play starts the match).
+			Tap<PvpDialog>("_pvpLifeButton", t => t.OpenPvpLifeBuyDialog),
+			Made<PvpDialog>("activeObject/SearchButton", t => t.OpenSearchWindow),
+			Made<PvpDialog>("activeObject/HistoryButton", t => t.OpenHistoryWindow),
+			Made<PvpDialog>("activeObject/RewardButton", t => () => t.OpenRewardWindow(0)),
+			Made<PvpDialog>("activeObject/BoardButton", t => t.OpenBoardWindow),
+			Tap<PvpDialog>("_searchCountButton", t => t.UpdateSearchWindow),
+			Tap<PvpDialog>("_tabDailyActive", t => () => t.OpenRewardWindow(0)),
+			Tap<PvpDialog>("_tabWeeklyActive", t => () => t.OpenRewardWindow(1)),
+			Made<PvpDialog>("readyDialog/DeckButton", t => t.OpenDeckDialog),
+			// The rows: an opponent opens the ready window, a past match its status.
+			Tap<PvpEnemyNode>("_getButton", t => t.Click),
+			Tap<HstPvpNode>("_getButton", t => t.OpenPvpStatusWindow),
+			Made<PvpLifeBuyDialog>("reset/OKButton", t => t.ClickOKButton),
+			// The battles' results, on the buttons they show last: back to the City, each side's status.
+			Made<PvpResultDialog>("buttons/StageButton", t => t.ClickStage),
+			Made<PvpResultDialog>("buttons/StatusButton", t => t.OpenPvpStatusWindow),
+			Made<HorResultDialog>("buttons/BackButton", t => t.ClickBackButton),
+			Made<HorResultDialog>("buttons/StatusButton", t => t.ClickStatusButton),
 		};
 
 		/// <summary>
@@ -34,7 +68,8 @@ namespace MonsterLife.Start
 			DeckLayout(hdd, Prefab<HorDeckIcon>(null, true));
 			Set(hdd, "positionCovers", Enumerable.Range(3, 2).Select(i => CityChild(hdd.transform, "PositionCover" + i)).ToArray());
 			HorHistoryDialog hhd = Get<HorHistoryDialog>(d, "hhd");
-			Row<HstHorNode>(Get<HstHorContent>(hhd, "hhc"), hhd);
+			// A row's reward button is its get button.
+			Row<HstHorNode>(Get<HstHorContent>(hhd, "hhc"), hhd, n => Replace(n, "rewardButton", Get<Button>(n, "_getButton").gameObject));
 			StatusDialog(Get<HorStatusDialog>(hhd, "hsd"), "userPrefab", "enemyPrefab");
 			Fill(d);
 		}
@@ -58,6 +93,11 @@ namespace MonsterLife.Start
 				Set(n, "_rewardTexts", Enumerable.Range(0, 3).Select(i => CityAdd<Text>(n.transform, "RewardText" + i)).ToArray());
 			}));
 			Window(d, "_boardDialog", Row<PvpBoardNode>(Get<PvpBoardContent>(d, "_pvpBoardContent"), null));
+			// The search's update button (with its count) and the reward list's tabs are in their windows.
+			Window(d, "_serachDialog", Get<Button>(d, "_searchCountButton"));
+			Get<Text>(d, "_searchCountText").transform.SetParent(Get<Button>(d, "_searchCountButton").transform, false);
+			Window(d, "_rewardDialog", Get<GameObject>(d, "_tabDailyActive").transform);
+			Window(d, "_rewardDialog", Get<GameObject>(d, "_tabWeeklyActive").transform);
 			DeckLayout(Get<DeckDialog>(d, "_deckDialog"), Prefab<CityMonsterIcon>(null, true));
 			Fill(d);
 		}
@@ -78,7 +118,7 @@ namespace MonsterLife.Start
 			Fill(s);
 		}
 
-		/// <summary>The deck editor: the icon it copies for the list and the deck, the deck's four places, its element filter linked back.</summary>
+		/// <summary>The deck editor: the icon it copies for the list and the deck, the deck's four places, its element filter linked back, its info text's frame.</summary>
 		private static void DeckLayout(DeckDialog dd, GameObject iconPrefab)
 		{
 			Set(dd, "monsterIconPrefab", iconPrefab);
@@ -86,6 +126,8 @@ namespace MonsterLife.Start
 			// The range tabs: all, near, middle, far.
 			Set(dd, "buttonImages", new Image[4]);
 			Set(Get<DeckElementDialog>(dd, "ded"), "dd", dd);
+			// The info text shows and hides its frame, not the deck.
+			if (Get<Text>(dd, "infoText").transform.parent == dd.transform) Held(dd, "infoText");
 			// The sort panel the deck opens with: its dropdown's choices (level, rare, total power, stress).
 			CityMonsterSort sort = Get<CityMonsterSort>(dd, "cityMonsterSort");
 			if (sort != null) Get<Dropdown>(sort, "dropdown").options = Enum.GetNames(typeof(MonsterSortType)).Select(n => new Dropdown.OptionData { text = n }).ToList();

@@ -26,19 +26,25 @@ namespace MonsterLife.Tests
 			Assert.True(top.gameObject.activeSelf);
 			Until(() => CityDataManager.tblHor != null);
 
-			top.ClickRobButton(0);
+			Tap(top, "normal/RobButton0");
 			HorSearchDialog search = GameHost.Get<HorSearchDialog>(top, "hsd");
 			Until(() => HorSearchDialog.GetHorDeckFromType(0) != null);
+			Assert.Contains(HorSearchDialog.GetHorDeckFromType(0).enemyName, Master("mstOpponent").Select(r => (string)r["name"]));
+			// A new search costs coins.
+			int coin = (int)User["tblUser"]["coin"];
+			Call("GetHorEnemy", () => Tap(search, "UpdateButton"));
+			Assert.Equal(coin - Define.HOR_SEARCH_PRICE_BASE, (int)User["tblUser"]["coin"]);
+			Assert.Equal(1, CityDataManager.LoadTblHorFromType(0).searchCount);
 			HorDeckDto enemy = HorSearchDialog.GetHorDeckFromType(0);
-			Assert.Contains(enemy.enemyName, Master("mstOpponent").Select(r => (string)r["name"]));
 			int reward = CityDataManager.LoadTblHorFromType(0).rewardVolume;
 			Assert.Equal(reward, (int)User["tblHor"][0]["rewardVolume"]);
 
-			search.ClickBattle();
+			Tap(search, "BattleButton");
 			HorReadyDialog ready = GameHost.Get<HorReadyDialog>(search, "hrd");
-			Until(() => GameHost.Get<HorDeckDto>(ready, "horDeckDto") != null);
-			ready.ClickFormationButton();
-			int life = CityDataManager.User.horLife, coin = (int)User["tblUser"]["coin"];
+			Until(() => GameHost.Get<HorDeckDto>(ready, "horDeckDto") == enemy);
+			Tap(ready, "FormationButton");
+			int life = CityDataManager.User.horLife;
+			coin = (int)User["tblUser"]["coin"];
 			GameHost.Get<HorDeckDialog>(ready, "hdd").ClickPlay();
 			Until(() => Server.Calls.Contains("Cytevel/StartHorBattle"));
 			Until(() => SceneManager.GetSceneByName("Hor").isLoaded, 3000);
@@ -53,6 +59,13 @@ namespace MonsterLife.Tests
 			Assert.Equal(1, (int)history["user"]);
 			Assert.Equal(coin + (win ? reward : 0), (int)User["tblUser"]["coin"]);
 			Assert.Empty(User["tblHorEnemy"]);
+			// The result's status shows each side; its back button goes home, where the raid's top opens again.
+			HorResultDialog result = Object.FindObjectOfType<HorResultDialog>();
+			Until(() => GameHost.Get<GameObject>(result, "buttons").activeSelf);
+			Tap(result, "buttons/StatusButton");
+			Assert.True(GameHost.Get<HorStatusDialog>(result, "hsd").gameObject.activeSelf);
+			Tap(result, "buttons/BackButton");
+			Until(() => SceneManager.GetSceneByName("City").isLoaded && Object.FindObjectOfType<HorTopDialog>() != null && CityDataManager.tblHor != null, 3000);
 			CityDataManager.open = CityDataManager.Open.None;
 		}
 
@@ -60,13 +73,19 @@ namespace MonsterLife.Tests
 		public void TheStartingAndSupportingDecksAreSaved()
 		{
 			EnterCity(t => { t["tblUser"]["level"] = 30; AddUnit(t, 4); AddUnit(t, 5); });
-			LoadDecks();
+			TapOn("Hor");
+			HorTopDialog top = InCity<HorTopDialog>();
+			Until(() => CityDataManager.tblHor != null);
+			Tap(top, "normal/RobButton0");
+			Until(() => HorSearchDialog.GetHorDeckFromType(0) != null);
+			Tap(GameHost.Get<HorSearchDialog>(top, "hsd"), "BattleButton");
 			HorReadyDialog ready = InCity<HorReadyDialog>();
+			Until(() => ready.gameObject.activeSelf);
 			HorDeckDialog deck = GameHost.Get<HorDeckDialog>(ready, "hdd");
-			ready.ClickFormationButton();
+			Tap(ready, "FormationButton");
 
 			Cmis(deck, "listCmis").First(i => i.unitId == 4).OnPointerClick(null);
-			deck.ClickDeckButton(false);
+			Tap(deck, "SupportButton");
 			Until(() => !GameHost.Get<bool>(deck, "isStart"));
 			Cmis(deck, "listCmis").First(i => i.unitId == 5).OnPointerClick(null);
 			deck.Close();
@@ -85,12 +104,12 @@ namespace MonsterLife.Tests
 			EnterCity(t => { t["tblUser"]["level"] = 30; t["tblUser"]["horLife"] = 0; t["tblUser"]["horUpdateDatetime"] = DateTime.Now; });
 			TapOn("Hor");
 			HorTopDialog top = InCity<HorTopDialog>();
-			top.ClickRobButton(0);
+			Tap(top, "normal/RobButton0");
 			HorLifeBuyDialog buy = GameHost.Get<HorLifeBuyDialog>(top, "hld");
 			Assert.True(buy.gameObject.activeSelf);
 			User["tblUser"]["jewel"] = jewel;
 
-			buy.ClickOKButton();
+			Tap(buy, "reset/OKButton");
 
 			Until(() => Server.Calls.Contains("Cytevel/BuyHorLife"));
 			Engine.Run(0.5f);
@@ -109,23 +128,28 @@ namespace MonsterLife.Tests
 			string attacker = UserStatus.GenerateId;
 			TapOn("Hor");
 			HorTopDialog top = InCity<HorTopDialog>();
-			top.ClickRobButton(1);
+			Until(() => CityDataManager.tblHor != null);
+			Tap(top, "normal/RobButton1");
 			Until(() => HorSearchDialog.GetHorDeckFromType(1) != null);
 			Execute<TblHorDto>(Cytevel.StartHorBattle, 1);
 			Execute<TblHorDto>(Cytevel.EndHorBattle, 0, 1);
 
 			UserStatus.GenerateId = defender;
 			HorHistoryDialog history = GameHost.Get<HorHistoryDialog>(top, "hhd");
-			history.Open();
+			Tap(top, "HistoryButton");
 			Until(() => Server.Calls.Contains("Cytevel/LoadHstHor"));
 			Engine.Frame();
 			HstHorNode node = (HstHorNode)Nodes(GameHost.Get<HstHorContent>(history, "hhc")).Single();
+			Tap(node, "StatusButton");
+			Assert.True(GameHost.Get<HorStatusDialog>(history, "hsd").gameObject.activeSelf);
 			Assert.True(GameHost.Get<GameObject>(node, "rewardButton").activeSelf);
 			JObject item = ItemRow(Server.UserTables(defender), 3);
 			int before = item == null ? 0 : (int)item["volumeCurrent"];
 
-			node.OnClick();
+			Tap(node, "_getButton");
 			Until(() => Server.Calls.Count(c => c.EndsWith("/GetDefenseReward")) == 1 && !GameHost.Get<bool>(history, "isConnected"));
+			// Taken, the row's get button goes; a second call (a stale row) the server refuses.
+			Assert.False(GameHost.Get<GameObject>(node, "rewardButton").activeSelf);
 			node.OnClick();
 			Until(() => Server.Calls.Count(c => c.EndsWith("/GetDefenseReward")) == 2);
 			Engine.Run(0.5f);
@@ -149,12 +173,12 @@ namespace MonsterLife.Tests
 			Assert.Contains("PVP/LoadTblPvpUser", Server.Calls);
 			Assert.Equal(10, pvp.PvpUserJo.rank);
 
-			pvp.OpenSearchWindow();
+			Tap(pvp, "activeObject/SearchButton");
 			Until(() => GameHost.Get<PvpDeckJo>(pvp, "_pvpDeckJo") != null);
 			Assert.Contains("PVP/GetTblPvpUserRandom", Server.Calls);
 			PvpEnemyNode first = (PvpEnemyNode)Nodes(GameHost.Get<PvpEnemyContent>(pvp, "_pvpEnemyContent")).First();
-			first.Click();
-			pvp.OpenDeckDialog();
+			Tap(first, "_getButton");
+			Tap(pvp, "readyDialog/DeckButton");
 			DeckDialog deck = GameHost.Get<DeckDialog>(pvp, "_deckDialog");
 			Assert.True(deck.gameObject.activeSelf);
 			deck.ClickPlay();
@@ -171,19 +195,22 @@ namespace MonsterLife.Tests
 			PvpResultDialog result = Object.FindObjectOfType<PvpResultDialog>();
 			Until(() => GameHost.Get<GameObject>(result, "buttons").activeSelf);
 			Assert.Equal(win, GameHost.Get<PvpRankUpDialog>(result, "pvpRankUpDialog").gameObject.activeSelf);
-			result.OpenPvpStatusWindow();
+			Tap(result, "buttons/StatusButton");
 			PvpStatusDialog status = GameHost.Get<PvpStatusDialog>(result, "_pvpStatusDialog");
 			Assert.Equal(PvpDialog.PlayerDeck.Split(',').Length, GameHost.Get<List<PvpStatusDialog.UnitStatus>>(status, "_playerUnitList").Count(u => u.activeObject.activeSelf));
 
 			// Back from the result, the City opens the arena again.
-			result.ClickStage();
+			Tap(result, "buttons/StageButton");
 			Until(() => SceneManager.GetSceneByName("City").isLoaded && Object.FindObjectOfType<PvpDialog>() != null && Object.FindObjectOfType<PvpDialog>().PvpUserJo != null, 3000);
 			pvp = InCity<PvpDialog>();
-			pvp.OpenHistoryWindow();
+			Until(() => GameHost.Get<GameObject>(pvp, "_activeObject").activeSelf);
+			Tap(pvp, "activeObject/HistoryButton");
 			Until(() => Server.Calls.Contains("PVP/LoadHstPvp"));
 			Engine.Frame();
-			Assert.Single(Nodes(GameHost.Get<HstPvpContent>(pvp, "_hstPvpContent")));
-			pvp.OpenBoardWindow();
+			// A past match's row opens its status.
+			Tap(Nodes(GameHost.Get<HstPvpContent>(pvp, "_hstPvpContent")).Single(), "_getButton");
+			Assert.True(InCity<PvpStatusDialog>().gameObject.activeSelf);
+			Tap(pvp, "activeObject/BoardButton");
 			Until(() => GameHost.Get<PvpBoardJo>(pvp, "pvpBoardJo") != null);
 			Assert.Equal(Master("mstOpponent").Select(r => (int)r["rank"]).Append((int)User["tblPvpUser"]["rank"]).Distinct().Count(), Nodes(GameHost.Get<PvpBoardContent>(pvp, "_pvpBoardContent")).Count());
 			CityDataManager.open = CityDataManager.Open.None;
@@ -197,13 +224,36 @@ namespace MonsterLife.Tests
 			PvpDialog pvp = InCity<PvpDialog>();
 			Until(() => pvp.PvpUserJo != null);
 
-			pvp.OpenRewardWindow(1);
-
+			Tap(pvp, "activeObject/RewardButton");
 			Until(() => Server.Calls.Contains("PVP/LoadMstPvp") && GameHost.Get<DialogScale>(pvp, "_rewardDialog").gameObject.activeSelf);
+
+			Tap(GameHost.Get<GameObject>(pvp, "_tabWeeklyActive").GetComponent<Button>());
+
+			Until(() => PvpDialog.Weekly == 1 && GameHost.Get<GameObject>(pvp, "_tabDailyActive").activeSelf);
 			JToken[] weekly = Master("mstPvp").Where(r => (int)r["dayOrWeek"] == 1).ToArray();
 			MstPvpNode[] rows = Nodes(GameHost.Get<MstPvpContent>(pvp, "_mstPvpContent")).Cast<MstPvpNode>().ToArray();
 			Assert.Equal(weekly.Select(r => (int)r["rank"]), rows.Select(n => ((MstPvpDto)n.Data).rank));
 			Assert.Equal(weekly.Select(r => "x" + (int)r["rewardValue"]), rows.Select(n => GameHost.Get<Text[]>(n, "_rewardTexts")[0].text));
+		}
+
+		[Fact]
+		public void AnArenaLifeIsBoughtForJewels()
+		{
+			EnterCity(t => { t["tblUser"]["pvpLife"] = 0; t["tblUser"]["pvpDatetime"] = DateTime.Now; });
+			TapOn("Arena");
+			PvpDialog pvp = InCity<PvpDialog>();
+			Until(() => pvp.PvpUserJo != null);
+			Tap(pvp, "_pvpLifeButton");
+			PvpLifeBuyDialog buy = GameHost.Get<PvpLifeBuyDialog>(pvp, "_pvpLifeBuyDialog");
+			Assert.True(buy.gameObject.activeSelf);
+			User["tblUser"]["jewel"] = 100;
+
+			Call("BuyPvpLife", () => Tap(buy, "reset/OKButton"));
+
+			Assert.Equal(5, (int)User["tblUser"]["pvpLife"]);
+			Assert.Equal(100 - Define.JEWEL_PER_ADD_PVP_LIFE[0], (int)User["tblUser"]["jewel"]);
+			Assert.Equal(5, CityDataManager.User.pvpLife);
+			Assert.False(buy.gameObject.activeSelf);
 		}
 
 		[Fact]
@@ -227,7 +277,7 @@ namespace MonsterLife.Tests
 			PvpDialog pvp = InCity<PvpDialog>();
 			Until(() => pvp.PvpUserJo != null);
 
-			pvp.OpenBoardWindow();
+			Tap(pvp, "activeObject/BoardButton");
 
 			Until(() => GameHost.Get<PvpBoardJo>(pvp, "pvpBoardJo") != null);
 			int[] points = Master("mstOpponent").Select(r => (int)r["point"]).Concat(new[] { 450, 120 }).OrderByDescending(p => p).ToArray();
@@ -242,8 +292,17 @@ namespace MonsterLife.Tests
 		public void ThePvpOpponentsAreSearchedAgainThreeTimesAtMost()
 		{
 			EnterCity();
-			for (int i = 0; i < 5; i++) Execute<PvpDeckJo>(Peltetix.GetTblPvpUserRandom, i == 0 ? 0 : 1);
+			TapOn("Arena");
+			PvpDialog pvp = InCity<PvpDialog>();
+			Until(() => pvp.PvpUserJo != null);
+			Call("GetTblPvpUserRandom", () => Tap(pvp, "activeObject/SearchButton"));
 
+			for (int i = 0; i < 3; i++) Call("GetTblPvpUserRandom", () => Tap(pvp, "_searchCountButton"));
+
+			Assert.False(Button(pvp, "_searchCountButton").interactable);
+			Assert.Equal(4, (int)User["tblPvpSearch"]["searchCount"]);
+			// A further search (a stale window) the server refuses.
+			Execute<PvpDeckJo>(Peltetix.GetTblPvpUserRandom, 1);
 			Assert.Equal(4, (int)User["tblPvpSearch"]["searchCount"]);
 			Assert.Equal(5, Server.Calls.Count(c => c.EndsWith("/GetTblPvpUserRandom")));
 			Object.FindObjectOfType<FailureServiceCanvas>().Reboot();
@@ -260,8 +319,11 @@ namespace MonsterLife.Tests
 			Until(() => pvp.PvpUserJo != null);
 			// The sort panel was left hiding the units of element 2 (unit 1's).
 			PlayerPrefs.SetInt("CityMonsterSort:FilterElement.1", 0);
+			Tap(pvp, "activeObject/SearchButton");
+			Until(() => GameHost.Get<PvpDeckJo>(pvp, "_pvpDeckJo") != null);
+			Tap(Nodes(GameHost.Get<PvpEnemyContent>(pvp, "_pvpEnemyContent")).First(), "_getButton");
 
-			pvp.OpenDeckDialog();
+			Tap(pvp, "readyDialog/DeckButton");
 
 			DeckDialog deck = GameHost.Get<DeckDialog>(pvp, "_deckDialog");
 			Assert.True(GameHost.Get<CityMonsterSort>(deck, "cityMonsterSort").gameObject.activeSelf);
