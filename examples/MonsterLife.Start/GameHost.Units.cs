@@ -1,10 +1,14 @@
 // The City scene's unit and item dialogs as their prefabs hold them beyond what Create and Fill make: the where-to-get
 // search (one for the scene, with its node and symbols), the item box's equip list and shard sale linked back to it, the
-// element table's rows, the obtained items' detail, the free lessons' icon; the icons whose lock or error text the icon
-// shows and hides through the text's holder; the building timer, which takes no taps; the profile and the test catalog.
+// element table's rows, the obtained items' detail, the free lessons' icon; the dialogs the unit's page and the item box
+// hold, closed until they open them; the icons whose lock or error text the icon shows and hides through the text's
+// holder; the building timer, which takes no taps; the profile and the test catalog. What their buttons call.
+using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 namespace MonsterLife.Start
 {
@@ -13,6 +17,73 @@ namespace MonsterLife.Start
 		/// <summary>What the buttons of the unit detail, the catalog and its sort panel, the item box and the item detail, the profile and the test catalog call (see GameHost.Buttons.cs).</summary>
 		private static readonly Control[] unitControls =
 		{
+			// The unit's page: level up by one or three, evolution, class up, skill up, the bulk lessons; its five tabs, the
+			// arrows to the previous and next unit, the skill and three ability slots, the monster (a tap plays its moves),
+			// the stress recovery, the element table and the coins' shop.
+			Tap<UnitDetailDialog>("button1", t => () => t.LevelUp(1)),
+			Tap<UnitDetailDialog>("button3", t => () => t.LevelUp(3)),
+			Tap<UnitDetailDialog>("rarityButton", t => t.ClickEvolution),
+			Tap<UnitDetailDialog>("classUpButton", t => t.ClickClassUp),
+			Tap<UnitDetailDialog>("skillButton", t => t.ClickSkillButton),
+			Tap<UnitDetailDialog>("bulkButton", t => t.ClickBulkLesson),
+			Made<UnitDetailDialog>("Tab", Enum.GetValues(typeof(UnitDetailDialog.RightTab)).Length, (t, i) => () => t.SelectTab(i)),
+			Made<UnitDetailDialog>("Previous", t => () => t.ClickArrow(-1)),
+			Made<UnitDetailDialog>("Next", t => () => t.ClickArrow(1)),
+			Made<UnitDetailDialog>("Ability", 4, (t, i) => () => t.ClickAbility(i)),
+			Tap<UnitDetailDialog>("monsterContent", t => t.ClickMonster),
+			Made<UnitDetailDialog>("StressRecover", t => t.UnitStressRecover),
+			Made<UnitDetailDialog>("ElementInfo", t => t.UnitElementInfoDialogOpen),
+			Made<UnitDetailDialog>("CoinShop", t => t.OpenCoinShop),
+			// The element table's attack and defence views.
+			Tap<UnitElementInfoDialog>("buttons", (t, i) => () => t.SelectButton(i)),
+			// What the unit's page opens: the evolution's and the weapon's OK, the dojo's tabs (all, then each ability
+			// category) and icons (the ability; its picture shows the ability's detail), the lesson categories (1-15), the
+			// lesson's yes, the bulk lessons' execute, the lesson icons.
+			Made<EvolutionDialog>("OK", t => t.ClickButton),
+			Made<DetailArmsDialog>("OK", t => t.ClickButton),
+			Made<DojoDialog>("Tab", 4, (t, i) => () => t.ClickTab(i)),
+			Tap<DojoIcon>("button", t => t.Click),
+			Made<DojoIcon>("Detail", t => t.ClickIcon),
+			Made<LessonCategoryDialog>("Category", 15, (t, i) => () => t.ClickButton(i + 1)),
+			Made<LessonCheckDialog>("Yes", t => t.ClickYes),
+			Tap<LessonProductionDialog>("execute", t => t.ClickButton),
+			Tap<LessonIcon>("button", t => t.OnClick),
+			Tap<UnitLevelUpDialog>("button1", t => () => t.LevelUp(1)),
+			Tap<UnitLevelUpDialog>("button3", t => () => t.LevelUp(3)),
+			// The catalog's stress recovery; its sort panel: the sort order, each element (1-9) and all of them, each role,
+			// range (1-3) and attack type (1-2).
+			Tap<UnitCatalogDialog>("stressRecovorButton", t => t.OpenStressRecoverDialog),
+			Change<CityMonsterSort>("dropdown", (t, i) => (UnityAction<int>)(v => t.ChengeSortType())),
+			Made<CityMonsterSort>("Element", Elements, (t, i) => () => t.ChengeRefineElemnt(i)),
+			Made<CityMonsterSort>("AllElements", t => t.ChengeRefineAllElemnt),
+			Made<CityMonsterSort>("Role", 4, (t, i) => () => t.ChengeRefineRole(i)),
+			Made<CityMonsterSort>("Range", 3, (t, i) => () => t.ChengeRefineRange(i)),
+			Made<CityMonsterSort>("AttackType", 2, (t, i) => () => t.ChengeRefineAttackType(i)),
+			// The stress recovery's choice of item.
+			Change<UnitStressRecoverDialog>("toggles", (t, i) => (UnityAction<bool>)(on => { if (on) t.SelectToggle(i); })),
+			// The item box: its tabs, the selected item's icon (its detail) and its buttons (use and summon the game wires).
+			Tap<ItemDialog>("tabButtons", (t, i) => () => t.SelectTab(i)),
+			Made<ItemDialog>("LeftItemIcon", t => t.LeftItemIconClick),
+			Tap<ItemDialog>("goBlackSmithButton", t => t.GoBlackSmithDialog),
+			Tap<ItemDialog>("goDojoButton", t => t.GoDojoDialog),
+			Tap<ItemDialog>("goReartyUPButton", t => t.GoUnitDitailDialog),
+			Tap<ItemDialog>("goSearchItemButton", t => t.GoSearchItemDialog),
+			Tap<ItemDialog>("goStressRecoverDialogButton", t => t.GoUnitStressRecoverDialog),
+			Tap<ItemDialog>("goUnitDetailFromShadeButton", t => t.GoUnitDetailFromShade),
+			Tap<ItemDialog>("haveAbleAbilityUnitsButton", t => t.SetAbleAbilityUnitListOpen),
+			Tap<ItemDialog>("haveWeaponUnitsButton", t => t.EquipUnitListDialogOpen),
+			Tap<ItemDialog>("saleButton", t => t.ClickSale),
+			Tap<ItemDialog>("synthesisButton", t => t.SynthesisStart),
+			// The shard sale: its slider, the arrows taking one off or adding one, its OK.
+			Change<ShardSaleDialog>("slider", (t, i) => (UnityAction<float>)(v => t.UpdateSlider())),
+			Made<ShardSaleDialog>("Minus", t => () => t.ClickArrow(-1)),
+			Made<ShardSaleDialog>("Plus", t => () => t.ClickArrow(1)),
+			Made<ShardSaleDialog>("OK", t => t.ClickButton),
+			// The item detail's where-to-get search, and the search's places.
+			Made<ItemDetailDialog>("Search", t => t.SearchItemDialogOpen),
+			Tap<SearchItemDialogNode>("button", t => t.OnClick),
+			// The profile's icon choice.
+			Made<PersonalUnitIcon>("Button", t => t.Click),
 		};
 
 		/// <summary>The number of elements (MstUnitBaseDto.element 1-9): the element table has a row for each.</summary>
@@ -55,6 +126,28 @@ namespace MonsterLife.Start
 			foreach (Text row in Get<Text[]>(elements, "elementTexts")) Object.DestroyImmediate(row.gameObject);
 			Set(elements, "elementTexts", Enumerable.Range(0, Elements).Select(i => CityAdd<Text>(elements.transform, "ElementText" + i)).ToArray());
 			Replace(Get<FreeLessonDialog>(udd, "fld"), "iconPrefab", Prefab<LessonIcon>(i => Held(i, "errorText")));
+			// The dialogs that the unit's page and the item box hold stay closed until they open them.
+			foreach (Component owner in new Component[] { udd, itemDialog })
+			{
+				foreach (DialogBase d in owner.GetComponentsInChildren<DialogBase>(true).Where(d => d.transform.parent == owner.transform)) d.gameObject.SetActive(false);
+			}
+			// The element table's two views (attack, defence); the item box's five tabs (ItemDialog.Tabs).
+			Keep<Button>(elements, "buttons", 2);
+			Keep<Button>(itemDialog, "tabButtons", 5);
+			// The unit's ability slot shows the button that sets an ability or the one that takes it off (or the class it needs).
+			GameObject[] abilityMenu = Get<GameObject[]>(udd, "abilityMenu");
+			abilityMenu[0].AddComponent<Button>().onClick.AddListener(udd.ClickSetAbility);
+			abilityMenu[1].AddComponent<Button>().onClick.AddListener(udd.ClickRemoveAbility);
+			// The dojo's check holds its OK (its warning only closes).
+			DojoCheckDialog dcd = Get<DojoCheckDialog>(udd, "dcd");
+			AddButton(Get<GameObject>(dcd, "check"), "OK").onClick.AddListener(dcd.OnClick);
+			// Each sort panel's toggle shows (on) or hides every unit.
+			foreach (CityMonsterSort sort in canvas.GetComponentsInChildren<CityMonsterSort>(true))
+			{
+				Toggle all = CityAdd<Toggle>(sort.transform, "RefineAll");
+				all.isOn = true;
+				all.onValueChanged.AddListener(sort.RefineAllChenge);
+			}
 
 			// An obtained item opens the scene's item detail (the obtained items' dialog is made before it).
 			Replace(cityObjects.OfType<ObtainItemDialog>().First(), "idd", idd);
@@ -76,6 +169,14 @@ namespace MonsterLife.Start
 				Set(d, "sprite", UnitBases().Select(u => u.Key).OrderBy(id => id)
 					.Select(id => global::Resources.Load<Sprite>("AssetBundle/Common/Image/Icon/MonsterIcon/monster_" + id)).ToArray());
 			});
+		}
+
+		/// <summary>Keeps the first count of the array Fill made a dozen of: the prefab holds as many as the class implies.</summary>
+		private static void Keep<T>(Component owner, string field, int count) where T : Component
+		{
+			T[] all = Get<T[]>(owner, field);
+			foreach (T extra in all.Skip(count)) Object.DestroyImmediate(extra.gameObject);
+			Set(owner, field, all.Take(count).ToArray());
 		}
 
 		/// <summary>The building timer as its prefab holds it: its gauge and time over the building take no taps.</summary>

@@ -24,8 +24,9 @@ namespace MonsterLife.Tests
 			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
 			int food = CityDataManager.User.food;
 			int exp = (int)Master("mstUser")[1]["expUnit"] - unit.exp;
+			Tap(udd, "Tab3");
 
-			udd.LevelUp(1);
+			Tap(udd, "button1");
 
 			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblUnitFromId(unit.id).level == 2, 300));
 			Assert.Equal(2, (int)Row("tblUnit", unit.id)["level"]);
@@ -36,10 +37,13 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void LevelUpIsRefusedForTooLittleFood()
 		{
-			EnterCity(t => { t["tblUser"]["level"] = 5; t["tblUser"]["food"] = 0; });
+			EnterCity(t => { t["tblUser"]["level"] = 5; t["tblUser"]["food"] = 100000; });
 			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
+			Tap(udd, "Tab3");
+			// The food is spent elsewhere meanwhile: the page still offers the level up.
+			User["tblUser"]["food"] = 0;
 
-			udd.LevelUp(3);
+			Tap(udd, "button3");
 
 			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>() != null, 300));
 			Assert.Equal(1, (int)Row("tblUnit", unit.id)["level"]);
@@ -58,8 +62,8 @@ namespace MonsterLife.Tests
 			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
 			int coin = CityDataManager.User.coin;
 
-			udd.ClickEvolution();
-			GameHost.Get<EvolutionDialog>(udd, "ed").ClickButton();
+			Tap(udd, "rarityButton");
+			Tap(GameHost.Get<EvolutionDialog>(udd, "ed"), "OK");
 
 			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblUnitFromId(unit.id).rarity == unit.rarity + 1, 300));
 			Assert.Equal(unit.rarity + 1, (int)Row("tblUnit", unit.id)["rarity"]);
@@ -70,25 +74,11 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void ClassUpNeedsTheClassLessonsDoneAndCoins()
 		{
-			EnterCity(t =>
-			{
-				JObject unit = (JObject)t["tblUnit"][0];
-				int pattern = (int)UnitBase((int)unit["unitId"])["classPatternId"];
-				JArray hst = new JArray();
-				foreach (JToken lc in Master("mstLessonClass").Where(r => (int)r["pattern"] == pattern && (int)r["step"] == (int)unit["lessonClass"]))
-				{
-					int lessonId = (int)lc["lessonId"] > 1 ? (int)lc["lessonId"] : 2;
-					int need = (int)Master("mstLesson").First(r => (int)r["id"] == lessonId)["needCount"];
-					for (int i = 0; i < need; i++)
-					{
-						hst.Add(new JObject { ["id"] = hst.Count + 1, ["unitId"] = unit["id"], ["lessonId"] = lessonId, ["lessonStep"] = unit["lessonClass"], ["freeFlag"] = (int)lc["lessonId"] > 1 ? 0 : 1, ["idx"] = 0, ["finish"] = 1 });
-					}
-				}
-				t["hstLesson"] = hst;
-			});
+			EnterCity(LessonsDone);
 			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
+			Tap(udd, "Tab0");
 
-			udd.ClickClassUp();
+			Tap(udd, "classUpButton");
 
 			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblUnitFromId(unit.id).lessonClass == unit.lessonClass + 1, 300));
 			Assert.Equal(unit.lessonClass + 1, (int)Row("tblUnit", unit.id)["lessonClass"]);
@@ -97,10 +87,13 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void ClassUpIsRefusedWhileALessonIsNotDone()
 		{
-			EnterCity(t => t["hstLesson"] = new JArray());
+			EnterCity(LessonsDone);
 			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
+			Tap(udd, "Tab0");
+			// The server knows of no lesson done (the page still offers the class up).
+			User["hstLesson"] = new JArray();
 
-			udd.ClickClassUp();
+			Tap(udd, "classUpButton");
 
 			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>() != null, 300));
 			Assert.Equal(unit.lessonClass, (int)Row("tblUnit", unit.id)["lessonClass"]);
@@ -112,8 +105,9 @@ namespace MonsterLife.Tests
 			EnterCity(t => t["tblUnit"][0]["level"] = 3);
 			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
 			int coin = CityDataManager.User.coin;
+			Tap(udd, "Tab2");
 
-			udd.ClickSkillButton();
+			Tap(udd, "skillButton");
 
 			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblUnitFromId(unit.id).skillLevel == unit.skillLevel + 1, 300));
 			Assert.Equal(unit.skillLevel + 1, (int)Row("tblUnit", unit.id)["skillLevel"]);
@@ -133,11 +127,12 @@ namespace MonsterLife.Tests
 			});
 			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
 			int holder = (int)User["tblUnit"][1]["id"];
+			Tap(udd, "Tab4");
 
 			GameHost.Get<List<CityItemIcon>>(udd, "ciiList")[0].OnPointerClick(null);
 			EquipUnitDialog eud = GameHost.Get<EquipUnitDialog>(udd, "eud");
 			GameHost.Get<List<CityMonsterIcon>>(eud, "cmiList")[0].OnPointerClick(null);
-			GameHost.Get<DetailArmsDialog>(udd, "dad").ClickButton();
+			Tap(GameHost.Get<DetailArmsDialog>(udd, "dad"), "OK");
 
 			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblUnitFromId(unit.id).armsId == (int)arms["id"], 300));
 			Assert.Equal((int)arms["id"], (int)Row("tblUnit", unit.id)["armsId"]);
@@ -157,15 +152,18 @@ namespace MonsterLife.Tests
 				t["tblUser"]["level"] = 5;
 				t["tblUnit"][0]["level"] = 5;
 				t["tblUnit"][0]["lessonClass"] = Define.RELEASE_ABILITY_SLOT_LEVEL[0];
+				t["tblUnit"][0]["abilityId1"] = 0;
 			});
 			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
 			int coin = CityDataManager.User.coin;
-			udd.SetUnitInDojo(unit);
+			// The skill tab's first ability slot.
+			Tap(udd, "Tab2");
+			Tap(udd, "Ability1");
 
-			udd.ClickSetAbility();
+			Tap(AbilityMenu(udd, 0));
 			DojoDialog dd = GameHost.Get<DojoDialog>(udd, "dd");
-			GameHost.Get<DojoIcon[]>(dd, "dis").First(i => GameHost.Get<MstAbilityDto>(i, "ability").id == abilityId).Click();
-			GameHost.Get<DojoCheckDialog>(udd, "dcd").OnClick();
+			Tap(GameHost.Get<DojoIcon[]>(dd, "dis").First(i => GameHost.Get<MstAbilityDto>(i, "ability").id == abilityId), "button");
+			Tap(Button(GameHost.Get<DojoCheckDialog>(udd, "dcd"), "check/OK"));
 
 			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblUnitFromId(unit.id).buildingId == 100, 300));
 			JObject dojo = Row("tblBuilding", 100);
@@ -187,11 +185,11 @@ namespace MonsterLife.Tests
 			});
 			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
 			int held = unit.abilityId1;
-			udd.SetUnitInDojo(unit);
-			GameHost.Set(udd, "slotIdx", 0);
+			Tap(udd, "Tab2");
+			Tap(udd, "Ability1");
 
-			udd.ClickRemoveAbility();
-			Call("StartBuildingMenu", GameHost.Get<DojoCheckDialog>(udd, "dcd").OnClick);
+			Tap(AbilityMenu(udd, 1));
+			Call("StartBuildingMenu", () => Tap(Button(GameHost.Get<DojoCheckDialog>(udd, "dcd"), "check/OK")));
 			Assert.Equal(2, (int)Row("tblBuilding", 100)["buildingMenuValue2"]);
 			Server.Now = () => DateTime.Now.AddDays(1);
 			BuildingBase dojo = UnityEngine.Object.FindObjectsOfType<BuildingBase>().First(b => b.Tbl.id == 100);
@@ -212,7 +210,7 @@ namespace MonsterLife.Tests
 			UnitElementInfoDialog table = GameHost.Get<UnitElementInfoDialog>(udd, "unitElementInfoDialog");
 			int element = (int)UnitBase(unit.unitId)["element"];
 
-			udd.UnitElementInfoDialogOpen();
+			Tap(udd, "ElementInfo");
 
 			Assert.True(table.gameObject.activeSelf);
 			Assert.Equal(Enumerable.Range(1, 9).Select(e => (int)Math.Round(CityDataManager.CheckElementRate(e, element) * 100) + "%"),
@@ -226,10 +224,13 @@ namespace MonsterLife.Tests
 			EnterCity(t => ((JArray)t["tblBuilding"]).Add(new JObject { ["id"] = 100, ["buildingId"] = Master("mstBuilding").First(b => (int)b["type"] == 4)["id"], ["buildingState"] = 1, ["positionX"] = 520.0, ["positionY"] = 0.0 }));
 			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
 			FreeLessonDialog fld = GameHost.Get<FreeLessonDialog>(udd, "fld");
-
-			udd.ClickCategory(1);
-
+			Tap(udd, "Tab0");
 			List<LessonIcon> lessons = GameHost.Get<List<LessonIcon>>(udd, "lIconList");
+
+			// The free lesson's icon asks for a category: the first (STR).
+			Tap(lessons.First(i => i.gameObject.activeSelf && i.mld.id == 1), "button");
+			Tap(GameHost.Get<LessonCategoryDialog>(udd, "lcad"), "Category0");
+
 			Assert.Equal(Master("mstLessonClass").Count(c => (int)c["pattern"] == (int)UnitBase(unit.unitId)["classPatternId"] && (int)c["step"] == unit.lessonClass), lessons.Count(i => i.gameObject.activeSelf));
 			Assert.True(fld.gameObject.activeSelf);
 			Assert.Equal(CityDataManager.LoadMstLessonFromNeedLevelAndCategory(unit.level, 1).Select(l => l.id),
@@ -247,10 +248,8 @@ namespace MonsterLife.Tests
 				unit["unitId"] = wolf;
 				((JArray)t["tblUnit"]).Add(unit);
 			});
-			UnitDetailDialog udd = GameHost.Get<UnitDetailDialog>(bu, "udd");
 
-			udd.SetUnit(CityDataManager.LoadTblUnitFromId(4));
-			udd.Open();
+			UnitDetailDialog udd = FromCatalog(CityDataManager.LoadTblUnitFromId(4));
 
 			Assert.Equal((string)UnitBase(wolf)["name"], GameHost.Get<Text>(udd, "unitName").text);
 			Assert.Equal((string)Master("mstSkill").First(k => (int)k["id"] == (int)UnitBase(wolf)["skillId"])["name"], GameHost.Get<Text>(udd, "skillName").text);
@@ -289,10 +288,9 @@ namespace MonsterLife.Tests
 			});
 			UnitCatalogDialog ucd = Catalog();
 			CityMonsterSort sort = GameHost.Get<CityMonsterSort>(ucd, "cityMonsterSort");
-			ucd.OpenFromUI();
+			Tap(MenuButton("Unit"));
 
 			GameHost.Get<Dropdown>(sort, "dropdown").value = (int)type;
-			sort.ChengeSortType();
 
 			List<TblUnitDto> list = CityDataManager.userUnit.list;
 			Func<TblUnitDto, double> key = type == MonsterSortType.level ? u => -u.level
@@ -311,10 +309,10 @@ namespace MonsterLife.Tests
 			EnterCity();
 			UnitCatalogDialog ucd = Catalog();
 			CityMonsterSort sort = GameHost.Get<CityMonsterSort>(ucd, "cityMonsterSort");
-			ucd.OpenFromUI();
+			Tap(MenuButton("Unit"));
 			int element = (int)UnitBase(CityDataManager.userUnit.list[0].unitId)["element"];
 
-			sort.ChengeRefineElemnt(element - 1);
+			Tap(sort, "Element" + (element - 1));
 
 			foreach (CityMonsterIcon icon in GameHost.Get<CityMonsterIcon[]>(ucd, "cmis").Take(CityDataManager.userUnit.list.Count))
 			{
@@ -329,11 +327,11 @@ namespace MonsterLife.Tests
 			PersonalUnitIconSelectDialog select = InCity<PersonalUnitIconSelectDialog>();
 			TblUnitDto chosen = CityDataManager.userUnit.list.Last(u => u.unitId != CityDataManager.User.iconNum);
 
-			InCity<CityFrontUIUser>().transform.Find("Profile").GetComponent<Button>().onClick.Invoke();
-			InCity<PersonalDialog>().transform.Find("Icon").GetComponent<Button>().onClick.Invoke();
+			Tap(InCity<CityFrontUIUser>(), "Profile");
+			Tap(InCity<PersonalDialog>(), "Icon");
 			PersonalUnitIcon icon = GameHost.Get<List<PersonalUnitIcon>>(select, "createIcons").First(i => i.data == chosen);
-			icon.Click();
-			select.Close();
+			Tap(icon, "Button");
+			Tap(select, "Close");
 
 			Assert.True(Engine.RunUntil(() => CityDataManager.User.iconNum == chosen.unitId && !select.gameObject.activeSelf, 300));
 			Assert.Equal(chosen.unitId, (int)User["tblUser"]["iconNum"]);
@@ -344,12 +342,12 @@ namespace MonsterLife.Tests
 		{
 			EnterCity();
 			PersonalDialog pd = InCity<PersonalDialog>();
-			InCity<CityFrontUIUser>().transform.Find("Profile").GetComponent<Button>().onClick.Invoke();
+			Tap(InCity<CityFrontUIUser>(), "Profile");
 			Assert.True(pd.gameObject.activeSelf);
 
-			GameHost.Get<Toggle>(pd, "se").isOn = false;
-			GameHost.Get<Toggle>(pd, "bgm").isOn = false;
-			GameHost.Get<Toggle>(pd, "notification").isOn = false;
+			GameHost.Get<Toggle>(pd, "se").OnPointerClick(null);
+			GameHost.Get<Toggle>(pd, "bgm").OnPointerClick(null);
+			GameHost.Get<Toggle>(pd, "notification").OnPointerClick(null);
 
 			Assert.True(AssetBundleAudioControllerBase.MuteSe);
 			Assert.True(AssetBundleAudioControllerBase.MuteBgm);
@@ -366,10 +364,10 @@ namespace MonsterLife.Tests
 			EnterCity(t => item = AddItem(t, 2, 4, 2));
 			ItemDialog id = ItemBox();
 			int life = CityDataManager.User.life;
-			id.Open();
-			id.SelectItem(4);
+			Tap(MenuButton("Item"));
+			Icon(id, 4).OnPointerClick(null);
 
-			GameHost.Get<Button>(id, "useButton").onClick.Invoke();
+			Tap(id, "useButton");
 
 			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblItemFromId((int)item["id"]).volumeCurrent == 1, 300));
 			Assert.Equal(1, (int)item["volumeCurrent"]);
@@ -389,11 +387,12 @@ namespace MonsterLife.Tests
 				t["tblUser"]["coin"] = 100000;
 			});
 			ItemDialog id = ItemBox();
-			id.Open();
-			id.SelectItem((int)shardMst["id"]);
+			Tap(MenuButton("Item"));
+			// The shards' tab.
+			Tap(GameHost.Get<Button[]>(id, "tabButtons")[4]);
+			Icon(id, (int)shardMst["id"]).OnPointerClick(null);
 
-			Assert.True(GameHost.Get<Button>(id, "synthesisButton").interactable);
-			id.SynthesisStart();
+			Tap(id, "synthesisButton");
 
 			Assert.True(Engine.RunUntil(() => CityDataManager.IsPossesionTblUnitFromUnitId((int)shardMst["int2"]), 600));
 			Assert.Contains(User["tblUnit"], u => (int)u["unitId"] == (int)shardMst["int2"]);
@@ -412,13 +411,13 @@ namespace MonsterLife.Tests
 				shard = AddItem(t, 2, ShardOf(unitId), 5);
 			});
 			ItemDialog id = ItemBox();
-			id.Open();
-			id.SelectItem(ShardOf(unitId));
-			id.ClickSale();
+			Tap(MenuButton("Item"));
+			Icon(id, ShardOf(unitId)).OnPointerClick(null);
+			Tap(id, "saleButton");
 			ShardSaleDialog ssd = GameHost.Get<ShardSaleDialog>(id, "ssd");
-			ssd.ClickArrow(1);
+			Tap(ssd, "Plus");
 
-			ssd.ClickButton();
+			Tap(ssd, "OK");
 
 			int coins = 2 * (int)UnitBase(unitId)["rare"] * Define.SHARD_PRICE_PER_RARITY;
 			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblItemFromId((int)shard["id"]).volumeCurrent == 3, 300));
@@ -441,9 +440,9 @@ namespace MonsterLife.Tests
 			});
 			ItemDialog id = ItemBox();
 			UnitStressRecoverDialog usr = id.unitStressRecoverDialog;
-			id.Open();
-			id.SelectItem(9);
-			id.GoUnitStressRecoverDialog();
+			Tap(MenuButton("Item"));
+			Icon(id, 9).OnPointerClick(null);
+			Tap(id, "goStressRecoverDialogButton");
 			TblUnitDto unit = CityDataManager.userUnit.list.First(u => u.stress > 0);
 			CityMonsterIcon icon = GameHost.Get<CityMonsterIcon[]>(usr, "cmis").First(i => i.unitId == unit.unitId);
 
@@ -460,9 +459,11 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void TheItemBoxsButtonsOpenTheCitysSummonAndForge()
 		{
+			// Iron ore, enough for a weapon of the forge.
+			JToken ore = Master("mstItem").First(m => (int)m["int1"] == 8 && (int)m["drop_spot_1"] > 0);
 			EnterCity(t =>
 			{
-				AddItem(t, 2, 9, 1);
+				AddItem(t, 2, (int)ore["id"], (int)ore["int3"]);
 				((JArray)t["tblBuilding"]).Add(new JObject { ["id"] = 100, ["buildingId"] = Master("mstBuilding").First(b => (int)b["type"] == 7)["id"], ["buildingState"] = 1, ["positionX"] = 520.0, ["positionY"] = 0.0 });
 			});
 			ItemDialog id = ItemBox();
@@ -470,9 +471,9 @@ namespace MonsterLife.Tests
 			GameHost.Get<Button>(id, "goSummonButton").onClick.Invoke();
 			Assert.True(Engine.RunUntil(() => InCity<SummonDialog>().gameObject.activeSelf, 300));
 
-			id.Open();
-			id.SelectItem(9);
-			id.GoBlackSmithDialog();
+			Tap(MenuButton("Item"));
+			Icon(id, (int)ore["id"]).OnPointerClick(null);
+			Tap(id, "goBlackSmithButton");
 			Assert.True(Engine.RunUntil(() => InCity<BlacksmithDialog>().gameObject.activeSelf, 300));
 		}
 
@@ -483,19 +484,23 @@ namespace MonsterLife.Tests
 			ItemDialog id = ItemBox();
 			SearchItemDialog search = InCity<SearchItemDialog>();
 			JToken potion = MstItem(4);
-			id.Open();
-			id.SelectItem(4);
+			Tap(MenuButton("Item"));
+			Icon(id, 4).OnPointerClick(null);
 
-			id.GoSearchItemDialog();
+			Tap(id, "goSearchItemButton");
 
 			Assert.True(search.gameObject.activeSelf);
 			Assert.Equal(Enumerable.Range(1, 3).Where(i => (int)potion["drop_spot_" + i] > 0).Select(i => (string)potion["string" + i]),
 				GameHost.Get<List<SearchItemDialogNode>>(search, "_nodeList").Where(n => n.gameObject.activeSelf).Select(n => GameHost.Get<Text>(n, "_title").text));
-			search.Close();
-			id.LeftItemIconClick();
+			Tap(search, "Close");
+			Tap(id, "LeftItemIcon");
 			Assert.Equal((string)potion["name"], GameHost.Get<Text>(InCity<ItemDetailDialog>(), "leftName").text);
-			InCity<ItemDetailDialog>().SearchItemDialogOpen();
+			Tap(InCity<ItemDetailDialog>(), "Search");
 			Assert.True(search.gameObject.activeSelf);
+			// Its place (the quests) leads to the quest map.
+			Tap(GameHost.Get<List<SearchItemDialogNode>>(search, "_nodeList").First(n => n.gameObject.activeSelf), "button");
+			Assert.True(InCity<QuestAreaDialog>().gameObject.activeSelf);
+			Assert.False(search.gameObject.activeSelf);
 		}
 
 		[Fact]
@@ -504,10 +509,10 @@ namespace MonsterLife.Tests
 			EnterCity();
 			ItemDialog id = ItemBox();
 			JToken holder = User["tblUnit"].First(u => (int)u["armsId"] > 0);
-			id.Open();
-			id.SelectItem(GameHost.Get<List<ItemIcon>>(id, "_itemIconList").First(i => i.tdata.id == (int)holder["armsId"]));
+			Tap(MenuButton("Item"));
+			GameHost.Get<List<ItemIcon>>(id, "_itemIconList").First(i => i.tdata.id == (int)holder["armsId"]).OnPointerClick(null);
 
-			id.EquipUnitListDialogOpen();
+			Tap(id, "haveWeaponUnitsButton");
 
 			EquipUnitListDialog list = GameHost.Get<EquipUnitListDialog>(id, "eqlDialog");
 			CityMonsterIcon icon = GameHost.Get<List<CityMonsterIcon>>(list, "cmiList").Single();
@@ -551,18 +556,31 @@ namespace MonsterLife.Tests
 
 		// ---- the City scene's dialogs ----
 
-		private static UnitDetailDialog UnitDetail(out TblUnitDto unit)
+		/// <summary>The page of the user's first unit, opened from the catalog (the home menu's Unit, then the unit's icon).</summary>
+		private UnitDetailDialog UnitDetail(out TblUnitDto unit)
 		{
+			unit = CityDataManager.LoadTblUnitFromId((int)User["tblUnit"][0]["id"]);
+			return FromCatalog(unit);
+		}
+
+		private static UnitDetailDialog FromCatalog(TblUnitDto unit)
+		{
+			Tap(MenuButton("Unit"));
+			GameHost.Get<CityMonsterIcon[]>(Catalog(), "cmis").First(i => i.ActiveSelf() && i.unitId == unit.unitId).OnPointerClick(null);
 			UnitDetailDialog udd = GameHost.Get<UnitDetailDialog>(bu, "udd");
-			unit = CityDataManager.userUnit.list[0];
-			udd.SetUnit(unit);
-			udd.Open();
+			Assert.True(udd.gameObject.activeSelf);
 			return udd;
 		}
+
+		/// <summary>The button of the ability slot's menu: 0 sets an ability, 1 takes it off.</summary>
+		private static Button AbilityMenu(UnitDetailDialog udd, int menu) { return GameHost.Get<GameObject[]>(udd, "abilityMenu")[menu].GetComponent<Button>(); }
 
 		private static UnitCatalogDialog Catalog() { return GameHost.Get<UnitCatalogDialog>(bu, "ucd"); }
 
 		private static ItemDialog ItemBox() { return InCity<ItemDialog>(); }
+
+		/// <summary>The item box's shown icon of an item (mstItem id).</summary>
+		private static ItemIcon Icon(ItemDialog id, int mstId) { return GameHost.Get<List<ItemIcon>>(id, "_itemIconList").First(i => i.gameObject.activeSelf && i.mdata.id == mstId); }
 
 		// ---- rows ----
 
@@ -574,6 +592,24 @@ namespace MonsterLife.Tests
 		{
 			int baseId = (int)Master("mstUnit").First(u => (int)u["id"] == unitId)["unitBaseId"];
 			return Master("mstUnitBase").First(b => (int)b["id"] == baseId);
+		}
+
+		/// <summary>Every lesson of the first unit's class done (a free lesson's place taken by lesson 2).</summary>
+		private static void LessonsDone(JObject t)
+		{
+			JObject unit = (JObject)t["tblUnit"][0];
+			int pattern = (int)UnitBase((int)unit["unitId"])["classPatternId"];
+			JArray hst = new JArray();
+			foreach (JToken lc in Master("mstLessonClass").Where(r => (int)r["pattern"] == pattern && (int)r["step"] == (int)unit["lessonClass"]))
+			{
+				int lessonId = (int)lc["lessonId"] > 1 ? (int)lc["lessonId"] : 2;
+				int need = (int)Master("mstLesson").First(r => (int)r["id"] == lessonId)["needCount"];
+				for (int i = 0; i < need; i++)
+				{
+					hst.Add(new JObject { ["id"] = hst.Count + 1, ["unitId"] = unit["id"], ["lessonId"] = lessonId, ["lessonStep"] = unit["lessonClass"], ["freeFlag"] = (int)lc["lessonId"] > 1 ? 0 : 1, ["idx"] = 0, ["finish"] = 1 });
+				}
+			}
+			t["hstLesson"] = hst;
 		}
 
 		private JObject Row(string table, int id) { return (JObject)User[table].First(r => (int)r["id"] == id); }
