@@ -27,7 +27,7 @@ namespace MonsterLife.Start
 			public Func<Component, int, Delegate> Call;
 		}
 
-		/// <summary>The button (or buttons) in T's field calls what call gives.</summary>
+		/// <summary>The button (or buttons; or the object of a GameObject, image or tween) in T's field calls what call gives.</summary>
 		private static Control Tap<T>(string field, Func<T, UnityAction> call) where T : Component
 		{
 			return new Control { Holder = typeof(T), Field = field, Call = (c, i) => call((T)c) };
@@ -95,9 +95,11 @@ namespace MonsterLife.Start
 			}
 		}
 
-		/// <summary>Adds the call to the control (a button, or the button on a GameObject, or a slider, toggle or dropdown) unless it calls something already.</summary>
+		/// <summary>Adds the call to the control (a button, or the button on a GameObject or on an image's or tween's object, or a slider, toggle or dropdown) unless it calls something already.</summary>
 		private static void Listen(object control, Delegate call)
 		{
+			// A picture or tween the class holds for a button (a tab's image) stands for the button on its object.
+			if (control is Component part && !(part is Selectable)) control = part.gameObject;
 			if (control is GameObject go) control = go.GetComponent<Button>() ?? go.AddComponent<Button>();
 			object e = control is Button b ? b.onClick
 				: control is Slider s ? s.onValueChanged
