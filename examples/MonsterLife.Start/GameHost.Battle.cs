@@ -45,6 +45,8 @@ namespace MonsterLife.Start
 				Button(b.transform, "ControllButton", b.TouchControllButton);
 				Banners(b, b.OpenResult, b.OpenResult, b.OpenResult);
 				ExtraResultDialog erd = Get<ExtraResultDialog>(b, "erd");
+				// Its buttons show once the result has counted up.
+				Get<GameObject>(erd, "buttons").SetActive(false);
 				Replace(erd, "monsterPrefab", Prefab<QuestResultMonsterIcon>(null, true));
 				Set(erd, "getItemIcons", Children<Image>(erd.transform, "GetItemIcon", 3, null));
 				StatusDialog(Get<QuestStatusDialog>(erd, "qsd"), "monsterPrefab");

@@ -5,6 +5,7 @@
 // way back from a battle.
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace MonsterLife.Start
@@ -14,6 +15,46 @@ namespace MonsterLife.Start
 		/// <summary>What the buttons of the quest, extra and survival dialogs, the deck dialogs, and the quest and extra battles' results call (see GameHost.Buttons.cs).</summary>
 		private static readonly Control[] questControls =
 		{
+			// Every deck editor of the scene (the quest's, the arena's, the raid's, the test deck's): play, close (saving the
+			// deck), the survival continue, the range tabs (all, near, middle, far) and the element filter it sorts by.
+			Tap<DeckDialog>("playButton", t => t.ClickPlay),
+			Tap<DeckDialog>("closeButton", t => t.Close),
+			Tap<DeckDialog>("_survivalRiviveButton", t => InScene<SurvivalContinueDialog>().SetInfo),
+			Tap<DeckDialog>("buttonImages", (t, i) => () => t.ClickSortButton(i)),
+			Made<DeckDialog>("ElementButton", t => Get<DeckElementDialog>(t, "ded").Open),
+			// The filter's buttons: all (0), then each element (1-9).
+			Made<DeckElementDialog>("ElementButton", 10, (t, i) => i == 0 ? (UnityAction)(() => t.SetAll()) : () => t.ClickButton(i)),
+			Tap<DeckElementDialog>("closeButton", t => t.Close),
+
+			// Quest: the stage map's achievements (of its area), difficulty and area arrows; the ready dialog's formation and
+			// skip; the reset's and the skip result's OK.
+			Tap<QuestStageDialog>("achieveButton", t => InScene<AchieveDialog>().Open),
+			Made<QuestStageDialog>("NormalButton", t => () => t.ClickDifficultButton(true)),
+			Made<QuestStageDialog>("HardButton", t => () => t.ClickDifficultButton(false)),
+			Tap<QuestStageDialog>("arrowButtons", (t, i) => () => t.ClickArrowButton(i == 0 ? -1 : 1)),
+			Made<QuestReadyDialog>("FormationButton", t => t.ClickFormationButton),
+			Tap<QuestReadyDialog>("skipButton", t => t.ClickSkip),
+			Made<QuestResetDialog>("reset/OKButton", t => t.ClickOKButton),
+			Tap<SkipResultDialog>("button", t => t.Close),
+
+			// Extra and survival: the ready dialogs' formation, the survival map's shop, the continue's OK.
+			Tap<ExtraReadyDialog>("formationButton", t => t.ClickFormationButton),
+			Made<SurvivalMapDialog>("ShopButton", t => t.OpenShop),
+			Made<SurvivalReadyDialog>("FormationButton", t => t.ClickFormationButton),
+			Made<SurvivalContinueDialog>("reset/OKButton", t => t.ClickOKButton),
+
+			// The test screens: the deck test's arrows and its deck's button; the stage select's page arrows, retry and each stage's button.
+			Made<TestDeck>("DeckButton", t => t.ClickButton),
+			Made<TestDeck>("Arrow", 2, (t, i) => () => t.ClickArrow(i == 0 ? -1 : 1)),
+			Made<TestStageSelectDialog>("Arrow", 2, (t, i) => () => t.ClickArrow(i == 0 ? -1 : 1)),
+			Tap<TestStageSelectDialog>("retry", t => t.Retry),
+			Made<TestStageSelectIcon>("Button", t => t.OnCklick),
+
+			// The quest and extra battles' results: back to the stage (or map) and the units' status, shown with their buttons.
+			Made<QuestResultDialog>("buttons/StageButton", t => t.ClickStage),
+			Made<QuestResultDialog>("buttons/StatusButton", t => t.ClickStatus),
+			Made<ExtraResultDialog>("buttons/StageButton", t => t.ClickStage),
+			Made<ExtraResultDialog>("buttons/StatusButton", t => t.ClickStatus),
 		};
 
 		/// <summary>Makes the quest, extra and survival dialogs under the canvas and gives them to the city's data manager.</summary>
@@ -80,8 +121,7 @@ namespace MonsterLife.Start
 				Set(d, "cmis", new CityMonsterIcon[4]);
 				Fill(d);
 			});
-			SurvivalContinueDialog scd = CityDialog<SurvivalContinueDialog>(canvas);
-			Get<Button>(dd, "_survivalRiviveButton").onClick.AddListener(scd.SetInfo);
+			CityDialog<SurvivalContinueDialog>(canvas);
 			SurvivalMapDialog smd = CityDialog<SurvivalMapDialog>(canvas, d =>
 			{
 				// Ten stages a day.
@@ -128,8 +168,6 @@ namespace MonsterLife.Start
 			DeckLayout(d, Prefab<CityMonsterIcon>(null, true));
 			UnityEngine.Object.DestroyImmediate(Get<CityMonsterSort>(d, "cityMonsterSort").gameObject);
 			Set(d, "cityMonsterSort", null);
-			// The info text shows and hides its frame.
-			Held(d, "infoText");
 			Fill(d);
 		}
 

@@ -49,7 +49,7 @@ namespace MonsterLife.Tests
 			SceneManager.LoadScene(Scene.Quest.ToString());
 			BattleManagerQuest bm = null;
 			Assert.True(Engine.RunUntil(() => (bm = Object.FindObjectOfType<BattleManagerQuest>()) != null && bm.PlayerMonster != null, 10));
-			if (!bm.isAuto) bm.TouchAutoButton();
+			if (!bm.isAuto) Tap(bm, "AutoButton");
 			return bm;
 		}
 
@@ -109,7 +109,7 @@ namespace MonsterLife.Tests
 			TutorialParts part = GameHost.Get<TutorialParts[]>(GameHost.Get<TutorialManagerQuest>(bm, "tmq"), "tps")[0];
 			// The battle waits under the tutorial's boss info until it is tapped away.
 			Assert.Equal(0f, Time.timeScale);
-			GameObject.Find(GameHost.Get<GameObject>(bm, "tutorialUIPrefab").name + "(Clone)").GetComponent<Button>().onClick.Invoke();
+			Tap(GameObject.Find(GameHost.Get<GameObject>(bm, "tutorialUIPrefab").name + "(Clone)").GetComponent<Button>());
 			Assert.Equal(1f, Time.timeScale);
 
 			GameHost.Set(bm.PlayerMonster[0], "skillCur", 99.9f);
@@ -117,8 +117,8 @@ namespace MonsterLife.Tests
 			Assert.Equal(1, TutorialManagerBase.tutorialIdx);
 			Assert.Equal(0f, Time.timeScale);
 			// A tap shows the whole text, the next ends the part and the battle goes on.
-			part.GetComponent<Button>().onClick.Invoke();
-			part.GetComponent<Button>().onClick.Invoke();
+			Tap(part.GetComponent<Button>());
+			Tap(part.GetComponent<Button>());
 			Assert.Equal(2, TutorialManagerBase.tutorialIdx);
 			Assert.False(part.gameObject.activeSelf);
 			Assert.Equal(1f, Time.timeScale);

@@ -339,18 +339,18 @@ namespace MonsterLife.Tests
 			test.gameObject.SetActive(true);
 			DeckDialog deck = GameHost.Get<DeckDialog>(test, "dd");
 			Engine.Frame();
-			test.ClickArrow(1);
-			test.ClickButton();
+			Tap(test, "Arrow1");
+			Tap(test, "DeckButton");
 			Assert.True(deck.gameObject.activeSelf);
 			Assert.Equal(2, GameHost.Get<int>(deck, "deckId"));
 
 			Cmis(deck, "deckCmis")[0].OnPointerClick(null);
-			deck.Close();
+			Tap(deck, "closeButton");
 			Until(() => CityDataManager.LoadTblDeckFromDeckId(2).unitId1 == 2);
 			Assert.Equal(new[] { 2, 3, 0, 0 }, DeckRow(2));
 
-			test.ClickButton();
-			deck.Close();
+			Tap(test, "DeckButton");
+			Tap(deck, "closeButton");
 			Engine.Run(0.5f);
 			Assert.Equal(1, Server.Calls.Count(c => c.EndsWith("/UpdateTblDeck")));
 			Assert.False(deck.gameObject.activeSelf);
@@ -364,9 +364,9 @@ namespace MonsterLife.Tests
 			TestStageSelectDialog select = InCity<TestStageSelectDialog>();
 			select.Open();
 			TestStageSelectIcon[] icons = GameHost.Get<TestStageSelectIcon[]>(select, "iconPrefab");
-			select.ClickArrow(1);
+			Tap(select, "Arrow1");
 
-			icons[0].OnCklick();
+			Tap(icons[0], "Button");
 
 			Assert.Equal(CityDataManager.mstQuest.list[10].id, QuestManager.questDto.id);
 			Until(() => SceneManager.GetSceneByName("Quest").isLoaded);

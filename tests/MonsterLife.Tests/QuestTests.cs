@@ -19,7 +19,7 @@ namespace MonsterLife.Tests
 			QuestAreaDialog qad = InCity<QuestAreaDialog>();
 			QuestStageDialog qsd = GameHost.Get<QuestStageDialog>(qad, "qsd");
 			QuestReadyDialog qrd = GameHost.Get<QuestReadyDialog>(qsd, "qrd");
-			MenuButton("Quest").onClick.Invoke();
+			Tap(MenuButton("Quest"));
 
 			Tap(GameHost.Get<QuestDialogButton[]>(qad, "abs")[0], "button");
 			Assert.True(Engine.RunUntil(() => qsd.gameObject.activeSelf, 300));
@@ -29,8 +29,8 @@ namespace MonsterLife.Tests
 			Assert.Equal("Green Forest 1", GameHost.Get<UnityEngine.UI.Text>(qrd, "nameText").text);
 			int life = (int)User["tblUser"]["life"], coin = (int)User["tblUser"]["coin"], food = (int)User["tblUser"]["food"];
 
-			qrd.ClickFormationButton();
-			GameHost.Get<DeckDialog>(qrd, "dd").ClickPlay();
+			Tap(qrd, "FormationButton");
+			Tap(GameHost.Get<DeckDialog>(qrd, "dd"), "playButton");
 
 			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BattleManagerQuest>() != null, 600));
 			Assert.Equal(life - 3, (int)User["tblUser"]["life"]);
@@ -53,7 +53,7 @@ namespace MonsterLife.Tests
 			Assert.Equal("+" + Reward(1, 1), GameHost.Get<UnityEngine.UI.Text>(result, "getCoin").text);
 
 			// Back to the city's stage map.
-			result.ClickStage();
+			Tap(result, "buttons/StageButton");
 			Assert.True(Engine.RunUntil(() => GameObject.Find("CityCanvas") != null && InCity<QuestStageDialog>().gameObject.activeInHierarchy, 600));
 		}
 
@@ -72,7 +72,7 @@ namespace MonsterLife.Tests
 			Assert.True(Engine.RunUntil(() => GameHost.Get<GameObject>(result, "buttons").activeSelf, 300));
 			Assert.True(lud.gameObject.activeSelf);
 			Assert.Equal("Lv.2", GameHost.Get<UnityEngine.UI.Text[]>(lud, "afterValues")[0].text);
-			lud.Close();
+			Tap(lud, "Close");
 			Assert.True(Engine.RunUntil(() => !lud.gameObject.activeSelf, 300));
 			Assert.True(result.gameObject.activeInHierarchy);
 		}
@@ -99,13 +99,13 @@ namespace MonsterLife.Tests
 			EnterCity(t => t["tblUser"]["life"] = 2);
 			QuestReadyDialog qrd = Ready(1, true);
 
-			qrd.ClickFormationButton();
+			Tap(qrd, "FormationButton");
 			Assert.True(GameHost.Get<LifeBuyDialog>(qrd, "lbd").gameObject.activeSelf);
 
 			// The client counts life the server no longer has (spent elsewhere): the server refuses the start.
 			CityDataManager.User.life = 20;
-			qrd.ClickFormationButton();
-			Call("QuestStart", GameHost.Get<DeckDialog>(qrd, "dd").ClickPlay);
+			Tap(qrd, "FormationButton");
+			Call("QuestStart", () => Tap(GameHost.Get<DeckDialog>(qrd, "dd"), "playButton"));
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>());
 			Assert.Equal(2, (int)User["tblUser"]["life"]);
 			Assert.Null(User["questPlay"]);
@@ -125,7 +125,7 @@ namespace MonsterLife.Tests
 			Assert.True(qhd.gameObject.activeSelf);
 			Assert.Null(User["questPlay"]);
 			Assert.Equal(life, (int)User["tblUser"]["life"]);
-			qhd.Close();
+			Tap(qhd, "Close");
 			Assert.True(Engine.RunUntil(() => GameObject.Find("CityCanvas") != null && InCity<QuestReadyDialog>().gameObject.activeInHierarchy, 600));
 			Assert.Equal("Green Forest 3", GameHost.Get<UnityEngine.UI.Text>(InCity<QuestReadyDialog>(), "nameText").text);
 		}
@@ -138,7 +138,7 @@ namespace MonsterLife.Tests
 			Assert.True(GameHost.Get<GameObject>(qrd, "skipButton").activeSelf);
 			int life = (int)User["tblUser"]["life"], coin = (int)User["tblUser"]["coin"];
 
-			qrd.ClickSkip();
+			Tap(qrd, "skipButton");
 
 			SkipResultDialog srd = GameHost.Get<SkipResultDialog>(qrd, "srd");
 			Assert.True(Engine.RunUntil(() => srd.gameObject.activeSelf, 600));
@@ -147,7 +147,12 @@ namespace MonsterLife.Tests
 			Assert.Equal(life - 3, (int)User["tblUser"]["life"]);
 			Assert.Equal(coin + Reward(1, 1), (int)User["tblUser"]["coin"]);
 			Assert.Equal(1, CityDataManager.LoadTblQuestFromQuestId(3).dailyCount);
+			// Its button shows once the rewards have come in, and closes it.
+			Assert.True(Engine.RunUntil(() => GameHost.Get<uTools.uTweenScale>(srd, "button").gameObject.activeSelf, 600));
+			Tap(srd, "button");
+			Assert.True(Engine.RunUntil(() => !srd.gameObject.activeSelf, 300));
 
+			// Below three stars the button is hidden, and a skip sent anyway is refused.
 			qrd = Ready(6, true);
 			Assert.False(GameHost.Get<GameObject>(qrd, "skipButton").activeSelf);
 			Call("QuestSkip", qrd.ClickSkip);
@@ -163,10 +168,10 @@ namespace MonsterLife.Tests
 			QuestReadyDialog qrd = Ready(1, false);
 			int jewel = (int)User["tblUser"]["jewel"];
 
-			qrd.ClickFormationButton();
+			Tap(qrd, "FormationButton");
 			QuestResetDialog reset = GameHost.Get<QuestResetDialog>(qrd, "qrd");
 			Assert.True(reset.gameObject.activeSelf);
-			Call("ResetQuest", reset.ClickOKButton);
+			Call("ResetQuest", () => Tap(reset, "reset/OKButton"));
 
 			Assert.Equal(0, CityDataManager.LoadTblQuestFromQuestId(16).dailyCount);
 			Assert.Equal(jewel - Define.JEWEL_PER_RESET_QUEST[0], (int)User["tblUser"]["jewel"]);
@@ -182,13 +187,13 @@ namespace MonsterLife.Tests
 			EnterCity(Strong);
 			ExtraDialog ed = InCity<ExtraDialog>();
 			ExtraReadyDialog erd = GameHost.Get<ExtraReadyDialog>(ed, "erd");
-			MenuButton("Extra").onClick.Invoke();
+			Tap(MenuButton("Extra"));
 			Tap(Extra(ed, "Coin Challenge"), "button");
 			Assert.True(Engine.RunUntil(() => erd.gameObject.activeSelf, 300));
 			int life = (int)User["tblUser"]["life"], coin = (int)User["tblUser"]["coin"];
 
-			erd.ClickFormationButton();
-			GameHost.Get<DeckDialog>(erd, "dd").ClickPlay();
+			Tap(erd, "formationButton");
+			Tap(GameHost.Get<DeckDialog>(erd, "dd"), "playButton");
 
 			Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<BattleManagerExtra>() != null, 600));
 			Assert.Contains("Belravel/QuestStart", Server.Calls);
@@ -201,6 +206,11 @@ namespace MonsterLife.Tests
 			// The result dialog counts up to the coins given.
 			Assert.True(Engine.RunUntil(() => GameHost.Get<UnityEngine.UI.Text>(result, "getVolume").text == "x" + volume, 300));
 			Assert.Equal(1, (int)User["tblQuest"][0]["dailyCount"]);
+
+			// Back to the city's ready dialog of the challenge.
+			Assert.True(Engine.RunUntil(() => GameHost.Get<GameObject>(result, "buttons").activeSelf, 300));
+			Tap(result, "buttons/StageButton");
+			Assert.True(Engine.RunUntil(() => GameObject.Find("CityCanvas") != null && InCity<ExtraReadyDialog>().gameObject.activeInHierarchy, 600));
 		}
 
 		[Fact]
@@ -212,7 +222,7 @@ namespace MonsterLife.Tests
 			ed.Open();
 			ExtraIcon hor = GameHost.Get<GameObject>(ed, "iconContent").GetComponentsInChildren<ExtraIcon>(true).Single(i => GameHost.Get<MstAreaDto>(i, "mad").type == 4);
 
-			Call("LoadTblHor", hor.OnClick);
+			Call("LoadTblHor", () => Tap(hor, "button"));
 
 			Assert.True(top.gameObject.activeSelf);
 			Assert.False(ed.gameObject.activeSelf);
@@ -251,8 +261,8 @@ namespace MonsterLife.Tests
 			Assert.True(Engine.RunUntil(() => srd.gameObject.activeSelf, 300));
 			Assert.Equal("Rival", GameHost.Get<UnityEngine.UI.Text>(srd, "vsName").text);
 
-			srd.ClickFormationButton();
-			Call("UpdateTblDeck", GameHost.Get<DeckDialog>(srd, "dd").ClickPlay);
+			Tap(srd, "FormationButton");
+			Call("UpdateTblDeck", () => Tap(GameHost.Get<DeckDialog>(srd, "dd"), "playButton"));
 
 			BattleManagerQuest bm = null;
 			Assert.True(Engine.RunUntil(() => (bm = UnityEngine.Object.FindObjectOfType<BattleManagerQuest>()) != null, 600));
@@ -269,7 +279,7 @@ namespace MonsterLife.Tests
 			Assert.Equal(1, (int)User["tblQuest"][0]["dailyCount"]);
 			QuestResultDialog result = GameHost.Get<QuestResultDialog>(bm, "qrd");
 			Assert.True(Engine.RunUntil(() => GameHost.Get<GameObject>(result, "buttons").activeSelf, 300));
-			result.ClickStage();
+			Tap(result, "buttons/StageButton");
 			Assert.True(Engine.RunUntil(() => GameObject.Find("CityCanvas") != null && InCity<SurvivalMapDialog>().gameObject.activeInHierarchy, 600));
 		}
 
@@ -293,14 +303,14 @@ namespace MonsterLife.Tests
 			Assert.True(Engine.RunUntil(() => smd.gameObject.activeSelf, 300));
 			Tap(GameHost.Get<QuestDialogButton[]>(smd, "qdb")[0], "button");
 			Assert.True(Engine.RunUntil(() => srd.gameObject.activeSelf, 300));
-			srd.ClickFormationButton();
+			Tap(srd, "FormationButton");
 			DeckDialog dd = GameHost.Get<DeckDialog>(srd, "dd");
 			SurvivalContinueDialog scd = InCity<SurvivalContinueDialog>();
-			GameHost.Get<UnityEngine.UI.Button>(dd, "_survivalRiviveButton").OnPointerClick(null);
+			Tap(dd, "_survivalRiviveButton");
 			Assert.True(scd.gameObject.activeSelf);
 			int jewel = (int)User["tblUser"]["jewel"];
 
-			scd.ClickOKButton();
+			Tap(scd, "reset/OKButton");
 
 			int unitId = (int)User["tblUnit"][0]["id"];
 			Assert.True(Engine.RunUntil(() => CityDataManager.LoadTblUnitFromId(unitId).currentHp == 100, 300));
@@ -346,8 +356,8 @@ namespace MonsterLife.Tests
 		/// <summary>Starts the ready dialog's quest on the quest deck and waits for its battle.</summary>
 		private static BattleManagerQuest StartQuest(QuestReadyDialog qrd)
 		{
-			qrd.ClickFormationButton();
-			GameHost.Get<DeckDialog>(qrd, "dd").ClickPlay();
+			Tap(qrd, "FormationButton");
+			Tap(GameHost.Get<DeckDialog>(qrd, "dd"), "playButton");
 			BattleManagerQuest bm = null;
 			Assert.True(Engine.RunUntil(() => (bm = UnityEngine.Object.FindObjectOfType<BattleManagerQuest>()) != null, 600));
 			return bm;
