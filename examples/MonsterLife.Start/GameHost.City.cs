@@ -549,6 +549,8 @@ namespace MonsterLife.Start
 
 			// The unit and item dialogs' own parts, the profile and the test catalog.
 			UnitsLayout(canvas);
+			// A dialog that another dialog holds (the unit page's, the item box's, the shop's confirmation...) stays closed until opened.
+			foreach (DialogBase held in canvas.GetComponentsInChildren<DialogBase>(true).Where(d => d.transform.parent.GetComponentInParent<DialogBase>() != null)) held.gameObject.SetActive(false);
 			Wired(canvas);
 			Wired(city.transform);
 		}
@@ -586,6 +588,9 @@ namespace MonsterLife.Start
 				{
 					TutorialParts parts = CityAdd<TutorialParts>(go.transform, "TutorialParts");
 					Wire(parts, 1);
+					// A tap shows the whole text, the next goes on.
+					parts.gameObject.AddComponent<Image>();
+					parts.gameObject.AddComponent<Button>().onClick.AddListener(parts.OnClick);
 					Array fase = Array.CreateInstance(faseType, 1);
 					object phase = Activator.CreateInstance(faseType);
 					faseType.GetField("texts").SetValue(phase, text[0]);

@@ -126,11 +126,6 @@ namespace MonsterLife.Start
 			foreach (Text row in Get<Text[]>(elements, "elementTexts")) Object.DestroyImmediate(row.gameObject);
 			Set(elements, "elementTexts", Enumerable.Range(0, Elements).Select(i => CityAdd<Text>(elements.transform, "ElementText" + i)).ToArray());
 			Replace(Get<FreeLessonDialog>(udd, "fld"), "iconPrefab", Prefab<LessonIcon>(i => Held(i, "errorText")));
-			// The dialogs that the unit's page and the item box hold stay closed until they open them.
-			foreach (Component owner in new Component[] { udd, itemDialog })
-			{
-				foreach (DialogBase d in owner.GetComponentsInChildren<DialogBase>(true).Where(d => d.transform.parent == owner.transform)) d.gameObject.SetActive(false);
-			}
 			// The element table's two views (attack, defence); the item box's five tabs (ItemDialog.Tabs).
 			Keep<Button>(elements, "buttons", 2);
 			Keep<Button>(itemDialog, "tabButtons", 5);

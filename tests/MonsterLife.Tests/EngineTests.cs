@@ -34,10 +34,10 @@ namespace MonsterLife.Tests
 			EnterCity(u => u["tblUser"]["tutorialProgress"] = 7);
 			Assert.Equal(27, TutorialManagerBase.tutorialIdx);
 			Building(BuildingType.Summon).TouchBuilding();
-			bu.TouchAction();
+			Tap(bu, "Action");
 			SummonDialog std = GameHost.Get<SummonDialog>(bu, "std");
 			Assert.True(Engine.RunUntil(() => std.gameObject.activeSelf, 300));
-			Call("DoTutorialSummon", () => std.StartSummon(3));
+			Call("DoTutorialSummon", () => Tap(std, "gold1Button"));
 			Assert.Equal(8, (int)User["tblUser"]["tutorialProgress"]);
 			GameObject[] stages = GameHost.Get<GameObject[]>(GameHost.Get<SummonAnimation>(std, "sa"), "animationObjects");
 

@@ -116,7 +116,7 @@ namespace MonsterLife.Tests
 		{
 			Engine.Start();
 			Assert.True(Engine.RunUntil(() => TitleManager.Inatance != null && UnityEngine.Object.FindObjectOfType<TitleManager>() == TitleManager.Inatance, 300));
-			TitleManager.Inatance.ClickButton();
+			Tap(GameHost.Get<GameObject>(TitleManager.Inatance, "_startView").GetComponent<UnityEngine.UI.Button>());
 			Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("City").isLoaded && UnityEngine.Object.FindObjectOfType<CityDataManager>() != null, 3000), string.Join(" ", Server.Calls));
 			// The calls the city makes on entering (login rewards, badges) are answered.
 			Assert.True(Engine.RunUntil(() => ServiceQueue.Count == 0, 300));

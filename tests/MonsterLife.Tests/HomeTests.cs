@@ -16,8 +16,6 @@ namespace MonsterLife.Tests
 	{
 		private static BuildingUI bu => Object.FindObjectOfType<BuildingUI>();
 
-		/// <summary>The home menu's button of that name.</summary>
-
 		private JObject TblUser { get { return (JObject)User["tblUser"]; } }
 
 		private IEnumerable<JObject> Table(string name) { return ((JArray)User[name]).Cast<JObject>(); }
@@ -36,13 +34,14 @@ namespace MonsterLife.Tests
 			for (int i = 0; i < 3; i++) ((JArray)u["tblItem"]).Add(ItemRow(20 + i, 6 + i, 2));
 		}
 
-		/// <summary>The city's unit detail showing unit 1 (what SetUnit leaves in it).</summary>
+		/// <summary>The city's unit detail of unit 1 at its lessons, opened from the unit catalog (the menu's Unit, then the unit's icon).</summary>
 		private static UnitDetailDialog UnitDetail()
 		{
+			int unitId = CityDataManager.LoadTblUnitFromId(1).unitId;
+			Tap(MenuButton("Unit"));
+			GameHost.Get<CityMonsterIcon[]>(GameHost.Get<UnitCatalogDialog>(bu, "ucd"), "cmis").First(i => i.ActiveSelf() && i.unitId == unitId).OnPointerClick(null);
 			UnitDetailDialog udd = GameHost.Get<UnitDetailDialog>(bu, "udd");
-			TblUnitDto tud = CityDataManager.LoadTblUnitFromId(1);
-			GameHost.Set(udd, "tud", tud);
-			GameHost.Set(udd, "mubd", CityDataManager.LoadMstUnitBaseFromId(CityDataManager.LoadMstUnitFromId(tud.unitId).unitBaseId));
+			Tap(udd, "Tab0");
 			return udd;
 		}
 
@@ -52,12 +51,11 @@ namespace MonsterLife.Tests
 			EnterCity(TrainingCenter);
 			UnitDetailDialog udd = UnitDetail();
 			LessonCheckDialog lcd = GameHost.Get<LessonCheckDialog>(udd, "lcd");
-			MstLessonDto running = CityDataManager.LoadMstLessonFromId(3);
 			MstBuildingMenuDto menu = CityDataManager.GetLessonMenuFromStep(1);
 			int coin = (int)TblUser["coin"];
 
-			udd.ClickLessonIcon(running, false, null, 0);
-			Call("StartLesson", lcd.ClickYes);
+			Tap(GameHost.Get<List<LessonIcon>>(udd, "lIconList").First(i => i.gameObject.activeSelf && i.mld.id == 3), "button");
+			Call("StartLesson", () => Tap(lcd, "Yes"));
 
 			JObject unit = Table("tblUnit").First(u => (int)u["id"] == 1);
 			Assert.Equal(10, (int)unit["buildingId"]);
@@ -72,9 +70,10 @@ namespace MonsterLife.Tests
 			BuildingBase center = Object.FindObjectOfType<BuildingCreator>().LoadLessonBuilding()[0];
 			SkipLessonDialog slp = GameHost.Get<SkipLessonDialog>(bu, "slp");
 			DateTime end = center.buildTime;
-			slp.SetBuilding(center);
-			slp.ClickArrow(1);
-			Call("SkipLesson", slp.DoSkipLesson);
+			bu.TouchBuilding(center);
+			Tap(bu, "SkipLesson");
+			Tap(slp, "Arrow1");
+			Call("SkipLesson", () => Tap(slp, "lessonButton"));
 
 			Assert.Equal(1, (int)Item(6)["volumeCurrent"]);
 			Assert.Equal(1, CityDataManager.LoadTblItemFromMstTypeAndMstId(2, 6).volumeCurrent);
@@ -89,9 +88,9 @@ namespace MonsterLife.Tests
 			int coin = (int)TblUser["coin"];
 			int price = 2 * CityDataManager.GetLessonMenuFromStep(1).price;
 
-			udd.ClickBulkLesson();
+			Tap(udd, "bulkButton");
 			Assert.Equal(price.ToString(), GameHost.Get<Text>(lpd, "needCoin").text);
-			Call("StartLesson", lpd.ClickButton);
+			Call("StartLesson", () => Tap(GameHost.Get<GameObject>(lpd, "execute").GetComponent<Button>()));
 
 			Assert.Equal(new[] { 2, 3 }, Table("hstLesson").Select(h => (int)h["lessonId"]).OrderBy(l => l));
 			Assert.Equal(coin - price, CityDataManager.User.coin);
@@ -318,13 +317,13 @@ namespace MonsterLife.Tests
 			TutorialParts first = GameHost.Get<TutorialParts[]>(tutorial, "tps")[0];
 			Assert.True(first.gameObject.activeSelf);
 
-			first.OnClick();
-			first.OnClick();
+			Tap(first.GetComponent<Button>());
+			Tap(first.GetComponent<Button>());
 			Assert.Equal(2, TutorialManagerBase.tutorialIdx);
 			NameInputDialog nid = GameHost.Get<NameInputDialog>(tutorial, "nid");
 			Assert.True(nid.gameObject.activeSelf);
 			GameHost.Get<InputField>(nid, "field").text = "Mika";
-			Call("UpdateUserName", nid.ClickOK);
+			Call("UpdateUserName", () => Tap(nid, "button"));
 			Assert.Equal(3, TutorialManagerBase.tutorialIdx);
 			Assert.Equal("Mika", (string)TblUser["name"]);
 
@@ -344,8 +343,9 @@ namespace MonsterLife.Tests
 			MstBuildingMenuDto menu = CityDataManager.GetMenuFromId(1);
 
 			farm.TouchBuilding();
-			bu.TouchAction();
-			Call("StartMultiBuildingMenu", () => GameHost.Get<BuildingMenuDialog>(bu, "bmd").ClickIcon(menu));
+			Tap(bu, "Action");
+			BuildingMenuIcon icon = GameHost.Get<List<BuildingMenuIcon>>(GameHost.Get<BuildingMenuDialog>(bu, "bmd"), "bmis").First(i => i.gameObject.activeSelf && GameHost.Get<MstBuildingMenuDto>(i, "data").id == menu.id);
+			Call("StartMultiBuildingMenu", () => Tap(icon, "button"));
 
 			Assert.Equal(11, TutorialManagerBase.tutorialIdx);
 			Assert.Equal(2, (int)TblUser["tutorialProgress"]);
@@ -373,11 +373,11 @@ namespace MonsterLife.Tests
 			TutorialParts ruins = GameHost.Get<TutorialParts[]>(InCity<TutorialManagerCity2>(), "tps")[0];
 			Assert.True(Engine.RunUntil(() =>
 			{
-				if (ruins.gameObject.activeSelf) ruins.OnClick();
+				if (ruins.gameObject.activeSelf) Tap(ruins.GetComponent<Button>());
 				return TutorialManagerBase.tutorialIdx == 2;
 			}, 300));
 			Object.FindObjectOfType<BuildingCreator>().LoadBuildingFromType(BuildingType.Summon)[0].TouchBuilding();
-			bu.TouchAction();
+			Tap(bu, "Action");
 			SummonDialog std = GameHost.Get<SummonDialog>(bu, "std");
 			Assert.True(Engine.RunUntil(() => std.gameObject.activeSelf, 300));
 

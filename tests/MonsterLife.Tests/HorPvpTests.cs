@@ -45,7 +45,7 @@ namespace MonsterLife.Tests
 			Tap(ready, "FormationButton");
 			int life = CityDataManager.User.horLife;
 			coin = (int)User["tblUser"]["coin"];
-			GameHost.Get<HorDeckDialog>(ready, "hdd").ClickPlay();
+			Tap(GameHost.Get<HorDeckDialog>(ready, "hdd"), "playButton");
 			Until(() => Server.Calls.Contains("Cytevel/StartHorBattle"));
 			Until(() => SceneManager.GetSceneByName("Hor").isLoaded, 3000);
 			Assert.Equal(life - 1, (int)User["tblUser"]["horLife"]);
@@ -88,7 +88,7 @@ namespace MonsterLife.Tests
 			Tap(deck, "SupportButton");
 			Until(() => !GameHost.Get<bool>(deck, "isStart"));
 			Cmis(deck, "listCmis").First(i => i.unitId == 5).OnPointerClick(null);
-			deck.Close();
+			Tap(deck, "closeButton");
 
 			Until(() => Server.Calls.Count(c => c.EndsWith("/UpdateTblHorDeck")) == 2);
 			Engine.Run(0.5f);
@@ -181,7 +181,7 @@ namespace MonsterLife.Tests
 			Tap(pvp, "readyDialog/DeckButton");
 			DeckDialog deck = GameHost.Get<DeckDialog>(pvp, "_deckDialog");
 			Assert.True(deck.gameObject.activeSelf);
-			deck.ClickPlay();
+			Tap(deck, "playButton");
 			Until(() => SceneManager.GetSceneByName("Pvp").isLoaded, 3000);
 			Assert.Equal(4, (int)User["tblUser"]["pvpLife"]);
 

@@ -219,7 +219,7 @@ namespace MonsterLife.Tests
 			EnterCity(t => t["tblUser"]["level"] = 30);
 			ExtraDialog ed = InCity<ExtraDialog>();
 			HorTopDialog top = GameHost.Get<HorTopDialog>(ed, "htd");
-			ed.Open();
+			Tap(MenuButton("Extra"));
 			ExtraIcon hor = GameHost.Get<GameObject>(ed, "iconContent").GetComponentsInChildren<ExtraIcon>(true).Single(i => GameHost.Get<MstAreaDto>(i, "mad").type == 4);
 
 			Call("LoadTblHor", () => Tap(hor, "button"));
@@ -254,7 +254,7 @@ namespace MonsterLife.Tests
 			ExtraDialog ed = InCity<ExtraDialog>();
 			SurvivalMapDialog smd = GameHost.Get<SurvivalMapDialog>(ed, "smd");
 			SurvivalReadyDialog srd = GameHost.Get<SurvivalReadyDialog>(smd, "srd");
-			ed.Open();
+			Tap(MenuButton("Extra"));
 			Tap(Extra(ed, "Survival Tower"), "button");
 			Assert.True(Engine.RunUntil(() => smd.gameObject.activeSelf, 300));
 			Tap(GameHost.Get<QuestDialogButton[]>(smd, "qdb")[0], "button");

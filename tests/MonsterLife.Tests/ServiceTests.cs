@@ -52,7 +52,7 @@ namespace MonsterLife.Tests
 			Assert.Single(Server.Calls);
 
 			Server.Failing.Clear();
-			FailureButton("Retry").onClick.Invoke();
+			Tap(FailureButton("Retry"));
 
 			Assert.True(Engine.RunUntil(() => Server.Calls.Count == 3, 100));
 			Assert.NotNull(levels);
@@ -68,7 +68,7 @@ namespace MonsterLife.Tests
 			Service.Execute<UserJo>(ServiceAuthor.Evvibex, Evvibex.LoadMstUserList, null, null, null, null, null);
 			Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>() != null, 100);
 
-			FailureButton("Reboot").onClick.Invoke();
+			Tap(FailureButton("Reboot"));
 
 			Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("Title").isLoaded, 300));
 			Assert.False(SceneManager.GetSceneByName("City").isLoaded);

@@ -1,3 +1,5 @@
+using System.Linq;
+using MonsterLife.Start;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -7,6 +9,19 @@ namespace MonsterLife.Tests
 {
 	public class StartTests : GameTest
 	{
+		[Fact]
+		public void EveryButtonOfTheCityCallsSomething()
+		{
+			EnterCity(u => u["tblUser"]["level"] = 20);
+			// The game's own code wires these when their dialog opens or an item is picked (ExtraReadyDialog, ItemDialog).
+			string[] wiredByTheGame = { "helpButton", "useButton", "goSummonButton" };
+
+			Button[] silent = GameObject.Find("CityCanvas").GetComponentsInChildren<Button>(true)
+				.Where(b => !wiredByTheGame.Contains(b.name) && !(GameHost.Get<System.Collections.IList>(b.onClick, "listeners")?.Count > 0)).ToArray();
+
+			Assert.Empty(silent.Select(b => b.transform.parent.name + "/" + b.name));
+		}
+
 		[Fact]
 		public void StartingMainManagerLoadsTheTitleScene()
 		{

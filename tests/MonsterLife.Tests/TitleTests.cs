@@ -25,9 +25,9 @@ namespace MonsterLife.Tests
 		/// <summary>A new user's taps: start, then the language.</summary>
 		private static void NewUser(TitleManager title, Language language)
 		{
-			title.ClickButton();
+			Tap(GameHost.Get<GameObject>(title, "_startView").GetComponent<Button>());
 			Assert.True(GameHost.Get<GameObject>(title, "_languageView").activeSelf);
-			title.ClickLanguage((int)language);
+			Tap(GameHost.Get<GameObject>(title, "_languageView").transform.Find(language.ToString()).GetComponent<Button>());
 		}
 
 		[Fact]
@@ -57,7 +57,7 @@ namespace MonsterLife.Tests
 			GameHost.Setup();
 			Server.Calls.Clear();
 			TitleManager title = StartTitle();
-			title.ClickButton();
+			Tap(GameHost.Get<GameObject>(title, "_startView").GetComponent<Button>());
 
 			Assert.True(Engine.RunUntil(() => Server.Calls.Contains("Evvibex/LoadTblUser"), 300));
 			Assert.False(GameHost.Get<GameObject>(title, "_languageView").activeSelf);
@@ -116,7 +116,7 @@ namespace MonsterLife.Tests
 			Assert.False(SceneManager.GetSceneByName("City").isLoaded);
 
 			Server.Failing.Clear();
-			UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>().Retry();
+			Tap(UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>(), "Retry");
 
 			Assert.True(Engine.RunUntil(() => SceneManager.GetSceneByName("City").isLoaded, 1500));
 			Assert.NotEmpty(CityDataManager.mstItem.list);
