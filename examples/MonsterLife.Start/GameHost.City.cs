@@ -559,6 +559,8 @@ namespace MonsterLife.Start
 			Set(sd, "_shopScroll", Enumerable.Range(1, 7).Select(type => Create<ShopScroll>(sd.transform, s =>
 			{
 				Set(s, "_shopType", (ShopType)type);
+				// The jewel, coin and food tabs name their packs' pictures by sortId (UI/Shop/shop_{type}_{sortId}).
+				if (type <= (int)ShopType.Food) Set(s, "_defaultIconName", Enumerable.Range(1, 6).Select(sort => "shop_" + type + "_" + sort).ToArray());
 				// The level lock text sits on the cover that hides a locked item.
 				ShopIcon icon = Get<ShopIcon>(s, "_shopIcon");
 				icon.unlock.transform.SetParent(CityChild(icon.transform, "Lock").transform, false);

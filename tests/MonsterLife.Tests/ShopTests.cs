@@ -36,7 +36,20 @@ namespace MonsterLife.Tests
 		public void AShopTabListsItsLineupAndBuysAnItemWithCoins()
 		{
 			EnterCity();
-			ShopDialog sd = OpenShop(ShopDialog.ShopMenu.Item);
+			ShopDialog sd = OpenShop(ShopDialog.ShopMenu.Coin);
+			BuyResultDialog result = GameHost.Get<BuyResultDialog>(sd, "buyResultDialog");
+			// A coin pack bought with jewels: its result shows the pack's picture, and the next call is answered.
+			ShopIcon pack = Icons(sd, ShopDialog.ShopMenu.Coin)[0];
+			int jewel = Jewel - pack.Data.buyPrice, coins = CityDataManager.User.coin + pack.Data.buyCount;
+			Tap(pack.button);
+			Call("BuyItem", () => Tap(GameHost.Get<BuyConfirmationDialog>(sd, "buyConfirmationDialog"), "Buy"));
+			Assert.True(result.gameObject.activeSelf);
+			Assert.NotNull(GameHost.Get<Image>(result, "icon").sprite);
+			Assert.Equal(pack.icon.sprite, GameHost.Get<Image>(result, "icon").sprite);
+			Assert.Equal(jewel, Jewel);
+			Assert.Equal(coins, CityDataManager.User.coin);
+			Tap(result, "Close");
+			OpenShop(ShopDialog.ShopMenu.Item);
 
 			List<ShopIcon> icons = Icons(sd, ShopDialog.ShopMenu.Item);
 			ShopIcon icon = icons[0];
@@ -51,7 +64,7 @@ namespace MonsterLife.Tests
 			Assert.Equal(coin - icon.Data.buyPrice, CityDataManager.User.coin);
 			Assert.Equal(potions + icon.Data.buyCount, ItemVolume(User, icon.Data.itemId));
 			Assert.Equal(potions + icon.Data.buyCount, CityDataManager.LoadTblItemFromMstTypeAndMstId(2, icon.Data.itemId).volumeCurrent);
-			Assert.True(GameHost.Get<GameObject>(GameHost.Get<BuyResultDialog>(sd, "buyResultDialog"), "success").activeSelf);
+			Assert.True(GameHost.Get<GameObject>(result, "success").activeSelf);
 		}
 
 		[Fact]
