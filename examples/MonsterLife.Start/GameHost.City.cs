@@ -400,6 +400,8 @@ namespace MonsterLife.Start
 				buttons[i].AddComponent<Button>();
 				buttons[i].SetActive(false);
 			}
+			// The action button (for the ruins it opens the summon) carries the Summon badge: a bonus summon is due.
+			Create<UINotice>(buttons[Array.IndexOf(buttonNames, "Action")].transform, n => Set(n, "_uiNoticeType", UINoticeType.Summon), 0);
 			Set(bu, "bc", bc);
 			Set(bu, "buttons", buttons);
 			Set(bu, "buttonColors", buttonColors);

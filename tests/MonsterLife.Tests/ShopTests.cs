@@ -221,8 +221,16 @@ namespace MonsterLife.Tests
 		public void TheBonusSummonIsFreeOnceThreeDaysHavePassed()
 		{
 			EnterCity(u => u["tblUser"]["gachaDatetime"] = DateTime.Now.AddDays(-3).AddMinutes(-1));
-			UINotice badge = GameHost.Create<UINotice>(null, n => GameHost.Set(n, "_uiNoticeType", UINoticeType.Summon));
-			SummonDialog std = Summon();
+			// The ruins' menu shows the City's Summon badge on its action button, which opens the summon.
+			BuildingUI bu = Object.FindObjectOfType<BuildingUI>();
+			bu.TouchBuilding(Object.FindObjectOfType<BuildingSummon>());
+			Engine.Frame();
+			UINotice badge = Button(bu, "Action").GetComponentInChildren<UINotice>();
+			Assert.True(GameHost.Get<GameObject>(badge, "_badge").activeSelf);
+			Tap(bu, "Action");
+			SummonDialog std = GameHost.Get<SummonDialog>(bu, "std");
+			Engine.Frame();
+			Assert.True(std.gameObject.activeSelf);
 			Assert.Equal(1, badge.NoticeStatus);
 			int jewel = Jewel;
 
