@@ -545,11 +545,13 @@ namespace MonsterLife.Tests
 			TestAllUnitCatalogTialog catalog = InCity<TestAllUnitCatalogTialog>();
 			catalog.Open();
 
-			GameHost.Get<TestIcon[]>(catalog, "icons")[1].OnPointerClick(null);
+			// The last icon, the Hive Queen's: each position names its monster's prefab.
+			TestIcon[] icons = GameHost.Get<TestIcon[]>(catalog, "icons");
+			icons[icons.Length - 1].OnPointerClick(null);
 
 			TestUnitDisplay display = GameHost.Get<TestUnitDisplay>(catalog, "display");
 			Animator shown = GameHost.Get<Animator>(display, "_animator");
-			Assert.Equal("Monster2(Clone)", shown.name);
+			Assert.Equal("Monster" + icons.Length + "(Clone)", shown.name);
 			Assert.Same(GameHost.Get<ScrollRect>(display, "_monsterView").transform, shown.transform.parent);
 			Assert.False(catalog.gameObject.activeSelf);
 		}
