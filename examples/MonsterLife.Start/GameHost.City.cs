@@ -415,7 +415,8 @@ namespace MonsterLife.Start
 			Set(bu, "udd", udd);
 			// (CityDialog links each one's shop, building menu, creator and item detail to the scene's.)
 			Set(bu, "bld", CityDialog<BuildingLevelUpDialog>(canvas));
-			Set(bu, "bsd", CityDialog<BuildingSaleDialog>(canvas));
+			// The sale dialog's title reads sale or removal.
+			Set(bu, "bsd", CityDialog<BuildingSaleDialog>(canvas, d => Set(d, "title", new[] { CityAdd<Text>(d.transform, "Title") })));
 			Set(bu, "sap", CityDialog<SkipActionDialog>(canvas));
 			Set(bu, "fcd", CityDialog<FastConstructDialog>(canvas));
 			Set(bu, "sud", CityDialog<SelectUnitDialog>(canvas, d =>

@@ -131,6 +131,7 @@ namespace MonsterLife.Tests
 
 			bu.TouchBuilding(building);
 			Tap(bu, "Sale");
+			Assert.Equal("売却", GameHost.Get<UnityEngine.UI.Text[]>(MenuDialog<BuildingSaleDialog>("bsd"), "title").Single().text);
 			Call("StartSaleBuilding", () => Tap(MenuDialog<BuildingSaleDialog>("bsd"), "Sale"));
 			Assert.Equal(3, (int)Row("tblBuilding", id)["buildingState"]);
 			int coin = (int)User["tblUser"]["coin"];
@@ -168,6 +169,7 @@ namespace MonsterLife.Tests
 
 			bu.TouchBuilding(first);
 			Tap(bu, "Sale");
+			Assert.Equal("撤去", GameHost.Get<UnityEngine.UI.Text[]>(sale, "title").Single().text);
 			Assert.False(GameHost.Get<GameObject>(sale, "buttonCover").activeSelf);
 			Call("SaleBuildingObstacle", () => Tap(sale, "Sale"));
 			Assert.DoesNotContain(Table("tblBuilding"), r => (int)r["id"] == first.Tbl.id);
