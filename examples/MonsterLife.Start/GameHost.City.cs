@@ -400,6 +400,8 @@ namespace MonsterLife.Start
 				buttons[i].AddComponent<Button>();
 				buttons[i].SetActive(false);
 			}
+			// The action button (for the ruins it opens the summon) carries the Summon badge: a bonus summon is due.
+			Create<UINotice>(buttons[Array.IndexOf(buttonNames, "Action")].transform, n => Set(n, "_uiNoticeType", UINoticeType.Summon), 0);
 			Set(bu, "bc", bc);
 			Set(bu, "buttons", buttons);
 			Set(bu, "buttonColors", buttonColors);
@@ -413,7 +415,8 @@ namespace MonsterLife.Start
 			Set(bu, "udd", udd);
 			// (CityDialog links each one's shop, building menu, creator and item detail to the scene's.)
 			Set(bu, "bld", CityDialog<BuildingLevelUpDialog>(canvas));
-			Set(bu, "bsd", CityDialog<BuildingSaleDialog>(canvas));
+			// The sale dialog's title reads sale or removal.
+			Set(bu, "bsd", CityDialog<BuildingSaleDialog>(canvas, d => Set(d, "title", new[] { CityAdd<Text>(d.transform, "Title") })));
 			Set(bu, "sap", CityDialog<SkipActionDialog>(canvas));
 			Set(bu, "fcd", CityDialog<FastConstructDialog>(canvas));
 			Set(bu, "sud", CityDialog<SelectUnitDialog>(canvas, d =>
@@ -561,6 +564,8 @@ namespace MonsterLife.Start
 			Set(sd, "_shopScroll", Enumerable.Range(1, 7).Select(type => Create<ShopScroll>(sd.transform, s =>
 			{
 				Set(s, "_shopType", (ShopType)type);
+				// The jewel, coin and food tabs name their packs' pictures by sortId (UI/Shop/shop_{type}_{sortId}).
+				if (type <= (int)ShopType.Food) Set(s, "_defaultIconName", Enumerable.Range(1, 6).Select(sort => "shop_" + type + "_" + sort).ToArray());
 				// The level lock text sits on the cover that hides a locked item.
 				ShopIcon icon = Get<ShopIcon>(s, "_shopIcon");
 				icon.unlock.transform.SetParent(CityChild(icon.transform, "Lock").transform, false);
