@@ -150,6 +150,13 @@ namespace MonsterLife.Start
 					Set(building, "iconPrefab", unitIcon);
 				}
 				if (building is BuildingHouse) Set(building, "playMonsterConstant", CityChild(go.transform, "PlayMonsters").transform);
+				// The ruins (the summon) carry the Summon badge: a bonus summon is due.
+				if (building is BuildingSummon)
+				{
+					UINotice badge = CityAdd<UINotice>(go.transform, "SummonNotice");
+					Wire(badge, 0);
+					Set(badge, "_uiNoticeType", UINoticeType.Summon);
+				}
 				// BuildingCreator sets a building's data on the copy, then activates it.
 				go.SetActive(false);
 			});
@@ -400,8 +407,6 @@ namespace MonsterLife.Start
 				buttons[i].AddComponent<Button>();
 				buttons[i].SetActive(false);
 			}
-			// The action button (for the ruins it opens the summon) carries the Summon badge: a bonus summon is due.
-			Create<UINotice>(buttons[Array.IndexOf(buttonNames, "Action")].transform, n => Set(n, "_uiNoticeType", UINoticeType.Summon), 0);
 			Set(bu, "bc", bc);
 			Set(bu, "buttons", buttons);
 			Set(bu, "buttonColors", buttonColors);

@@ -221,20 +221,15 @@ namespace MonsterLife.Tests
 		public void TheBonusSummonIsFreeOnceThreeDaysHavePassed()
 		{
 			EnterCity(u => u["tblUser"]["gachaDatetime"] = DateTime.Now.AddDays(-3).AddMinutes(-1));
-			// The ruins' menu shows the City's Summon badge on its action button, which opens the summon.
-			BuildingUI bu = Object.FindObjectOfType<BuildingUI>();
-			bu.TouchBuilding(Object.FindObjectOfType<BuildingSummon>());
+			// The ruins, which open the summon, show the City's Summon badge.
+			UINotice badge = Object.FindObjectOfType<BuildingSummon>().GetComponentInChildren<UINotice>();
 			Engine.Frame();
-			UINotice badge = Button(bu, "Action").GetComponentInChildren<UINotice>();
 			Assert.True(GameHost.Get<GameObject>(badge, "_badge").activeSelf);
-			Tap(bu, "Action");
-			SummonDialog std = GameHost.Get<SummonDialog>(bu, "std");
-			Engine.Frame();
-			Assert.True(std.gameObject.activeSelf);
+			SummonDialog std = Summon();
 			Assert.Equal(1, badge.NoticeStatus);
 			int jewel = Jewel;
 
-			std.StartSummon(3);
+			Tap(std, "gold1Button");
 
 			Assert.True(Engine.RunUntil(() => Server.Calls.Contains("Cytevel/DoSummon") && !GameHost.Get<bool>(std, "isLoading"), 600));
 			Assert.Equal(jewel, Jewel);
@@ -376,12 +371,15 @@ namespace MonsterLife.Tests
 			return Icons(sd, ShopDialog.ShopMenu.Jewel)[0];
 		}
 
-		/// <summary>The summon dialog the city's ruins open.</summary>
+		/// <summary>The summon dialog the city's ruins open (a tap on them, then their menu's action).</summary>
 		private static SummonDialog Summon()
 		{
-			SummonDialog std = GameHost.Get<SummonDialog>(Object.FindObjectOfType<BuildingUI>(), "std");
-			std.Open();
+			BuildingUI bu = Object.FindObjectOfType<BuildingUI>();
+			bu.TouchBuilding(Object.FindObjectOfType<BuildingSummon>());
+			Tap(bu, "Action");
+			SummonDialog std = GameHost.Get<SummonDialog>(bu, "std");
 			Engine.Frame();
+			Assert.True(std.gameObject.activeSelf);
 			return std;
 		}
 	}
