@@ -464,11 +464,14 @@ namespace MonsterLife.Tests
 			EnterCity(t =>
 			{
 				AddItem(t, 2, (int)ore["id"], (int)ore["int3"]);
+				AddItem(t, 2, 3, 1);
 				((JArray)t["tblBuilding"]).Add(new JObject { ["id"] = 100, ["buildingId"] = Master("mstBuilding").First(b => (int)b["type"] == 7)["id"], ["buildingState"] = 1, ["positionX"] = 520.0, ["positionY"] = 0.0 });
 			});
 			ItemDialog id = ItemBox();
-			id.Open();
-			GameHost.Get<Button>(id, "goSummonButton").onClick.Invoke();
+			// A summon ticket's button opens the summon.
+			Tap(MenuButton("Item"));
+			Icon(id, 3).OnPointerClick(null);
+			Tap(id, "goSummonButton");
 			Assert.True(Engine.RunUntil(() => InCity<SummonDialog>().gameObject.activeSelf, 300));
 
 			Tap(MenuButton("Item"));
