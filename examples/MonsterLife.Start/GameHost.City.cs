@@ -361,6 +361,8 @@ namespace MonsterLife.Start
 				// The unit's page and the dialogs it opens (evolution, lessons, dojo, equipment, weapon) linked to it and the city.
 				Join(d, 1, bc, bu, sd, idd);
 				foreach (string dialog in new[] { "ed", "lcd", "sud", "dd", "dcd", "lcad", "fld", "eud", "dad", "lpd" }) Join(Get<Component>(d, dialog), 1, d, bc, bu, sd, idd);
+				// The element table's two views (attack, defence).
+				Set(Get<UnitElementInfoDialog>(d, "unitElementInfoDialog"), "buttons", new Button[2]);
 				Fill(d);
 				Set(d, "unitIconPrefab", Prefab<CityMonsterIcon>(null, true));
 				Set(d, "armsIconPrefab", Prefab<CityItemIcon>());
@@ -387,6 +389,8 @@ namespace MonsterLife.Start
 			ItemDialog itemDialog = Create<ItemDialog>(canvas, d =>
 			{
 				Join(d, 1, cityObjects.ToArray());
+				// Its five tabs (ItemDialog.Tabs).
+				Set(d, "tabButtons", new Button[5]);
 				Fill(d);
 				Set(d, "_itemIcon", Prefab<ItemIcon>().GetComponent<ItemIcon>());
 			}, 0, false);

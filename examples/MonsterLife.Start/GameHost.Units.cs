@@ -1,8 +1,8 @@
 // The City scene's unit and item dialogs as their prefabs hold them beyond what Create and Fill make: the where-to-get
 // search (one for the scene, with its node and symbols), the item box's equip list and shard sale linked back to it, the
-// element table's rows, the obtained items' detail, the free lessons' icon; the dialogs the unit's page and the item box
-// hold, closed until they open them; the icons whose lock or error text the icon shows and hides through the text's
-// holder; the building timer, which takes no taps; the profile and the test catalog. What their buttons call.
+// element table's rows, the obtained items' detail, the free lessons' icon; the icons whose lock or error text the icon
+// shows and hides through the text's holder; the building timer, which takes no taps; the profile and the test catalog.
+// What their buttons call.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -126,9 +126,6 @@ namespace MonsterLife.Start
 			foreach (Text row in Get<Text[]>(elements, "elementTexts")) Object.DestroyImmediate(row.gameObject);
 			Set(elements, "elementTexts", Enumerable.Range(0, Elements).Select(i => CityAdd<Text>(elements.transform, "ElementText" + i)).ToArray());
 			Replace(Get<FreeLessonDialog>(udd, "fld"), "iconPrefab", Prefab<LessonIcon>(i => Held(i, "errorText")));
-			// The element table's two views (attack, defence); the item box's five tabs (ItemDialog.Tabs).
-			Keep<Button>(elements, "buttons", 2);
-			Keep<Button>(itemDialog, "tabButtons", 5);
 			// The unit's ability slot shows the button that sets an ability or the one that takes it off (or the class it needs).
 			GameObject[] abilityMenu = Get<GameObject[]>(udd, "abilityMenu");
 			abilityMenu[0].AddComponent<Button>().onClick.AddListener(udd.ClickSetAbility);
@@ -166,13 +163,6 @@ namespace MonsterLife.Start
 			});
 		}
 
-		/// <summary>Keeps the first count of the array Fill made a dozen of: the prefab holds as many as the class implies.</summary>
-		private static void Keep<T>(Component owner, string field, int count) where T : Component
-		{
-			T[] all = Get<T[]>(owner, field);
-			foreach (T extra in all.Skip(count)) Object.DestroyImmediate(extra.gameObject);
-			Set(owner, field, all.Take(count).ToArray());
-		}
 
 		/// <summary>The building timer as its prefab holds it: its gauge and time over the building take no taps.</summary>
 		private static void TimerLayout(BuildingTimer timer)

@@ -160,6 +160,17 @@ namespace MonsterLife.Tests
 			return made != null ? made.GetComponent<UnityEngine.UI.Button>() : GameHost.Get<UnityEngine.UI.Button>(holder, name);
 		}
 
+		/// <summary>The unit's page as a player opens it: the home menu's Unit, then the unit's icon in the catalog.</summary>
+		protected static UnitDetailDialog UnitPage(int unitId)
+		{
+			Tap(MenuButton("Unit"));
+			UnitCatalogDialog catalog = InCity<UnitCatalogDialog>();
+			GameHost.Get<CityMonsterIcon[]>(catalog, "cmis").First(i => i.ActiveSelf() && i.unitId == unitId).OnPointerClick(null);
+			UnitDetailDialog udd = GameHost.Get<UnitDetailDialog>(catalog, "udd");
+			Assert.True(udd.gameObject.activeSelf);
+			return udd;
+		}
+
 		/// <summary>A button of the City's home menu.</summary>
 		protected static UnityEngine.UI.Button MenuButton(string name)
 		{

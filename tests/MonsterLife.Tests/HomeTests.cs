@@ -37,10 +37,7 @@ namespace MonsterLife.Tests
 		/// <summary>The city's unit detail of unit 1 at its lessons, opened from the unit catalog (the menu's Unit, then the unit's icon).</summary>
 		private static UnitDetailDialog UnitDetail()
 		{
-			int unitId = CityDataManager.LoadTblUnitFromId(1).unitId;
-			Tap(MenuButton("Unit"));
-			GameHost.Get<CityMonsterIcon[]>(GameHost.Get<UnitCatalogDialog>(bu, "ucd"), "cmis").First(i => i.ActiveSelf() && i.unitId == unitId).OnPointerClick(null);
-			UnitDetailDialog udd = GameHost.Get<UnitDetailDialog>(bu, "udd");
+			UnitDetailDialog udd = UnitPage(CityDataManager.LoadTblUnitFromId(1).unitId);
 			Tap(udd, "Tab0");
 			return udd;
 		}

@@ -249,7 +249,7 @@ namespace MonsterLife.Tests
 				((JArray)t["tblUnit"]).Add(unit);
 			});
 
-			UnitDetailDialog udd = FromCatalog(CityDataManager.LoadTblUnitFromId(4));
+			UnitDetailDialog udd = UnitPage(CityDataManager.LoadTblUnitFromId(4).unitId);
 
 			Assert.Equal((string)UnitBase(wolf)["name"], GameHost.Get<Text>(udd, "unitName").text);
 			Assert.Equal((string)Master("mstSkill").First(k => (int)k["id"] == (int)UnitBase(wolf)["skillId"])["name"], GameHost.Get<Text>(udd, "skillName").text);
@@ -565,16 +565,7 @@ namespace MonsterLife.Tests
 		private UnitDetailDialog UnitDetail(out TblUnitDto unit)
 		{
 			unit = CityDataManager.LoadTblUnitFromId((int)User["tblUnit"][0]["id"]);
-			return FromCatalog(unit);
-		}
-
-		private static UnitDetailDialog FromCatalog(TblUnitDto unit)
-		{
-			Tap(MenuButton("Unit"));
-			GameHost.Get<CityMonsterIcon[]>(Catalog(), "cmis").First(i => i.ActiveSelf() && i.unitId == unit.unitId).OnPointerClick(null);
-			UnitDetailDialog udd = GameHost.Get<UnitDetailDialog>(bu, "udd");
-			Assert.True(udd.gameObject.activeSelf);
-			return udd;
+			return UnitPage(unit.unitId);
 		}
 
 		/// <summary>The button of the ability slot's menu: 0 sets an ability, 1 takes it off.</summary>
