@@ -543,7 +543,10 @@ namespace MonsterLife.Start
 			HomeMenu(canvas, ma, cdm);
 
 			// The tutorials: each switches itself off unless the user's tutorialProgress is its part.
-			cameraObject.AddComponent<uTools.uTweenPosition>().enabled = false;
+			// The camera's move (the first tutorial's, to the farm it explains at step 7) ends on the step that asks for the farm's tap.
+			uTools.uTweenPosition cameraMove = cameraObject.AddComponent<uTools.uTweenPosition>();
+			cameraMove.enabled = false;
+			cameraMove.onFinished.AddListener(() => bu.CompletionTutorial(9));
 			NameInputDialog nid = CityDialog<NameInputDialog>(canvas);
 			Get<InputField>(nid, "field").onValueChanged.AddListener(text => nid.UpdateText());
 			Get<Button>(nid, "button").onClick.AddListener(nid.ClickOK);

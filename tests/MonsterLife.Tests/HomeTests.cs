@@ -335,7 +335,15 @@ namespace MonsterLife.Tests
 			// Back from the first quest (progress 1), at the step that points at the farm.
 			EnterCity(u => u["tblUser"]["tutorialProgress"] = 1);
 			Assert.Equal(7, TutorialManagerBase.tutorialIdx);
-			TutorialManagerCity1.SetIndex(10);
+			TutorialParts[] parts = GameHost.Get<TutorialParts[]>(InCity<TutorialManagerCity1>(), "tps");
+			Tap(parts[3].GetComponent<Button>());
+			Tap(parts[3].GetComponent<Button>());
+			Assert.Equal(8, TutorialManagerBase.tutorialIdx);
+			// The camera's move to the farm ends; the farm's tap is asked for.
+			Assert.True(Engine.RunUntil(() => TutorialManagerBase.tutorialIdx == 9, 300));
+			Tap(parts[4].GetComponent<Button>());
+			Tap(parts[4].GetComponent<Button>());
+			Assert.Equal(10, TutorialManagerBase.tutorialIdx);
 			BuildingBase farm = Object.FindObjectOfType<BuildingCreator>().LoadBuildingFromType(BuildingType.Food)[0];
 			MstBuildingMenuDto menu = CityDataManager.GetMenuFromId(1);
 
