@@ -120,10 +120,10 @@ namespace MonsterLife.Start
 			return listeners != null && listeners.Count > 0;
 		}
 
-		/// <summary>Whether one of the dialog's own buttons calls its Close already.</summary>
+		/// <summary>Whether one of the dialog's own buttons (on its object or in a part of it) calls its Close already.</summary>
 		private static bool Closes(Component dialog)
 		{
-			return dialog.transform.Find("Close") != null || dialog.transform.Cast<Transform>().Select(t => t.GetComponent<Button>()).Any(b => b != null && Calls(b.onClick)
+			return dialog.transform.Find("Close") != null || dialog.GetComponentsInChildren<Button>(true).Any(b => Calls(b.onClick)
 				&& Get<IList>(b.onClick, "listeners").Cast<Delegate>().Any(l => l.Target == (object)dialog && l.Method.Name == "Close"));
 		}
 	}

@@ -528,6 +528,7 @@ namespace MonsterLife.Start
 			// A cleared island extension's notice (shown as the sale dialog closes, so beside it) leads to the achievements.
 			ExtensionDialog ed = Get<ExtensionDialog>(Get<BuildingSaleDialog>(bu, "bsd"), "ed");
 			ed.transform.SetParent(canvas, false);
+			ed.gameObject.SetActive(false);
 			Set(ed, "ad", ad);
 			Get<uTools.uTweenScale>(ed, "button").gameObject.AddComponent<Button>().onClick.AddListener(ed.ClickButton);
 			CityDialog<PresentBoxDialog>(canvas, d =>

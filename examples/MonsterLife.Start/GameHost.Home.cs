@@ -73,12 +73,12 @@ namespace MonsterLife.Start
 			});
 			Replace(old, "odd", cityObjects.OfType<OrderDisplayDialog>().Last());
 			HomeDialog<LanguageCheckDialog>(canvas, d => AddButton(d.gameObject, "Yes").onClick.AddListener(d.ClickYes));
-			// These stand active (their parts hidden): the quit dialog waits for Escape, the review request loads its rows at
-			// once, the maintenance notice hooks the server's answers.
+			// These stand active (their parts hidden, which hold their buttons): the quit dialog waits for Escape, the review
+			// request loads its rows at once, the maintenance notice hooks the server's answers.
 			HomeDialog<QuitDialog>(canvas, d =>
 			{
-				AddButton(d.gameObject, "Quit").onClick.AddListener(d.Quit);
-				AddButton(d.gameObject, "Cancel").onClick.AddListener(d.Close);
+				AddButton(Get<uTools.uTweenScale>(d, "dialog").gameObject, "Quit").onClick.AddListener(d.Quit);
+				AddButton(Get<uTools.uTweenScale>(d, "dialog").gameObject, "Cancel").onClick.AddListener(d.Close);
 				Get<uTools.uTweenAlpha>(d, "jl").gameObject.SetActive(false);
 				Get<uTools.uTweenScale>(d, "dialog").gameObject.SetActive(false);
 			}, true);
@@ -89,6 +89,7 @@ namespace MonsterLife.Start
 				AddButton(shown, "Positive").onClick.AddListener(d.ClickPositive);
 				AddButton(shown, "Later").onClick.AddListener(d.ClickLater);
 				AddButton(shown, "Negative").onClick.AddListener(d.ClickNegative);
+				AddButton(shown, "Close").onClick.AddListener(d.Close);
 			}, true);
 			cityObjects.Add(Create<MstFlagDialog>(canvas, MstFlagLayout));
 		}

@@ -25,6 +25,8 @@ namespace MonsterLife.Tests
 			Input.SetKey(KeyCode.Escape, false);
 
 			Assert.True(GameHost.Get<uTools.uTweenScale>(quit, "dialog").gameObject.activeSelf);
+			Tap(GameHost.Get<uTools.uTweenScale>(quit, "dialog"), "Quit");
+			Assert.True(Engine.QuitRequested);
 		}
 
 		[Fact]

@@ -23,6 +23,23 @@ namespace MonsterLife.Tests
 		}
 
 		[Fact]
+		public void NoButtonOfAClosedDialogIsShownInTheCityJustEntered()
+		{
+			EnterCity(u => u["tblUser"]["level"] = 20);
+
+			string[] shown = GameObject.Find("CityCanvas").GetComponentsInChildren<Button>().SelectMany(b => Ancestors(b.transform)
+				.SelectMany(t => t.GetComponents<DialogBase>()).Where(d => (d is DialogScale || d is DialogPosition || d is DialogSimple || d is DialogAlpha) && !GameHost.Get<bool>(d, "isOpen"))
+				.Select(d => d.name + ": " + b.name)).ToArray();
+
+			Assert.Empty(shown);
+		}
+
+		private static System.Collections.Generic.IEnumerable<Transform> Ancestors(Transform t)
+		{
+			for (; t != null; t = t.parent) yield return t;
+		}
+
+		[Fact]
 		public void StartingMainManagerLoadsTheTitleScene()
 		{
 			Engine.Start();
