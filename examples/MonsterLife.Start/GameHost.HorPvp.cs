@@ -173,6 +173,25 @@ namespace MonsterLife.Start
 			}, 1, false);
 		}
 
+		/// <summary>
+		/// Opens a test screen of the City as the editor plays one (the start command's --test): stage (the stage select),
+		/// catalog (the all-unit catalog over its display) or deck (the deck test, whose Start counts the decks). The decks
+		/// are loaded first, as the dialogs that lead to a deck or a battle load them.
+		/// </summary>
+		public static void OpenTestScreen(string screen)
+		{
+			Transform canvas = GameObject.Find("CityCanvas").transform;
+			Service.Execute<TblDeck>(ServiceAuthor.Cytevel, Cytevel.LoadTblDeck, null, null, null, true, decks =>
+			{
+				CityDataManager.tblDeck = decks;
+				if (screen == "stage") canvas.GetComponentInChildren<TestStageSelectDialog>(true).Open();
+				if (screen == "deck") canvas.GetComponentInChildren<TestDeck>(true).gameObject.SetActive(true);
+				if (screen != "catalog") return;
+				canvas.GetComponentInChildren<TestUnitDisplay>(true).gameObject.SetActive(true);
+				canvas.GetComponentInChildren<TestAllUnitCatalogTialog>(true).Open();
+			}, null);
+		}
+
 		/// <summary>Deck icon rows of four, each icon in a holder (CityMonsterIcon.SetActive shows or hides its parent).</summary>
 		private static void Decks(Component owner, params string[] fields)
 		{

@@ -14,7 +14,7 @@ namespace MonsterLife.Start
 {
 	public static partial class GameHost
 	{
-		/// <summary>What the buttons of the unit detail, the catalog and its sort panel, the item box and the item detail, the profile and the test catalog call (see GameHost.Buttons.cs).</summary>
+		/// <summary>What the buttons of the unit detail, the catalog and its sort panel, the item box and the item detail, the profile and the test catalog's display call (see GameHost.Buttons.cs).</summary>
 		private static readonly Control[] unitControls =
 		{
 			// The unit's page: level up by one or three, evolution, class up, skill up, the bulk lessons; its five tabs, the
@@ -84,6 +84,16 @@ namespace MonsterLife.Start
 			Tap<SearchItemDialogNode>("button", t => t.OnClick),
 			// The profile's icon choice.
 			Made<PersonalUnitIcon>("Button", t => t.Click),
+			// The test catalog's display: a button for each motion of the monster shown.
+			Made<TestUnitDisplay>("Idle", t => t.Idle),
+			Made<TestUnitDisplay>("Walk", t => t.Walk),
+			Made<TestUnitDisplay>("Run", t => t.Run),
+			Made<TestUnitDisplay>("Fishing", t => t.Fishing),
+			Made<TestUnitDisplay>("Attack", t => t.Attack),
+			Made<TestUnitDisplay>("Skill", t => t.Skill),
+			Made<TestUnitDisplay>("Damage", t => t.Damage),
+			Made<TestUnitDisplay>("Win", t => t.Win),
+			Made<TestUnitDisplay>("Destroy", t => t.Destroy),
 		};
 
 		/// <summary>The number of elements (MstUnitBaseDto.element 1-9): the element table has a row for each.</summary>
@@ -155,12 +165,18 @@ namespace MonsterLife.Start
 			AddButton(profile.gameObject, "English").onClick.AddListener(() => profile.ClickLanguege((int)Language.English));
 
 			// The test catalog of every monster: an icon (from its template) per unit base, numbered as the monster prefabs.
-			CityDialog<TestAllUnitCatalogTialog>(canvas, d =>
+			TestAllUnitCatalogTialog catalog = CityDialog<TestAllUnitCatalogTialog>(canvas, d =>
 			{
 				Set(d, "icon", Create<TestIcon>(CityChild(d.transform, "Content").transform, null, 0, false));
 				Set(d, "sprite", UnitBases().Select(u => u.Key).OrderBy(id => id)
 					.Select(id => global::Resources.Load<Sprite>("AssetBundle/Common/Image/Icon/MonsterIcon/monster_" + id)).ToArray());
 			});
+			// Its display stands beside it (the monster picked stays as the catalog closes), shown with the test screen; a
+			// button on it opens the catalog again.
+			TestUnitDisplay display = Get<TestUnitDisplay>(catalog, "display");
+			display.transform.SetParent(canvas, false);
+			display.gameObject.SetActive(false);
+			AddButton(display.gameObject, "Catalog").onClick.AddListener(catalog.Open);
 		}
 
 

@@ -1,6 +1,7 @@
 // Starts the game as the player would: the game server and asset host stand-ins on 127.0.0.1, the scenes, then frames
 // at 30 per second until the given seconds have passed (default 20), printing each scene change and each call to
-// the servers. On the title screen it taps start and, for a new user, the language (--english for English).
+// the servers. On the title screen it taps start and, for a new user, the language (--english for English); --test
+// stage|catalog|deck opens that test screen once the City is entered.
 using System;
 using System.Linq;
 using System.Threading;
@@ -14,7 +15,10 @@ namespace MonsterLife.Start
 	{
 		public static int Main(string[] args)
 		{
-			float seconds = args.Length > 0 ? float.Parse(args[0]) : 20f;
+			float seconds = args.Length > 0 && float.TryParse(args[0], out float given) ? given : 20f;
+			// --test stage|catalog|deck: a test screen opens once the City is entered, as the editor plays one.
+			string testScreen = args.SkipWhile(a => a != "--test").Skip(1).FirstOrDefault();
+			if (args.Contains("--test") && !new[] { "stage", "catalog", "deck" }.Contains(testScreen)) { Console.Error.WriteLine("--test takes stage, catalog or deck"); return 2; }
 			using (GameServer server = new GameServer())
 			using (AssetServer assets = new AssetServer())
 			using (PurchaseServer purchases = new PurchaseServer(server))
@@ -39,6 +43,12 @@ namespace MonsterLife.Start
 					foreach (string bundle in assets.Calls.Skip(bundles).ToArray()) Console.WriteLine("[" + Time.time.ToString("0.0") + "s] asset bundle: " + bundle);
 					bundles = assets.Calls.Count;
 					TapTitle(args.Contains("--english") ? "English" : "Japanese");
+					if (testScreen != null && SceneManager.GetSceneByName("City").isLoaded && UnityEngine.Object.FindObjectOfType<CityDataManager>() != null)
+					{
+						Console.WriteLine("[" + Time.time.ToString("0.0") + "s] test screen: " + testScreen);
+						GameHost.OpenTestScreen(testScreen);
+						testScreen = null;
+					}
 					if (args.Contains("--realtime")) Thread.Sleep(33);
 				}
 				Engine.Quit();

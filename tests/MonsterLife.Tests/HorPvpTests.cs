@@ -334,10 +334,10 @@ namespace MonsterLife.Tests
 		public void TheTestDeckScreenOpensTheDeckEditedAndSavedAndAnUnchangedDeckIsNotSent()
 		{
 			EnterCity();
-			LoadDecks();
 			TestDeck test = InCity<TestDeck>();
-			test.gameObject.SetActive(true);
 			DeckDialog deck = GameHost.Get<DeckDialog>(test, "dd");
+			GameHost.OpenTestScreen("deck");
+			Until(() => test.gameObject.activeSelf);
 			Engine.Frame();
 			Tap(test, "Arrow1");
 			Tap(test, "DeckButton");
@@ -360,9 +360,9 @@ namespace MonsterLife.Tests
 		public void TheTestStageSelectScreenStartsTheTappedQuest()
 		{
 			EnterCity();
-			LoadDecks();
 			TestStageSelectDialog select = InCity<TestStageSelectDialog>();
-			select.Open();
+			GameHost.OpenTestScreen("stage");
+			Until(() => select.gameObject.activeSelf);
 			TestStageSelectIcon[] icons = GameHost.Get<TestStageSelectIcon[]>(select, "iconPrefab");
 			Tap(select, "Arrow1");
 
@@ -413,12 +413,6 @@ namespace MonsterLife.Tests
 			T bm = null;
 			Until(() => (bm = Object.FindObjectOfType<T>()) != null && bm.isEnd, 30 * 200);
 			return GameHost.Get<GameObject>(bm, "clear").activeSelf;
-		}
-
-		private void LoadDecks()
-		{
-			Service.Execute<TblDeck>(ServiceAuthor.Cytevel, Cytevel.LoadTblDeck, null, null, null, false, r => CityDataManager.tblDeck = r, null);
-			Until(() => CityDataManager.tblDeck != null);
 		}
 
 		private static void AddUnit(JObject t, int unitId)

@@ -546,17 +546,22 @@ namespace MonsterLife.Tests
 		{
 			EnterCity();
 			TestAllUnitCatalogTialog catalog = InCity<TestAllUnitCatalogTialog>();
-			catalog.Open();
+			TestUnitDisplay display = GameHost.Get<TestUnitDisplay>(catalog, "display");
+			GameHost.OpenTestScreen("catalog");
+			Assert.True(Engine.RunUntil(() => catalog.gameObject.activeSelf, 300));
 
 			// The last icon, the Hive Queen's: each position names its monster's prefab.
 			TestIcon[] icons = GameHost.Get<TestIcon[]>(catalog, "icons");
 			icons[icons.Length - 1].OnPointerClick(null);
 
-			TestUnitDisplay display = GameHost.Get<TestUnitDisplay>(catalog, "display");
 			Animator shown = GameHost.Get<Animator>(display, "_animator");
 			Assert.Equal("Monster" + icons.Length + "(Clone)", shown.name);
 			Assert.Same(GameHost.Get<ScrollRect>(display, "_monsterView").transform, shown.transform.parent);
 			Assert.False(catalog.gameObject.activeSelf);
+			Tap(display, "Attack");
+			Assert.Equal("Attack", shown.currentState);
+			Tap(display, "Catalog");
+			Assert.True(catalog.gameObject.activeSelf);
 		}
 
 		// ---- the City scene's dialogs ----
