@@ -77,10 +77,11 @@ namespace MonsterLife.Start
 			// request loads its rows at once, the maintenance notice hooks the server's answers.
 			HomeDialog<QuitDialog>(canvas, d =>
 			{
-				AddButton(Get<uTools.uTweenScale>(d, "dialog").gameObject, "Quit").onClick.AddListener(d.Quit);
-				AddButton(Get<uTools.uTweenScale>(d, "dialog").gameObject, "Cancel").onClick.AddListener(d.Close);
+				GameObject shown = Get<uTools.uTweenScale>(d, "dialog").gameObject;
+				AddButton(shown, "Quit").onClick.AddListener(d.Quit);
+				AddButton(shown, "Cancel").onClick.AddListener(d.Close);
 				Get<uTools.uTweenAlpha>(d, "jl").gameObject.SetActive(false);
-				Get<uTools.uTweenScale>(d, "dialog").gameObject.SetActive(false);
+				shown.SetActive(false);
 			}, true);
 			HomeDialog<MstRatingDialog>(canvas, d =>
 			{
