@@ -79,7 +79,7 @@ namespace MonsterLife.Tests
 		public void WhenThePartyFallsTheBattleIsLostAndTheFailureSent()
 		{
 			CityDataManager.mstUnit.list[0].str = 1;
-			CityDataManager.mstEnemy.list[0].str = 40;
+			CityDataManager.mstEnemy.list[0].str = 80;
 			BattleManagerQuest bm = StartBattle();
 
 			Assert.True(Engine.RunUntil(() => bm.isEnd, 3000));
