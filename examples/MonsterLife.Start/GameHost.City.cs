@@ -417,7 +417,7 @@ namespace MonsterLife.Start
 			Set(bu, "buildingName", buildingName);
 			bu.foodRect = CityChild(canvas, "FoodPosition").GetComponent<RectTransform>();
 			bu.coinRect = CityChild(canvas, "CoinPosition").GetComponent<RectTransform>();
-			Set(bu, "flagImage", buttons[0].AddComponent<Image>());
+			Set(bu, "flagImage", CityAdd<Image>(buttons[0].transform, "Flag"));
 			Set(bu, "saleButtonImage", buttonColors[1]);
 			Set(bu, "td", td);
 			Set(bu, "ucd", ucd);
