@@ -120,7 +120,7 @@ public class Monster16 : MonsterBase
 			case 1:
 				Vector3 tmpOP = Vector3.up * 60f;
 
-				for (int i = 0, iMax = skillTargetList.Count; i < iMax; i++)
+				for (int i = 0, iMax = Mathf.Min(skillTargetList.Count, skillObject.Length); i < iMax; i++)
 				{
 
 					if (!skillTargetList[i].isDead && isPlayer == skillTargetList[i].isPlayer)
@@ -132,11 +132,14 @@ public class Monster16 : MonsterBase
 						skillObject[i].transform.SetParent(skillTargetList[i].transform);
 					}
 				}
-				skillObject[skillTargetList.Count].transform.SetParent(transform.parent, true);
-				skillObject[skillTargetList.Count].transform.SetLocalPosition(transform.localPosition + tmpOP);
-				skillObject[skillTargetList.Count].transform.SetLocalScale(Vector3.one * 0.4f);
-				skillObject[skillTargetList.Count].SetActive(true);
-				skillObject[skillTargetList.Count].transform.SetParent(transform);
+				if (skillTargetList.Count < skillObject.Length)
+				{
+					skillObject[skillTargetList.Count].transform.SetParent(transform.parent, true);
+					skillObject[skillTargetList.Count].transform.SetLocalPosition(transform.localPosition + tmpOP);
+					skillObject[skillTargetList.Count].transform.SetLocalScale(Vector3.one * 0.4f);
+					skillObject[skillTargetList.Count].SetActive(true);
+					skillObject[skillTargetList.Count].transform.SetParent(transform);
+				}
 				StartCoroutine(UpdateSkillAttackObject());
 				break;
 		}
