@@ -95,9 +95,9 @@ public class Monster19 : MonsterBase
 		lockOnTarget = null;
 		SetSkillTarget();
 
-		base.StartSkill();
 		//ターゲットがいなければ
 		if (lockOnTarget == null) { return false; }
+		if (!base.StartSkill()) { return false; }
 
 		Vector3 _d = Vector3.Normalize(lockOnTarget.transform.localPosition - transform.localPosition);
 		SetDirection(_d.x > 0);
