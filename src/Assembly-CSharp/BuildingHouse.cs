@@ -122,6 +122,10 @@ public class BuildingHouse : BuildingBase
 		}
 		BuildingHouse.unitObjectList = new List<GameObject>();
 		BuildingHouse.posIdxList = new List<int>();
+		if (BuildingHouse.monsters == null)
+		{
+			BuildingHouse.monsters = new List<PlayMonster>();
+		}
 		this.initialize = true;
 		if (this.playMonsterConstant)
 		{
