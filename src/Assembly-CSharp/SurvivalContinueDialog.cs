@@ -19,15 +19,9 @@ public class SurvivalContinueDialog : DialogScale
 
 	public bool CheckCanBuy()
 	{
-		if (!canBuy)
-		{
-			var last = CityDataManager.User.survivalContinueDatetime;
-			var now = Service.ServerTime;
-			if (last.Day != now.Day || last.Month != now.Month || last.Year != now.Year)
-			{
-				canBuy = true;
-			}
-		}
+		var last = CityDataManager.User.survivalContinueDatetime;
+		var now = Service.ServerTime;
+		canBuy = last.Day != now.Day || last.Month != now.Month || last.Year != now.Year;
 		if (!canBuy)
 		{
 			reset.SetActive (false);
