@@ -95,6 +95,10 @@ public class UnitCatalogDialog : DialogScale
 			cmis [i].transform.parent.gameObject.SetActive (true);
 			cmis [i].SetClickAction (ClickIcon);
 		}
+		for (int i = list.Count, max = cmis.Length; i < max; ++i)
+		{
+			cmis [i].transform.parent.gameObject.SetActive (false);
+		}
 	}
 
 	public void SortFromSortDialog()
