@@ -11,6 +11,7 @@ public class CityFrontUIUser : CityFrontUIBase
 	[SerializeField] UnityEngine.UI.Image[]	_lifeMeter;
 	[HideInInspector] public int lifeBase;
 	[HideInInspector] public int lifeOld;
+	DateTime lifeBaseDatetime;
 
 	[SerializeField] LifeInfoDialog lifeInfoDialog;
 
@@ -32,7 +33,11 @@ public class CityFrontUIUser : CityFrontUIBase
 			_levelMeter[i].fillAmount	= UserDto.ExpRate;
 		}
 
-		lifeBase			= UserDto.TblUserDto.life;
+		if( UserDto.TblUserDto.life != lifeOld || UserDto.TblUserDto.lifeUpdateDatetime != lifeBaseDatetime)
+		{
+			lifeBase			= UserDto.TblUserDto.life;
+			lifeBaseDatetime	= UserDto.TblUserDto.lifeUpdateDatetime;
+		}
 
 		lifeOld				= 0;
 		if( UserDto != null && UserDto.TblUserDto != null && UserDto.TblUserDto.life < UserDto.CurrentMstUserDto.life)
