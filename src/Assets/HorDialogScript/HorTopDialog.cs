@@ -100,7 +100,7 @@ public class HorTopDialog : DialogScale {
 	}
 
 	void Update() {
-		if (CityDataManager.User == null || CityDataManager.User.horLife >= 3) {
+		if (CityDataManager.User == null || !isLoad || CityDataManager.User.horLife >= 3) {
 			if (nextLifeTimeText) {
 				nextLifeTimeText.text = string.Empty;
 			}
