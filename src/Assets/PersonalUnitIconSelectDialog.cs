@@ -51,6 +51,7 @@ public class PersonalUnitIconSelectDialog : DialogScale
                 pui.dialog = this;
                 createIcons.Add(pui);
             }
+            createIcons[i].gameObject.SetActive(true);
             createIcons[i].SetInfo(unitDataList[i]);
             if (PersonalManager.instance.personalUnitIconId == unitDataList[i].unitId)
             {
@@ -61,6 +62,10 @@ public class PersonalUnitIconSelectDialog : DialogScale
             {
                 createIcons[i].SetCheck(false);
             }
+        }
+        for (int i = unitDataList.Count; i < createIcons.Count; i++)
+        {
+            createIcons[i].gameObject.SetActive(false);
         }
     }
 
