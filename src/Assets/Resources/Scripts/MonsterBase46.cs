@@ -145,7 +145,7 @@ public class Monster46 : MonsterBase
                 ; i < m
                 ; i++)
                 {
-                    if (!skillTargetList[i].isDead && isPlayer == skillTargetList[i].isPlayer)
+                    if (!skillTargetList[i].isDead && isPlayer == skillTargetList[i].isPlayer && skillTargetList[i] != this)
                     {
                         skillObject[i].transform.SetParent(transform.parent, true)
                         ;
