@@ -177,6 +177,8 @@ public class Monster5 : MonsterBase
             {
                 InvalidSkillObjects()
                 ;
+                base.FinishSkill()
+                ;
                 yield break
                 ;
             }
