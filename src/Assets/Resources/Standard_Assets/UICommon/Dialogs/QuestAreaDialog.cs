@@ -56,7 +56,7 @@ public class QuestAreaDialog : DialogAlpha
 			abs[i].SetInfo(i + 1);
 			abs[i].SetClickAction(ClickAreaButton);
 
-			if ((i + 1) > newestNormal.areaId)
+			if (newestNormal != null && (i + 1) > newestNormal.areaId)
 			{
 				abs[i].gameObject.SetActive(false);
 			}
