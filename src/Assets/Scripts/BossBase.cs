@@ -171,12 +171,15 @@ public class BossBase : MonsterBase {
         bool result = false;
 
         MonsterBase target = null;
+        SkillStatus nextSkill = bossSkillType == BossSkillType.Attack_2 ? haveSkillList[1]
+            : bossSkillType == BossSkillType.Attack_3 ? haveSkillList[2]
+            : CityDataManager.GetSkillStatus(haveSkillIds[0], 1, questEnemy.currentClass);
         for (int i = skillTargetList.Count - 1; i >= 0; i--) {
             if (skillTargetList[i].isDead) {
                 skillTargetList.RemoveAt(i);
                 continue;
             }
-            switch (skill.SkillType) {
+            switch (nextSkill.SkillType) {
                 case 1:
                     if (isPlayer != skillTargetList[i].isPlayer) {
                         result = true;
