@@ -197,11 +197,12 @@ public class ExtraResultDialog : DialogScale
 			if (tud != null) {
 				GameObject go = Instantiate (monsterPrefab);
 				go.transform.SetParent (monsterContent.transform, false);
-				qrmis [i] = go.GetComponentsInChildren<QuestResultMonsterIcon> (true) [0];
-				qrmis [i].SetActive (false);
-				qrmis [i].SetInfo (null, tud.unitId, beforeLevelList [i], tud.lessonClass, tud.rarity);
-				qrmis [i].SetGetExp (questDto.unitExp);
-				qrmis [i].SetExpGauge (beforeExpList [i], tud.exp);
+				int n = tudList.Count;
+				qrmis [n] = go.GetComponentsInChildren<QuestResultMonsterIcon> (true) [0];
+				qrmis [n].SetActive (false);
+				qrmis [n].SetInfo (null, tud.unitId, beforeLevelList [n], tud.lessonClass, tud.rarity);
+				qrmis [n].SetGetExp (questDto.unitExp);
+				qrmis [n].SetExpGauge (beforeExpList [n], tud.exp);
 
 				tudList.Add (tud);
 			}
