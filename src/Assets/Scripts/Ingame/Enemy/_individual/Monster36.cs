@@ -74,9 +74,7 @@ public class Monster36 : MonsterBase
 		lockOnTarget = null;
 		SetSkillTarget();
 
-		base.StartSkill();
-
-		if (lockOnTarget == null)
+		if (lockOnTarget == null || !base.StartSkill())
 		{
 			return false;
 		}
