@@ -243,6 +243,8 @@ public class Monster2 : MonsterBase
     {
         skillObject[i].transform.SetParent(this.transform, true);
         skillObject[i].transform.SetLocalPosition(Vector3.zero);
+        skillObject[i].transform.SetLocalEulerAnglesY(0);
+        skillObject[i].transform.SetLocalScale(!isBoss ? monsterScale : bossScale);
         skillObject[i].SetActive(false);
 
         skillObject2[i].transform.SetParent(this.transform, true);
