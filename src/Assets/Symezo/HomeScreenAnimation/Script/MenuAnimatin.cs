@@ -170,8 +170,8 @@ public class MenuAnimation : MonoBehaviour {
 			}
 
 			if (animationComponentList[i].target != null) {
-				sclVec.x = animationComponentList[i].target.localScale.x + animationComponentList[i].sclXCurve.Evaluate(alpha);
-				sclVec.y = animationComponentList[i].target.localScale.y + animationComponentList[i].sclYCurve.Evaluate(alpha);
+				sclVec.x = animationComponentList[i].scale.x + animationComponentList[i].sclXCurve.Evaluate(alpha);
+				sclVec.y = animationComponentList[i].scale.y + animationComponentList[i].sclYCurve.Evaluate(alpha);
 				sclVec.z = animationComponentList[i].target.localScale.z;
 				animationComponentList[i].target.localScale = sclVec;
 			}
