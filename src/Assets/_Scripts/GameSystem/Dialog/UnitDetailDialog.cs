@@ -1681,8 +1681,8 @@ public class UnitDetailDialog : DialogScale
 		moveCount = 0;
 		StartCoroutine(UpdateIconPosition());
 
-		SetUnitStatus(tud);
 		SetOtherUnit(tud);
+		SetUnitStatus(tud);
 	}
 
 	private void SelectUnit(TblUnitDto _tud)
@@ -2303,6 +2303,7 @@ public class UnitDetailDialog : DialogScale
 		
 		dojoList = bc.LoadDojoBuilding();
 		dojoList.Sort(BuildingCreator.CompareBuilding);
+		selectDojo = null;
 		for (int i = 0, l = dojoList.Count; i < l; i++)
 		{
 			if (dojoList[i].mst.level >= selectMenu.buildingLevel)
@@ -2313,6 +2314,12 @@ public class UnitDetailDialog : DialogScale
 					break;
 				}
 			}
+		}
+		if (selectDojo == null)
+		{
+			isConnecting = false;
+			dcd.SetWarning(1);
+			return;
 		}
 		Service.Execute<FinishBuildingMenuResult>(
 			ServiceAuthor.Cytevel,
