@@ -57,7 +57,7 @@ public class LifeInfoDialog : MonoBehaviour
         TimeSpan span = cityFrontUIUser.UserDto.CurrentMstUserDto.life > CityDataManager.User.life ? TimeSpan.FromSeconds(Define.LIFE_RECOVERY_TIME).Subtract(TimeSpan.FromSeconds(recoveryTime)) : TimeSpan.FromSeconds(0);
 
         //最大まで回復するまでの時間を算出.
-        int sec = cityFrontUIUser.UserDto.CurrentMstUserDto.life > CityDataManager.User.life ? (cityFrontUIUser.UserDto.CurrentMstUserDto.life - CityDataManager.User.life) * Define.LIFE_RECOVERY_TIME : 0;
+        int sec = cityFrontUIUser.UserDto.CurrentMstUserDto.life > CityDataManager.User.life ? (cityFrontUIUser.UserDto.CurrentMstUserDto.life - CityDataManager.User.life - 1) * Define.LIFE_RECOVERY_TIME : 0;
         TimeSpan maxSpan = span.Add(TimeSpan.FromSeconds(sec));
 
         if (nextLifeTimeText)
