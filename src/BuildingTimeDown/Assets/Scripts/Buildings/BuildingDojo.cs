@@ -35,7 +35,7 @@ public class BuildingDojo : BuildingBase
 
 		this.buildTime = Service.ServerTime.AddSeconds( time );
 		this.buildTimeAll = (float)( time );
-		this.Tbl.startDatetime = System.DateTime.Now;
+		this.Tbl.startDatetime = Service.ServerTime;
 		this.Tbl.buildingMenuId = _bm.id;
 
 		if(this.assetBundleAudioControllerSt) this.assetBundleAudioControllerSt.Play();
