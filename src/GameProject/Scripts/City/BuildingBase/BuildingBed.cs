@@ -58,7 +58,7 @@ public class BuildingBed : BuildingBase
 		{
 			animationIdx = (animationIdx + 1) % animationNum;
 			animationTime = animationCount[animationIdx];
-			for (int i = 0, max = mas.Length; i < max; ++i)
+			for (int i = 0, max = (mas == null ? 0 : mas.Length); i < max; ++i)
 			{
 				mas[i].SetTrigger(animationName[animationIdx]);
 			}
