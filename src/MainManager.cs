@@ -56,9 +56,10 @@ public class MainManager : MonoBehaviour
     if(MainManager.Instance == null || sceneStack == null || sceneStack.Length == 0)return;
 
     List<SceneStack> l = new List<SceneStack>(sceneStack);
+    bool idle = MainManager._sceneStackList.Count == 0;
     MainManager._sceneStackList.AddRange(l);
 
-    if(MainManager._sceneStackList.Count == 1)
+    if(idle)
     {
       MainManager.Instance.StartCoroutine(MainManager.LoadThread());
     }
