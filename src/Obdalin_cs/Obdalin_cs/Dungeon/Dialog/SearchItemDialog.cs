@@ -82,7 +82,7 @@ public class SearchItemDialog : DialogScale
 
     public void SearchItemPiece(int _mstType, int _mstId)
     {
-        this.ItemSearch(CityDataManager.LoadMstItemFromInt(_mstType, _mstId).id);
+        this.ItemSearch(CityDataManager.LoadMstItemFromInt(_mstType, _mstId));
     }
 
     /// <summary>
