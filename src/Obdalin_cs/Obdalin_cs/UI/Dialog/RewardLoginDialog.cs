@@ -240,6 +240,7 @@ public class RewardLoginDialog : DialogScale
         this.isConnecting = false;
         if (jo == null || jo.progress == null || jo.progress.Count <= 0 || this._rewardLoginContent == null)
         {
+            this.loginState = LoginState.None;
             return;
         }
 
