@@ -120,7 +120,7 @@ public class FastConstructDialog : DialogScale {
 			                             Cytevel.SkipSaleBuilding,
 			                             new int?[]{selectBb.Tbl.id},
 			                             null, null,
-			                             ResultSkipBuild,
+			                             ResultSkipSaleBuilding,
 			                             () => {Debug.Log("Failure");}
 			);
 		}
