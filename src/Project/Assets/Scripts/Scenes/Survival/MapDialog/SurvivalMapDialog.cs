@@ -56,12 +56,14 @@ public class SurvivalMapDialog : DialogScale {
         tqd = CityDataManager.LoadTblQuestFromAreaId(23);
         if (tqd == null || tqd.Length <= 0) {
 			qdb [0].gameObject.SetActive (true);
+			qdb [0].SetInteractable (true);
 			qdb [0].SetSprite (mapIcon);
 			for (int i = 1, max = qdb.Length; i < max; i++) {
 				qdb [i].gameObject.SetActive (false);
 			}
 		} else {
 			for (int i = 0, max = qdb.Length; i < max; i++) {
+				qdb [i].SetInteractable (true);
 				if (tqd.Length >= i + 1 && tqd [i] != null) {
 					if (!CheckDate (tqd [i].updateDatetime)) {
 						tqd [i].dailyCount = 0;
