@@ -174,7 +174,7 @@ public class LessonIcon : MonoBehaviour {
 
           
 
-            if (_count >= _mld.needCount)
+            if (_count >= _mld.needCount && _mld.needCount > 0)
             {
                 animator.Play("Finish2");
             }
