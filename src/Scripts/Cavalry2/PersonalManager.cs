@@ -35,6 +35,7 @@ public class PersonalManager : MonoBehaviour {
             }, () =>
             {
                 Debug.Log("Failure");
+                if (failure != null) failure();
             });
     }
     #endregion
