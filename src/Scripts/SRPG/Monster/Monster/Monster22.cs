@@ -267,6 +267,7 @@ public class Monster22 : MonsterBase {
 	}
 
 	protected override void RemoveSort () {
+		ssibp.sortTrasforms.Remove (attackObject.GetComponent<RectTransform> ());
 		for (int i = 0, iMax = skillObject.Length; i < iMax; i++) {
 			ssibp.sortTrasforms.Remove (skillObject [i].GetComponent<RectTransform> ());
 		}
