@@ -1558,7 +1558,7 @@ public class CityDataManager : MonoBehaviour {
 		unitStressRecoverDialog.UnitStressRecoverCheck();
 		var userUnitList = userUnit.list;
 		for(int i = 0, iMax = userUnitList.Count; i < iMax; i++ ) {
-			if(userUnitList[i].unitId == _tud.unitId) {
+			if(userUnitList[i].id == _tud.id) {
 				userUnitList[i] = _tud;
 				return;
 			}
