@@ -123,7 +123,7 @@ public class Monster16 : MonsterBase
 				for (int i = 0, iMax = Mathf.Min(skillTargetList.Count, skillObject.Length); i < iMax; i++)
 				{
 
-					if (!skillTargetList[i].isDead && isPlayer == skillTargetList[i].isPlayer)
+					if (!skillTargetList[i].isDead && isPlayer == skillTargetList[i].isPlayer && skillTargetList[i] != this)
 					{
 						skillObject[i].transform.SetParent(transform.parent, true);
 						skillObject[i].transform.SetLocalPosition(skillTargetList[i].transform.localPosition + tmpOP);
