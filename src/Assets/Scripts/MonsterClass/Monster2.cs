@@ -260,6 +260,7 @@ public class Monster2 : MonsterBase
 
     protected override void RemoveSort()
     {
+        ssibp.sortTrasforms.Remove(attackObject.GetComponent<RectTransform>());
         for (int i = 0, iMax = skillObject.Length; i < iMax; i++)
         {
             ssibp.sortTrasforms.Remove(skillObject[i].GetComponent<RectTransform>());
