@@ -184,7 +184,8 @@ namespace MonsterLife.Tests
 		[Fact]
 		public void ACoinChallengeIsChosenOnTheCitysExtraListStartedFoughtAndEndedWithItsPointsPaidInCoins()
 		{
-			EnterCity(Strong);
+			// The quest deck's second slot is empty.
+			EnterCity(t => { Strong(t); t["tblDeck"][0]["unitId2"] = 0; });
 			ExtraDialog ed = InCity<ExtraDialog>();
 			ExtraReadyDialog erd = GameHost.Get<ExtraReadyDialog>(ed, "erd");
 			Tap(MenuButton("Extra"));
