@@ -35,6 +35,20 @@ namespace MonsterLife.Tests
 		}
 
 		[Fact]
+		public void TheLevelUpTabShowsTheStatusOfTheUnitTappedInItsList()
+		{
+			EnterCity(t => t["tblUser"]["level"] = 5);
+			UnitDetailDialog udd = UnitDetail(out TblUnitDto unit);
+			Tap(udd, "Tab3");
+			TblUnitDto other = CityDataManager.userUnit.list.First(u => CityDataManager.LoadMstUnitFromId(u.unitId).str != CityDataManager.LoadMstUnitFromId(unit.unitId).str);
+
+			GameHost.Get<List<CityMonsterIcon>>(udd, "cmiList").First(i => i.unitId == other.unitId).OnPointerClick(null);
+
+			// A new unit's strength is its master's and its own (Str is the status list's second line).
+			Assert.Equal((CityDataManager.LoadMstUnitFromId(other.unitId).str + other.str).ToString(), GameHost.Get<Text[]>(udd, "beforeInfo")[1].text);
+		}
+
+		[Fact]
 		public void LevelUpIsRefusedForTooLittleFood()
 		{
 			EnterCity(t => { t["tblUser"]["level"] = 5; t["tblUser"]["food"] = 100000; });
