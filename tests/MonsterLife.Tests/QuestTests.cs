@@ -320,8 +320,13 @@ namespace MonsterLife.Tests
 			// The deck shows the raised unit again.
 			Assert.True(Engine.RunUntil(() => dd.gameObject.activeSelf && !GameHost.Get<UnityEngine.UI.Button>(dd, "_survivalRiviveButton").interactable, 300));
 
-			// A second continue the same day is refused.
+			// When a unit falls again the same day, the continue dialog says it was bought today, and the server refuses a second one.
 			User["tblUnit"][0]["currentHp"] = 0;
+			CityDataManager.LoadTblUnitFromId(unitId).currentHp = 0;
+			Tap(srd, "FormationButton");
+			Tap(dd, "_survivalRiviveButton");
+			Assert.True(GameHost.Get<GameObject>(scd, "warning").activeSelf);
+			Assert.False(GameHost.Get<GameObject>(scd, "reset").activeSelf);
 			Call("BuySurvivalContinue", scd.ClickOKButton);
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FailureServiceCanvas>());
 			Assert.Equal(jewel - Define.JEWEL_PER_CONTINUE_SURVIVAL, (int)User["tblUser"]["jewel"]);
