@@ -9,7 +9,7 @@ using Xunit;
 
 namespace MonsterLife.Tests
 {
-	/// <summary>Job 20: a battle from BattleManagerBase.CreateMonster to its end, and the rules MonsterBase fights by.</summary>
+	/// <summary>A battle from BattleManagerBase.CreateMonster to its end, and the rules MonsterBase fights by.</summary>
 	public class BattleTests : GameTest
 	{
 		private static T Rows<T>(string list) { return JsonConvert.DeserializeObject<T>("{list:" + list + "}"); }

@@ -9,7 +9,7 @@ using Object = UnityEngine.Object;
 
 namespace MonsterLife.Tests
 {
-	/// <summary>The city (jobs 6, 7, 8): laid out from the user's buildings; build, move, finish, level up, sell, clear, skip; facility work.</summary>
+	/// <summary>The city: laid out from the user's buildings; build, move, finish, level up, sell, clear, skip; facility work.</summary>
 	public class CityTests : GameTest
 	{
 		private static BuildingCreator bc => Object.FindObjectOfType<BuildingCreator>();

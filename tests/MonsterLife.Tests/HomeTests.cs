@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 
 namespace MonsterLife.Tests
 {
-	/// <summary>Lessons, orders, the home dialogs and the tutorials (jobs 9 to 12).</summary>
+	/// <summary>Lessons, orders, the home dialogs and the tutorials.</summary>
 	public class HomeTests : GameTest
 	{
 		private static BuildingUI bu => Object.FindObjectOfType<BuildingUI>();

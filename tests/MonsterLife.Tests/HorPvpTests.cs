@@ -12,10 +12,10 @@ using Object = UnityEngine.Object;
 
 namespace MonsterLife.Tests
 {
-	/// <summary>Jobs 24, 25, 26 and 27: the Hor raid, the PvP arena, deck editing, the stage select and deck test screens.</summary>
+	/// <summary>The Hor raid, the PvP arena, deck editing, the stage select and deck test screens.</summary>
 	public class HorPvpTests : GameTest
 	{
-		// ---- job 24: Hor ----
+		// ---- Hor ----
 
 		[Fact]
 		public void ARaidIsSearchedFoughtAndItsResultRecorded()
@@ -160,7 +160,7 @@ namespace MonsterLife.Tests
 			Object.FindObjectOfType<FailureServiceCanvas>().Reboot();
 		}
 
-		// ---- job 25: PvP ----
+		// ---- PvP ----
 
 		[Fact]
 		public void APvpMatchIsSearchedFoughtAndRegisteredWithItsRank()
@@ -308,7 +308,7 @@ namespace MonsterLife.Tests
 			Object.FindObjectOfType<FailureServiceCanvas>().Reboot();
 		}
 
-		// ---- jobs 26 and 27: deck editing, the deck and stage select test screens ----
+		// ---- deck editing, the deck and stage select test screens ----
 
 		[Fact]
 		public void TheArenasDeckOpensWithItsSortPanelFilteringAsTheUserLeftIt()

@@ -7,10 +7,10 @@ using Xunit;
 
 namespace MonsterLife.Tests
 {
-	/// <summary>Jobs 21, 22 and 23: quests (area, stage, ready, battle, clear, failure, skip, reset), extra challenges, survival.</summary>
+	/// <summary>Quests (area, stage, ready, battle, clear, failure, skip, reset), extra challenges, survival.</summary>
 	public class QuestTests : GameTest
 	{
-		// ---- job 21: quest ----
+		// ---- quest ----
 
 		[Fact]
 		public void AQuestIsChosenOnTheCitysMapsStartedFoughtAndClearedWithItsStarsAndRewards()
@@ -179,7 +179,7 @@ namespace MonsterLife.Tests
 			Assert.False(reset.gameObject.activeSelf);
 		}
 
-		// ---- job 22: extra challenges ----
+		// ---- extra challenges ----
 
 		[Fact]
 		public void ACoinChallengeIsChosenOnTheCitysExtraListStartedFoughtAndEndedWithItsPointsPaidInCoins()
@@ -230,7 +230,7 @@ namespace MonsterLife.Tests
 			Assert.Equal(Master("mstHor").Count, CityDataManager.tblHor.list.Count);
 		}
 
-		// ---- job 23: survival ----
+		// ---- survival ----
 
 		[Fact]
 		public void ASurvivalStageFieldsTheSurvivalDeckAgainstTheOpponentShownWithoutTheFallenAndIsClearedBackToTheMap()

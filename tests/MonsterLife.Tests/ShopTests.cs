@@ -12,7 +12,7 @@ using Object = UnityEngine.Object;
 
 namespace MonsterLife.Tests
 {
-	/// <summary>Jobs 16 to 19: the shop, buying jewels with real money, summons, login rewards, achievements, the present box.</summary>
+	/// <summary>The shop, buying jewels with real money, summons, login rewards, achievements, the present box.</summary>
 	public class ShopTests : GameTest, IDisposable
 	{
 		private readonly PurchaseServer purchases;
@@ -30,7 +30,7 @@ namespace MonsterLife.Tests
 			purchases.Dispose();
 		}
 
-		// ---- job 16: the shop ----
+		// ---- the shop ----
 
 		[Fact]
 		public void AShopTabListsItsLineupAndBuysAnItemWithCoins()
@@ -131,7 +131,7 @@ namespace MonsterLife.Tests
 			Assert.True(itemTab.gameObject.activeSelf);
 		}
 
-		// ---- job 17: jewels for real money ----
+		// ---- jewels for real money ----
 
 		[Fact]
 		public void ARealMoneyPurchaseTheStoreLeavesUnpaidFailsWithNoJewels()
@@ -169,7 +169,7 @@ namespace MonsterLife.Tests
 			Assert.Equal(jewel.ToString(), GameHost.Get<Text>(GameHost.Get<UserResourceNode[]>(sd, "userResourceNode")[0], "_text").text);
 		}
 
-		// ---- job 18: summons ----
+		// ---- summons ----
 
 		[Fact]
 		public void AGoldSummonDrawsUnitsIntoTheUnitTableAndRevealsThem()
@@ -237,7 +237,7 @@ namespace MonsterLife.Tests
 			Assert.Equal(0, badge.NoticeStatus);
 		}
 
-		// ---- job 19: login rewards, achievements, present box ----
+		// ---- login rewards, achievements, present box ----
 
 		[Fact]
 		public void EnteringTheCityOpensTheLoginStampWhoseRewardIsTakenAndTheCampaignSendsAPresent()

@@ -10,12 +10,12 @@ using Xunit;
 
 namespace MonsterLife.Tests
 {
-	/// <summary>Jobs 13, 14, 15 and 27: unit detail, unit catalog and profile, item box, the all-unit test catalog.</summary>
+	/// <summary>Unit detail, unit catalog and profile, item box, the all-unit test catalog.</summary>
 	public class UnitTests : GameTest
 	{
 		private static BuildingUI bu => UnityEngine.Object.FindObjectOfType<BuildingUI>();
 
-		// ---- job 13: unit detail ----
+		// ---- unit detail ----
 
 		[Fact]
 		public void LevelUpFeedsFoodToTheUnit()
@@ -269,7 +269,7 @@ namespace MonsterLife.Tests
 			Assert.Equal((string)Master("mstSkill").First(k => (int)k["id"] == (int)UnitBase(wolf)["skillId"])["name"], GameHost.Get<Text>(udd, "skillName").text);
 		}
 
-		// ---- job 14: unit catalog and profile ----
+		// ---- unit catalog and profile ----
 
 		[Theory]
 		[InlineData(MonsterSortType.level)]
@@ -369,7 +369,7 @@ namespace MonsterLife.Tests
 			Assert.False(JALNEDOR.Notification.NotificationFlag);
 		}
 
-		// ---- job 15: item box ----
+		// ---- item box ----
 
 		[Fact]
 		public void ARecoveryItemIsUsedFromTheItemBox()
@@ -553,7 +553,7 @@ namespace MonsterLife.Tests
 			Assert.Equal((string)MstItem(4)["name"], GameHost.Get<Text>(idd, "leftName").text);
 		}
 
-		// ---- job 27: the all-unit test catalog ----
+		// ---- the all-unit test catalog ----
 
 		[Fact]
 		public void TheTestCatalogShowsTheTappedMonster()
