@@ -72,13 +72,13 @@ public class HorTopDialog : DialogScale {
 		possessioCoin.text = CityDataManager.User.coin.ToString();
 		possessioFood.text = CityDataManager.User.food.ToString();
 		if (lifeBuyButton != null) {
-			lifeBuyButton.gameObject.SetActive(CityDataManager.User.horLife < 3 && CityDataManager.User.horLifeBuyCount < 5);
+			lifeBuyButton.gameObject.SetActive(CityDataManager.User.horLife < Define.HOR_LIFE_MAX && CityDataManager.User.horLifeBuyCount < Define.HOR_LIFE_BUY_MAX);
 		}
 		if (lifeMeter != null) {
-			lifeMeter.fillAmount = (float)CityDataManager.User.horLife / 3;
+			lifeMeter.fillAmount = (float)CityDataManager.User.horLife / Define.HOR_LIFE_MAX;
 		}
 		if (lifeText != null) {
-			lifeText.text = CityDataManager.User.horLife + "/" + 3;
+			lifeText.text = CityDataManager.User.horLife + "/" + Define.HOR_LIFE_MAX;
 		}
 	}
 
@@ -100,7 +100,7 @@ public class HorTopDialog : DialogScale {
 	}
 
 	void Update() {
-		if (CityDataManager.User == null || !isLoad || CityDataManager.User.horLife >= 3) {
+		if (CityDataManager.User == null || !isLoad || CityDataManager.User.horLife >= Define.HOR_LIFE_MAX) {
 			if (nextLifeTimeText) {
 				nextLifeTimeText.text = string.Empty;
 			}
@@ -110,12 +110,12 @@ public class HorTopDialog : DialogScale {
 		DateTime serverTimeTemp = Service.ServerTime;
 		TimeSpan ts = serverTimeTemp - updateDatetime;
 
-		int life = ((int)ts.TotalSeconds / (12 * 15 * 60)) + lifeServer;
+		int life = ((int)ts.TotalSeconds / Define.HOR_LIFE_RECOVERY_TIME) + lifeServer;
 
 		if(life < 0){
         	life = 0;
-		} else if (3 < life) {
-			life = 3;
+		} else if (Define.HOR_LIFE_MAX < life) {
+			life = Define.HOR_LIFE_MAX;
 		}
 		CityDataManager.User.horLife = life;
 		if (lifeOld != life) {
@@ -124,10 +124,10 @@ public class HorTopDialog : DialogScale {
 		}
 		TimeSpan next = TimeSpan.FromSeconds(0);
 		double seconds = ts.TotalSeconds;
-		if(seconds > 10800d){
-			seconds %= 10800d;
+		if(seconds > Define.HOR_LIFE_RECOVERY_TIME){
+			seconds %= Define.HOR_LIFE_RECOVERY_TIME;
 		}
-		next = 3 > CityDataManager.User.horLife ? TimeSpan.FromSeconds(10800).Subtract(TimeSpan.FromSeconds(seconds)) : TimeSpan.FromSeconds(0);
+		next = Define.HOR_LIFE_MAX > CityDataManager.User.horLife ? TimeSpan.FromSeconds(Define.HOR_LIFE_RECOVERY_TIME).Subtract(TimeSpan.FromSeconds(seconds)) : TimeSpan.FromSeconds(0);
 		if (nextLifeTimeText != null) {
 			if(CityDataManager.Language == Language.English) {
 				nextLifeTimeText.text = "Next recovery time " + new DateTime().Add(next).ToString("H:mm:ss");

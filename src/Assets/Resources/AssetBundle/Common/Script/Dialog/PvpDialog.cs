@@ -800,7 +800,7 @@ public class PvpDialog : DialogScale, IAssetBundleManagerEvent
             if (nextLifeTimeText) nextLifeTimeText.text = string.Empty;
             return;
         }
-        if (CityDataManager.User.pvpLife >= 5)
+        if (CityDataManager.User.pvpLife >= Define.PVP_LIFE_MAX)
         {
             if (nextLifeTimeText)
             {
@@ -813,14 +813,14 @@ public class PvpDialog : DialogScale, IAssetBundleManagerEvent
         DateTime now = Service.ServerTime;
 
         TimeSpan timeSpan = now - pvpDatetime;
-        int deltaLife = ((int)timeSpan.TotalSeconds) / 3600 + lifeServer;
+        int deltaLife = ((int)timeSpan.TotalSeconds) / Define.PVP_LIFE_RECOVERY_TIME + lifeServer;
         if (deltaLife < 0)
         {
             deltaLife = 0;
         }
-        else if (deltaLife > 5)
+        else if (deltaLife > Define.PVP_LIFE_MAX)
         {
-            deltaLife = 5;
+            deltaLife = Define.PVP_LIFE_MAX;
         }
         CityDataManager.User.pvpLife = deltaLife;
         // ライフ
@@ -833,10 +833,10 @@ public class PvpDialog : DialogScale, IAssetBundleManagerEvent
         double totalSeconds = timeSpan.TotalSeconds;
 
         // 時間切捨て
-        if (totalSeconds > 3600) totalSeconds %= 3600;
+        if (totalSeconds > Define.PVP_LIFE_RECOVERY_TIME) totalSeconds %= Define.PVP_LIFE_RECOVERY_TIME;
 
         //　回復までの時間受け取り処理
-        TimeSpan timeSpanPick = (5 > CityDataManager.User.pvpLife) ? TimeSpan.FromSeconds(3600).Subtract(TimeSpan.FromSeconds(totalSeconds)) : TimeSpan.FromSeconds(0);
+        TimeSpan timeSpanPick = (Define.PVP_LIFE_MAX > CityDataManager.User.pvpLife) ? TimeSpan.FromSeconds(Define.PVP_LIFE_RECOVERY_TIME).Subtract(TimeSpan.FromSeconds(totalSeconds)) : TimeSpan.FromSeconds(0);
         // 次のライフ回復時間表示
         if (nextLifeTimeText != null)
         {
@@ -855,15 +855,15 @@ public class PvpDialog : DialogScale, IAssetBundleManagerEvent
     {
         if (_pvpLifeButton != null)
         {
-            _pvpLifeButton.gameObject.SetActive(CityDataManager.User.pvpLife < 5 && CityDataManager.User.pvpLifeBuyCount < 5);
+            _pvpLifeButton.gameObject.SetActive(CityDataManager.User.pvpLife < Define.PVP_LIFE_MAX && CityDataManager.User.pvpLifeBuyCount < Define.PVP_LIFE_BUY_MAX);
         }
         if (_pvpLifeMeter != null)
         {
-            _pvpLifeMeter.fillAmount = CityDataManager.User.pvpLife / 5f;
+            _pvpLifeMeter.fillAmount = (float)CityDataManager.User.pvpLife / Define.PVP_LIFE_MAX;
         }
         if (_pvpLifeText != null)
         {
-            _pvpLifeText.text = CityDataManager.User.pvpLife + "/" + 5;
+            _pvpLifeText.text = CityDataManager.User.pvpLife + "/" + Define.PVP_LIFE_MAX;
         }
     }
 
