@@ -100,7 +100,7 @@ public class Monster4 : MonsterBase {
 				yield break;
 			}
 			skillCount += Time.deltaTime;
-			skillObject.transform.localPosition = Vector3.Lerp(transform.localPosition + skillPositionOffset,transform.localPosition + skillPositionOffset + Vector3.right * skill.Range * 80f * transform.localScale.x,skillCount / skillTime);
+			skillObject.transform.localPosition = Vector3.Lerp(transform.localPosition + skillPositionOffset,transform.localPosition + skillPositionOffset + Vector3.right * skill.Range * range * transform.localScale.x,skillCount / skillTime);
 			yield return null;
 		}
 		base.FinishSkill();

@@ -199,7 +199,7 @@ public class Monster2 : MonsterBase
             }
             skillCounts[i] += Time.deltaTime;
             Vector3 posi = this.transform.localPosition + new Vector3(skillPositionOffset.x * this.transform.localScale.x, skillPositionOffset.y);
-            Vector3 direction = posi + Vector3.right * skill.Range * 80 * this.transform.localScale.x * ((float)i / (float)skillCounts.Length);
+            Vector3 direction = posi + Vector3.right * skill.Range * range * this.transform.localScale.x * ((float)i / (float)skillCounts.Length);
             skillObject[i].transform.SetLocalPosition(Vector3.Lerp(posi, direction + Vector3.up * -30, skillCounts[i] / skillTime));
             if(skillCounts[i] < skillTime / 1.5f)
             {
