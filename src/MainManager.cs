@@ -30,7 +30,7 @@ public class MainManager : MonoBehaviour
     MainManager.Instance = this;
 
     Scene scene = Scene.Title;
-    MainManager.LoadScene((ISceneLoadEvent)null, scene.ToString());
+    MainManager.LoadScene(null, scene.ToString());
 
     fadeImage = this._fadeImage;
     fadeText  = this._fadeText;

@@ -42,7 +42,7 @@ public class BuildingHouse : BuildingBase
 	{
 		int unitNum = CityDataManager.mstUserDtoList[CityDataManager.User.level - 1].houseUnit;
 		GameObject gameObject = Resources.Load<GameObject>("Prefabs/Monster/PlayMonster");
-		for (int i = 0; i < (int)_tblUnitId.Length; i++)
+		for (int i = 0; i < _tblUnitId.Length; i++)
 		{
 			if (BuildingHouse.unitObjectList.Count >= unitNum)
 			{
@@ -163,7 +163,7 @@ public class BuildingHouse : BuildingBase
 		}
 		int[] numArray = new int[houseUnit];
 		int num2 = 0;
-		while (num2 < (int)numArray.Length)
+		while (num2 < numArray.Length)
 		{
 			numArray[num2] = UnityEngine.Random.Range(0, count);
 			if (CityDataManager.userUnit.list[numArray[num2]].buildingId != 0)
@@ -185,7 +185,7 @@ public class BuildingHouse : BuildingBase
 			}
 		}
 		GameObject gameObject = Resources.Load<GameObject>("Prefabs/Monster/PlayMonster");
-		for (int j = 0; j < (int)numArray.Length; j++)
+		for (int j = 0; j < numArray.Length; j++)
 		{
 			MstUnitDto mstUnitDto = CityDataManager.LoadMstUnitFromId(list[numArray[j]].unitId);
 			MstUnitBaseDto mstUnitBaseDto = CityDataManager.LoadMstUnitBaseFromId(mstUnitDto.unitBaseId);
@@ -282,7 +282,7 @@ public class BuildingHouse : BuildingBase
 
 	public static void RemoveUnit(params int[] _tblUnitId)
 	{
-		for (int i = 0; i < (int)_tblUnitId.Length; i++)
+		for (int i = 0; i < _tblUnitId.Length; i++)
 		{
 			int num = _tblUnitId[i];
 			TblUnitDto tblUnitDto = CityDataManager.LoadTblUnitFromId(num);

@@ -81,11 +81,11 @@ public class BuildingMine : BuildingBase
 
 	public override void CreateMonsterPrefab(int[] _unitIds)
 	{
-		if (_unitIds == null || (int)_unitIds.Length == 0 || this.iconContent.transform.childCount > 1)
+		if (_unitIds == null || _unitIds.Length == 0 || this.iconContent.transform.childCount > 1)
 		{
 			return;
 		}
-		for (int i = 0; i < (int)_unitIds.Length; i++)
+		for (int i = 0; i < _unitIds.Length; i++)
 		{
 			TblUnitDto tblUnitDto = CityDataManager.LoadTblUnitFromId(_unitIds[i]);
 			MstUnitDto mstUnitDto = CityDataManager.LoadMstUnitFromId(tblUnitDto.unitId);

@@ -8,7 +8,7 @@ public class Monster31 : MonsterBase
 
 	protected override void SetIndividualInfo()
 	{
-		monsterObject = (GameObject)GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/Monster/Monster" + mstUnitBase.id.ToString ()));
+		monsterObject = GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/Monster/Monster" + mstUnitBase.id.ToString ()));
 		monsterObject.transform.SetParent (transform, false);
 		monsterObject.transform.SetLocalPosition (Vector3.zero);
 		ma = monsterObject.GetComponent<MonsterAnimation> ();
@@ -16,7 +16,7 @@ public class Monster31 : MonsterBase
 
 		ma.SetTrigger ("Walk");
 
-		skillColl = (GameObject)GameObject.Instantiate (bm.skillColliders [0]);
+		skillColl = GameObject.Instantiate (bm.skillColliders [0]);
 		skillColl.transform.SetParent (transform, false);
 		skillColl.transform.SetLocalPosition (Vector3.zero);
 		skillColl.transform.SetLocalScaleX (skill.Range);
@@ -24,7 +24,7 @@ public class Monster31 : MonsterBase
 		skillObject = new GameObject[skillObjectNum];
 		for (int i = 0, iMax = skillObjectNum; i < iMax; i++)
 		{
-			skillObject [i] = (GameObject)GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString () + "Skill"));
+			skillObject [i] = GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString () + "Skill"));
 			skillObject [i].transform.SetParent (transform, false);
 			skillObject [i].transform.SetLocalPosition (Vector3.zero);
 			skillObject [i].transform.SetLocalScale (1);

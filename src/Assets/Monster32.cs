@@ -12,7 +12,7 @@ public class Monster32 : MonsterBase
 
 	protected override void SetIndividualInfo()
 	{
-		monsterObject = (GameObject)GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/Monster/Monster" + mstUnitBase.id.ToString ()));
+		monsterObject = GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/Monster/Monster" + mstUnitBase.id.ToString ()));
 		monsterObject.transform.SetParent (transform, false);
 		monsterObject.transform.SetLocalPosition (Vector3.zero);
 		ma = monsterObject.GetComponent<MonsterAnimation> ();
@@ -20,7 +20,7 @@ public class Monster32 : MonsterBase
 
 		ma.SetTrigger ("Walk");
 
-		skillColl = (GameObject)GameObject.Instantiate (bm.skillColliders [1]);
+		skillColl = GameObject.Instantiate (bm.skillColliders [1]);
 		skillColl.transform.SetParent (transform, false);
 		skillColl.transform.SetLocalPosition (Vector3.zero);
 		skillColl.transform.SetLocalScaleX (skill.Range);
@@ -28,7 +28,7 @@ public class Monster32 : MonsterBase
 		skillObject = new GameObject[skillObjectNum];
 		for (int i = 0, iMax = skillObjectNum; i < iMax; i++)
 		{
-			skillObject [i] = (GameObject)GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString () + "Skill"));
+			skillObject [i] = GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString () + "Skill"));
 			skillObject [i].transform.SetParent (transform, false);
 			skillObject [i].transform.SetLocalPosition (Vector3.zero);
 			skillObject [i].transform.SetLocalScale (1);

@@ -21,7 +21,7 @@ public class Monster33 : MonsterBase
 
 	protected override void SetIndividualInfo()
 	{
-		monsterObject = (GameObject)GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/Monster/Monster" + mstUnitBase.id.ToString ()));
+		monsterObject = GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/Monster/Monster" + mstUnitBase.id.ToString ()));
 		monsterObject.transform.SetParent (transform, false);
 		monsterObject.transform.SetLocalPosition (Vector3.zero);
 		ma = monsterObject.GetComponent<MonsterAnimation> ();
@@ -29,7 +29,7 @@ public class Monster33 : MonsterBase
 
 		ma.SetTrigger ("Walk");
 
-		attackObject = (GameObject)GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString () + "Attack"));
+		attackObject = GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString () + "Attack"));
 		attackObject.transform.SetParent (transform, false);
 		attackObject.transform.SetLocalPosition (Vector3.zero);
 		attackObject.transform.SetLocalScale (isBoss ? bossScale : monsterScale);
@@ -40,7 +40,7 @@ public class Monster33 : MonsterBase
 
 		for (int i = 0, iMax = skillObject.Length; i < iMax; i++)
 		{
-			skillObject[i] = (GameObject)GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString () + "Skill"));
+			skillObject[i] = GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString () + "Skill"));
 			skillObject[i].transform.SetParent (transform, false);
 			skillObject[i].transform.SetLocalPosition (Vector3.zero);
 			skillObject[i].transform.SetLocalScale (isBoss ? bossScale : monsterScale);
@@ -50,7 +50,7 @@ public class Monster33 : MonsterBase
 			skillObject [i].SetActive (false);
 		}
 
-		skillColl = (GameObject)GameObject.Instantiate (bm.skillColliders [2]);
+		skillColl = GameObject.Instantiate (bm.skillColliders [2]);
 		skillColl.transform.SetParent (transform, false);
 		skillColl.transform.SetLocalPosition (Vector3.zero);
 		skillColl.transform.SetLocalScale (new Vector3(11.0f * skillColl.transform.localScale.x, 5.5f * skillColl.transform.localScale.y, skillColl.transform.localScale.z));

@@ -16,7 +16,7 @@ public class Monster34 : MonsterBase
 
 	protected override void SetIndividualInfo()
 	{
-		monsterObject = (GameObject)GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/Monster/Monster" + mstUnitBase.id.ToString ()));
+		monsterObject = GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/Monster/Monster" + mstUnitBase.id.ToString ()));
 		monsterObject.transform.SetParent (transform, false);
 		monsterObject.transform.SetLocalPosition (Vector3.zero);
 		ma = monsterObject.GetComponent<MonsterAnimation> ();
@@ -24,7 +24,7 @@ public class Monster34 : MonsterBase
 
 		ma.SetTrigger ("Walk");
 
-		attackObject = (GameObject)GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString () + "Attack"));
+		attackObject = GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString () + "Attack"));
 		attackObject.transform.SetParent (transform, false);
 		attackObject.transform.SetLocalPosition (Vector3.zero);
 		attackObject.transform.SetLocalScale (isBoss ? bossScale : monsterScale);
@@ -33,12 +33,12 @@ public class Monster34 : MonsterBase
 
 		attackObject.SetActive (false);
 
-		skillColl = (GameObject)GameObject.Instantiate (bm.skillColliders [3]);
+		skillColl = GameObject.Instantiate (bm.skillColliders [3]);
 		skillColl.transform.SetParent (transform, false);
 		skillColl.transform.SetLocalPosition (Vector3.zero);
 		skillColl.transform.SetLocalScaleX(range * skill.Range);
 
-		skillObject = (GameObject)GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString () + "Skill"));
+		skillObject = GameObject.Instantiate (Resources.Load<GameObject> ("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString () + "Skill"));
 		skillObject.transform.SetParent (transform, false);
 		skillObject.transform.SetLocalPosition (Vector3.zero);
 		skillObject.transform.SetLocalScale ((isBoss ? bossScale : monsterScale) * 1.5f);

@@ -176,12 +176,12 @@ public class PersonalDialog : DialogScale
         }
 
         var nextLevel = CityDataManager.mstUserDtoList[index];
-        levelGauge.fillAmount = (float)(user.exp - level.exp) / (float)(nextLevel.exp - level.exp);
+        levelGauge.fillAmount = (user.exp - level.exp) / (float)(nextLevel.exp - level.exp);
         expText.text = (user.exp - level.exp).ToString() + "/" + (nextLevel.exp - level.exp);
 
         // Stamina
         lifeText.text = user.life + "/" + (level.life);
-        lifeGauge.fillAmount = (float)user.life / (float)level.life;
+        lifeGauge.fillAmount = user.life / (float)level.life;
 
         // Coin
         survivalCoin.text = user.survivalCoin.ToString();

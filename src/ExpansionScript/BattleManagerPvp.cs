@@ -73,7 +73,7 @@ public class BattleManagerPvp : BattleManagerBase
         int? maxRange = null;
         for (int playerMonsterLength = tblUnitDtoList.Count, i = 0; i < playerMonsterLength; i++)
         {
-            var monster = Instantiate(monsterPrefab) as GameObject;
+            var monster = Instantiate(monsterPrefab);
             monster.transform.SetParent(fieldParent.transform, false);
             var mstUnitDto = CityDataManager.LoadMstUnitFromId(tblUnitDtoList[i].unitId);
             var mstUnitBaseDto = CityDataManager.LoadMstUnitBaseFromId(mstUnitDto.unitBaseId);
@@ -104,7 +104,7 @@ public class BattleManagerPvp : BattleManagerBase
         for (int enemyTblUnitDtoListLength = enemyTblUnitDtoList.Count, i = 0; i < enemyTblUnitDtoListLength; i++)
         {
             if (enemyTblUnitDtoList[i] == null) { continue; }
-            var monster = Instantiate(monsterPrefab) as GameObject;
+            var monster = Instantiate(monsterPrefab);
             monster.transform.SetParent(fieldParent.transform, false);
             monster.transform.SetLocalPosition(730, 50, 0);
             var mstUnitDto = CityDataManager.LoadMstUnitFromId(enemyTblUnitDtoList[i].unitId);

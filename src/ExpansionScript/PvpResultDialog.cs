@@ -172,7 +172,7 @@ public class PvpResultDialog : DialogScale
                 for (int i = 0, iMax = jo.itemAddList.Count; i < iMax; i++)
                 {
                     if (jo.itemAddList[i] == null) { continue; }
-                    var obj = Instantiate(_itemPrefab) as GameObject;
+                    var obj = Instantiate(_itemPrefab);
                     obj.SetActive(true);
                     obj.transform.SetParent(_itemContent.transform, false);
                     obj.transform.SetLocalScale(0);

@@ -103,7 +103,7 @@ public class BattleManagerQuest : BattleManagerBase
         int? tmpMaxRange = null;
         for (int i = 0, max = lUnitDto.Count; i < max; ++i)
         {
-            GameObject go = UnityEngine.Object.Instantiate(monsterPrefab) as GameObject;
+            GameObject go = UnityEngine.Object.Instantiate(monsterPrefab);
             go.transform.SetParent(fieldParent.transform, false);
             MstUnitDto tmpUdb = CityDataManager.LoadMstUnitFromId(lUnitDto[i].unitId);
             MstUnitBaseDto tmpUbd = CityDataManager.LoadMstUnitBaseFromId(tmpUdb.unitBaseId);
@@ -154,7 +154,7 @@ public class BattleManagerQuest : BattleManagerBase
         GameObject tutorial = null;
         if (TutorialManagerBase.isTutorial)
         {
-            tutorial = UnityEngine.Object.Instantiate(tutorialUIPrefab) as GameObject;
+            tutorial = UnityEngine.Object.Instantiate(tutorialUIPrefab);
             tutorial.transform.SetParent(bi.transform.parent, false);
             Time.timeScale = 0.0f;
             tutorial.GetComponent<Button>().onClick.AddListener(() =>
@@ -163,7 +163,7 @@ public class BattleManagerQuest : BattleManagerBase
                 Time.timeScale = 1.0f;
             }
             );
-            var tutorialUI = UnityEngine.Object.Instantiate(tutorialResultPrefab) as GameObject;
+            var tutorialUI = UnityEngine.Object.Instantiate(tutorialResultPrefab);
             tutorialUI.transform.SetParent(bi.transform.parent, false);
             tutorialUI.SetActive(false);
             tutorialUI.GetComponent<Button>().onClick.AddListener(() =>
@@ -184,9 +184,9 @@ public class BattleManagerQuest : BattleManagerBase
             int? forefront = null;
             for (int i = 0, count2 = lMstQuestEnemyDtos[formationId].Length; i < count2; ++i)
             {
-                GameObject go = UnityEngine.Object.Instantiate(monsterPrefab) as GameObject;
+                GameObject go = UnityEngine.Object.Instantiate(monsterPrefab);
                 go.transform.SetParent(fieldParent.transform, false);
-                go.transform.SetLocalPosition((float)lQuestDatas[formationId].x, (float)lQuestDatas[formationId].y, 0);
+                go.transform.SetLocalPosition(lQuestDatas[formationId].x, lQuestDatas[formationId].y, 0);
 
                 // 敵情報の設定
                 MstEnemyDto eed = CityDataManager.LoadMstEnemyFromId(lMstQuestEnemyDtos[formationId][i].enemyId);
@@ -277,9 +277,9 @@ public class BattleManagerQuest : BattleManagerBase
             {
                 continue;
             }
-            GameObject go = UnityEngine.Object.Instantiate(monsterPrefab) as GameObject;
+            GameObject go = UnityEngine.Object.Instantiate(monsterPrefab);
             go.transform.SetParent(fieldParent.transform, false);
-            go.transform.SetLocalPosition((float)_mqdd.x, (float)_mqdd.y, 0);
+            go.transform.SetLocalPosition(_mqdd.x, _mqdd.y, 0);
             MstUnitDto mud = CityDataManager.LoadMstUnitFromId(tsdList[i].unitId);
             MstUnitBaseDto mubd = CityDataManager.LoadMstUnitBaseFromId(mud.unitBaseId);
             if (forefront == null || mubd.range < forefront.Value)
@@ -390,7 +390,7 @@ public class BattleManagerQuest : BattleManagerBase
         }
         Time.timeScale = 1.0f;
 
-        Service.Execute<TblUserDtoMirror>(ServiceAuthor.Cytevel, Cytevel.QuestFailure, new int?[] { powerSum, (int)timeLimit, monsterIds[0], monsterIds[1], monsterIds[2], monsterIds[3] }, (string[])null, (double?[])null, true,
+        Service.Execute<TblUserDtoMirror>(ServiceAuthor.Cytevel, Cytevel.QuestFailure, new int?[] { powerSum, (int)timeLimit, monsterIds[0], monsterIds[1], monsterIds[2], monsterIds[3] }, null, null, true,
                 (TblUserDtoMirror r) =>
                 {
                     qhd.Open();

@@ -38,6 +38,6 @@ public class BossInfo : MonoBehaviour
             _hp = 0;
         }
         lifeText.text = _hp.ToString() + "/" + _hpMax.ToString();
-        lifeGauge.fillAmount = (float)_hp / (float)_hpMax;
+        lifeGauge.fillAmount = _hp / (float)_hpMax;
     }
 }

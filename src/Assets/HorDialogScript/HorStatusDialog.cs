@@ -33,7 +33,7 @@ public class HorStatusDialog : DialogScale {
 		enemyName.text = _enemyName;
 		for (int i = 0, cnt = _userMonsterArray.Length; i < cnt; i++) {
 			if(userQsm.Count <= i) {
-				GameObject go = Instantiate(userPrefab) as GameObject;
+				GameObject go = Instantiate(userPrefab);
 				go.transform.SetParent(userContent.transform, false);
 				userQsm.Add(go.GetComponent<QuestStatusMonster>());
 			}
@@ -45,7 +45,7 @@ public class HorStatusDialog : DialogScale {
 		}
 		for (int i = 0, cnt = _enemyMonsterArray.Length; i < cnt; i++) {
 			if(enemyQsm.Count <= i) {
-				GameObject go = Instantiate(enemyPrefab) as GameObject;
+				GameObject go = Instantiate(enemyPrefab);
 				go.transform.SetParent(enemyContent.transform, false);
 				enemyQsm.Add(go.GetComponent<QuestStatusMonster>());
 			}

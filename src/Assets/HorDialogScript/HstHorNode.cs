@@ -67,13 +67,13 @@ public class HstHorNode : NodeBase {
 				}
 			}
 			if (resultImage != null) {
-				resultImage.sprite = Resources.Load<Sprite>((hhd.userWin ? "AssetBundle/Common/Image/UI/win" : "AssetBundle/Common/Image/UI/lose"), "") as Sprite;
+				resultImage.sprite = Resources.Load<Sprite>((hhd.userWin ? "AssetBundle/Common/Image/UI/win" : "AssetBundle/Common/Image/UI/lose"), "");
 			}
 			if (rewardButton != null) {
 				rewardButton.SetActive(hhd.get == 1 && hhd.user == 0);
 			}
 			if (ofenseOrDefense != null) {
-				ofenseOrDefense.sprite = Resources.Load<Sprite>((hhd.user == 1 ? "AssetBundle/Common/Image/UI/Ofense" : "AssetBundle/Common/Image/UI/Defense"), "") as Sprite;
+				ofenseOrDefense.sprite = Resources.Load<Sprite>((hhd.user == 1 ? "AssetBundle/Common/Image/UI/Ofense" : "AssetBundle/Common/Image/UI/Defense"), "");
 			}
 		}
 	}

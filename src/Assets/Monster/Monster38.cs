@@ -28,7 +28,7 @@ public class Monster38 : BossBase {
 	protected override void SetIndividualInfo() {
 		AttackFlow = new FlowType[7]{FlowType.normalAttack,FlowType.Attack3,FlowType.normalAttack,FlowType.normalAttack,FlowType.Attack2,FlowType.normalAttack,FlowType.normalAttack};
 		monsterObject = Resources.Load<GameObject>("Prefabs/Monster/Monster116");
-		monsterObject = Instantiate(monsterObject) as GameObject;
+		monsterObject = Instantiate(monsterObject);
 		monsterObject.transform.SetParent(transform,false);
 		monsterObject.transform.SetLocalPosition(Vector3.zero);
 		ma = monsterObject.GetComponent<MonsterAnimation>();
@@ -37,7 +37,7 @@ public class Monster38 : BossBase {
 		GameObject _g;
 		for(int i = 0,iMax = attack2Object.Length;i < iMax;i++,attack2Object[i-1] = _g){
 			_g = Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster116Attack2");	
-			_g = Instantiate(_g) as GameObject;
+			_g = Instantiate(_g);
 			_g.transform.SetParent(transform,false);
 			_g.transform.SetLocalPosition(Vector3.zero);
 			_g.transform.SetLocalScale(!isBoss ? monsterScale : bossScale);
@@ -46,7 +46,7 @@ public class Monster38 : BossBase {
 		}
 		for(int i = 0,iMax = attack3Object.Length;i < iMax;i++,attack3Object[i-1] = _g){
 			_g = Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster116Attack3");	
-			_g = Instantiate(_g) as GameObject;
+			_g = Instantiate(_g);
 			_g.transform.SetParent(transform,false);
 			_g.transform.SetLocalPosition(Vector3.zero);
 			_g.transform.SetLocalScale(!isBoss ? monsterScale : bossScale);
@@ -55,7 +55,7 @@ public class Monster38 : BossBase {
 		}
 		for(int i = 0,iMax = skillObject.Length;i < iMax;i++,skillObject[i-1] = _g){
 			_g = Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster116Skill");
-			_g = Instantiate(_g) as GameObject;
+			_g = Instantiate(_g);
 			_g.transform.SetParent(transform,false);
 			_g.transform.SetLocalPosition(Vector3.zero);
 			_g.transform.SetLocalScale(!isBoss ? monsterScale : bossScale);
@@ -64,14 +64,14 @@ public class Monster38 : BossBase {
 		}
 		//BOSS攻撃位置演出
 		bossColliders[0] = Resources.Load<GameObject>("Prefabs/SkillCollider/Boss/type_3");
-		bossColliders[0] = Instantiate(bossColliders [0]) as GameObject;
+		bossColliders[0] = Instantiate(bossColliders [0]);
 		bossColliders[0].transform.SetParent(transform,false);
 		bossColliders[0].transform.SetLocalPosition(Vector3.zero);
 		bossColliders[0].transform.SetLocalScale(new Vector3(11f * bossColliders[0].transform.localScale.x, 5.5f * bossColliders[0].transform.localScale.y, bossColliders[0].transform.localScale.z));
 		bossColliders [0].GetComponent<SkillColliderBossBase> ().bossSkillType = BossSkillType.Skill;
 
 		bossColliders[1] = Resources.Load<GameObject>("Prefabs/SkillCollider/Boss/type_1");
-		bossColliders[1] = Instantiate(bossColliders [1]) as GameObject;
+		bossColliders[1] = Instantiate(bossColliders [1]);
 		bossColliders[1].transform.SetParent(transform,false);
 		bossColliders[1].transform.SetLocalPosition(Vector3.zero);
 		bossColliders[1].transform.SetLocalScaleX(haveSkillList[1].Range);
@@ -79,7 +79,7 @@ public class Monster38 : BossBase {
 
 
 		bossColliders [2] = Resources.Load<GameObject>("Prefabs/SkillCollider/Boss/type_3");
-		bossColliders [2] = Instantiate(bossColliders [2]) as GameObject;
+		bossColliders [2] = Instantiate(bossColliders [2]);
 		bossColliders [2].transform.SetParent(transform, false);
 		bossColliders [2].transform.SetLocalPosition (Vector3.zero);
 		bossColliders [2].transform.SetLocalScale(new Vector3(11f * bossColliders [2].transform.localScale.x, 5.5f * bossColliders [2].transform.localScale.y, bossColliders [2].transform.localScale.z));

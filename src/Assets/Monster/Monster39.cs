@@ -7,14 +7,14 @@ public class Monster39 : MonsterBase {
 	//キャラクター固有の情報を生成し参照を確保する
 	protected override void SetIndividualInfo() {
 		monsterObject = Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id.ToString());
-		monsterObject = Instantiate(monsterObject) as GameObject;
+		monsterObject = Instantiate(monsterObject);
 		monsterObject.transform.SetParent(transform,false);
 		monsterObject.transform.SetLocalPosition(Vector3.zero);
 		ma = monsterObject.GetComponent<MonsterAnimation>();
 		ma.mb = this;
 		ma.SetTrigger("Walk");
 		//攻撃位置演出
-		skillColl = Instantiate(bm.skillColliders[3]) as GameObject;
+		skillColl = Instantiate(bm.skillColliders[3]);
 		skillColl.transform.SetParent(transform,false);
 		skillColl.transform.SetLocalPosition(Vector3.zero);
 		skillColl.transform.SetLocalScale(skill.Range * skillColl.transform.localScale.x);

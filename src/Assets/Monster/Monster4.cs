@@ -18,7 +18,7 @@ public class Monster4 : MonsterBase {
 	//キャラクター固有の情報を生成し参照を確保する
 	protected override void SetIndividualInfo() {
 		monsterObject = Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id.ToString());
-		monsterObject = Instantiate(monsterObject) as GameObject;
+		monsterObject = Instantiate(monsterObject);
 		monsterObject.transform.SetParent(transform,false);
 		monsterObject.transform.SetLocalPosition(Vector3.zero);
 		ma = monsterObject.GetComponent<MonsterAnimation>();
@@ -26,7 +26,7 @@ public class Monster4 : MonsterBase {
 		ma.SetTrigger("Walk");
 
 		attackObject = Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Attack");
-		attackObject = Instantiate(attackObject) as GameObject;
+		attackObject = Instantiate(attackObject);
 		attackObject.transform.SetParent(transform,false);
 		attackObject.transform.SetLocalPosition(Vector3.zero);
 		attackObject.transform.SetLocalScale(!isBoss ? monsterScale : bossScale);
@@ -34,13 +34,13 @@ public class Monster4 : MonsterBase {
 		attackObject.SetActive(false);
 
 		//攻撃位置演出
-		skillColl = Instantiate(bm.skillColliders[6]) as GameObject;
+		skillColl = Instantiate(bm.skillColliders[6]);
 		skillColl.transform.SetParent(transform,false);
 		skillColl.transform.SetLocalPosition(Vector3.up * 30f);
 		skillColl.transform.SetLocalScaleX(skill.Range);
 		//スキル演出オブジェクト生成
 		skillObject = Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Skill");
-		skillObject = Instantiate(skillObject) as GameObject;
+		skillObject = Instantiate(skillObject);
 		skillObject.transform.SetParent(transform,false);
 		skillObject.transform.SetLocalPosition(Vector3.zero);
 		skillObject.transform.SetLocalScale(!isBoss ? monsterScale : bossScale);

@@ -13,14 +13,14 @@ public class Monster40 : MonsterBase {
 	//キャラクター固有の情報を生成し参照を確保する
 	protected override void SetIndividualInfo() {
 		monsterObject = Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id.ToString());
-		monsterObject = Instantiate(monsterObject) as GameObject;
+		monsterObject = Instantiate(monsterObject);
 		monsterObject.transform.SetParent(transform,false);
 		monsterObject.transform.SetLocalPosition(Vector3.zero);
 		ma = monsterObject.GetComponent<MonsterAnimation>();
 		ma.mb = this;
 		ma.SetTrigger("Walk");
 		//攻撃位置演出
-		skillColl = Instantiate(bm.skillColliders[3]) as GameObject;
+		skillColl = Instantiate(bm.skillColliders[3]);
 		skillColl.transform.SetParent(transform,false);
 		skillColl.transform.SetLocalPosition(Vector3.zero);
 		skillColl.transform.SetLocalScale(skill.Range * skillColl.transform.localScale.x);
@@ -28,7 +28,7 @@ public class Monster40 : MonsterBase {
 		GameObject _g;
 		for(int i = 0,iMax = skillObject.Length;i < iMax;i++,skillObject[i-1] = _g){
 			_g = Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Skill");
-			_g = Instantiate(_g) as GameObject;
+			_g = Instantiate(_g);
 			_g.transform.SetParent(transform,false);
 			_g.transform.SetLocalPosition(Vector3.zero);
 			_g.transform.SetLocalScale(!isBoss ? monsterScale : bossScale);

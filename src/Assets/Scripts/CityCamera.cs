@@ -265,7 +265,7 @@ public class CityCamera : MonoBehaviour
     private void StartZoom()
     {
         startZoomCount += Time.deltaTime;
-		_camera.orthographicSize = (float)Ease.OutQuad(_startZoomRate.x, _startZoomRate.y, startZoomCount / _startZoomTime);
+		_camera.orthographicSize = Ease.OutQuad(_startZoomRate.x, _startZoomRate.y, startZoomCount / _startZoomTime);
 		transform.position = plazaPosition;
 
 		if (Input.GetMouseButton(0) && !TutorialManagerBase.isTutorial)

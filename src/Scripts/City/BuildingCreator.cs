@@ -108,10 +108,10 @@ public class BuildingCreator : MonoBehaviour {
 		
 		SetPivotCorrection(_data.type);
 		if (_data.category == 2) {
-			selectBuilding = (GameObject)MonoBehaviour.Instantiate(
+			selectBuilding = MonoBehaviour.Instantiate(
 				Resources.Load<GameObject>("Prefabs/Building/Building_" + _data.type.ToString() + "_" + _data.imageLevel.ToString(), string.Empty));
 		} else {
-			selectBuilding = (GameObject)MonoBehaviour.Instantiate(
+			selectBuilding = MonoBehaviour.Instantiate(
 				Resources.Load<GameObject>("Prefabs/Building/Building_" + _data.type.ToString(), string.Empty));
 		}
 
@@ -366,7 +366,7 @@ public class BuildingCreator : MonoBehaviour {
 				}
 		
 				GameObject obj = Resources.Load<GameObject>(path, string.Empty);
-				go = (GameObject)MonoBehaviour.Instantiate(obj);
+				go = MonoBehaviour.Instantiate(obj);
 			}catch(Exception e){
 				Debug.Log("WWWWWWWWWWWW e.Message : " + e.Message);
 			}

@@ -85,13 +85,13 @@ public class SkipResultDialog : DialogScale {
 			
 			currentUserExpText.text = (tblUserDto.exp - mstUserDtoList[tblUserDto.level -1].exp).ToString() + "/" + (mstUserDtoList[tblUserDto.level].exp -  mstUserDtoList[tblUserDto.level -1].exp).ToString();
 			
-			currentUserExpGauge.fillAmount = (float)(tblUserDto.exp - mstUserDtoList[tblUserDto.level -1].exp) / (float)(mstUserDtoList[tblUserDto.level].exp -  mstUserDtoList[tblUserDto.level -1].exp);
+			currentUserExpGauge.fillAmount = (tblUserDto.exp - mstUserDtoList[tblUserDto.level -1].exp) / (float)(mstUserDtoList[tblUserDto.level].exp -  mstUserDtoList[tblUserDto.level -1].exp);
 			
 		}else{
 			
 			currentUserExpText.text = (tblUserDto.exp - mstUserDtoList[tblUserDto.level - 2].exp).ToString() + "/" + (mstUserDtoList[tblUserDto.level -1].exp -  mstUserDtoList[tblUserDto.level - 2].exp).ToString();
 			
-			currentUserExpGauge.fillAmount = (float)(tblUserDto.exp - mstUserDtoList[tblUserDto.level - 2].exp) / (float)(mstUserDtoList[tblUserDto.level -1].exp -  mstUserDtoList[tblUserDto.level - 2].exp);
+			currentUserExpGauge.fillAmount = (tblUserDto.exp - mstUserDtoList[tblUserDto.level - 2].exp) / (float)(mstUserDtoList[tblUserDto.level -1].exp -  mstUserDtoList[tblUserDto.level - 2].exp);
 		}
 		
 		iconNum = 0;

@@ -61,7 +61,7 @@ public class BlacksmithDialog : DialogPosition {
 		}
 		bsis = new BlacksmithIcon[CityDataManager.mstArms.list.Count];
 		for (int i = 0, imax = bsis.Length; i < imax; i++) {
-			GameObject icon = (GameObject)Instantiate(iconPrefab);
+			GameObject icon = Instantiate(iconPrefab);
 			BlacksmithIcon bsi = icon.GetComponent<BlacksmithIcon>();
 			bsi.bsd = this;
 			icon.transform.SetParent(content.transform, false);

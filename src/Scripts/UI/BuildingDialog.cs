@@ -119,7 +119,7 @@ public class BuildingDialog : DialogPosition {
 			GameObject icon;
 			BuildingIcon bi;
 			if (biList.Count <= loopCount) {
-				icon = (GameObject)Instantiate(iconPrefab);
+				icon = Instantiate(iconPrefab);
 				bi = icon.GetComponent<BuildingIcon>();
 				bi.bd = this;
 				biList.Add(bi);
@@ -172,7 +172,7 @@ public class BuildingDialog : DialogPosition {
 			GameObject icon;
 			BuildingIcon bi;
 			if (biList.Count <= loopCount) {
-				icon = (GameObject)Instantiate(iconPrefab);
+				icon = Instantiate(iconPrefab);
 				bi = icon.GetComponent<BuildingIcon>();
 				bi.bd = this;
 				biList.Add(bi);
@@ -202,7 +202,7 @@ public class BuildingDialog : DialogPosition {
 			GameObject icon;
 			BuildingIcon bi;
 			if (biList.Count <= loopCount) {
-				icon = (GameObject)Instantiate(iconPrefab);
+				icon = Instantiate(iconPrefab);
 				bi = icon.GetComponent<BuildingIcon>();
 				bi.bd = this;
 				biList.Add(bi);

@@ -43,10 +43,10 @@ public class BuildingLevelUpDialog : DialogScale {
 		if (targetDto != null) {
 			levelUp.SetActive(true);
 			warning.SetActive(false);
-			int daySec = (int)targetDto.buildTime / 86400;
-			int hourSec = (int)targetDto.buildTime % 86400 / 3600;
-			int minSec = (int)targetDto.buildTime % 3600 / 60;
-			int sec = (int)targetDto.buildTime % 60;
+			int daySec = targetDto.buildTime / 86400;
+			int hourSec = targetDto.buildTime % 86400 / 3600;
+			int minSec = targetDto.buildTime % 3600 / 60;
+			int sec = targetDto.buildTime % 60;
 			if(daySec > 0) {
 				buildTime.text = daySec.ToString() + "d " + hourSec.ToString() + "h";
 			}

@@ -57,7 +57,7 @@ public class BuildingMenuDialog : DialogPosition {
 		MstBuildingMenuDto[] menuList = CityDataManager.GetMenuFromType(selectBb.mst.type);
 		for(int i = 0, imax = menuList.Length; i < imax; i++) {
 			if (bmis.Count <= i) {
-				GameObject icon = (GameObject)Instantiate(iconPrefab);
+				GameObject icon = Instantiate(iconPrefab);
 				BuildingMenuIcon bmi = icon.GetComponent<BuildingMenuIcon>();
 				bmi.bmd = this;
 				icon.transform.SetParent(content.transform, false);

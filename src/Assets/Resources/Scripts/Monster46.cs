@@ -29,7 +29,7 @@ public class Monster46 : MonsterBase
 
     protected override void SetIndividualInfo()
     {
-        monsterObject = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id))
+        monsterObject = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id))
         ;
         monsterObject.transform.SetParent(transform, false)
         ;
@@ -40,7 +40,7 @@ public class Monster46 : MonsterBase
         ma.mb = this;
         ma.SetTrigger("Walk")
         ;
-        attackObject = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Attack"))
+        attackObject = Object.Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Attack"))
         ;
         attackObject.transform.SetParent(transform, false)
         ;
@@ -52,7 +52,7 @@ public class Monster46 : MonsterBase
         ;
         attackObject.SetActive(false)
         ;
-        skillColl = (GameObject)Object.Instantiate(bm.skillColliders[2])
+        skillColl = Object.Instantiate(bm.skillColliders[2])
         ;
         skillColl.transform.SetParent(transform, false)
         ;
@@ -64,7 +64,7 @@ public class Monster46 : MonsterBase
         ; i < m
         ; i++)
         {
-            skillObject[i] = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill"))
+            skillObject[i] = Object.Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill"))
             ;
             skillObject[i].transform.SetParent(transform, false)
             ;

@@ -28,7 +28,7 @@ public class Monster5 : MonsterBase
 
     protected override void SetIndividualInfo()
     {
-        monsterObject = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id))
+        monsterObject = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id))
         ;
         monsterObject.transform.SetParent(transform, false)
         ;
@@ -39,7 +39,7 @@ public class Monster5 : MonsterBase
         ma.mb = this;
         ma.SetTrigger("Walk")
         ;
-        attackObject = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Attack"))
+        attackObject = Object.Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Attack"))
         ;
         attackObject.transform.SetParent(transform, false)
         ;
@@ -51,7 +51,7 @@ public class Monster5 : MonsterBase
         ;
         attackObject.SetActive(false)
         ;
-        skillColl = (GameObject)Object.Instantiate(bm.skillColliders[1])
+        skillColl = Object.Instantiate(bm.skillColliders[1])
         ;
         skillColl.transform.SetParent(transform, false)
         ;
@@ -59,7 +59,7 @@ public class Monster5 : MonsterBase
         ;
         skillColl.transform.SetLocalScaleX(skill.Range)
         ;
-        skillObject = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill"))
+        skillObject = Object.Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill"))
         ;
         skillObject.transform.SetParent(transform, false)
         ;

@@ -28,7 +28,7 @@ public class Monster6 : MonsterBase
     #region 攻撃オブジェクトの初期設定、スキルのコライダー設定
     protected override void SetIndividualInfo()
     {
-        monsterObject = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id))
+        monsterObject = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id))
         ;
         monsterObject.transform.SetParent(transform, false)
         ;
@@ -45,7 +45,7 @@ public class Monster6 : MonsterBase
         ; i < m
         ; i++)
         {
-            attackObject[i] = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Attack"))
+            attackObject[i] = Object.Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Attack"))
             ;
             attackObject[i].transform.SetParent(transform, false)
             ;
@@ -64,7 +64,7 @@ public class Monster6 : MonsterBase
         ; i < m
         ; i++)
         {
-            skillObject[i] = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill"))
+            skillObject[i] = Object.Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill"))
             ;
             skillObject[i].transform.SetParent(transform, false)
             ;
@@ -79,7 +79,7 @@ public class Monster6 : MonsterBase
         }
 
         // スキルのコライダー
-        skillColl = (GameObject)Object.Instantiate(bm.skillColliders[2])
+        skillColl = Object.Instantiate(bm.skillColliders[2])
         ;
         skillColl.transform.SetParent(transform, false)
         ;

@@ -23,7 +23,7 @@ public class Monster7 : MonsterBase
 
     protected override void SetIndividualInfo()
     {
-        monsterObject = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id))
+        monsterObject = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id))
         ;
         monsterObject.transform.SetParent(transform, false)
         ;
@@ -34,7 +34,7 @@ public class Monster7 : MonsterBase
         ma.mb = this;
         ma.SetTrigger("Walk")
         ;
-        skillColl = (GameObject)Object.Instantiate(bm.skillColliders[0])
+        skillColl = Object.Instantiate(bm.skillColliders[0])
         ;
         skillColl.transform.SetParent(transform, false)
         ;
@@ -48,7 +48,7 @@ public class Monster7 : MonsterBase
         ; i < m
         ; i++)
         {
-            skillObject[i] = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill"))
+            skillObject[i] = Object.Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill"))
             ;
             skillObject[i].transform.SetParent(transform, false)
             ;

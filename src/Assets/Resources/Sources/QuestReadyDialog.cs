@@ -166,7 +166,7 @@ public class QuestReadyDialog : DialogScale , JALNEDOR.IAssetBundleManagerEvent{
 		dd.DeletePlayAction ();
 		dd.SetPlayAction (ClickDeckDialogPlay);
 		dd.SetCloseAction (SetDeck);
-		mqd = CityDataManager.LoadMstQuestFromAreaIdAndNoAndDifficult ((int)_areaId,(int)_stageId,(_isNormal) ? 1 : 2);
+		mqd = CityDataManager.LoadMstQuestFromAreaIdAndNoAndDifficult (_areaId,_stageId,(_isNormal) ? 1 : 2);
 		MstQuestEnemyDto mqed = CityDataManager.LoadMstQuestEnemyBossFromQuestId (mqd.id);
 		bossElem = 0;
 		if (mqed != null) {

@@ -83,7 +83,7 @@ public class UserDto {
 			{
 				return 0;
 			}
-			return ((float)current) / ((float)next);
+			return current / ((float)next);
 		}
 	}
 
@@ -95,7 +95,7 @@ public class UserDto {
 	{
 		get 
 		{
-			return ((float)this.TblUserDto.life) / ((float)this.CurrentMstUserDto.life);
+			return this.TblUserDto.life / ((float)this.CurrentMstUserDto.life);
 		}
 	}
 }

@@ -70,7 +70,7 @@ public class AddMonsterDialog : DialogScale, JALNEDOR.IAssetBundleManagerEvent
             GameObject monsterObj = Resources.Load<GameObject>("Prefabs/Monster/Monster" + mubd.id.ToString());
             if (monsterObj != null)
             {
-                monsterObj = Instantiate(monsterObj) as GameObject;
+                monsterObj = Instantiate(monsterObj);
                 monsterObj.name = "Monster" + mubd.id.ToString();
                 monsterObj.transform.SetParent(monsterContent.transform, false);
                 monsterObj.transform.SetLocalPosition(Vector3.zero);

@@ -87,7 +87,7 @@ public class BattleManagerExtra : BattleManagerBase
 		//初期値適用
 		isEnd = false;
 		cameraSizeBase = 4.45f;
-		fieldX = (float)questDto.distance;
+		fieldX = questDto.distance;
 		zoomChangeOld = cameraSizeBase * 0.5f;
 
 		//プレイヤー配置

@@ -51,7 +51,7 @@ public class DojoCheckDialog : DialogScale {
 		warning.SetActive(false);
 		check.SetActive(true);
 
-		double time = (double) _menu.time;
+		double time = _menu.time;
 		double rate = GetAbilityTimeDownRate(_tud, 23);
 		time *= rate;
 		int sec = (int) time;

@@ -32,7 +32,7 @@ public class Monster16 : MonsterBase
 	protected override void SetIndividualInfo()
 	{
 		//モンスター
-		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id, string.Empty)) as GameObject;
+		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id, string.Empty));
 		monsterObject.transform.SetParent(transform, false);
 		monsterObject.transform.SetLocalPosition(Vector3.zero);
 		ma = monsterObject.GetComponent<MonsterAnimation>();
@@ -40,14 +40,14 @@ public class Monster16 : MonsterBase
 
 
 		//攻撃オブジェクト
-		attackObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Attack", string.Empty)) as GameObject;
+		attackObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Attack", string.Empty));
 		attackObject.transform.SetParent(transform, false);
 		attackObject.transform.SetLocalPosition(Vector3.zero);
 		attackObject.transform.SetLocalScale(isBoss ? bossScale : monsterScale); attackObject.transform.SetLocalEulerAnglesY(0f);
 		attackObject.SetActive(false);
 
 		//スキルコライダー
-		skillColl = Instantiate(bm.skillColliders[2]) as GameObject;
+		skillColl = Instantiate(bm.skillColliders[2]);
 		skillColl.transform.SetParent(transform, false);
 		skillColl.transform.SetLocalPosition(Vector3.zero);
 		skillColl.transform.SetLocalScale(
@@ -57,7 +57,7 @@ public class Monster16 : MonsterBase
 		//スキルオブジェクト
 		for (int i = 0, iMax = skillObject.Length; i < iMax; i++)
 		{
-			skillObject[i] = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill", string.Empty)) as GameObject;
+			skillObject[i] = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill", string.Empty));
 			skillObject[i].transform.SetParent(transform, false);
 			skillObject[i].transform.SetLocalPosition(Vector3.zero);
 			skillObject[i].transform.SetLocalScale(isBoss ? bossScale : monsterScale); skillObject[i].transform.SetLocalEulerAnglesY(0f);

@@ -18,7 +18,7 @@ public class Monster17 : MonsterBase
 	protected override void SetIndividualInfo()
 	{
 		//モンスター
-		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id, string.Empty)) as GameObject;
+		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id, string.Empty));
 		monsterObject.transform.SetParent(transform, false);
 		monsterObject.transform.SetLocalPosition(Vector3.zero);
 		ma = monsterObject.GetComponent<MonsterAnimation>();
@@ -26,7 +26,7 @@ public class Monster17 : MonsterBase
 
 
 		//スキルコライダー
-		skillColl = Instantiate(bm.skillColliders[1]) as GameObject;
+		skillColl = Instantiate(bm.skillColliders[1]);
 		skillColl.transform.SetParent(transform, false);
 		skillColl.transform.SetLocalPosition(Vector3.zero);
 		skillColl.transform.SetLocalScaleX(skill.Range);
@@ -35,7 +35,7 @@ public class Monster17 : MonsterBase
 		skillObject = new GameObject[skillObjectNum];
 		for (int i = 0, iMax = skillObjectNum; i < iMax; i++)
 		{
-			skillObject[i] = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill", string.Empty)) as GameObject;
+			skillObject[i] = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill", string.Empty));
 			skillObject[i].transform.SetParent(transform, false);
 			skillObject[i].transform.SetLocalPosition(Vector3.zero);
 			skillObject[i].transform.SetLocalScale(1f);

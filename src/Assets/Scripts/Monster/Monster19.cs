@@ -41,7 +41,7 @@ public class Monster19 : MonsterBase
 	protected override void SetIndividualInfo()
 	{
 		//モンスター
-		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id, string.Empty)) as GameObject;
+		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id, string.Empty));
 		monsterObject.transform.SetParent(transform, false);
 		monsterObject.transform.SetLocalPosition(Vector3.zero);
 		ma = monsterObject.GetComponent<MonsterAnimation>();
@@ -49,28 +49,28 @@ public class Monster19 : MonsterBase
 
 
 		//攻撃オブジェクト
-		attackObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Attack", string.Empty)) as GameObject;
+		attackObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Attack", string.Empty));
 		attackObject.transform.SetParent(transform, false);
 		attackObject.transform.SetLocalPosition(Vector3.zero);
 		attackObject.transform.SetLocalScale(isBoss ? bossScale : monsterScale); attackObject.transform.SetLocalEulerAnglesY(0f);
 		attackObject.SetActive(false);
 
 		//スキルコライダー
-		skillColl = Instantiate(bm.skillColliders[2]) as GameObject;
+		skillColl = Instantiate(bm.skillColliders[2]);
 		skillColl.transform.SetParent(transform, false);
 		skillColl.transform.SetLocalPosition(Vector3.zero);
 		skillColl.transform.SetLocalScale(
 		new Vector3(11 * skillColl.transform.localScale.x, 5.5f * skillColl.transform.localScale.y, skillColl.transform.localScale.z));
 
 		//スキルオブジェクト
-		skillObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill2", string.Empty)) as GameObject;
+		skillObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill2", string.Empty));
 		skillObject.transform.SetParent(transform, false);
 		skillObject.transform.SetLocalPosition(Vector3.zero);
 		skillObject.transform.SetLocalScale(isBoss ? bossScale : monsterScale); skillObject.transform.SetLocalEulerAnglesY(0f);
 		skillObject.SetActive(false);
 
 		//スキルオブジェクト描画だけ
-		skillObject2 = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill", string.Empty)) as GameObject;
+		skillObject2 = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill", string.Empty));
 		skillObject2.transform.SetParent(transform, false);
 		skillObject2.transform.SetLocalPosition(Vector3.zero);
 		skillObject2.transform.SetLocalScale(isBoss ? bossScale : monsterScale); skillObject2.transform.SetLocalEulerAnglesY(0f);

@@ -41,7 +41,7 @@ public class Monster26 : MonsterBase
 
 	protected override void SetIndividualInfo()
 	{
-		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id.ToString())) as GameObject;
+		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id.ToString()));
 		monsterObject.transform.SetParent(transform, false);
 		monsterObject.transform.SetLocalPosition(Vector3.zero);
 
@@ -49,7 +49,7 @@ public class Monster26 : MonsterBase
 		ma.mb = this;
 		ma.SetTrigger("Walk");
 
-		attackObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Attack")) as GameObject;
+		attackObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Attack"));
 		attackObject.transform.SetParent(transform, false);
 		attackObject.transform.SetLocalPosition(Vector3.zero);
 		attackObject.transform.SetLocalScale(isBoss ? bossScale : monsterScale);
@@ -62,7 +62,7 @@ public class Monster26 : MonsterBase
 		skillColl.transform.SetLocalPosition(Vector3.zero);
 		skillColl.transform.SetLocalScaleX(skill.Range);
 
-		skillObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Skill")) as GameObject;
+		skillObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Skill"));
 		skillObject.transform.SetParent(transform, false);
 		skillObject.transform.SetLocalPosition(Vector3.zero);
 		skillObject.transform.SetLocalScale(isBoss ? bossScale : monsterScale);

@@ -21,7 +21,7 @@ public class Monster27 : MonsterBase
 
 	protected override void SetIndividualInfo()
 	{
-		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id.ToString())) as GameObject;
+		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id.ToString()));
 		monsterObject.transform.SetParent(transform, false);
 		monsterObject.transform.SetLocalPosition(Vector3.zero);
 
@@ -29,7 +29,7 @@ public class Monster27 : MonsterBase
 		ma.mb = this;
 		ma.SetTrigger("Walk");
 
-		skillObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Skill")) as GameObject;
+		skillObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Skill"));
 		skillObject.transform.SetParent(transform, false);
 		skillObject.transform.SetLocalPosition(Vector3.zero);
 		skillObject.transform.SetLocalScale(isBoss ? bossScale : monsterScale);

@@ -39,7 +39,7 @@ public class Monster28 : MonsterBase
 
 	protected override void SetIndividualInfo()
 	{
-		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id.ToString())) as GameObject;
+		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id.ToString()));
 		monsterObject.transform.SetParent(transform, false);
 		monsterObject.transform.SetLocalPosition(Vector3.zero);
 
@@ -47,7 +47,7 @@ public class Monster28 : MonsterBase
 		ma.mb = this;
 		ma.SetTrigger("Walk");
 
-		attackObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Attack")) as GameObject;
+		attackObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Attack"));
 		attackObject.transform.SetParent(transform, false);
 		attackObject.transform.SetLocalPosition(Vector3.zero);
 		attackObject.transform.SetLocalScale(isBoss ? bossScale : monsterScale);

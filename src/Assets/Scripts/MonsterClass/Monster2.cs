@@ -29,7 +29,7 @@ public class Monster2 : MonsterBase
     protected override void SetIndividualInfo()
     {
         //モンスター生成
-        monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id.ToString())) as GameObject;
+        monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id.ToString()));
         monsterObject.transform.SetParent(this.transform, false);
         monsterObject.transform.SetLocalPosition(Vector3.zero);
         ma = monsterObject.GetComponent<MonsterAnimation>();
@@ -37,7 +37,7 @@ public class Monster2 : MonsterBase
         ma.SetTrigger("Walk");
 
         //攻撃用エフェクト生成
-        attackObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Attack")) as GameObject;
+        attackObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Attack"));
         attackObject.transform.SetParent(this.transform, false);
         attackObject.transform.SetLocalPosition(Vector3.zero);
         attackObject.transform.SetLocalScale(!isBoss ? monsterScale : bossScale);
@@ -45,13 +45,13 @@ public class Monster2 : MonsterBase
         attackObject.SetActive(false);
 
         //スキルターゲット用コライダー
-        skillColl = Instantiate(bm.skillColliders[0]) as GameObject;
+        skillColl = Instantiate(bm.skillColliders[0]);
         skillColl.transform.SetParent(this.transform, false);
         skillColl.transform.SetLocalPosition(Vector3.zero);
         skillColl.transform.SetLocalScaleX(skill.Range);
 
         for (int i = 0, iMax = skillObject.Length; i < iMax; i++) {
-            skillObject[i] = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Skill")) as GameObject;
+            skillObject[i] = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Skill"));
             skillObject[i].transform.SetParent(this.transform, false);
             skillObject[i].transform.SetLocalPosition(Vector3.zero);
             skillObject[i].transform.SetLocalScale(!isBoss ? monsterScale : bossScale);
@@ -59,7 +59,7 @@ public class Monster2 : MonsterBase
             skillObject[i].SetActive(false);
         }
         for (int i = 0, iMax = skillObject2.Length; i < iMax; i++) {
-            skillObject2[i] = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Skill2")) as GameObject;
+            skillObject2[i] = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Skill2"));
             skillObject2[i].transform.SetParent(this.transform, false);
             skillObject2[i].transform.SetLocalPosition(Vector3.zero);
             skillObject2[i].transform.SetLocalScale(!isBoss ? monsterScale : bossScale);
@@ -199,7 +199,7 @@ public class Monster2 : MonsterBase
             }
             skillCounts[i] += Time.deltaTime;
             Vector3 posi = this.transform.localPosition + new Vector3(skillPositionOffset.x * this.transform.localScale.x, skillPositionOffset.y);
-            Vector3 direction = posi + Vector3.right * skill.Range * range * this.transform.localScale.x * ((float)i / (float)skillCounts.Length);
+            Vector3 direction = posi + Vector3.right * skill.Range * range * this.transform.localScale.x * (i / (float)skillCounts.Length);
             skillObject[i].transform.SetLocalPosition(Vector3.Lerp(posi, direction + Vector3.up * -30, skillCounts[i] / skillTime));
             if(skillCounts[i] < skillTime / 1.5f)
             {

@@ -18,7 +18,7 @@ public class Monster21 : MonsterBase
     protected override void SetIndividualInfo()
     {
         //モンスター生成
-        monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id.ToString())) as GameObject;
+        monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id.ToString()));
         monsterObject.transform.SetParent(this.transform, false);
         monsterObject.transform.localPosition = Vector3.zero;
         ma = monsterObject.GetComponent<MonsterAnimation>();
@@ -26,7 +26,7 @@ public class Monster21 : MonsterBase
         ma.SetTrigger("Walk");
 
         //スキルターゲット用コライダー
-        skillColl = Instantiate(bm.skillColliders[1]) as GameObject;
+        skillColl = Instantiate(bm.skillColliders[1]);
         skillColl.transform.SetParent(this.transform, false);
         skillColl.transform.SetLocalPosition(Vector3.zero);
         skillColl.transform.SetLocalScaleX(skill.Range);
@@ -34,7 +34,7 @@ public class Monster21 : MonsterBase
         skillObject = new GameObject[skillObjectNum];
         for (int i = 0, iMax = skillObjectNum; i < iMax; i++)
         {
-            skillObject[i] = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Skill")) as GameObject;
+            skillObject[i] = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id.ToString() + "Skill"));
             skillObject[i].transform.SetParent(this.transform, false);
             skillObject[i].transform.localPosition = Vector3.zero;
             skillObject[i].transform.SetLocalScale(1);

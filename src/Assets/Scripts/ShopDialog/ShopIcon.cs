@@ -119,7 +119,7 @@ public class ShopIcon : MonoBehaviour
         {
             _shopDialog.Open(0);
         }
-        else if ((int)buyType == 0)
+        else if (buyType == 0)
         {
             _shopDialog.OpenBuyConfirmationDialog(Data, icon.sprite, buyTypeIcon.sprite, volume.text, price.text, false);
         }

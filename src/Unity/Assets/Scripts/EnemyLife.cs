@@ -11,7 +11,7 @@ public class EnemyLife : MonoBehaviour
 	private uTweenAlpha tween;
 
 	public void SetLife(int _life, int _lifeMax) {
-		gauge.fillAmount = (float)_life / (float)_lifeMax;
+		gauge.fillAmount = _life / (float)_lifeMax;
 		tween.Pause();
 		tween.RePlay(PlayDirection.Forward);
 	}

@@ -14,7 +14,7 @@ public class Monster8 : MonsterBase
 	protected override void SetIndividualInfo()
 	{
 		//monster
-		monsterObject = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id));
+		monsterObject = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id));
 		monsterObject.transform.SetParent(transform, false);
 		monsterObject.transform.SetLocalPosition(Vector3.zero);
 		ma = monsterObject.GetComponent<MonsterAnimation>();
@@ -22,13 +22,13 @@ public class Monster8 : MonsterBase
 		ma.SetTrigger("Walk");
 
 		//当たり判定オブジェクト生成
-		skillColl = (GameObject)GameObject.Instantiate(bm.skillColliders[0]);
+		skillColl = GameObject.Instantiate(bm.skillColliders[0]);
 		skillColl.transform.SetParent(transform, false);
 		skillColl.transform.SetLocalPosition(Vector3.zero);
 		skillColl.transform.SetLocalScale(skill.Range * skillColl.transform.localScale.x);
 
 		//skillObject生成
-		skillObject = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill"));
+		skillObject = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill"));
 		skillObject.transform.SetParent(transform, false);
 		skillObject.transform.SetLocalPosition(Vector3.zero);
 		skillObject.transform.SetLocalScale(!isBoss ? monsterScale : bossScale);

@@ -18,7 +18,7 @@ public class ConstructionBuilding : MonoBehaviour
 	{
 		finish = _finish;
 		waitTimeAll = _waitTimeAll;
-		var go = Instantiate (timer) as GameObject;
+		var go = Instantiate (timer);
 		ct = go.GetComponent<BuildingTimer>();
 		ct.transform.SetParent (_timerArea.transform, false);
 		ct.target = timerPosition.transform;

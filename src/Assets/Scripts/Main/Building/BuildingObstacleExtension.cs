@@ -190,7 +190,7 @@ public class BuildingObstacleExtension : BuildingBase {
 			}
 
 			GameObject grass = null;
-			grass = (GameObject)Instantiate (Resources.Load<GameObject>("Prefabs/Building/BuildingGrass_" + grassType + "_" + UnityEngine.Random.Range(1, 4), string.Empty));
+			grass = Instantiate (Resources.Load<GameObject>("Prefabs/Building/BuildingGrass_" + grassType + "_" + UnityEngine.Random.Range(1, 4), string.Empty));
 			grass.transform.SetParent(transform.parent);
 			grass.transform.SetLocalPosition(pos.x, pos.y, 0f);
 			grass.transform.SetLocalScale(1f);
@@ -209,7 +209,7 @@ public class BuildingObstacleExtension : BuildingBase {
 			}
 
 			b = CityDataManager.LoadMstBuildingFromId(ip[i].buildingId);
-			building = (GameObject)Instantiate (Resources.Load<GameObject>("Prefabs/Building/Building_" + b.type, string.Empty));
+			building = Instantiate (Resources.Load<GameObject>("Prefabs/Building/Building_" + b.type, string.Empty));
 			building.transform.SetParent(transform.parent);
 			building.transform.SetLocalPosition(ip[i].posX, ip[i].posY, 0f);
 			building.transform.SetLocalScale(1f);
@@ -249,7 +249,7 @@ public class BuildingObstacleExtension : BuildingBase {
 	}
 
 	protected override void LoadSale() {
-		GameObject obj = (GameObject)Instantiate(timer);
+		GameObject obj = Instantiate(timer);
 		this.bt = obj.GetComponent<BuildingTimer>();
 		bt.transform.SetParent(timerArea.transform, false);
 		bt.target = timerPosition.transform;
@@ -325,7 +325,7 @@ public class BuildingObstacleExtension : BuildingBase {
 			}
 
 			b = CityDataManager.LoadMstBuildingFromId(ip[i].buildingId);
-			building = (GameObject)Instantiate (Resources.Load<GameObject>("Prefabs/Building/Building_" + b.type, string.Empty));
+			building = Instantiate (Resources.Load<GameObject>("Prefabs/Building/Building_" + b.type, string.Empty));
 			building.transform.SetParent(transform.parent);
 			building.transform.SetLocalPosition(ip[i].posX, ip[i].posY, 0f);
 			building.transform.SetLocalScale(1f);

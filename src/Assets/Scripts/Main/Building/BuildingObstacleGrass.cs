@@ -30,7 +30,7 @@ public class BuildingObstacleGrass : BuildingBase {
 		int grassNum = mst.type - 25;		
 		for(int i = 0, length = pos.Length; i < length; i++) {
 			GameObject grass = null;
-			grass = (GameObject)Instantiate (Resources.Load<GameObject>("Prefabs/Building/BuildingGrass_" + grassNum + "_" + UnityEngine.Random.Range(1, 4), string.Empty));
+			grass = Instantiate (Resources.Load<GameObject>("Prefabs/Building/BuildingGrass_" + grassNum + "_" + UnityEngine.Random.Range(1, 4), string.Empty));
 			grass.transform.SetParent(transform.parent);
 			grass.transform.SetLocalPosition(pos[i] + transform.localPosition);
 			grass.transform.SetLocalScale(1f);
@@ -40,7 +40,7 @@ public class BuildingObstacleGrass : BuildingBase {
 	}
 
 	protected override void LoadSale() {
-		GameObject obj = (GameObject)Instantiate(timer);
+		GameObject obj = Instantiate(timer);
 		this.bt = obj.GetComponent<BuildingTimer>();
 		bt.transform.SetParent(timerArea.transform, false);
 		bt.target = timerPosition.transform;

@@ -51,7 +51,7 @@ public class Monster41 : MonsterBase
 	protected override void SetIndividualInfo()
 	{
 		// モンスターオブジェクト生成
-		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id)) as GameObject;
+		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id));
 		monsterObject.transform.SetParent(transform, false);
 		monsterObject.transform.SetLocalPosition(Vector3.zero);
 		ma = monsterObject.GetComponent<MonsterAnimation>();
@@ -60,7 +60,7 @@ public class Monster41 : MonsterBase
 		ma.SetTrigger("Walk");
 
 		// モンスターの攻撃演出
-		attackObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Attack")) as GameObject;
+		attackObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Attack"));
 		attackObject.transform.SetParent(transform, false);
 		attackObject.transform.SetLocalPosition(Vector3.zero);
 		attackObject.transform.SetLocalScale(isBoss ? bossScale : monsterScale);
@@ -68,7 +68,7 @@ public class Monster41 : MonsterBase
 		attackObject.SetActive(false);
 
 		// スキル用のコライダー生成
-		skillColl = Instantiate(bm.skillColliders[2]) as GameObject;
+		skillColl = Instantiate(bm.skillColliders[2]);
 		skillColl.transform.SetParent(transform, false);
 		skillColl.transform.SetLocalPosition(Vector3.zero);
 		skillColl.SetActive(false);
@@ -76,7 +76,7 @@ public class Monster41 : MonsterBase
 		// モンスタースキルオブジェクト
 		for (int i=0; i < skillObject.Length; ++i)
 		{
-			skillObject[i] = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill")) as GameObject;
+			skillObject[i] = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill"));
 			skillObject[i].transform.SetParent(transform, false);
 			skillObject[i].transform.SetLocalPosition(Vector3.zero);
 			skillObject[i].transform.SetLocalScale(isBoss ? bossScale : monsterScale);

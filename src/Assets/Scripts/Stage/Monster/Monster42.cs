@@ -43,7 +43,7 @@ public class Monster42 : MonsterBase
 	protected override void SetIndividualInfo()
 	{
 		// モンスターオブジェクト生成
-		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id)) as GameObject;
+		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id));
 		monsterObject.transform.SetParent(transform, false);
 		monsterObject.transform.SetLocalPosition(Vector3.zero);
 		ma = monsterObject.GetComponent<MonsterAnimation>();
@@ -52,7 +52,7 @@ public class Monster42 : MonsterBase
 		ma.SetTrigger("Walk");
 
 		// モンスターの攻撃演出
-		attackObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Attack")) as GameObject;
+		attackObject = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Attack"));
 		attackObject.transform.SetParent(transform, false);
 		attackObject.transform.SetLocalPosition(Vector3.zero);
 		attackObject.transform.SetLocalScale(isBoss ? bossScale : monsterScale);
@@ -60,13 +60,13 @@ public class Monster42 : MonsterBase
 		attackObject.SetActive(false);
 
 		// スキル用のコライダー生成
-		skillColl = Instantiate(bm.skillColliders[0]) as GameObject;
+		skillColl = Instantiate(bm.skillColliders[0]);
 		skillColl.transform.SetParent(transform, false);
 		skillColl.transform.SetLocalPosition(Vector3.zero);
 		skillColl.transform.SetLocalScaleX(skill.Range);
 
 		// モンスタースキルオブジェクト
-		skill1Object = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill")) as GameObject;
+		skill1Object = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill"));
 		skill1Object.transform.SetParent(transform.parent, false);
 		skill1Object.transform.SetLocalPosition(Vector3.zero);
 		skill1Object.transform.SetLocalScale(isBoss ? bossScale : monsterScale);

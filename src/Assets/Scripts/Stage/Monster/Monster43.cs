@@ -31,7 +31,7 @@ public class Monster43 : MonsterBase
 	protected override void SetIndividualInfo()
 	{
 		// モンスターオブジェクト生成
-		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id)) as GameObject;
+		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id));
 		monsterObject.transform.SetParent(transform, false);
 		monsterObject.transform.SetLocalPosition(Vector3.zero);
 		ma = monsterObject.GetComponent<MonsterAnimation>();
@@ -40,7 +40,7 @@ public class Monster43 : MonsterBase
 		ma.SetTrigger("Walk");
 
 		// スキル用のコライダー生成
-		skillColl = Instantiate(bm.skillColliders[2]) as GameObject;
+		skillColl = Instantiate(bm.skillColliders[2]);
 		skillColl.transform.SetParent(transform, false);
 		skillColl.transform.SetLocalPosition(Vector3.zero);
 		skillColl.transform.SetLocalScaleX(skill.Range);
@@ -48,7 +48,7 @@ public class Monster43 : MonsterBase
 		// モンスタースキルオブジェクト
 		skillObject = new GameObject[skillObjectNum];
 		for (int i=0; skillObjectNum>i; i++) {
-			skillObject[i] = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill")) as GameObject;
+			skillObject[i] = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill"));
 			skillObject[i].transform.SetParent(transform, false);
 			skillObject[i].transform.SetLocalPosition(Vector3.zero);
 			skillObject[i].transform.SetLocalScale(1);

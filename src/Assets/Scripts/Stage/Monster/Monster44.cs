@@ -23,7 +23,7 @@ public class Monster44 : MonsterBase
 	protected override void SetIndividualInfo()
 	{
 		// モンスターオブジェクト生成
-		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id)) as GameObject;
+		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id));
 		monsterObject.transform.SetParent(transform, false);
 		monsterObject.transform.SetLocalPosition(Vector3.zero);
 		ma = monsterObject.GetComponent<MonsterAnimation>();
@@ -32,7 +32,7 @@ public class Monster44 : MonsterBase
 		ma.SetTrigger("Walk");
 
 		// スキル用のコライダー生成
-		skillColl = Instantiate(bm.skillColliders[0]) as GameObject;
+		skillColl = Instantiate(bm.skillColliders[0]);
 		skillColl.transform.SetParent(transform, false);
 		skillColl.transform.SetLocalPosition(Vector3.zero);
 		skillColl.transform.SetLocalScaleX(skill.Range);
@@ -40,7 +40,7 @@ public class Monster44 : MonsterBase
 		// モンスタースキルオブジェクト
 		skillObject = new GameObject[skillObjectNum];
 		for (int i=0; skillObjectNum>i; i++) {
-			skillObject[i] = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill2")) as GameObject;
+			skillObject[i] = Instantiate(Resources.Load<GameObject>("Prefabs/MonsterEffect/Monster" + mstUnitBase.id + "Skill2"));
 			skillObject[i].transform.SetParent(transform, false);
 			skillObject[i].transform.SetLocalPosition(Vector3.zero);
 			skillObject[i].transform.SetLocalScale(0.4f);

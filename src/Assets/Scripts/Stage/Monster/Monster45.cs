@@ -25,7 +25,7 @@ public class Monster45 : MonsterBase
 	protected override void SetIndividualInfo()
 	{
 		// モンスターオブジェクト生成
-		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id)) as GameObject;
+		monsterObject = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mstUnitBase.id));
 		monsterObject.transform.SetParent(transform, false);
 		monsterObject.transform.SetLocalPosition(Vector3.zero);
 		ma = monsterObject.GetComponent<MonsterAnimation>();
@@ -34,7 +34,7 @@ public class Monster45 : MonsterBase
 		ma.SetTrigger("Walk");
 
 		// スキル用のコライダー生成
-		skillColl = Instantiate(bm.skillColliders[2]) as GameObject;
+		skillColl = Instantiate(bm.skillColliders[2]);
 		skillColl.transform.SetParent(transform, false);
 		skillColl.transform.SetLocalPosition(Vector3.zero);
 		skillColl.transform.SetLocalScale(new Vector3(skillColl.transform.localScale.x * 11,

@@ -63,7 +63,7 @@ public class CityMonsterIcon : MonoBehaviour, IPointerClickHandler, IPointerDown
 		if ( survivalInfo != null ) {
 			survivalInfo.SetActive( true );
 		}
-		curHp.fillAmount		= ( float )_tud.currentHp / 100.0f;
+		curHp.fillAmount		= _tud.currentHp / 100.0f;
 		curSkill.fillAmount		= _tud.currentSkillGauge / 100.0f;
 	}
 
@@ -91,7 +91,7 @@ public class CityMonsterIcon : MonoBehaviour, IPointerClickHandler, IPointerDown
 		if ( survivalInfo != null ) {
 			survivalInfo.SetActive( true );
 		}
-		curHp.fillAmount		= ( float )_tsd.currentHp / 100.0f;
+		curHp.fillAmount		= _tsd.currentHp / 100.0f;
 		curSkill.fillAmount		= _tsd.currentSkillGauge / 100.0f;
 	}
 

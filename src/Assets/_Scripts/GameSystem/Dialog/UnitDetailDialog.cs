@@ -698,7 +698,7 @@ public class UnitDetailDialog : DialogScale
 		rarityButton.image.color = isRarityUp == false ? Color.gray : Color.white;
 		rarityButton.interactable = true;
 
-		rarityGauge.fillAmount = (float)_itemNum / (float)_needNum;
+		rarityGauge.fillAmount = _itemNum / (float)_needNum;
 		rarityText.text = _itemNum + "/" + _needNum;
 	}
 
@@ -977,19 +977,19 @@ public class UnitDetailDialog : DialogScale
 		switch (mubd.rare)
 		{
 			case 1:
-				addCorrectionStr =  (float)mud.addStrLevel + (tud.rarity - mubd.rare) * (float)mud.addStrLevel / 2.0f;
-				addCorrectionInte = (float)mud.addInteLevel + (tud.rarity - mubd.rare) * (float)mud.addInteLevel / 2.0f;
-				addCorrectionAgi =  (float)mud.addAgiLevel + (tud.rarity - mubd.rare) * (float)mud.addAgiLevel / 2.0f;
+				addCorrectionStr = mud.addStrLevel + (tud.rarity - mubd.rare) * (float)mud.addStrLevel / 2.0f;
+				addCorrectionInte = mud.addInteLevel + (tud.rarity - mubd.rare) * (float)mud.addInteLevel / 2.0f;
+				addCorrectionAgi = mud.addAgiLevel + (tud.rarity - mubd.rare) * (float)mud.addAgiLevel / 2.0f;
 				break;
 			case 2:
-				addCorrectionStr =  (float)mud.addStrLevel + (tud.rarity - mubd.rare) * (float)mud.addStrLevel / 3.0f;
-				addCorrectionInte = (float)mud.addInteLevel + (tud.rarity - mubd.rare) * (float)mud.addInteLevel / 3.0f;
-				addCorrectionAgi =  (float)mud.addAgiLevel + (tud.rarity - mubd.rare) * (float)mud.addAgiLevel / 3.0f;
+				addCorrectionStr = mud.addStrLevel + (tud.rarity - mubd.rare) * (float)mud.addStrLevel / 3.0f;
+				addCorrectionInte = mud.addInteLevel + (tud.rarity - mubd.rare) * (float)mud.addInteLevel / 3.0f;
+				addCorrectionAgi = mud.addAgiLevel + (tud.rarity - mubd.rare) * (float)mud.addAgiLevel / 3.0f;
 				break;
 			case 3:
-				addCorrectionStr =  (float)mud.addStrLevel + (tud.rarity - mubd.rare) * (float)mud.addStrLevel / 4.0f;
-				addCorrectionInte = (float)mud.addInteLevel + (tud.rarity - mubd.rare) * (float)mud.addInteLevel / 4.0f;
-				addCorrectionAgi =  (float)mud.addAgiLevel + (tud.rarity - mubd.rare) * (float)mud.addAgiLevel / 4.0f;
+				addCorrectionStr = mud.addStrLevel + (tud.rarity - mubd.rare) * (float)mud.addStrLevel / 4.0f;
+				addCorrectionInte = mud.addInteLevel + (tud.rarity - mubd.rare) * (float)mud.addInteLevel / 4.0f;
+				addCorrectionAgi = mud.addAgiLevel + (tud.rarity - mubd.rare) * (float)mud.addAgiLevel / 4.0f;
 				break;
 		}
 
@@ -1781,19 +1781,19 @@ public class UnitDetailDialog : DialogScale
 		switch (mubd.rare)
 		{
 			case 1:
-				addCorrectionStr = (float)mud.addStrLevel + (_tud.rarity - mubd.rare) * (float)mud.addStrLevel / 2.0f;
-				addCorrectionInte = (float)mud.addInteLevel + (_tud.rarity - mubd.rare) * (float)mud.addInteLevel / 2.0f;
-				addCorrectionAgi = (float)mud.addAgiLevel + (_tud.rarity - mubd.rare) * (float)mud.addAgiLevel / 2.0f;
+				addCorrectionStr = mud.addStrLevel + (_tud.rarity - mubd.rare) * (float)mud.addStrLevel / 2.0f;
+				addCorrectionInte = mud.addInteLevel + (_tud.rarity - mubd.rare) * (float)mud.addInteLevel / 2.0f;
+				addCorrectionAgi = mud.addAgiLevel + (_tud.rarity - mubd.rare) * (float)mud.addAgiLevel / 2.0f;
 				break;
 			case 2:
-				addCorrectionStr = (float)mud.addStrLevel + (_tud.rarity - mubd.rare) * (float)mud.addStrLevel / 3.0f;
-				addCorrectionInte = (float)mud.addInteLevel + (_tud.rarity - mubd.rare) * (float)mud.addInteLevel / 3.0f;
-				addCorrectionAgi = (float)mud.addAgiLevel + (_tud.rarity - mubd.rare) * (float)mud.addAgiLevel / 3.0f;
+				addCorrectionStr = mud.addStrLevel + (_tud.rarity - mubd.rare) * (float)mud.addStrLevel / 3.0f;
+				addCorrectionInte = mud.addInteLevel + (_tud.rarity - mubd.rare) * (float)mud.addInteLevel / 3.0f;
+				addCorrectionAgi = mud.addAgiLevel + (_tud.rarity - mubd.rare) * (float)mud.addAgiLevel / 3.0f;
 				break;
 			case 3:
-				addCorrectionStr = (float)mud.addStrLevel + (_tud.rarity - mubd.rare) * (float)mud.addStrLevel / 4.0f;
-				addCorrectionInte = (float)mud.addInteLevel + (_tud.rarity - mubd.rare) * (float)mud.addInteLevel / 4.0f;
-				addCorrectionAgi = (float)mud.addAgiLevel + (_tud.rarity - mubd.rare) * (float)mud.addAgiLevel / 4.0f;
+				addCorrectionStr = mud.addStrLevel + (_tud.rarity - mubd.rare) * (float)mud.addStrLevel / 4.0f;
+				addCorrectionInte = mud.addInteLevel + (_tud.rarity - mubd.rare) * (float)mud.addInteLevel / 4.0f;
+				addCorrectionAgi = mud.addAgiLevel + (_tud.rarity - mubd.rare) * (float)mud.addAgiLevel / 4.0f;
 				break;
 		}
 		

@@ -117,7 +117,7 @@ public class BuildingBase : MonoBehaviour
 	{
         finishConstruction = true;
 		bu.CompletionTutorial(9);
-		uiNotice = (GameObject)Instantiate (complete);
+		uiNotice = Instantiate (complete);
         uiNotice.GetComponent<WorldToScreenCityObject> ().target = noticePosition.transform;
         uiNotice.GetComponent<WorldToScreenCityObject> ().cc = cc;
         uiNotice.GetComponentsInChildren<Button> (true) [0].onClick.AddListener (TouchBuilding);
@@ -277,7 +277,7 @@ public class BuildingBase : MonoBehaviour
         if (cb != null)
         {
             cb.gameObject.SetActive(true);
-			cb.SetInfo(timerArea, _bbr.building.startDatetime.AddSeconds((double)mst.buildTime), mst.buildTime, cc);
+			cb.SetInfo(timerArea, _bbr.building.startDatetime.AddSeconds(mst.buildTime), mst.buildTime, cc);
         }
     }
 	
@@ -306,7 +306,7 @@ public class BuildingBase : MonoBehaviour
 			return;
         }
 		cb.gameObject.SetActive(true);
-		cb.SetInfo (timerArea, Tbl.startDatetime.AddSeconds((double)mst.buildTime), mst.buildTime, cc);
+		cb.SetInfo (timerArea, Tbl.startDatetime.AddSeconds(mst.buildTime), mst.buildTime, cc);
 	}
 	
 	protected virtual void LoadAction()
@@ -316,14 +316,14 @@ public class BuildingBase : MonoBehaviour
 		if (bt == null)
 		{
 			GameObject obj;
-			obj = (GameObject)Instantiate (timer);
+			obj = Instantiate (timer);
 			bt = obj.GetComponent<BuildingTimer>();
 			bt.transform.SetParent(timerArea.transform, false);
 			bt.target = timerPosition.transform;
 			bt.cc = cc;
         }
-		buildTime = Tbl.startDatetime.AddSeconds((double)bm.time);
-		buildTimeAll = (float)bm.time;
+		buildTime = Tbl.startDatetime.AddSeconds(bm.time);
+		buildTimeAll = bm.time;
 		
 		TblUnitDto[] tuds = CityDataManager.GetTblUnitDataByBuildingId (Tbl.id);
 		if(tuds != null && tuds.Length > 0 && mas == null)
@@ -345,7 +345,7 @@ public class BuildingBase : MonoBehaviour
 			return;
         }
 		cb.gameObject.SetActive(true);
-		cb.SetInfo (timerArea, Tbl.startDatetime.AddSeconds((double)mst.saleTime), mst.saleTime, cc);
+		cb.SetInfo (timerArea, Tbl.startDatetime.AddSeconds(mst.saleTime), mst.saleTime, cc);
 	}
 	
 	public void Sale()
@@ -400,14 +400,14 @@ public class BuildingBase : MonoBehaviour
 		bm = _bm;
 		isAction = true;
 		GameObject obj;
-		obj = (GameObject)Instantiate (timer);
+		obj = Instantiate (timer);
 		
 		bt = obj.GetComponent<BuildingTimer>();
 		bt.transform.SetParent(timerArea.transform, false);
 		bt.target = timerPosition.transform;
 		bt.cc = cc;
-		buildTime = Service.ServerTime.AddSeconds((double)_bm.time);
-		buildTimeAll = (float)_bm.time;
+		buildTime = Service.ServerTime.AddSeconds(_bm.time);
+		buildTimeAll = _bm.time;
 		Tbl.startDatetime = Service.ServerTime;
 		Tbl.buildingMenuId = _bm.id;
 		if(assetBundleAudioControllerSt)
@@ -420,7 +420,7 @@ public class BuildingBase : MonoBehaviour
 		Destroy (bt.gameObject);
 		bt = null;
 		
-		uiNotice = (GameObject)Instantiate (notice);
+		uiNotice = Instantiate (notice);
 		uiNotice.GetComponent<WorldToScreenCityObject> ().target = noticePosition.transform;
 		uiNotice.GetComponent<WorldToScreenCityObject> ().cc = cc;
 		uiNotice.transform.SetParent(timerArea.transform,false);
@@ -462,7 +462,7 @@ public class BuildingBase : MonoBehaviour
 					Destroy (bt.gameObject);
 					bt = null;
 					
-					uiNotice = (GameObject)Instantiate (notice);
+					uiNotice = Instantiate (notice);
 					uiNotice.GetComponent<WorldToScreenCityObject> ().target = noticePosition.transform;
 					uiNotice.GetComponent<WorldToScreenCityObject> ().cc = cc;
 					uiNotice.transform.SetParent(timerArea.transform,false);
@@ -495,7 +495,7 @@ public class BuildingBase : MonoBehaviour
             TblUnitDto tud = CityDataManager.LoadTblUnitFromId(tblUnitId);
             MstUnitDto mud = CityDataManager.LoadMstUnitFromId(tud.unitId);
             MstUnitBaseDto mub = CityDataManager.LoadMstUnitBaseFromId(mud.unitBaseId);
-            GameObject g = (GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mub.id));;
+            GameObject g = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mub.id));;
             g.SetActive(true);
             g.transform.SetParent(transform, false);
             g.transform.SetLocalPosition(0.0f, 0.0f, -1.1f - i * 0.1f);

@@ -6,14 +6,14 @@ public class BuildingDecoration : BuildingBase
 	protected override void LoadSale()
 	{
 		GameObject obj;
-		obj = (GameObject)Instantiate (timer);
+		obj = Instantiate (timer);
 		
 		bt = obj.GetComponent<BuildingTimer>();
 		bt.transform.SetParent(timerArea.transform, false);
 		bt.target = timerPosition.transform;
 		bt.cc = cc;
-		buildTime = Tbl.startDatetime.AddSeconds((double)mst.saleTime);
-		buildTimeAll = (float)mst.saleTime;
+		buildTime = Tbl.startDatetime.AddSeconds(mst.saleTime);
+		buildTimeAll = mst.saleTime;
 		isConstruction = true;
 	}
 	

@@ -14,7 +14,7 @@ public class BuildingFishing : BuildingBase
 		{
 			timerArea = bc.timerArea;
 		}
-		uiNotice = (GameObject)Instantiate (notice);
+		uiNotice = Instantiate (notice);
 		uiNotice.GetComponent<WorldToScreenCityObject> ().target = noticePosition.transform;
 		uiNotice.GetComponent<WorldToScreenCityObject> ().cc = cc;
 		uiNotice.transform.SetParent(timerArea.transform,false);
@@ -100,7 +100,7 @@ public class BuildingFishing : BuildingBase
 			TblUnitDto tud = CityDataManager.LoadTblUnitFromId(unitId);
 			MstUnitDto mud = CityDataManager.LoadMstUnitFromId(tud.unitId);
 			MstUnitBaseDto mub = CityDataManager.LoadMstUnitBaseFromId(mud.unitBaseId);
-			GameObject g = (GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mub.id));
+			GameObject g = Instantiate(Resources.Load<GameObject>("Prefabs/Monster/Monster" + mub.id));
 			g.SetActive(true);
 			g.transform.SetParent(transform, false);
 			g.transform.SetLocalPosition(-315 + 150 * i, -40 + 90 * i, 0);

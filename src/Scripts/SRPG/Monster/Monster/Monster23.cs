@@ -43,7 +43,7 @@ public class Monster23 : MonsterBase {
 		attackObject.SetActive (false);
 
 		// スキル
-		skillColl = (GameObject)Instantiate (bm.skillColliders [0]);
+		skillColl = Instantiate (bm.skillColliders [0]);
 		skillColl.transform.SetParent (transform, false);
 		skillColl.transform.SetLocalPosition (Vector3.zero);
 		skillColl.transform.SetLocalScaleX (skill.Range);

@@ -35,7 +35,7 @@ public class Monster24 : MonsterBase {
 		attackObject.transform.SetLocalEulerAnglesY (0f);
 		attackObject.SetActive (false);
 
-		skillColl = (GameObject)Instantiate (bm.skillColliders [2]);
+		skillColl = Instantiate (bm.skillColliders [2]);
 		skillColl.transform.SetParent (transform, false);
 		skillColl.transform.SetLocalPosition (Vector3.zero);
 		skillColl.transform.SetLocalScale (new Vector3 (11f * skillColl.transform.localScale.x, 5.5f * skillColl.transform.localScale.y, skillColl.transform.localScale.z));

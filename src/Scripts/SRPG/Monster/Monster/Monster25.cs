@@ -18,7 +18,7 @@ public class Monster25 : MonsterBase {
 		ma.mb = this;
 		ma.SetTrigger ("Walk");
 
-		skillColl = (GameObject)Instantiate (bm.skillColliders [3]);
+		skillColl = Instantiate (bm.skillColliders [3]);
 		skillColl.transform.SetParent (transform, false);
 		skillColl.transform.SetLocalPosition (Vector3.zero);
 		skillColl.transform.SetLocalScale (skill.Range * skillColl.transform.localScale.x);

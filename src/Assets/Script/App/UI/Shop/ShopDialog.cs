@@ -477,7 +477,7 @@ public class ShopDialog : DialogPosition
                 continue;
             }
             userResourceNode[i].gameObject.SetActive(true);
-            userResourceNode[i].SetInfo(buyTypes[i] != (int)BuyType.Genkin ? GetBuyPrice((BuyType)buyTypes[i]).ToString() : GetBuyPrice(BuyType.Jewel).ToString(), buyTypes[i] != (int)BuyType.Genkin ? shopBuyTypeIconList[(int)buyTypes[i]] : shopBuyTypeIconList[2]);
+            userResourceNode[i].SetInfo(buyTypes[i] != (int)BuyType.Genkin ? GetBuyPrice((BuyType)buyTypes[i]).ToString() : GetBuyPrice(BuyType.Jewel).ToString(), buyTypes[i] != (int)BuyType.Genkin ? shopBuyTypeIconList[buyTypes[i]] : shopBuyTypeIconList[2]);
         }
         for( ; i < userResourceNode.Length; i++)
         {

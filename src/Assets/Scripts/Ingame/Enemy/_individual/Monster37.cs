@@ -190,7 +190,7 @@ public class Monster37 : BossBase
 						invokeFlag = false;
 
 						//攻撃実行
-						(this as MonsterBase).SkillAttackInvoke();
+						this.SkillAttackInvoke();
 						skillAttackIdx++;
 					}
 				}
@@ -199,7 +199,7 @@ public class Monster37 : BossBase
 			}
 
 			//攻撃実行
-			(this as MonsterBase).SkillAttackInvoke();
+			this.SkillAttackInvoke();
 			skillAttackIdx++;
 
 			base.FinishSkill();
@@ -234,7 +234,7 @@ public class Monster37 : BossBase
 			}
 
 			//攻撃実行
-			(this as MonsterBase).SkillAttackInvoke();
+			this.SkillAttackInvoke();
 			skillAttackIdx++;
 
 			base.FinishSkill();
@@ -283,7 +283,7 @@ public class Monster37 : BossBase
 						invokeFlag = false;
 
 						//攻撃実行
-						(this as MonsterBase).SkillAttackInvoke();
+						this.SkillAttackInvoke();
 						skillAttackIdx++;
 					}
 				}
@@ -292,7 +292,7 @@ public class Monster37 : BossBase
 			}
 
 			//攻撃実行
-			(this as MonsterBase).SkillAttackInvoke();
+			this.SkillAttackInvoke();
 			skillAttackIdx++;
 
 			base.FinishSkill();

@@ -2076,12 +2076,12 @@ public class CityDataManager : MonoBehaviour {
 			var next = NextExp - LastExp;
 			var cur = CurrentExp - LastExp;
 			if(next == 0 || cur == 0) return 0;
-			return (float)cur / (float)next;
+			return cur / (float)next;
 		}
 	}
 
 	public static float LifeRate {
-		get { return (float)User.life / (float)CurrentMstUserDto.life; }
+		get { return User.life / (float)CurrentMstUserDto.life; }
 	}
 	#endregion
 
