@@ -23,7 +23,7 @@ namespace MonsterLife.Start
 			Tap<DeckDialog>("buttonImages", (t, i) => () => t.ClickSortButton(i)),
 			Made<DeckDialog>("ElementButton", t => Get<DeckElementDialog>(t, "ded").Open),
 			// The filter's buttons: all (0), then each element (1-9).
-			Made<DeckElementDialog>("ElementButton", 10, (t, i) => i == 0 ? (UnityAction)(() => t.SetAll()) : () => t.ClickButton(i)),
+			Made<DeckElementDialog>("ElementButton", 10, (t, i) => i == 0 ? (() => t.SetAll()) : () => t.ClickButton(i)),
 			Tap<DeckElementDialog>("closeButton", t => t.Close),
 
 			// Quest: the stage map's achievements (of its area), difficulty and area arrows; the ready dialog's formation and

@@ -127,11 +127,11 @@ namespace MonsterLife.Stubs
 
 			public JObject User { get; internal set; }
 
-			public int? Int(int number) { return form.TryGetValue("int" + number.ToString("00"), out string v) ? int.Parse(v, CultureInfo.InvariantCulture) : (int?)null; }
+			public int? Int(int number) { return form.TryGetValue("int" + number.ToString("00"), out string v) ? int.Parse(v, CultureInfo.InvariantCulture) : null; }
 
 			public string String(int number) { return form.TryGetValue("string" + number.ToString("00"), out string v) ? v : null; }
 
-			public double? Double(int number) { return form.TryGetValue("double" + number.ToString("00"), out string v) ? double.Parse(v, CultureInfo.InvariantCulture) : (double?)null; }
+			public double? Double(int number) { return form.TryGetValue("double" + number.ToString("00"), out string v) ? double.Parse(v, CultureInfo.InvariantCulture) : null; }
 		}
 
 		/// <summary>Thrown by a product to answer status false (the client shows its failure).</summary>

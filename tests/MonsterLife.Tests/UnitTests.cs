@@ -310,7 +310,7 @@ namespace MonsterLife.Tests
 			Func<TblUnitDto, double> key = type == MonsterSortType.level ? u => -u.level
 				: type == MonsterSortType.rare ? u => -u.rarity
 				: type == MonsterSortType.total_power ? u => -CityDataManager.GetMonsterPower(u)
-				: (Func<TblUnitDto, double>)(u => u.stress);
+				: (u => u.stress);
 			Assert.Equal(list.OrderBy(key).ThenByDescending(u => u.id).Select(u => u.id), list.Select(u => u.id));
 			CityMonsterIcon[] icons = GameHost.Get<CityMonsterIcon[]>(ucd, "cmis");
 			Assert.Equal(list.Select(u => u.unitId), icons.Take(list.Count).Select(i => i.unitId));
