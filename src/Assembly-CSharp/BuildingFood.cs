@@ -49,19 +49,19 @@ public class BuildingFood : BuildingBase
 		this.CreateMoveText(string.Concat("+", this.objectNum.ToString()));
 		Debug.Log(string.Concat(this.bm.name, " ゲットォ!!"));
 		Sprite sprite = Resources.Load<Sprite>("AssetBundle/Common/Image/UI/Common/food");
-		GameObject gameObject = Resources.Load<GameObject>("Prefabs/City/AcquisitionObject");
-		Vector3 vector3 = Camera.main.WorldToScreenPoint(base.transform.position);
-		Vector3 vector31 = this.bu.foodRect.position;
+		GameObject acquisitionPrefab = Resources.Load<GameObject>("Prefabs/City/AcquisitionObject");
+		Vector3 from = Camera.main.WorldToScreenPoint(base.transform.position);
+		Vector3 to = this.bu.foodRect.position;
 		if (this.objectNum > 20)
 		{
 			this.objectNum = 20;
 		}
 		for (int j = 0; j < this.objectNum; j++)
 		{
-			GameObject gameObject1 = ObjectPool.instance.GetGameObject(gameObject);
-			gameObject1.transform.SetParent(this.timerArea.transform, false);
-			gameObject1.transform.SetLocalScale(1f);
-			gameObject1.GetComponent<AcquisitionObject>().SetStart(sprite, vector3, vector31, UnityEngine.Random.Range(0.75f, 1.5f));
+			GameObject acquisition = ObjectPool.instance.GetGameObject(acquisitionPrefab);
+			acquisition.transform.SetParent(this.timerArea.transform, false);
+			acquisition.transform.SetLocalScale(1f);
+			acquisition.GetComponent<AcquisitionObject>().SetStart(sprite, from, to, UnityEngine.Random.Range(0.75f, 1.5f));
 		}
 	}
 

@@ -41,7 +41,7 @@ public class BuildingHouse : BuildingBase
 	public static void AddUnit(params int[] _tblUnitId)
 	{
 		int unitNum = CityDataManager.mstUserDtoList[CityDataManager.User.level - 1].houseUnit;
-		GameObject gameObject = Resources.Load<GameObject>("Prefabs/Monster/PlayMonster");
+		GameObject playMonsterPrefab = Resources.Load<GameObject>("Prefabs/Monster/PlayMonster");
 		for (int i = 0; i < _tblUnitId.Length; i++)
 		{
 			if (BuildingHouse.unitObjectList.Count >= unitNum)
@@ -51,51 +51,51 @@ public class BuildingHouse : BuildingBase
 			TblUnitDto tblUnitDto = CityDataManager.LoadTblUnitFromId(_tblUnitId[i]);
 			MstUnitDto mstUnitDto = CityDataManager.LoadMstUnitFromId(tblUnitDto.unitId);
 			MstUnitBaseDto mstUnitBaseDto = CityDataManager.LoadMstUnitBaseFromId(mstUnitDto.unitBaseId);
-			GameObject obj = UnityEngine.Object.Instantiate<GameObject>(gameObject);
-			PlayMonster component = obj.GetComponent<PlayMonster>();
-			if (component == null)
+			GameObject unitObject = UnityEngine.Object.Instantiate<GameObject>(playMonsterPrefab);
+			PlayMonster playMonster = unitObject.GetComponent<PlayMonster>();
+			if (playMonster == null)
 			{
 				continue;
 			}
-			GameObject gameObject1 = Resources.Load<GameObject>(string.Concat("Prefabs/Monster/Monster", mstUnitBaseDto.id.ToString()));
-			if (gameObject1 == null)
+			GameObject monsterObject = Resources.Load<GameObject>(string.Concat("Prefabs/Monster/Monster", mstUnitBaseDto.id.ToString()));
+			if (monsterObject == null)
 			{
 				continue;
 			}
-			gameObject1 = UnityEngine.Object.Instantiate<GameObject>(gameObject1);
-			gameObject1.name = string.Concat("Monster", mstUnitBaseDto.id.ToString());
-			gameObject1.transform.SetParent(obj.transform, false);
-			obj.transform.SetParent(BuildingHouse._gameObject.transform, false);
-			int num = 0;
+			monsterObject = UnityEngine.Object.Instantiate<GameObject>(monsterObject);
+			monsterObject.name = string.Concat("Monster", mstUnitBaseDto.id.ToString());
+			monsterObject.transform.SetParent(unitObject.transform, false);
+			unitObject.transform.SetParent(BuildingHouse._gameObject.transform, false);
+			int posIdx = 0;
 			BuildingHouse.posIdxList.Sort();
-			int num1 = 0;
+			int checkedCount = 0;
 			int count = BuildingHouse.posIdxList.Count;
-			while (num1 < count)
+			while (checkedCount < count)
 			{
-				if (BuildingHouse.posIdxList[num] != num)
+				if (BuildingHouse.posIdxList[posIdx] != posIdx)
 				{
 					break;
 				}
-				num++;
-				num1++;
+				posIdx++;
+				checkedCount++;
 			}
-			gameObject1.transform.SetLocalPosition(Vector3.zero);
-			BuildingHouse.posIdxList.Add(num);
-			gameObject1.transform.SetLocalScale(1.25f);
-			gameObject1.SetActive(true);
-			BuildingHouse.unitObjectList.Add(obj);
-			component.animation = gameObject1.GetComponent<MonsterAnimation>();
-			gameObject1 = Resources.Load<GameObject>("Prefabs/City/CityEffectSmoke");
-			gameObject1 = ObjectPool.instance.GetGameObject(gameObject1);
-			gameObject1.transform.SetParent(BuildingHouse._gameObject.transform, false);
-			obj.transform.SetLocalPosition(BuildingHouse.unitPos[num]);
-			gameObject1.transform.SetLocalPosition(BuildingHouse.unitPos[num]);
-			gameObject1.transform.SetLocalScale(1.25f);
+			monsterObject.transform.SetLocalPosition(Vector3.zero);
+			BuildingHouse.posIdxList.Add(posIdx);
+			monsterObject.transform.SetLocalScale(1.25f);
+			monsterObject.SetActive(true);
+			BuildingHouse.unitObjectList.Add(unitObject);
+			playMonster.animation = monsterObject.GetComponent<MonsterAnimation>();
+			GameObject smoke = Resources.Load<GameObject>("Prefabs/City/CityEffectSmoke");
+			smoke = ObjectPool.instance.GetGameObject(smoke);
+			smoke.transform.SetParent(BuildingHouse._gameObject.transform, false);
+			unitObject.transform.SetLocalPosition(BuildingHouse.unitPos[posIdx]);
+			smoke.transform.SetLocalPosition(BuildingHouse.unitPos[posIdx]);
+			smoke.transform.SetLocalScale(1.25f);
 			if (BuildingHouse.monsters == null)
 			{
 				BuildingHouse.monsters = new List<PlayMonster>();
 			}
-			BuildingHouse.monsters.Add(component);
+			BuildingHouse.monsters.Add(playMonster);
 		}
 		BuildingHouse.SortByPositionY();
 	}
@@ -135,87 +135,87 @@ public class BuildingHouse : BuildingBase
 		{
 			BuildingHouse._gameObject = base.gameObject;
 		}
-		int count = CityDataManager.userUnit.list.Count;
-		if (count <= 0)
+		int unitCount = CityDataManager.userUnit.list.Count;
+		if (unitCount <= 0)
 		{
 			return;
 		}
 		int houseUnit = CityDataManager.mstUserDtoList[CityDataManager.User.level - 1].houseUnit;
 		List<TblUnitDto> list = CityDataManager.userUnit.list;
-		int num = 0;
-		int num1 = 0;
-		int count1 = list.Count;
-		while (num1 < count1)
+		int workingCount = 0;
+		int k = 0;
+		int listCount = list.Count;
+		while (k < listCount)
 		{
-			if (list[num1].buildingId != 0)
+			if (list[k].buildingId != 0)
 			{
-				num++;
+				workingCount++;
 			}
-			num1++;
+			k++;
 		}
-		if (houseUnit > count - num)
+		if (houseUnit > unitCount - workingCount)
 		{
-			houseUnit = count - num;
+			houseUnit = unitCount - workingCount;
 		}
 		if (houseUnit > this.unitNumMax)
 		{
 			houseUnit = this.unitNumMax;
 		}
-		int[] numArray = new int[houseUnit];
-		int num2 = 0;
-		while (num2 < numArray.Length)
+		int[] unitIdxs = new int[houseUnit];
+		int pickedCount = 0;
+		while (pickedCount < unitIdxs.Length)
 		{
-			numArray[num2] = UnityEngine.Random.Range(0, count);
-			if (CityDataManager.userUnit.list[numArray[num2]].buildingId != 0)
+			unitIdxs[pickedCount] = UnityEngine.Random.Range(0, unitCount);
+			if (CityDataManager.userUnit.list[unitIdxs[pickedCount]].buildingId != 0)
 			{
 				continue;
 			}
-			bool flag = true;
-			for (int i = 0; i < num2; i++)
+			bool isNew = true;
+			for (int i = 0; i < pickedCount; i++)
 			{
-				if (numArray[num2] == numArray[i])
+				if (unitIdxs[pickedCount] == unitIdxs[i])
 				{
-					flag = false;
+					isNew = false;
 					break;
 				}
 			}
-			if (flag)
+			if (isNew)
 			{
-				num2++;
+				pickedCount++;
 			}
 		}
-		GameObject gameObject = Resources.Load<GameObject>("Prefabs/Monster/PlayMonster");
-		for (int j = 0; j < numArray.Length; j++)
+		GameObject playMonsterPrefab = Resources.Load<GameObject>("Prefabs/Monster/PlayMonster");
+		for (int j = 0; j < unitIdxs.Length; j++)
 		{
-			MstUnitDto mstUnitDto = CityDataManager.LoadMstUnitFromId(list[numArray[j]].unitId);
+			MstUnitDto mstUnitDto = CityDataManager.LoadMstUnitFromId(list[unitIdxs[j]].unitId);
 			MstUnitBaseDto mstUnitBaseDto = CityDataManager.LoadMstUnitBaseFromId(mstUnitDto.unitBaseId);
-			GameObject obj = UnityEngine.Object.Instantiate<GameObject>(gameObject);
-			PlayMonster component = obj.GetComponent<PlayMonster>();
-			if (component == null)
+			GameObject unitObject = UnityEngine.Object.Instantiate<GameObject>(playMonsterPrefab);
+			PlayMonster playMonster = unitObject.GetComponent<PlayMonster>();
+			if (playMonster == null)
 			{
 				continue;
 			}
-			GameObject gameObject1 = Resources.Load<GameObject>(string.Concat("Prefabs/Monster/Monster", mstUnitBaseDto.id.ToString()));
-			if (gameObject1 == null)
+			GameObject monsterObject = Resources.Load<GameObject>(string.Concat("Prefabs/Monster/Monster", mstUnitBaseDto.id.ToString()));
+			if (monsterObject == null)
 			{
 				continue;
 			}
-			gameObject1 = UnityEngine.Object.Instantiate<GameObject>(gameObject1);
-			gameObject1.name = string.Concat("Monster", mstUnitBaseDto.id.ToString());
-			gameObject1.transform.SetParent(obj.transform, false);
-			obj.transform.SetParent(BuildingHouse._gameObject.transform, false);
-			obj.transform.SetLocalPosition(BuildingHouse.unitPos[j]);
-			gameObject1.transform.SetLocalPosition(Vector3.zero);
-			gameObject1.transform.SetLocalScale(1.25f);
-			gameObject1.SetActive(true);
-			BuildingHouse.unitObjectList.Add(obj);
+			monsterObject = UnityEngine.Object.Instantiate<GameObject>(monsterObject);
+			monsterObject.name = string.Concat("Monster", mstUnitBaseDto.id.ToString());
+			monsterObject.transform.SetParent(unitObject.transform, false);
+			unitObject.transform.SetParent(BuildingHouse._gameObject.transform, false);
+			unitObject.transform.SetLocalPosition(BuildingHouse.unitPos[j]);
+			monsterObject.transform.SetLocalPosition(Vector3.zero);
+			monsterObject.transform.SetLocalScale(1.25f);
+			monsterObject.SetActive(true);
+			BuildingHouse.unitObjectList.Add(unitObject);
 			BuildingHouse.posIdxList.Add(j);
-			component.animation = gameObject1.GetComponent<MonsterAnimation>();
+			playMonster.animation = monsterObject.GetComponent<MonsterAnimation>();
 			if (BuildingHouse.monsters == null)
 			{
 				BuildingHouse.monsters = new List<PlayMonster>();
 			}
-			BuildingHouse.monsters.Add(component);
+			BuildingHouse.monsters.Add(playMonster);
 		}
 		BuildingHouse.posIdxList.Sort();
 		BuildingHouse.SortByPositionY();
@@ -284,19 +284,19 @@ public class BuildingHouse : BuildingBase
 	{
 		for (int i = 0; i < _tblUnitId.Length; i++)
 		{
-			int num = _tblUnitId[i];
-			TblUnitDto tblUnitDto = CityDataManager.LoadTblUnitFromId(num);
+			int tblUnitId = _tblUnitId[i];
+			TblUnitDto tblUnitDto = CityDataManager.LoadTblUnitFromId(tblUnitId);
 			MstUnitDto mstUnitDto = CityDataManager.LoadMstUnitFromId(tblUnitDto.unitId);
 			MstUnitBaseDto mstUnitBaseDto = CityDataManager.LoadMstUnitBaseFromId(mstUnitDto.unitBaseId);
 			for (int j = BuildingHouse.unitObjectList.Count - 1; j >= 0; j--)
 			{
 				if (BuildingHouse.unitObjectList[j].transform.childCount == 1 && BuildingHouse.unitObjectList[j].transform.GetChild(0).name == string.Concat("Monster", mstUnitBaseDto.id.ToString()))
 				{
-					GameObject gameObject = Resources.Load<GameObject>("Prefabs/City/CityEffectSmoke");
-					gameObject = ObjectPool.instance.GetGameObject(gameObject);
-					gameObject.transform.SetParent(BuildingHouse._gameObject.transform, false);
-					gameObject.transform.SetLocalPosition(BuildingHouse.unitObjectList[j].transform.localPosition);
-					gameObject.transform.SetLocalScale(1.25f);
+					GameObject smoke = Resources.Load<GameObject>("Prefabs/City/CityEffectSmoke");
+					smoke = ObjectPool.instance.GetGameObject(smoke);
+					smoke.transform.SetParent(BuildingHouse._gameObject.transform, false);
+					smoke.transform.SetLocalPosition(BuildingHouse.unitObjectList[j].transform.localPosition);
+					smoke.transform.SetLocalScale(1.25f);
 					UnityEngine.Object.DestroyObject(BuildingHouse.unitObjectList[j]);
 					BuildingHouse.unitObjectList.RemoveAt(j);
 					BuildingHouse.posIdxList.RemoveAt(j);
@@ -326,20 +326,19 @@ public class BuildingHouse : BuildingBase
 		{
 			rectTransforms.Add(BuildingHouse.unitObjectList[i].transform.GetComponent<RectTransform>());
 		}
-		List<RectTransform> rectTransforms1 = rectTransforms;
-		rectTransforms1.Sort((RectTransform a, RectTransform b) => {
+		rectTransforms.Sort((RectTransform a, RectTransform b) => {
 			Vector3 position = a.position;
 			return -position.y.CompareTo(b.position.y);
 		});
-		int num = 0;
+		int siblingIdx = 0;
 		foreach (RectTransform rectTransform in rectTransforms)
 		{
 			int siblingIndex = rectTransform.GetSiblingIndex();
-			if (num != siblingIndex)
+			if (siblingIdx != siblingIndex)
 			{
-				rectTransform.SetSiblingIndex(num);
+				rectTransform.SetSiblingIndex(siblingIdx);
 			}
-			num++;
+			siblingIdx++;
 		}
 	}
 }

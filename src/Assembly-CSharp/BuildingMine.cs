@@ -52,19 +52,19 @@ public class BuildingMine : BuildingBase
 		this.objectNum = CityDataManager.User.coin - this.objectNum;
 		this.CreateMoveText(string.Concat("+", this.objectNum.ToString()));
 		Sprite sprite = Resources.Load<Sprite>("AssetBundle/Common/Image/UI/Common/coin");
-		GameObject gameObject = Resources.Load<GameObject>("Prefabs/City/AcquisitionObject");
-		Vector3 vector3 = Camera.main.WorldToScreenPoint(base.transform.position);
-		Vector3 vector31 = this.bu.coinRect.position;
+		GameObject acquisitionPrefab = Resources.Load<GameObject>("Prefabs/City/AcquisitionObject");
+		Vector3 from = Camera.main.WorldToScreenPoint(base.transform.position);
+		Vector3 to = this.bu.coinRect.position;
 		if (this.objectNum > 20)
 		{
 			this.objectNum = 20;
 		}
 		for (int j = 0; j < this.objectNum; j++)
 		{
-			GameObject gameObject1 = ObjectPool.instance.GetGameObject(gameObject);
-			gameObject1.transform.SetParent(this.timerArea.transform, false);
-			gameObject1.transform.SetLocalScale(1f);
-			gameObject1.GetComponent<AcquisitionObject>().SetStart(sprite, vector3, vector31, UnityEngine.Random.Range(0.75f, 1.5f));
+			GameObject acquisition = ObjectPool.instance.GetGameObject(acquisitionPrefab);
+			acquisition.transform.SetParent(this.timerArea.transform, false);
+			acquisition.transform.SetLocalScale(1f);
+			acquisition.GetComponent<AcquisitionObject>().SetStart(sprite, from, to, UnityEngine.Random.Range(0.75f, 1.5f));
 		}
 	}
 
@@ -89,11 +89,11 @@ public class BuildingMine : BuildingBase
 		{
 			TblUnitDto tblUnitDto = CityDataManager.LoadTblUnitFromId(_unitIds[i]);
 			MstUnitDto mstUnitDto = CityDataManager.LoadMstUnitFromId(tblUnitDto.unitId);
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.iconPrefab);
-			gameObject.SetActive(true);
-			gameObject.transform.SetParent(this.iconContent.transform, false);
-			gameObject.transform.SetLocalScale(1f);
-			gameObject.GetComponentsInChildren<ObtainItemIcon>(true)[0].SetInfo(3, mstUnitDto.id, 0);
+			GameObject icon = UnityEngine.Object.Instantiate<GameObject>(this.iconPrefab);
+			icon.SetActive(true);
+			icon.transform.SetParent(this.iconContent.transform, false);
+			icon.transform.SetLocalScale(1f);
+			icon.GetComponentsInChildren<ObtainItemIcon>(true)[0].SetInfo(3, mstUnitDto.id, 0);
 		}
 	}
 }

@@ -23,10 +23,10 @@ public class BuildingObstacle : BuildingBase
 			this.animator.SetTrigger("RemoveTrigger");
 			return;
 		}
-		GameObject gameObject = Resources.Load<GameObject>("Prefabs/City/CityEffectSmoke");
-		gameObject = UnityEngine.Object.Instantiate<GameObject>(gameObject);
-		gameObject.transform.SetParent(base.transform.parent, false);
-		gameObject.transform.SetLocalPosition(base.transform.localPosition);
+		GameObject smoke = Resources.Load<GameObject>("Prefabs/City/CityEffectSmoke");
+		smoke = UnityEngine.Object.Instantiate<GameObject>(smoke);
+		smoke.transform.SetParent(base.transform.parent, false);
+		smoke.transform.SetLocalPosition(base.transform.localPosition);
 		this.buildingName.text = string.Empty;
 		this.bc.SaleBuilding(this);
 		this.bu.TouchBuilding(null);
@@ -38,10 +38,10 @@ public class BuildingObstacle : BuildingBase
 
 	public void Remove()
 	{
-		GameObject gameObject = Resources.Load<GameObject>("Prefabs/City/CityEffectSmoke");
-		gameObject = UnityEngine.Object.Instantiate<GameObject>(gameObject);
-		gameObject.transform.SetParent(base.transform.parent, false);
-		gameObject.transform.SetLocalPosition(base.transform.localPosition);
+		GameObject smoke = Resources.Load<GameObject>("Prefabs/City/CityEffectSmoke");
+		smoke = UnityEngine.Object.Instantiate<GameObject>(smoke);
+		smoke.transform.SetParent(base.transform.parent, false);
+		smoke.transform.SetLocalPosition(base.transform.localPosition);
 		this.buildingName.text = string.Empty;
 		this.bc.SaleBuilding(this);
 		this.bu.TouchBuilding(null);
